@@ -1,0 +1,77 @@
+using System;
+using Grasshopper.Kernel;
+
+namespace Heteroptera
+{
+    public class AnimTapBuffer : GH_Component
+    {
+        public int NumberHolder;
+        public AnimTapBuffer() : base("TapBuffer", "Tap", "Return an increasing number, each time that the component is called (You can also use Internal timer , trigger button , F5 key or Grasshopper Timer to refresh the component)", Properties.Resources.HeteroTitle, Properties.Resources.AnimSub)
+        { }
+        public override GH_Exposure Exposure { get { return GH_Exposure.secondary; } }
+        protected override System.Drawing.Bitmap Icon
+        {
+            get { return Properties.Resources.tap; }
+        }
+        public override Guid ComponentGuid
+        {
+            get { return new Guid("{cc3ed1ad-bd37-4fd2-8672-c0a3eaa5bace}"); }
+        }
+        public override void CreateAttributes()
+        {
+            m_attributes = new AttCounter(this);
+        }
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddBooleanParameter("Reset", "R", "Reset", GH_ParamAccess.item, false);
+            pManager.AddBooleanParameter("incremental", "I", "true for Incremental counting, false for Detrimental counting", GH_ParamAccess.item, true);
+            pManager.AddIntegerParameter("Valve", "V", "Delay between each two consecutive drops in millisecond\n For cutting the running flow set the value to 0 (<5)\n To prevent  counting in each iteration set this value to -1\n set expression to '-x' in order to use active mode button \n set expression to 'x-1' in order to use passive mode button ", GH_ParamAccess.item, 0);
+            pManager.AddIntegerParameter("Counter off", "C", "Optional Last possible number to reach ", GH_ParamAccess.item);
+            pManager.AddBooleanParameter("Hold", "H", "Hold last number after switching off", GH_ParamAccess.item, true);
+            pManager[3].Optional = true;
+        }
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.AddNumberParameter("Drop", "D", "Drop Count");
+        }
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            bool resetHere = false;
+            bool incre = true;
+            int perm = 0;
+            DA.GetData(0, ref resetHere);
+            if (resetHere || ((AttCounter)m_attributes).Reset)
+            {
+                NumberHolder = 0;
+            }
+            else
+            {
+                DA.GetData(1, ref incre);
+                DA.GetData(2, ref perm);
+                bool sw = false;
+                DA.GetData(4, ref sw);
+
+                int capacity = 0;
+                bool count = DA.GetData(3, ref capacity);
+                capacity++;
+                bool begicon = (!count || (NumberHolder != capacity && (!incre ^ NumberHolder < capacity)));
+                bool start = perm > 4 & begicon;
+                if (begicon || sw) DA.SetData(0, NumberHolder);
+                if (begicon) if (perm > -1)
+                    {
+                        if (incre) NumberHolder++; else NumberHolder--;
+                        if (NumberHolder < 0) NumberHolder = 0;
+                    }
+                if (!start) return;
+                GH_Document doc = OnPingDocument();
+
+                if (doc != null)
+                    doc.ScheduleSolution(perm, ScheduleCallback);
+            }
+        }
+        private void ScheduleCallback(GH_Document document)
+        {
+            ExpireSolution(false);
+        }
+    }
+}

@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using Grasshopper;
+using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Attributes;
+using Grasshopper.Kernel.Data;
+using Rhino.Geometry;
+
+namespace Heteroptera {
+    class AttTopoCapsule : GH_ComponentAttributes {
+
+        readonly Pen _pen = new Pen(Brushes.Black, 2);
+		const float O = 10;
+        readonly Topologymap _comp;
+        protected readonly float Mingrip;
+        public bool ShowIcon;
+        public bool FillBack;
+
+        public AttTopoCapsule(GH_Component owner)
+            : base(owner) {
+            ShowIcon = true;
+            FillBack = true;
+            Mingrip = O;
+            _comp = Owner as Topologymap;
+        }
+
+        List<SizeF> _offsets;
+        int _nn;
+        List<PointF> _nodes;
+        List<RectangleF> _nodrects;
+
+        protected override void Layout() {
+
+            _nn = _comp.Nn;
+            var s = (float)_comp.Forsize;
+            Bounds = new RectangleF(Pivot.X - s / 2, Pivot.Y - s / 2, s, s);
+            var top = Bounds.Top + Bounds.Height / 2 - 40;
+
+            // distribute input params
+            const int step = 20;
+
+            var size = new Size(60, 8);
+            foreach (var item in Owner.Params.Input) {
+                item.Attributes.Pivot = new PointF(Bounds.Left - 70, top);
+                item.Attributes.Bounds = new RectangleF(item.Attributes.Pivot, size);
+                top += step;
+            }
+
+
+
+
+            if (_nn < 2) return;
+            // build polygon with nn number of nodes
+            var s2 = 2 * Math.PI / _nn;
+
+            // orbit radius
+            var r = Bounds.Width / 2;
+
+            _nodrects = new List<RectangleF>();
+            _nodes = new List<PointF>();
+            _offsets = new List<SizeF>();
+
+            for (var i = 0; i < _nn; i++) {
+                var a = (float)Math.Cos(i * s2);
+                var b = (float)-Math.Sin(i * s2);
+                _offsets.Add(new SizeF(a, b));
+                var n = PointF.Add(Pivot, new SizeF(a * r, b * r));
+                _nodes.Add(n);
+                _nodrects.Add(new RectangleF(n.X - 5, n.Y - 5, O, O));
+            }
+
+
+        }
+
+        protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) {
+            if (channel != GH_CanvasChannel.Wires) {
+                base.Render(canvas, graphics, channel);
+                return;
+            }
+
+            var sizef = graphics.MeasureString("00", GH_FontServer.ConsoleSmall);
+
+            graphics.DrawEllipse(_pen, Bounds);
+            if (_nn >= 2)
+            {
+                // Draw preview focus
+                if (Owner.Hidden) {
+                    var c = Bounds;
+                    c.Inflate(15, 15);
+                    canvas.Graphics.FillEllipse(new SolidBrush(Color.FromArgb(30, 0, 0, 0)), c);
+                }
+
+                if (Owner.Locked)
+                    graphics.DrawLine(new Pen(Color.DarkRed, 2), Bounds.Location, new PointF(Bounds.X + Bounds.Width, Bounds.Y + Bounds.Height));
+
+                var k = 0;
+
+                foreach (var a in _comp.Garclist) {
+                    var r = a.Rect;
+                    r.Offset(Pivot);
+                    graphics.DrawArc(Pens.DarkSlateGray, r, a.Start, a.Sweep);
+                }
+
+                foreach (var p in _comp.Straits) {
+                    graphics.DrawLine(Pens.DarkSlateGray, _nodes[p[0]], _nodes[p[1]]);
+                }
+
+
+                for (var i = 0; i < _nodrects.Count; i++) {
+                    var e = _nodrects[i];
+                    graphics.FillEllipse(Brushes.Gainsboro, e);
+                    graphics.DrawEllipse(Pens.Black, e);
+                    var off = _offsets[i];
+
+                    off = new SizeF(off.Width * (O + sizef.Width) / 2 - sizef.Width / 2, off.Height * (O + sizef.Width) / 2 - sizef.Height / 2);
+
+                    var p = PointF.Add(_nodes[i], off);
+
+                    graphics.DrawString((k++).ToString("00"), GH_FontServer.ConsoleSmall, Brushes.DimGray, p);
+
+
+                }
+
+            }
+
+            // Render parameters
+            foreach (var par in Owner.Params.Input) {
+                var r = par.Attributes.Bounds;
+                r.Width = r.Height;
+                graphics.FillEllipse(Brushes.White, r);
+                graphics.DrawEllipse(_pen, r);
+                r.Offset(O, -3);
+                graphics.DrawString(par.Name, GH_FontServer.Standard, Brushes.Black, r.Location);
+            }
+        }
+    }
+}

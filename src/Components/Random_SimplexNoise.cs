@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using Grasshopper.Kernel;
+using P = Heteroptera.Properties.Resources;
+
+namespace Heteroptera
+{
+    public class Random_SimplexNoise : Random_Component
+    {
+        private SimplexNoise q;
+
+        public Random_SimplexNoise() : base("Simplex Noise", "SimplexNoise", "Generates a Simplex-Noise number set") { }
+
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddNumberParameter("a", "", "", GH_ParamAccess.item);
+            pManager.AddNumberParameter("b", "", "", GH_ParamAccess.item);
+            pManager.AddNumberParameter("c", "", "", GH_ParamAccess.item);
+            pManager.AddNumberParameter("d", "", "", GH_ParamAccess.item);
+            pManager.AddNumberParameter("Scale", "S", P.rds_SimplexScale, GH_ParamAccess.item, 1.0);
+            for (var i = 0; i < 4; i++) pManager[i].Optional = true;
+        }
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.Register_DoubleParam("V", "", "");
+        }
+
+        protected override void BeforeSolveInstance()
+        {
+            base.BeforeSolveInstance();
+            q = new SimplexNoise(Seed);
+        }
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            var y = 0.0;
+            var scale = 1.0;
+
+            DA.GetData(4, ref scale);
+
+            if (scale < 0.001) return;
+
+            var x = new List<double>();
+
+            // ReSharper disable once ForCanBeConvertedToForeach
+            for (var i = 0; i < 4; i++)
+                if (DA.GetData(i, ref y)) x.Add(y / scale);
+
+            var value =
+                x.Count switch
+                {
+                    1 => q.Evaluate(x[0], 0),
+                    2 => q.Evaluate(x[0], x[1]),
+                    3 => q.Evaluate(x[0], x[1], x[2]),
+                    4 => q.Evaluate(x[0], x[1], x[2], x[3]),
+                    _ => q.Evaluate(0, 0),
+                };
+
+            DA.SetData(0, value);
+        }
+        protected override Bitmap Icon => P.r_SimplexNumber;
+
+        public override Guid ComponentGuid => new Guid("e39432d4-b132-4311-8f97-f25ff35a6a8e");
+    }
+}

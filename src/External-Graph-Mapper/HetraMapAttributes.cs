@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+
+using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
+using Grasshopper.Kernel.Attributes;
+
+
+
+
+namespace Heteroptera
+{
+    public class HetraMapAttributes : GH_ComponentAttributes
+    {
+        private const int GridSize = 50;
+        private readonly List<Color> _cols = new List<Color>();
+        public HetraMapAttributes(ExternalGraphMapper owner)
+            : base(owner)
+        {
+            var dr = Color.NavajoWhite.R - Color.Brown.R;
+            var dg = Color.NavajoWhite.G - Color.Brown.G;
+            var db = Color.NavajoWhite.B - Color.Brown.B;
+            for (var i = 0; i < 10d; i++)
+            {
+                var r = Color.NavajoWhite.R - (int)((i / 10d) * dr);
+                var g = Color.NavajoWhite.G - (int)((i / 10d) * dg);
+                var b = Color.NavajoWhite.B - (int)((i / 10d) * db);
+                _cols.Add(Color.FromArgb(r,g,b));
+            }
+        }
+        protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
+        {
+            base.Render(canvas, graphics, channel);
+            if (channel != GH_CanvasChannel.Wires)
+                return;
+
+            ExternalGraphMapper mapper = Owner as ExternalGraphMapper;
+            if (mapper == null) return;
+
+            int cx = (int)(Bounds.X + 0.5 * Bounds.Width);
+            int cy = (int)(Bounds.Y - 60);
+
+            var rec = new Rectangle(cx - GridSize, cy - GridSize, 100, 100);
+            graphics.FillRectangle(Brushes.Brown, rec);
+
+            GH_GraphicsUtil.Grid(graphics, rec, 10);
+            var p = new Pen(Color.NavajoWhite, 2);
+            rec.Inflate(0,-3);
+            var sk = Math.Min(mapper.Curvestack.Count, 9);
+            for (var km = sk; km > 0; km--)
+            {
+                var call = mapper.Curvestack[sk-km];
+                p.Color = _cols[km-1];
+                var path = new GraphicsPath();
+                if (call.Count <= 0) continue;
+                var cw = call.Select(i => new PointF((float)(rec.Left + i.X * rec.Width),
+                                        (float)(rec.Bottom - i.Y * rec.Height))).ToArray();
+                path.AddLines(cw);
+                graphics.DrawPath(p,path);
+                path.Dispose();
+            }
+
+            p = new Pen(Color.Maroon, 3);
+            rec.Inflate(0, 3);
+            graphics.DrawRectangle(p, rec);
+            p.Dispose();
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
+
+namespace Heteroptera
+{
+    class Field_Wiper : GH_FieldElement
+    {
+        public GH_Field BaseField;
+
+        public GH_Field WiperField;
+
+        public override IGH_FieldElement Duplicate() =>
+            new Field_Wiper { BaseField = BaseField, WiperField = WiperField };
+        public override Vector3d Force(Point3d location)
+        {
+            var bs = BaseField.TensorAt(location);
+            var wp = WiperField.TensorAt(location).Length;
+            if (wp > 1) wp = 1;
+            if (wp < 0) wp = 0;
+            wp = 1 - wp;
+            return bs * wp;
+        }
+
+        public override Guid ElementGuid { get; }
+        public override BoundingBox BoundingBox { get; }
+    }
+}

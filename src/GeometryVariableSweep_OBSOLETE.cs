@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
+namespace Heteroptera
+{
+    public class GeometryVariableSweep_OBSOLETE : GH_Component
+    {
+        bool _fito = false;
+        bool _isdeg;
+        public GeometryVariableSweep_OBSOLETE()
+          : base("Variable Sweep",
+                 "VarSweep",
+                 "Quick variable single section sweep\nYou can Right click on the component's icon and impose \"RoadLike\" mode",
+                 Heteroptera.Properties.Resources.HeteroTitle, Heteroptera.Properties.Resources.GeoSub)
+        {
+            Message = "Put some curves in C";
+        }
+        public override GH_Exposure Exposure
+        {
+            get
+            {
+                return GH_Exposure.hidden;
+            }
+        }
+        protected override System.Drawing.Bitmap Icon
+        {
+            get
+            {
+                return Heteroptera.Properties.Resources.c_Profile_Sweeper2 ;
+            }
+        }
+        public override System.Guid ComponentGuid
+        {
+            get { return new Guid("{2bd15524-9a91-4fc6-bbca-df254f94fd97}"); }
+        }
+
+        public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu)
+        {
+            Menu_AppendSeparator(menu);
+            Menu_AppendItem(menu, "Roadlike", Lingobid, true, _fito).ToolTipText = "imposing Roadlike mode";
+
+        }
+        public void Lingobid(object sender, EventArgs e)
+        {
+            _fito = !_fito;
+            RecordUndoEvent("Enabled Changed");
+            ExpireSolution(true);
+        }
+
+        protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
+        {
+            pManager.AddCurveParameter("Rail", "C", "Curve as a sweep rail", GH_ParamAccess.item);
+            pManager.AddNumberParameter("X", "X", "if using a custom section,it control the horizontal normalized position of the section , " +
+                "otherwise define the width of the default rectangle profile", GH_ParamAccess.item, 0.5);
+            pManager.AddNumberParameter("Y", "Y", "if using a custom section,it control the vertical normalized position of the section , " +
+                "otherwise define the height of the default rectangle profile", GH_ParamAccess.item, 0.5);
+            pManager.AddCurveParameter("Profiles (Optional)",
+                "P",
+                "Optional profile for sweep",
+                GH_ParamAccess.list);
+            pManager[3].Optional = true;
+            pManager.AddNumberParameter("Scale",
+                "S",
+                " A set of numbers to control the scale of the profile",
+                GH_ParamAccess.list, new double[] { 1, 0.4 });
+            pManager.AddAngleParameter("Angle" ,"A","Factor angle of the profile",GH_ParamAccess.list,0);
+        }
+        protected override void BeforeSolveInstance()
+        {
+
+            _isdeg = (Params.Input[5] as Grasshopper.Kernel.Parameters.Param_Number).UseDegrees;
+        }
+        protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
+        {
+
+            pManager.Register_BRepParam("Sweep", "S", "Created Sweep", GH_ParamAccess.item);
+        }
+        protected override void SolveInstance(IGH_DataAccess da)
+        {
+            
+            List<GH_Curve> curves = new List<GH_Curve>();
+            var rail_X = 0.0;
+            var rail_Y = 0.0;
+            GH_Curve rail = new GH_Curve();
+            List<double> scales = new List<double>();
+            List<double> angles = new List<double>();                                   
+
+
+
+            da.GetData(0, ref rail);
+            da.GetData(1, ref rail_X);
+            da.GetData(2, ref rail_Y);
+            bool haschange = da.GetDataList(3, curves);
+            da.GetDataList(4, scales);
+            da.GetDataList(5, angles);
+
+            var count = Max(angles.Count, scales.Count, curves.Count);
+            var qv = new Rhino.Geometry.Interpolator(scales);
+            var va = new Rhino.Geometry.Interpolator(angles);
+            var mm = "Edge";
+
+            var ss = new SweepOneRail();
+            ss.AngleToleranceRadians = Rhino.RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
+            ss.ClosedSweep = rail.Value.IsClosed;
+            ss.MiterType = 1;
+            ss.SweepTolerance = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+            
+
+            if (_fito)
+            {
+                ss.SetToRoadlikeTop () ;
+                 mm= "Roadlike";
+            }
+
+            var step = 1.0 / (count - 1);
+
+            double ll = rail.Value.Domain.ParameterAt(step);
+            double t00 = rail.Value.Domain.T1;
+            double r = rail.Value.Domain.Length / 50;
+            var management = new List<Curve>();
+            double rs = 0;
+
+            var basecurve = haschange ? curves[0].Value : new Rectangle3d(Plane.WorldXY, new Interval(-rail_X / 2, rail_X / 2), new Interval(-rail_Y / 2, rail_Y / 2)).ToNurbsCurve() as Curve;
+            Plane dline = Plane.WorldXY;
+            List<Plane> planes = new List<Plane>();
+
+            for (int i = 0; i < count; i++)
+            {
+                var scurve = haschange ? curves[System.Math.Min (curves.Count - 1,i)].Value : basecurve;
+                var centerpoint = scurve.GetBoundingBox(true).PointAt(haschange ? rail_X : 0.5, haschange ? rail_Y : 0.5, 0);
+                dline.Origin = centerpoint;
+                Plane xaxiss;
+
+                var st = i * step;
+                double scale = qv.InterpolateCatmullRom(st * (scales.Count - 1));
+                double angle = va.InterpolateCatmullRom(st * (angles.Count - 1));
+                if (_isdeg) angle = Rhino.RhinoMath.ToRadians(angle);
+                var crv = scurve.DuplicateCurve();
+                rail.Value.PerpendicularFrameAt(rs, out xaxiss);
+                xaxiss.Rotate(angle, xaxiss.ZAxis);
+                planes.Add(xaxiss);
+                var a = Transform.PlaneToPlane(dline, xaxiss);
+                var s = Transform.Scale(xaxiss.Origin, scale);
+                var d = Transform.Multiply(s, a);
+                crv.Transform(d);
+                management.Add(crv);
+
+                rs += ll;
+
+            }
+            var ss2 = ss.PerformSweep(rail.Value, management);
+
+            Message = mm;
+            da.SetData(0, ss2[0]);
+
+        }
+        int Max(params int[] n)
+        {
+            int r = 0;
+            n.ToList().ForEach(i => { r = r < i ? i : r; });
+            return r;
+        }
+    }
+}

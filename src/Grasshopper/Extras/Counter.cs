@@ -1,0 +1,13 @@
+using Grasshopper.Kernel;
+using Heteroptera;
+
+namespace Heteroptera {
+
+    internal interface ICounter {
+
+        int Count {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Heteroptera
+{
+    class Random_Heterandom_Class
+    {
+    }
+}

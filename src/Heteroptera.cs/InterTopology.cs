@@ -1,0 +1,403 @@
+using System;
+using System.Drawing;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using GH_IO.Serialization;
+using Grasshopper;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using Heteroptera.Properties;
+using Rhino.Geometry;
+using Line = Rhino.Geometry.Line;
+using Point3d = Rhino.Geometry.Point3d;
+
+namespace Heteroptera
+{
+    public class InterTopology : GH_Component
+    {
+        public static double Pi = Math.PI;
+        private readonly List<string> bb = new List<string>() { "BT", "Center", "Top" };
+        public List<netCore.TCon> cons = new List<netCore.TCon>();
+        public List<netCore.TCon> Cons = new List<netCore.TCon>();
+        public List<netCore.HyperCon> Hcons = new List<netCore.HyperCon>();
+        public List<int> NodeCounts = new List<int>();
+        public DataTree<int> PTopo = new DataTree<int>();
+        public float Sss = 14f;
+
+        private List<netCore.InterNode> Train=new List<netCore.InterNode>();
+        private DataTree<Point3d> _p;
+        private List<GH_Path> _paths;
+        public bool _Reset;
+        public bool Hasnuecon;
+        public bool Linear;
+        public netCore.HyperCon Nuecon;
+        public double Size;
+        public List<int[]> Straits;
+
+        public InterTopology()
+            : base("Inter Topology", "InterTopology", "Topology of connected nodes of different branches",
+                  Resources.HeteroTitle, Resources.NetSub)
+        {
+        }
+
+        public override GH_Exposure Exposure => GH_Exposure.quarternary;
+
+        private bool Reset
+        {
+            get
+            {
+                if (_Reset) RecordUndoEvent("Reset");
+                return _Reset;
+            }
+            set { _Reset = value; }
+        }
+
+        protected override Bitmap Icon => Resources.MultiTOPO;
+
+        public override Guid ComponentGuid => new Guid("{35e18f5c-e3ed-4fda-95c5-4ec473b288f2}");
+
+        public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
+        {
+            Menu_AppendSeparator(menu);
+            var spring=  Menu_AppendItem(menu, "Live", Menu_Clicked, true, GetValue("live", false));
+            spring.ToolTipText="Auto-responsible to PIT change";
+            Menu_AppendSeparator(menu);
+            Menu_AppendItem(menu, "Top", Menu_mod, true, GetValue("mod", "Center") == "Top");
+            Menu_AppendItem(menu, "Center", Menu_mod, true, GetValue("mod", "Center") == "Center");
+            Menu_AppendItem(menu, "Bottom", Menu_mod, true, GetValue("mod", "Center") == "BT");
+            Menu_AppendItem(menu, "Stretch", Menu_mod, true, GetValue("mod", "Center") == "Stretch");
+            Menu_AppendSeparator(menu);
+            Menu_AppendItem(menu, "Linear", Menu_Clicked, true, GetValue("linear", false)).
+                ToolTipText = "Switches between linear or curvy style";
+            Menu_AppendItem(menu, "Arcobreanch", Menu_mod, true, GetValue("Arcobreanch", true)).
+                ToolTipText=Resources.InterTopology_AppendAdditionalMenuItems_Draws_arc_for_connection_within_a_branch__intra_connections_;
+            Menu_AppendItem(menu, "Upside-Down", Menu_mod, true, GetValue("UD", false)).
+                ToolTipText = "Makes points ordered up to down";
+        }
+
+        private void Menu_mod(object sender, EventArgs e)
+        {
+            RecordUndoEvent("Mode");
+            switch (sender.ToString())
+            {
+                case "Top":
+                    SetValue("mod", "Top");
+                    break;
+                case "Center":
+                    SetValue("mod", "Center");
+                    break;
+                case "Bottom":
+                    SetValue("mod", "BT");
+                    break;
+                case "Stretch":
+                    SetValue("mod", "Stretch");
+                    break;
+                case "Arcobreanch":
+                    SetValue("Arcobreanch", !GetValue("Arcobreanch", true));
+                    break;
+                case "Upside-Down":
+                    SetValue("UD", !GetValue("UD", false));
+                    break;
+                default:
+                    break;
+            }
+            ExpireSolution(true);
+        }
+
+        private void Menu_Clicked(object sender, EventArgs e)
+        {
+            switch (sender.ToString())
+            {
+                case "Linear":
+                    RecordUndoEvent("linear Mode");
+                    SetValue("linear", !GetValue("linear", false));
+                    break;
+
+                default:
+                    RecordUndoEvent("Live Mode");
+                    SetValue("live", !GetValue("live", false));
+                    break;
+            }
+            ExpireSolution(true);
+        }
+
+        public override void CreateAttributes()
+        {
+            m_attributes = new AttInterTopology(this);
+        }
+
+        public List<netCore.InterNode> Retrive()
+        {
+            int n=0, pass1=0;
+            var set = new List<netCore.InterNode>();
+            var counts = NodeCounts.ToArray();
+            while (pass1 < counts.Length)
+            {
+                if (counts[pass1] > n)
+                {
+                    set.Add(new netCore.InterNode(pass1, n++));
+                }
+                else
+                {
+                    n = 0;
+                    pass1++;
+                }
+            }
+            return set;
+        }
+
+        public netCore.InterNode Retrive(int n)
+        {
+            var cnts = NodeCounts.ToArray();
+            var l = 0;
+            while (cnts[l] < n + 1) n -= cnts[l++];
+            return new netCore.InterNode(l, n);
+        }
+
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddIntegerParameter("Number", "N", "Node-Branch capacities as a list of integer numbers",
+                                         GH_ParamAccess.list);
+            pManager.AddPointParameter("Points", "P", "Topology nodes as a Data-Tree of points", GH_ParamAccess.tree);
+            pManager.AddParameter(new HyperItemParam(), "PIT", "Ƥ", "Point Inter-Topology", GH_ParamAccess.tree);
+            pManager.AddRectangleParameter("Rect", "R", "Rectangle frame to fit diagram within the viewport frame",
+                                           GH_ParamAccess.item);
+            for (int i = 0; i < pManager.ParamCount; i++) pManager[i].Optional = true;
+        }
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.Register_StringParam("Rep", "REP", "Data Report", GH_ParamAccess.list);
+            pManager.RegisterParam(new HyperItemParam(), "PIT", "Ƥ", "Point Inter-Topology", GH_ParamAccess.tree);
+            pManager.RegisterParam(new HyperItemParam(), "CIT", "Ƈ", "Connection Inter-Topology", GH_ParamAccess.tree);
+            pManager.Register_LineParam("Lines", "L", "Connection lines", GH_ParamAccess.item);
+            pManager.Register_PointParam("Points", "P", "Remap points branched within the frame", GH_ParamAccess.tree);
+            pManager.AddCurveParameter("Curves", "C", "Remap connections within the rectangle frame ",
+                                       GH_ParamAccess.list);
+        }
+
+        public static DataTree<int> Pt(List<netCore.TCon> a, int n)
+        {
+            var dt = new DataTree<int>();
+            foreach (var con in a)
+            {
+                dt.Add(con.A, new GH_Path(con.B));
+                dt.Add(con.B, new GH_Path(con.A));
+            }
+            foreach (var b in dt.Branches) b.Sort();
+            for (var i = 0; i < n; i++) dt.EnsurePath(i);
+            return dt;
+        }
+
+
+        protected override void BeforeSolveInstance()
+        {
+            Linear = GetValue("linear", false);
+        }
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            if (Reset || GetValue("live", false))
+            {
+                GH_Structure<HyperindexGoo> tree;
+                DA.GetDataTree(2, out tree);
+                Hcons=netCore.HyperCon.RetriveHyperCons(tree);
+                Reset = false;
+            }
+            var ns = new List<int>();
+            var pts = new GH_Structure<GH_Point>();
+            DA.GetDataTree(1, out pts);
+            var ccntsls = pts.Branches.Select(i => i.Count).ToList();
+            NodeCounts = DA.GetDataList(0, ns) && ns.Sum() > 0
+                                ? ns.ToList()
+                                : ccntsls.Sum() > 0
+                                      ? ccntsls
+                                      : new List<int>();
+            var cnt = NodeCounts.Count;
+            _paths = pts.IsEmpty
+                         ? Enumerable.Range(0, cnt).Select(i => new GH_Path(i)).ToList()
+                         : pts.Paths.ToList();
+            if (Hasnuecon)
+            {
+                Hasnuecon = false;
+                RecordUndoEvent("Connection");
+                var at = Hcons.FindIndex(i => i.A == Nuecon.A && i.B == Nuecon.B);
+                if (at < 0) Hcons.Add(Nuecon);
+                else Hcons.RemoveAt(at);
+            }
+            _p = new DataTree<Point3d>();
+            foreach (var path in _paths)
+            {
+                _p.AddRange(pts.EnsurePath(path).Select(i => i.Value), path);
+            }
+            Hcons.RemoveAll(Excess);
+            if (_paths.Count < cnt)
+            {
+                var path = _paths.Last();
+                var i = path.Indices.Last();
+                path = path.CullElement();
+                while (_paths.Count < cnt) _paths.Add(path.AppendElement(++i));
+            }
+            Hcons = Hcons
+                    .OrderBy(i => i.A.Level).ThenBy(i => i.A.Index).ThenBy(i => i.B.Level)
+                    .ThenBy(i => i.B.Index).ToList();
+            cons = Hcons.Select(Coner).ToList();
+            PTopo = Pt(cons, NodeCounts.Sum());
+            if (_p.DataCount > 1 && Hcons.Count > 0)
+                DA.SetDataList("Lines", Hcons.Select(Liner));
+            DA.SetDataList("Rep",
+                           Hcons.Select(i => string.Format("A:{0};{1}  ", i.A.Level, i.A.Index) +
+                                             $"B:{i.B.Level};{i.B.Index}"));
+            var pigoo = new netCore(Hcons, ns.ToArray());
+            DA.SetDataTree(1, pigoo.PIT);
+            DA.SetDataTree(2, pigoo.CIT);
+            var rec = new Rectangle3d();
+            if (!DA.GetData(3, ref rec) || cnt == 0) return;
+            rec.RecenterPlane(Point3d.Origin);
+            double width = cnt < 3 ? rec.Width : (rec.Width / (cnt - 1)), hSteps;
+            var points = new DataTree<Point3d>();
+            hSteps = rec.Height / (NodeCounts.Max() - 1); //max node count
+            var mod = GetValue("mod", "Center");
+            var ud = GetValue("UD", false);
+
+            for (var i = 0; i < cnt; i++)
+            {
+                var pl = new List<Point3d>();
+                var ct = NodeCounts[i];
+                var x = i * width + rec.X.T0;
+                double y = 0, yh;
+                switch (mod)
+                {
+                    case "Stretch":
+                        if (ct == 1)
+                        {
+                            pl.Add(new Point3d(x, rec.Center.Y, 0));
+                            break;
+                        }
+                        hSteps = rec.Height / (ct - 1);
+                        y = rec.Y.T0;
+                        for (int a = 0; a < ct; a++) pl.Add(new Point3d(x, y + a * hSteps, 0));
+                        break;
+                    case "Top":
+                        yh = (ct - 1) * hSteps;
+                        y = rec.Y.T1 - yh;
+                        goto case "do";
+                    case "Center":
+                        yh = (ct - 1) * hSteps;
+                        y = rec.Y.T0 + (rec.Height - yh) / 2;
+                        goto case "do";
+                    case "BT":
+                        y = rec.Y.T0;
+                        goto case "do";
+                    case "do":
+                        for (int a = 0; a < ct; a++) pl.Add(new Point3d(x, y + hSteps * a, 0));
+                        break;
+                    default:
+                        break;
+                }
+                if (ud) pl.Reverse();
+                points.AddRange(pl.ToList(), new GH_Path(i));
+            }
+            DA.SetDataTree(4, points);
+            var arc = GetValue("Arcobreanch", true);
+            var lines = new List<Curve>();
+            foreach (var t in Hcons)
+            {
+                var a = new Line(points.Branches[t.A.Level][t.A.Index], points.Branches[t.B.Level][t.B.Index]);
+                if (t.Samelevel)
+                    lines.Add(arc ? Arcer(a).ToNurbsCurve() : a.ToNurbsCurve());
+                else
+                    lines.Add(Linear ? a.ToNurbsCurve() : Bezier(a));
+            }
+            DA.SetDataList(5, lines);
+        }
+
+        private Arc Arcer(Line line)
+        {
+            if (line.Direction.Y < 0) line.Flip();
+            return new Arc(line.From, Vector3d.XAxis, line.To);
+        }
+
+        private List<Point3d> gapper(Point3d p, int n, double g, int m)
+        {
+            var total = g * (n - 1);
+            var lp = p.Y - total / 2 * m;
+            var pts = new List<Point3d>();
+            for (var i = 0; i < n; i++) pts.Add(new Point3d(p.X, lp + g * i, 0));
+            return pts;
+        }
+
+        private static Curve Bezier(Line l)
+        {
+            var set = new List<Point3d> { l.From, l.To };
+            set.Sort();
+            var dif = Vector3d.XAxis * (set[1].X - set[0].X) / 2;
+
+            var a = set[0];
+            var d = set[1];
+            set = new List<Point3d> { a, a + dif, d - dif, d };
+            return NurbsCurve.Create(false, 3, set);
+        }
+
+        private Line Liner(netCore.HyperCon c)
+        {
+            return new Line(_p.Branches[c.A.Level][c.A.Index],_p.Branches[c.B.Level][c.B.Index]);
+        }
+
+        #region IO
+
+        public override bool Write(GH_IWriter writer)
+        {
+            int z = 0;
+            writer.SetInt32("C.Count", Hcons.Count);
+            foreach (var con in Hcons)
+            {
+                writer.SetInt32("HCON", z++, con.A.Level);
+                writer.SetInt32("HCON", z++, con.A.Index);
+                writer.SetInt32("HCON", z++, con.B.Level);
+                writer.SetInt32("HCON", z++, con.B.Index);
+            }
+            return base.Write(writer);
+        }
+
+        public override bool Read(GH_IReader reader)
+        {
+            var r = reader.GetInt32("C.Count");
+            Hcons.Clear();
+            for (var i = 0; i < r; i++)
+            {
+                var k = i * 4;
+                Hcons.Add(new netCore.HyperCon(
+                              reader.GetInt32("HCON", k++),
+                              reader.GetInt32("HCON", k++),
+                              reader.GetInt32("HCON", k++),
+                              reader.GetInt32("HCON", k)));
+            }
+
+            return base.Read(reader);
+        }
+
+        #endregion
+
+        #region Extra
+
+        private bool Excess(netCore.InterNode a)
+        {
+            return a.Level >= NodeCounts.Count || a.Index >= NodeCounts[a.Level];
+        }
+
+        private bool Excess(netCore.HyperCon con)
+        {
+            return Excess(con.A) || Excess(con.B);
+        }
+
+        private netCore.TCon Coner(netCore.HyperCon x)
+        {
+            return new netCore.TCon(-1, x.A.OveralIndex(NodeCounts), x.B.OveralIndex(NodeCounts));
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using Heteroptera.Properties;
+using Rhino.Geometry;
+
+namespace Heteroptera
+{
+    public class NetworkNonincest : GH_Component
+    {
+        public NetworkNonincest()
+            : base("Inter Network", "N-Net",
+                "Create a Inter-Network between adjacent points from multiple sets",
+                Resources.HeteroTitle, Resources.NetSub)
+        {
+        }
+
+        public override GH_Exposure Exposure
+        {
+            get { return GH_Exposure.hidden; }
+        }
+
+        protected override Bitmap Icon
+        {
+            get { return Resources.c_Noninsent_Network; }
+        }
+
+        public override Guid ComponentGuid
+        {
+            get { return new Guid("{e116599e-fe54-48ec-a6a3-5f5989a68ae1}"); }
+        }
+
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddPointParameter("Points", "P", "Point-Tree to create a Inter-Network from", GH_ParamAccess.tree);
+            pManager.AddIntervalParameter("Distance", "d", "Searching Distance to join", GH_ParamAccess.item);
+            pManager.AddIntegerParameter("Number", "n", "The maximum number of junction from each node", GH_ParamAccess.item, 1);
+        }
+
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.RegisterParam(new HyperItemParam(), "PIT", Resources.PIT, "Point Inter-Topology", GH_ParamAccess.tree);
+            pManager.RegisterParam(new HyperItemParam(), "CIT", Resources.CIT, "Connection Inter-Topology", GH_ParamAccess.tree);
+
+            pManager.Register_LineParam(Resources.NetSub, "L", "Network lines", GH_ParamAccess.list);
+        }
+
+        protected override void SolveInstance(IGH_DataAccess da)
+        {
+            GH_Structure<GH_Point> points = new GH_Structure<GH_Point>();
+            Interval distance = new Interval();
+            int n = 0;
+
+            da.GetDataTree(0, out points);
+            da.GetData(1, ref distance);
+            da.GetData(2, ref n);
+
+            List<netCore.InterNode> nodes = new List<netCore.InterNode>();
+            List<List<netCore.InterNode>> branchtable = points.Branches
+                .Select(i => new List<netCore.InterNode>()).ToList();
+            var indexes = points.Branches.Select(i => i.Count).ToArray();
+            for (int i = 0; i < indexes.Length; i++)
+            {
+                for (int j = 0; j < indexes[i]; j++)
+                {
+                    netCore.InterNode node = new netCore.InterNode(i, j) { GlobalID = nodes.Count };
+                    nodes.Add(node);
+                    branchtable[i].Add(node);
+                }
+            }
+
+            var pb = points.Branches.Count;
+            List<Conset> conLines = new List<Conset>();
+            for (int i = 0; i < pb - 1; i++)
+            {
+                for (int j = i + 1; j < pb; j++)
+                {
+                    for (int k = 0; k < points.Branches[i].Count; k++)
+                    {
+                        for (int l = 0; l < points.Branches[j].Count; l++)
+                        {
+                            Line line = new Line(points.Branches[i][k].Value, points.Branches[j][l].Value);
+                            if (distance.IncludesParameter(line.Length, false)) 
+                                conLines.Add(new Conset(line, branchtable[i][k], branchtable[j][l]));
+                        }
+                    }
+                }
+            }
+            conLines.Sort((a, b) => a.Length.CompareTo(b.Length));
+            conLines.RemoveAll(i =>
+            {
+                var con = i.Topology;
+                if (con.A.Cap >= n || con.B.Cap >= n) return true;
+                else
+                {
+                    con.A.Cap++;
+                    con.B.Cap++;
+                    return false;
+                }
+            });
+
+            da.SetDataList(2, conLines.Select(i => i.CLine));
+
+            netCore core = new netCore(nodes, conLines.Select(i => i.Topology));
+            da.SetDataTree(0, core.GetPIT());
+            da.SetDataTree(1, core.GetCIT());
+        }
+
+        private struct Conset : IComparable
+        {
+            public Line CLine;
+            public readonly netCore.HyperCon Topology; 
+
+            public Conset(Line line, netCore.InterNode a, netCore.InterNode b)
+            {
+                CLine = line;
+                Topology = new netCore.HyperCon(a, b, null);
+            }
+
+            public double Length => CLine.Length;
+
+            public int CompareTo(object obj)
+            {
+                Conset e;
+                if (obj is Conset)
+                {
+                    e = (Conset)obj;
+                    return Topology.CompareTo(e.Topology);
+                }
+                return 1;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using Heteroptera.Properties;
+using Rhino.Collections;
+using Rhino.Geometry;
+
+namespace Heteroptera
+{
+    public class SimpleNetwork : GH_Component
+    {
+        public SimpleNetwork()
+            : base("Network Path Finder", "PathFinder",
+                "Find the closest path in network related to the given curved",
+                Resources.HeteroTitle, Resources.NetSub)
+        {
+        }
+
+        public override GH_Exposure Exposure => GH_Exposure.tertiary;
+
+        protected override Bitmap Icon => Resources.pathfinder;
+
+        public override Guid ComponentGuid => new Guid("{78cd5f70-7e6f-45b2-a76a-c584d66190a9}");
+
+ 
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddPointParameter("Points", "P", "Network nodes", GH_ParamAccess.list);
+            pManager.AddIntegerParameter(Resources.t_pp, Resources.PPT, netCore.PtDef, GH_ParamAccess.tree);
+            pManager.AddCurveParameter("Curves", "C", "Guiding curve", GH_ParamAccess.item);
+        }
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.Register_CurveParam("Path", "P", "Polyline as the result path", GH_ParamAccess.item);
+            pManager.Register_IntegerParam("Index", "I", "List of point indexes", GH_ParamAccess.list);
+        }
+
+        protected override void SolveInstance(IGH_DataAccess da)
+        {
+            List<Point3d> points = new List<Point3d>();
+            GH_Structure<GH_Integer> branches = new GH_Structure<GH_Integer>();
+            Curve curve = null;
+
+            da.GetDataList(0,points);
+            da.GetDataTree(1,out branches);
+            da.GetData(2, ref curve);
+
+            Curve c = curve.DuplicateCurve();
+            List<List<int>> adjs = branches.Branches.Select(i => i.Select(j => j.Value).ToList()).ToList();
+
+            Point3dList pointList = new Point3dList(points);
+            int ndthis = pointList.ClosestIndex(c.PointAtStart);
+            int ndend = pointList.ClosestIndex(c.PointAtEnd);
+
+            int indexnow = ndthis;
+            double last = 0;
+            List<int> IDlist = new List<int>();
+            int cnt = 0;
+            do
+            {
+                cnt++;
+                IDlist.Add(indexnow);
+                int cthis = indexnow;
+                var neighbour = adjs[cthis];
+                indexnow = neighbour.OrderBy(
+                    item => Dist(points[item],c,last)).Last();
+                adjs[cthis].Remove(indexnow);
+
+                c.ClosestPoint(points[indexnow],out last);
+            } while (indexnow!=ndend&&cnt<300);
+            IDlist.Add(indexnow);
+           
+            IDlist = Checkroute(IDlist);
+            da.SetDataList(1,IDlist);
+            da.SetData(0,new Polyline(IDlist.Select(o => points[o])).ToNurbsCurve());
+        }
+
+        private List<int> Checkroute(List<int> x)
+        {
+            var chk = new bool[x.Count];
+            {
+                int a = x.Count;
+                for (int i = 0; i < a - 2; i++)
+                {
+                    int compare = x.Skip(i + 1).ToList().FindIndex((int p) => x[i].Equals(p));
+                    if (compare > -1)
+                    {
+                        ++compare;
+                        int v = (i + 1);
+                        int n = v + compare;
+                        for (int i2 = v; i2 < n; i2++) chk[i2] = true;
+                        i = (n) - 1;
+                    }
+                }
+            }
+            List<int> result = x.Where((item, indexn) => !chk[indexn]).ToList();
+            return result;
+        }
+
+        private double Dist(Point3d p,Curve c,double last)
+        {
+            double tnow;
+            c.ClosestPoint(p,out tnow);
+            return (tnow > last ? 1 : 0) / p.DistanceTo(c.PointAt(tnow));
+        }
+    }
+}

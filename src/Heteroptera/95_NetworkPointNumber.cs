@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Grasshopper.GUI;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Attributes;
+using GH_IO.Serialization;
+using Rhino;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+
+namespace Heteroptera
+{
+    public class NetworkPointNumber_OBSOLETE : GH_Component
+    {
+        private List<Color> _colist;
+        private List<Color> _forcolo;
+        private List<List<int>> _intlist;
+        private List<List<Point3d>> _plist;
+        private Random _ran;
+        private int _seed;
+
+        public NetworkPointNumber_OBSOLETE()
+            : base("Point Enumerator", "PEnum", 
+                "Enumerate  lists of points",
+                Properties.Resources.HeteroTitle, Properties.Resources.NetSub)
+        {
+        }
+
+        public override GH_Exposure Exposure => GH_Exposure.hidden;
+
+        private int Rand => _ran.Next(255);
+
+        public override BoundingBox ClippingBox => BoundingBox.Empty;
+
+        protected override Bitmap Icon => Properties.Resources.pointnumber;
+
+        public override Guid ComponentGuid => new Guid("{c1f72ee0-666e-4cc2-a52a-5cdc499fe4a0}");
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddPointParameter("Points", "P", "List of points", GH_ParamAccess.list);
+        }
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.Register_IntegerParam("Numbers", "N", "The list of index numbers of the input points",
+                GH_ParamAccess.list);
+        }
+
+        public override bool Read(GH_IReader reader)
+        {
+            var loc = Attributes.Pivot;
+            _seed = (int)(loc.Y * 1000 + loc.X);
+            return base.Read(reader);
+        }
+
+        protected override void BeforeSolveInstance()
+        {
+            _intlist = new List<List<int>>();
+            _colist = new List<Color>();
+            _forcolo = new List<Color>();
+            _plist = new List<List<Point3d>>();
+            _ran = new Random(_seed);
+        }
+        protected override void SolveInstance(IGH_DataAccess da)
+        {
+            List<Point3d> points = new List<Point3d>();
+
+            da.GetDataList(0, points);
+
+            _plist.Add(points.ToList());
+
+            var eachList = Enumerable.Range(0, points.Count).ToList();
+
+            _intlist.Add(eachList.ToList());
+
+            var c = da.Iteration > 0
+                ? Color.FromArgb(Rand, Rand, Rand)
+                : Color.Black;
+
+            _colist.Add(c);
+            _forcolo.Add(c.GetBrightness() > 0.5 ? Color.Black : Color.White);
+
+            da.SetDataList(0, eachList);
+
+        }
+
+        public override void DrawViewportWires(IGH_PreviewArgs args)
+        {
+            if (Locked) return;
+
+            var a = OnPingDocument().PreviewColourSelected;
+            var s = Attributes.Selected;
+            args.Display.DepthMode = Rhino.Display.DepthMode.AlwaysInFront;
+
+            for (var j = 0; j < _intlist.Count; j++)
+            {
+                for (var i = 0; i < _intlist[j].Count; i++)
+                    args.Display.DrawDot(_plist[j][i], _intlist[j][i].ToString(),
+                        s ? a : _colist[j], _forcolo[j]);
+            }
+            args.Display.DepthMode = Rhino.Display.DepthMode.Neutral;
+        }
+
+
+        public override void BakeGeometry(RhinoDoc doc, List<Guid> objIds)
+        {
+            var layname = "Point_Numbers";
+            var id = doc.Layers.FindName(layname)?.Index ?? doc.Layers.Add(layname, Color.CornflowerBlue);
+
+            for (var j = 0; j < _intlist.Count; j++)
+            {
+                var c = _colist[j];
+                var oa = new ObjectAttributes
+                {
+                    ColorSource = ObjectColorSource.ColorFromObject,
+                    ObjectColor = c,
+                    PlotColorSource = ObjectPlotColorSource.PlotColorFromObject,
+                    LayerIndex = id
+                };
+
+                for (var i = 0; i < _intlist[j].Count; i++)
+                    objIds.Add(RhinoDoc.ActiveDoc.Objects.AddTextDot(_intlist[j][i].ToString(),
+                        _plist[j][i], oa));
+            }
+        }
+
+    }
+}

@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Linq;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
+
+namespace Heteroptera
+{
+    public class Network_PolylineEmbody : GH_Component
+    {
+        private delegate Curve Curver(List<Point3d> a);
+
+        public Network_PolylineEmbody()
+            : base("Network Embody", "Embody", "Create Lines or Closed Polylines from topology", Properties.Resources.HeteroTitle, Properties.Resources.NetSub)
+        {
+        }
+
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddIntegerParameter("Indexes", "i", "set of the point indexes (CT or RT)", GH_ParamAccess.tree);
+            pManager.AddPointParameter("Points", "P", "Points, by which the lines or polylines will be constructed ", GH_ParamAccess.tree);
+        }
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.Register_CurveParam("Curves", "C", "Lines(from edge topology) or Polylines(from region topology)", GH_ParamAccess.tree);
+        }
+
+        private Curve Line(List<Point3d> p) { return new Line(p[0], p[1]).ToNurbsCurve(); }
+
+        private Curve Poly(List<Point3d> p)
+        {
+            p.Add(p[0]);
+            var pl = new Polyline(p);
+            return pl.ToNurbsCurve();
+        }
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            var gtree = new GH_Structure<GH_Integer>();
+            var gpts = new GH_Structure<GH_Point>();
+            DA.GetDataTree(0, out gtree);
+            DA.GetDataTree(1, out gpts);
+
+            var ptree = gpts.Paths.Select(i => gpts.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
+
+            //for lazyMan(who does not draw topo. with closed path)
+            gtree.Simplify(GH_SimplificationMode.CullDuplicates); 
+
+            var rr = new DataTree<Curve>();
+            var path = gtree.Paths.GroupBy(i => i.CullElement().ToString());
+
+            var kk = new List<pair>();
+            if (path.Count() == 1)
+            {
+                gpts.Simplify(GH_SimplificationMode.CullDuplicates);
+
+                var xtree = path.First().Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
+                var ptn = xtree[0].Count;
+                if (ptn < 2) return;
+                var cm = ptn == 2 ? (Curver) Line : Poly;
+                kk.AddRange(gpts.Paths.Select(b => new pair(gpts.EnsurePath(b).Select(u => u.Value),
+                    xtree, b, cm)));
+            }
+            else
+            {
+                if (ptree.Count == 1)for (var i = 0; i < path.Count(); i++) ptree.Add(ptree[0]);
+                var pntr = ptree.GetEnumerator();
+
+                foreach (var a in path)
+                {
+                    pntr.MoveNext();
+                    var ptn = gtree[0].Count;
+                    if (ptn < 2) continue;
+                    var cm = ptn == 2 ? (Curver) Line : Poly;
+                    var ind = a.Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList());
+                    var pth = new GH_Path();
+                    pth.FromString(a.Key);
+                    var i1 = new pair(pntr.Current, ind, pth, cm);
+                    kk.Add(i1);
+                }
+                pntr.Dispose();
+            }
+            kk.ForEach(i =>rr.AddRange(i.toCurve(), i.Path));
+            DA.SetDataTree(0, rr);
+        }
+
+        protected override System.Drawing.Bitmap Icon
+        {
+            get
+            {
+                return Properties.Resources.networkembody;
+            }
+
+        }
+
+        public override System.Guid ComponentGuid
+        {
+            get { return new System.Guid("bbe60ab6-bbe4-40ec-80b0-1bc45a7455bc"); }
+        }
+        private class pair
+        {
+            private List<Point3d> P;
+            private List<List<int>> N;
+            private Curver cm;
+            public GH_Path Path;
+
+            public pair(IEnumerable<Point3d> p, IEnumerable<List<int>> n, GH_Path path,Curver cm)
+            {
+                this.cm = cm;
+                P = p.ToList();
+                N = n.ToList();
+                Path = path;
+            }
+
+            public List<Curve> toCurve()
+            {
+                return N.Select(u => cm(u.Select(i => P[i]).ToList())).ToList();
+            }
+
+        }
+    }
+}

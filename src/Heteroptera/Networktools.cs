@@ -1,0 +1,712 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+//Grasshopper
+using Grasshopper;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+
+//Rhino
+using Rhino;
+using Rhino.Collections;
+using Rhino.Geometry;
+using Rhino.Geometry.Collections;
+
+
+namespace Heteroptera
+{
+    class Networktools
+    {
+        //change pack tree return data back to processable one
+        public static string CtDef = "Topology of connections related to nodes (index pair)";
+        public static string PtDef = "Topology lists of each node (all conncetions by each node)";
+       
+        //半行刺角必须先清完才能行动
+        public static Dictionary<int, List<int>> Cleansingles(List<List<int>> pt, out List<int> singles)
+        {
+            singles = new List<int>();
+            
+            var count = 0;
+            var dict = pt.ToDictionary(i => count++, i => i);
+            
+            while (true)
+            {
+                var changes = dict.Where(i => i.Value.Count == 1).ToList().Select(i => i.Key).ToList();
+                if (changes.Count <= 0) break;
+                singles.AddRange(changes);
+                foreach (var item in changes)
+                {
+                    if (dict.ContainsKey(item))
+                    {
+                        var owner = dict[item][0];
+                        dict[owner].Remove(item);
+                        if (dict[owner].Count == 0)
+                            dict.Remove(owner);
+                        dict.Remove(item);
+                    }
+                }
+            }
+
+            return dict;
+        }
+
+        public static List<List<int>> Tree2Pack(GH_Structure<GH_Integer> T)
+        {
+            var p = new List<List<int>>();
+            T.Branches.ToList().ForEach(i => p.Add(i.Select(j => j.Value).ToList()));
+            return p;
+        }
+
+        public static List<List<int>> Tree2Pack(GH_Structure<GH_Integer> T, List<GH_Path> paths)
+        {
+            return paths.Select(i => T.EnsurePath(i).Select(j => j.Value).ToList()).ToList();
+        }
+
+        public static Dictionary<int, List<int>> Planesorter(List<Point3d> nodes, Dictionary<int, List<int>> unsorted)
+        {
+            Plane.FitPlaneToPoints(nodes, out Plane plane);
+            return Anglesorter(nodes, unsorted, plane);
+        }
+
+        public static Dictionary<int, List<int>> Anglesorter(List<Point3d> nodes, Dictionary<int, List<int>> unsorted, Plane plane)
+        {
+            var dic = new Dictionary<int, List<int>>();
+            foreach (var n in unsorted.Keys)
+            {
+                plane.Origin = nodes[n];
+                var angles = new Dictionary<int, double>();
+                foreach (var p in unsorted[n])
+                {
+                    plane.ClosestParameter(nodes[p], out double s, out double t);
+                    var radius = Math.Atan2(t, s);
+                    angles.Add(p, radius);
+                }
+                var sorted = unsorted[n].OrderBy(item => angles[item]).ToList();
+                dic.Add(n, sorted);
+            }
+
+            return dic;
+        }
+
+        /// <summary>
+        /// Group go in clock-wise direction, with no edge point simply pass on normal
+        /// However if some nodes are pass to, it will consider correctional square
+        /// </summary>
+        public static Dictionary<int, List<int>> Anglesorter(List<Point3d> nodes, Dictionary<int, List<int>> unsorted)
+        {
+            const double PI_over_2 = Math.PI / 2;
+            var normals = new Dictionary<int, Vector3d>();
+
+            //for note mark that isn't holded be others.
+            var remains = unsorted.Keys.ToList();
+            var itree = new Dictionary<int, List<int>>();
+            var itor = remains[0];
+            var last_index = -1;
+            //passElse
+            var chosenPath = new HashSet<int>();
+
+            do
+            {
+                var origin = nodes[itor];
+                var _v = unsorted[itor].Select(i => nodes[i]).ToList();
+                _v.Add(nodes[itor]);
+
+                Plane.FitPlaneToPoints(
+                        _v.Select(i =>
+                        {
+                            var u = i - origin;
+                            u.Unitize();
+                            return origin + u;
+                        }).ToList(), out Plane plane);
+                var normal = plane.Normal;                
+                plane.Origin = origin;
+
+                var angles = new Dictionary<int, double>();
+                foreach (var p in unsorted[itor])
+                {
+                    plane.ClosestParameter(nodes[p], out double s, out double t);
+                    var radius = Math.Atan2(t, s);
+
+                    angles.Add(p, radius);
+                }
+               
+                var sorted = unsorted[itor].OrderBy(item => angles[item]).ToList();
+
+                if (last_index > -1)
+                {
+                    if (Vector3d.VectorAngle(normal, normals[last_index]) > PI_over_2)
+                    {
+                        sorted.Reverse();
+                        normal.Reverse();
+                    }
+                }
+
+                normals.Add(itor, normal);
+                itree.Add(itor, sorted);
+                chosenPath.UnionWith(unsorted[itor]);
+                remains.Remove(itor);
+                //the point comes from unmarked area
+                var roller = chosenPath.Intersect(remains).ToList();
+                if (roller.Count > 0)
+                {
+                    itor = roller[0];
+                    last_index = unsorted[itor].Find(i => !remains.Contains(i));
+                }
+                else
+                {
+                    if (remains.Count > 0)
+                    {
+                        itor = remains[0];
+                        last_index = -1;
+                    }
+                }
+            } while (remains.Count > 0);
+
+            return itree;
+        }
+
+        /// <summary>
+        /// Anglesorter using Rhino.Vector3d to perform pseudo 360 degree sorting
+        /// It does not have absolute precision, but can efficiently distribute points
+        /// It functions as a common clock-wise sorting.
+        /// </summary>
+        public static Dictionary<int, List<int>> Anglesorter(List<Point3d> nodes, Dictionary<int, List<int>> unsorted, Vector3d v)
+        {
+            const double PI_over_2 = Math.PI / 2;
+            var normals = new Dictionary<int, Vector3d>();
+
+            //for note mark that isn't holded be others.
+            var remains = unsorted.Keys.ToList();
+            var itree = new Dictionary<int, List<int>>();
+            var itor = remains[0];
+            //passElse
+            var chosenPath = new HashSet<int>();
+
+            do
+            {
+                var origin = nodes[itor];
+                var _v = unsorted[itor].Select(i => nodes[i]).ToList();
+                _v.Add(nodes[itor]);
+
+                Plane.FitPlaneToPoints(
+                        _v.Select(i =>
+                        {
+                            var u = i - origin;
+                            u.Unitize();
+                            return origin + u;
+                        }).ToList(), out Plane plane);
+                var normal = plane.Normal;
+                plane.Origin = nodes[itor];
+                if (Vector3d.VectorAngle(normal, v) > PI_over_2)
+                {
+                    plane.Flip();
+                }
+
+                var angles = new Dictionary<int, double>();
+                foreach (var p in unsorted[itor])
+                {
+                    plane.ClosestParameter(nodes[p], out double s, out double t);
+                    var radius = Math.Atan2(t, s);
+                    angles.Add(p, radius);
+                }
+
+                var sorted = unsorted[itor].OrderBy(item => angles[item]).ToList();
+
+                normals.Add(itor, normal);
+                itree.Add(itor, sorted);
+                chosenPath.UnionWith(unsorted[itor]);
+                remains.Remove(itor);
+                //the point comes from unmarked area
+                var roller = chosenPath.Intersect(remains).ToList();
+                if (roller.Count > 0)
+                {
+                    itor = roller[0];
+                }
+                else
+                {
+                    if (remains.Count > 0) itor = remains[0];
+                }
+            } while (remains.Count > 0);
+            return itree;
+        }
+
+        public static List<List<int>> Region(Dictionary<int, List<int>> sortedlist)
+        {
+            var rrr = new List<List<int>>();
+
+            var sortedDictionary = new Dictionary<int, Dictionary<int, bool>>();
+            var counter = 0;
+            int maximumcounter = 0;
+
+            sortedlist.ToList().ForEach(sorted =>
+            {
+                sortedDictionary.Add(sorted.Key, sorted.Value.ToDictionary(t => t, t => true));
+            });
+
+            foreach (int currentpoint in sortedDictionary.Keys)
+            {
+                bool isClosed = true;
+                maximumcounter = 0;
+                while (sortedDictionary[currentpoint].Any(u => u.Value) && maximumcounter++ < 2000)
+                {
+
+                
+                    var temppath = new List<int>();
+                    var whereweare = currentpoint;
+                    var next = sortedDictionary[currentpoint].Keys.First(item => sortedDictionary[currentpoint][item]);
+                    var cache = new List<Tuple<int, int>>() { new Tuple<int, int>(whereweare, next) };
+
+                    counter = 0;
+                    do
+                    {
+                        temppath.Add(whereweare);
+                        int nihil = sortedDictionary[next].Keys.ToList().IndexOf(whereweare) + 1;
+                        whereweare = next;
+                        if (nihil == sortedDictionary[next].Count) { nihil = 0; }
+                        int nexter = sortedDictionary[whereweare].Keys.ElementAt(nihil);
+
+                        if (sortedDictionary[whereweare][nexter] && counter++ < 20)
+                        {
+                            next = nexter;
+                            cache.Add(new Tuple<int, int>(whereweare, next));
+                        }
+                        else { isClosed = false; }
+                    }
+                    while (whereweare != currentpoint && isClosed != false);
+
+                    if (isClosed && temppath.Count > 2)
+                    {
+                        rrr.Add(temppath);
+
+                    foreach (var h in cache)
+                    {
+                            sortedDictionary[h.Item1][h.Item2] = false;
+                    }
+                }
+            }
+            }
+            return rrr;
+        }
+
+        /// <param name="number">![range]: 0-inf, the order of topology</param>
+        /// <param name="tp">the topo list</param>
+        public static Dictionary<int, List<List<int>>> Toporegion(int number, List<List<int>> tp)
+        {
+            var rrr = new Dictionary<int, List<List<int>>> { };
+            var pathnet = new List<int[]> { };
+
+            var topo = tp.Select(i => i.ToList()).ToList();
+            var consider = topo.Select((t, i) => new List<TCon> { new TCon(i, t[0]) }).ToList();
+            var rolls = new List<TCon>();
+
+            //record all lines
+            int j = 0;
+            while (j < tp.Count)
+            {
+                rolls.AddRange(tp[j].Select(c => new TCon(j, c)));
+                j++;
+            }
+
+            var counter = new List<List<TCon>>();
+
+            for (int n = 0; n <= number; n++)
+            {
+                rrr.Add(n, new List<List<int>>());
+
+                foreach (var path in consider)
+                {
+                    var likehalt = path[0].A;
+                    var pointer = path.Last().B;
+
+                    foreach (var point in tp[pointer])
+                    {
+                        var tempTCon = path.ToList();
+                        var link = new TCon(pointer, point);
+                        if (rolls.Exists(q => q.Equal(link)))
+                        {
+                            tempTCon.Add(link);
+                            if (point == likehalt)
+                            {
+                                rrr[n].Add(path.Select(x => x.A).ToList());
+
+                                foreach (var m in path) { rolls.Remove(m); }
+                            }
+                            counter.Add(tempTCon);
+                        }
+                    }
+                }
+            }
+
+            return rrr;
+        }
+
+        public static int Maxindex(List<double> val)
+        {
+            var r = val[0];
+            var m = 0;
+            for (int i = 0; i < val.Count; i++)
+            {
+                if (val[i] > r)
+                {
+                    r = val[i];
+                    m = i;
+                }
+            }
+            return m;
+        }
+
+        public static int Exer(ref List<Point3d> P, Point3d ip, double tol)
+        {
+            var k = P.FindIndex(p => ip.EpsilonEquals(p, tol));
+            if (k == -1)
+            {
+                P.Add(ip);
+                k = P.Count - 1;
+            }
+            return k;
+        }
+
+        #region 基本数据转换
+        public static List<TCon> P2C(List<List<int>> p)
+        {
+            var rr = new List<TCon> { };
+            var counter = 0;
+            foreach (var ppp in p)
+            {
+                foreach (int proj in ppp)
+                {
+                    if (counter < proj) rr.Add(new TCon(counter, proj));
+                }
+                counter++;
+            }
+            return rr;
+        }
+
+        public static List<int[]> P2C(Dictionary<int, List<int>> p)
+        {
+            var rr = new List<int[]>();
+            foreach (var vp in p.Keys)
+            {
+                foreach (var proj in p[vp])
+                {
+                    if (vp < proj) rr.Add(new int[] { vp, proj });
+                }
+            }
+            return rr;
+        }
+
+        public static List<List<int>> C2P(ref List<TCon> c)
+        {
+            var l = c.Max(i => i.B) + 1;
+
+            return C2P(ref c, l);
+        }
+
+        public static List<List<int>> C2P(List<TCon> c, int n)
+        {
+            var h = c.ToList();
+            return C2P(ref h, n);
+        }
+
+        /// <summary>
+        /// Transfer connection to correspondence, !Repeat correspondence to Complete Dictionary, most import!
+        /// </summary>
+        public static List<List<int>> C2P(ref List<TCon> c, int n)
+        {
+            var dic = new Dictionary<int, List<int>>();
+
+            for (int i = 0; i < n; i++)
+            {
+                dic.Add(i, new List<int>());
+            }
+
+            c = c.OrderBy(k => k.A).ThenBy(f => f.B).ToList();
+
+            foreach (var cs in c)
+            {
+                dic[cs.A].Add(cs.B);
+                dic[cs.B].Add(cs.A);
+            }
+
+            //list all element, sort lists inside it
+            dic.Keys.ToList().ForEach(i =>
+            {
+                dic[i].Sort();
+            });
+
+            var mpt = new List<List<int>> { };
+
+            //make up by find maximum count of point
+            var count = dic.Keys.Max() + 1;
+            for (int i = 0; i < count; i++)
+            {
+                mpt.Add(dic.ContainsKey(i) ? dic[i] : new List<int>());
+            }
+
+            return mpt;
+        }
+        #endregion
+        
+
+        #region 储存数据相关
+        /// <summary>
+        /// Check the sequence of A & B on TCon, which is cacluted by ConMake/PtMake
+        /// </summary>
+        public static void Checksort(ref int[] a)
+        {
+            if (a[0] <= a[1])
+                return;
+            else
+            {
+                var x = a[0]; a[0] = a[1]; a[1] = x;
+            }
+        }
+
+        public static void Checksort(ref int a, ref int b)
+        {
+            if (a <= b)
+                return;
+            else
+            {
+                var x = a; a = b; b = x;
+            }
+        }
+
+        public static int[] Checksort(int[] a)
+        {
+            if (a[0] <= a[1])
+            {
+                return a;
+            }
+            else
+            {
+                var x = a[0]; a[0] = a[1]; a[1] = x;
+                return a;
+            }
+        }
+
+        /// <summary>
+        /// Sorting distinct and ordered, delete repeat, but not change as what previous function C2P like 
+        /// </summary>
+        public static List<List<int>> Distinct(List<List<int>> x)
+        {
+            var xx = new List<List<int>>() { };
+            for (int i = 0; i < x.Count; i++)
+            {
+                if (!x.Skip(i + 1).Any(k => k.SequenceEqual(x[i])))  //Any == Exists
+                {
+                    xx.Add(x[i]);
+                }
+            }
+            return xx;
+        }
+
+
+        /// <summary>
+        /// Sorting distinct and ordered, delete repeat, but not change as what previous function C2P like 
+        /// </summary>
+        public static List<int[]> Distinct(List<int[]> x)
+        {
+            var xx = new List<int[]>() { };
+            for (int i = 0; i < x.Count; i++)
+            {
+                if (!x.Skip(i + 1).Any(k => k.SequenceEqual(x[i])))  //Any == Exists
+                {
+                    xx.Add(x[i]);
+                }
+            }
+            return xx;
+        }
+
+        /// <summary>
+        /// Finder only works with point
+        /// Same as sorting lists
+        /// It's a Hash later idexer
+        /// </summary>
+        public static int Finder(ref Point3dList pp, Point3d p)
+        {
+            var a = pp.IndexOf(p);
+            if (a != -1)
+            {
+                return a; 
+            }
+            else
+            {
+                a = pp.Count;
+                pp.Add(p);
+                return a;
+            }
+        }
+
+        /// <summary>
+        /// Finder only works with point
+        /// </summary>
+        public static int Finder(ref List<Point3d> pp, Point3d p)
+        {
+            var a = pp.IndexOf(p);
+            if (a != -1)
+            {
+                return a;
+            }
+            else
+            {
+                a = pp.Count;
+            pp.Add(p);
+            return a;
+        }
+        }
+
+        /// <summary>
+        /// Epson Check for 3dpts
+        /// </summary>
+        public static int Finder(ref List<Point3d> pp, Point3d p, double tolerance)
+        {
+            var a = pp.FindIndex(i => i.EpsilonEquals(p,tolerance));
+            if (a != -1)
+            {
+                return a;
+            }
+            else
+            {
+                a = pp.Count;
+                pp.Add(p);
+                return a;
+            }
+        }
+
+        /// <summary>
+        /// Finder works with list<int>
+        /// </summary>
+        public static int Finder(ref List<int[]> pp, int[] p)
+        {
+            var a = pp.FindIndex(x => x.SequenceEqual(p) || x.SequenceEqual(p.Reverse()));
+            if (a != -1)
+            {
+                return a;
+            }
+            else
+            {
+                a = pp.Count;
+                pp.Add(p);
+                return a;
+            }
+        }
+
+        public static int Finder(List<double> set, double a)
+        {
+            var i = set.IndexOf(a);
+            if (i == -1)
+            {
+                i = set.Count;
+                set.Add(a);
+            }
+            return i;
+        }
+
+
+        #endregion
+
+        #region 前处理几何
+
+        public static List<Line> Liner(List<Point3d> pp, List<TCon> tt)
+        {
+            return tt.Select(i => new Line(pp[i.A], pp[i.B])).ToList();
+        }
+        
+        public static Line Liner(List<Point3d> pp, int[] tt)
+        {
+            return new Line(pp[tt[0]], pp[tt[1]]);
+        }
+        
+        #endregion
+
+        #region GH data tree conversion
+
+        /// <summary>
+        /// Pack the GH_structure to data-sheet
+        /// </summary>
+        public static List<List<int>> P2P(GH_Structure<GH_Integer> a)
+        {
+            var tt = new List<List<int>> { };
+            int count = a.Paths.Select(i => i.Indices.Last()).Max();
+            for (int i = 0; i <= count; i++)
+            {
+                tt.Add(new List<int>());
+            }
+
+            foreach (var path in a.Paths)
+            {
+                tt[path.Indices.Last()].AddRange(a.EnsurePath(path).Select(j => j.Value));
+            }
+            return tt;
+        }
+
+        /// <summary>
+        /// Treee maker from List of int pair as connection table
+        /// </summary>
+        public static GH_Structure<GH_Integer> Treemaker(List<TCon> connections, GH_Path prepath)
+        {
+            var r = new GH_Structure<GH_Integer>();
+            int pathindex = 0;
+            connections.ForEach(b => r.AppendRange(new GH_Integer[] { new GH_Integer(b.A), new GH_Integer(b.B) }, prepath.AppendElement(pathindex++)));
+            return r;
+        }
+
+        /// <summary>
+        /// Tree maker from Lists of int
+        /// </summary>
+        public static GH_Structure<GH_Integer> Treemaker(List<List<int>> ll, GH_Path prepath)
+        {
+            var r = new GH_Structure<GH_Integer>();
+            int pathindex = 0;
+            ll.ForEach(b => r.AppendRange(b.Select(i => new GH_Integer(i)), prepath.AppendElement(pathindex++)));
+            return r;
+        }
+
+        public static GH_Structure<GH_Integer> Treemaker(List<int[]> connections, GH_Path prepath)
+        {
+            var r = new GH_Structure<GH_Integer>();
+            int pathindex = 0;
+            connections.ForEach(conn => r.AppendRange(conn.Select(i => new GH_Integer(i)).ToList(), prepath.AppendElement(pathindex++)));
+            return r;
+        }
+
+        #endregion
+
+        #region subsequences
+        private bool Subseq(int[] m, int[] n)
+        {
+            if (n.Length <= m.Length)
+            {
+                var X = m.Length - n.Length;
+                for (int i = 0; i <= X; i++)
+                {
+                    var q = this.Subarray(m, i, n.Length);
+                    if (n.SequenceEqual(q)) 
+                        return true;
+                }
+            }
+            return false;
+        }
+
+        private int[] Subarray(int[] m, int start, int length)
+        {
+            var h = new int[length];
+            for (int i = 0; i < length; i++)
+            {
+                h[i] = m[start + i];
+            }
+            return h;
+        }
+        #endregion
+
+        [Obsolete]
+        public static List<List<int>> C2P(List<TCon> ct)
+        {
+            var count = ct.Max(i => i.B) + 1;
+            return C2P(ct, count);
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Drawing;
+
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Attributes;
+
+
+using Rhino.Geometry;
+
+using Grasshopper.Kernel.Types;
+
+
+namespace Heteroptera
+{
+    /// <summary>
+    /// Attractor Field components
+    /// </summary>
+    public class Geometry_Field_Along : GH_Component
+    {
+        public Geometry_Field_Along() : base("Curve Along Field", "AlongF", "Create a field aligned to the tangent of a curve", Properties.Resources.HeteroTitle, Properties.Resources.GeoSub)
+        { }
+        public override GH_Exposure Exposure => HExposure.EXP_FieldGen;
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddCurveParameter("Curve", "C", Properties.Resources.dsf_Curve, GH_ParamAccess.item);
+            pManager.AddNumberParameter("Distance", "D", Properties.Resources.dsf_Distance, GH_ParamAccess.item, 20.0);
+            pManager.AddNumberParameter("Curvature", "C", Properties.Resources.dsf_Curvature_Intensity, GH_ParamAccess.item, 1);
+            pManager.AddNumberParameter("Angle", "A", Properties.Resources.dsf_Frotation, GH_ParamAccess.item, 0.0);
+            pManager.AddNumberParameter("Charge", "C", Properties.Resources.ds_Charge, GH_ParamAccess.item, 1.0);
+            pManager.AddBoxParameter("Bounds", "B", Properties.Resources.ds_bound, GH_ParamAccess.item);
+
+            pManager.HideParameter(0);
+            pManager.HideParameter(5);
+            pManager[5].Optional = true;
+        }
+
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+
+            pManager.AddFieldParameter("Field", "F", Properties.Resources.dsf_fieldResult, GH_ParamAccess.item);
+        }
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            Curve c = null;
+            double cur = 0, dist = 1, charge = 1;
+            DA.GetData("Charge", ref charge);
+            DA.GetData("Curve", ref c);
+            double angle = 0;
+            DA.GetData("Angle", ref angle);
+            DA.GetData("Distance", ref dist);
+            DA.GetData("Curvature", ref cur);
+
+            if (!c.IsValid) { return; }
+
+            // Bounds 
+            Box b = Box.Unset;
+            DA.GetData("Bounds", ref b);
+
+            Field_Along f = new Field_Along(c, dist, charge, cur, angle);
+            if (b.IsValid)
+            {
+                f.IsLimited = true;
+                f.Limits = b;
+            }
+
+            GH_Field cf = new GH_Field();
+            cf.Elements.Add(f);
+            DA.SetData(0, cf);
+        }
+
+        protected override Bitmap Icon => Properties.Resources.f_along;
+        public override Guid ComponentGuid => new Guid("1e9fe404-c030-48e3-8f9a-92adecf288f3");
+    }
+
+}

@@ -1,0 +1,355 @@
+namespace Heteroptera
+{
+    using Grasshopper.Kernel;
+    using Grasshopper.Kernel.Data;
+    using Grasshopper.Kernel.Parameters;
+    using Grasshopper.Kernel.Types;
+    using Rhino;
+    using Rhino.DocObjects;
+    using Rhino.Geometry;
+        using System;
+        using System.Collections.Generic;
+        using System.Drawing;
+        using System.Linq;
+        using System.Text;
+        using System.Windows.Forms;
+/// <summary>
+/// This component is obsolete, its functionaly copied to QuickBake
+/// Its better to use QuickBake instead.
+/// </summary>
+    public class Tools_Ovulate_OBSOLETE : GH_Component, ICounter
+    {
+        private Rectangle3d _histoframe;
+        private Vector3d _v;
+        private RhinoDoc doc;
+
+        public Tools_Ovulate_OBSOLETE()
+            : base("Ovulate", "Ovulate",
+                $"Bake separate items ordered in a grid ,you can use a button to ovulate new ones {Properties.Resources.s_refresh}" +
+                    "\nYou can Right click on the Ovulate icon and choose \"Grouping\" mode to group baked geometries in each step, or choose both \"Grouping\" & \"Layer\" modes to group baked objects having the same layer",
+            Properties.Resources.HeteroTitle
+            , Properties.Resources.ToolSub)
+        {
+        }
+
+        public override GH_Exposure Exposure
+        => GH_Exposure.hidden;
+
+        /// <summary>
+        /// Provides an Icon for the component.
+        /// </summary>
+        protected override System.Drawing.Bitmap Icon
+        => Properties.Resources.ovl;
+
+
+        public override Guid ComponentGuid
+        => new Guid("36988c77-8e5e-496e-8611-d9d48dc414be");
+
+        public int Count { get; set; }
+
+        protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
+        {
+            GH_DocumentObject.Menu_AppendSeparator(menu);
+            GH_DocumentObject.Menu_AppendItem(menu, "Grouping:", this.Menu_Clicked,
+                   true, this.GetValue("grouptest", true)).ToolTipText = "Grouping the results in each step";
+            GH_DocumentObject.Menu_AppendItem(menu, "By Branch", this.Menu_Clicked,
+                this.GetValue("grouptest", true), !this.GetValue("GroupByLayer", false)).ToolTipText = "Group objects in same Brace of the tree";
+            GH_DocumentObject.Menu_AppendItem(menu, "By Layer", this.Menu_Clicked,
+                this.GetValue("grouptest", true), this.GetValue("GroupByLayer", false)).ToolTipText = "Group objects in a same Layer";
+            GH_DocumentObject.Menu_AppendSeparator(menu);
+            GH_DocumentObject.Menu_AppendItem(menu, "By Sequence", this.Menu_Clicked,
+                this.GetValue("grouptest", true), this.GetValue("GroupAll", false)).ToolTipText = "Group All objects including the frame and the text";
+            GH_DocumentObject.Menu_AppendSeparator(menu);
+        }
+
+        private void Menu_Clicked(object sender, EventArgs e)
+        {
+            // This function will be called when a Menu Item is clicked.
+            // The sender is the menu item clicked.
+            // You can check the name of the menu item clicked using the following code:
+
+            RecordUndoEvent("Ovulation Grouping Mode");
+            switch (sender.ToString())
+            {
+                case "Grouping:":
+                    this.SetValue("grouptest", !GetValue("grouptest", true));
+                    break;
+
+                case "By Branch":
+                    this.SetValue("GroupByLayer", false);
+                    break;
+
+                case "By Layer":
+                    this.SetValue("GroupByLayer", true);
+                    break;
+
+                case "By Sequence":
+                    this.SetValue("GroupAll", !GetValue("GroupAll", false));
+                    break;
+            }
+
+            ExpireSolution(true);
+        }
+
+        public override void CreateAttributes()
+        => m_attributes = new AttCounterButt(this, "Ovulate !", 0f, -6, 25);//initiate the button
+
+        protected override void BeforeSolveInstance()
+        {
+            doc = RhinoDoc.ActiveDoc;
+        }
+
+        /// <summary>
+        /// Registers all the input parameters for this component.
+        /// </summary>
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddGeometryParameter(Properties.Resources.GeoSub, "G", "Geometry to bake", GH_ParamAccess.tree);
+            pManager.AddTextParameter("Layer Name(Optional)", "L", "LayerName per each object", GH_ParamAccess.tree);
+            pManager.AddRectangleParameter("Boundary", "R", "Bounding rectangle bound for baking geometry", GH_ParamAccess.item);
+            pManager.AddTextParameter("Text", "T", "an string to bake with geometry (use '_step' to retrieve the item number", GH_ParamAccess.item, "Generation item #_step");
+            pManager.AddIntegerParameter("Control", "C", $"Control Parameter which could be used for  reset or holding  add key..\n   0: Edge State → Ready to add frame via Add_Frame button \n   1: Reset → Clearing all saved key frames from memory\n   2: Hold → Adding frame in each iteration\n{Properties.Resources.ParamOption}", GH_ParamAccess.item, 0);
+
+            //adds the button name to the parameter controls
+            var p0 = pManager[4] as Param_Integer;
+            for (int i = 0; i < AttButt.Controles.Count; i++)
+                p0.AddNamedValue(AttButt.Controles[i], i);
+
+            pManager[0].Optional = true;
+            pManager[1].Optional = true;
+            pManager[2].Optional = true;
+        }
+
+        /// <summary>
+        /// Registers all the output parameters for this component.
+        /// </summary>
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.Register_VectorParam("Vector", "V", "Vector of current position");
+            pManager.Register_IntegerParam("Number", "N", "Number of iteration");
+            pManager.Register_RectangleParam("Rectangle", "R", "The latest baking frame");
+        }
+
+        /// <summary>
+        /// This is the method that actually does the work.
+        /// </summary>
+        /// <param name="Da">The DA object is used to retrieve from inputs and store in outputs.</param>
+        protected override void SolveInstance(IGH_DataAccess Da)
+        {
+            //Setting Parameters
+            int reset = 0;
+            Rectangle3d rec = new Rectangle3d();
+            string s = "";
+
+            //Control mods
+            Da.GetData("Control", ref reset);
+
+            //Solution message, no group - group by layer - group by branch
+            string groupmode = GetValue("grouptest", true) ? "InGroup by " + (this.GetValue("GroupByLayer", false) ? "Layer" : "Branch") : "NoGroup";
+            string control = "\n Control: " + (reset == 1 ? "Reset" : (reset == 2 ? "Hold" : "Edge"));
+            Message = groupmode + control;
+
+            //Clean the counter !
+            if (reset == 1 || (m_attributes as AttCounterButt).Reset)
+                Count = 0;
+
+            //the geometry to bake
+            GH_Structure<IGH_GeometricGoo> goo;
+            Da.GetDataTree(0, out goo);
+
+            //new function layer for objs
+            GH_Structure<GH_String> bakeLayerName = new GH_Structure<GH_String>();
+            Da.GetDataTree(1, out bakeLayerName);
+
+            if (bakeLayerName.DataCount < 1)
+                bakeLayerName.Append(new GH_String("Ovulation"));
+            //displacement mode and baking new geometry
+            if (reset == 2 || (m_attributes as AttCounterButt).Activate)
+            {
+                
+
+                if (!Da.GetData(2, ref rec)) //iteration frame size
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Use a Rectangle as boundary");
+                    return;
+                };
+
+                //compare inputs
+                int bc = bakeLayerName.Branches.Count;
+                int idx = -1;
+
+                Count++;
+                Da.GetData("Text", ref s);
+
+                //calculate new location for the geometry(bounding box, trns vctor)
+                //Grid creation and position detection
+                int number = 8, position = 0;
+                position = Count % number;
+                double h = rec.Y.Length / 65;
+
+                Point3d new_frame = new Point3d(position * rec.X.Length, (Count - position) / number * rec.Y.Length, 0); //grid cell size
+                Point3d nxt_txt_center = new_frame + rec.Corner(0);
+                this._v = new Vector3d(new_frame);
+
+
+                //list of all baked geometries
+                int j = 0;
+
+                List<List<Guid>> groupBra = new List<List<Guid>>();
+                Dictionary<int, List<Guid>> groupLay = new Dictionary<int, List<Guid>>();
+                Dictionary<int, string> Lname = new Dictionary<int, string>();
+                List<Guid> oldG = new List<Guid>();
+                foreach (var bra in goo.Branches)
+                {
+                    List<Guid> idList = new List<Guid>();
+                    groupBra.Add(idList);
+
+                    idx++;
+
+                    var curL = stringize_list((idx < bc) ? bakeLayerName.Branches[idx] : bakeLayerName.Branches.Last());
+                    int curL_count = curL.Count;
+                    string curL_last = curL.Last();
+
+                    //item
+                    var sample = new List<object>(bra);
+
+                    foreach (var item_b in sample)
+                    {
+                        string layername = (j < curL_count) ? curL[j]: curL_last ;
+
+                        //Relate baking and layer name
+
+                        ObjectAttributes baklay = new ObjectAttributes();
+                        int layidx = 0 ;
+                        if (!string.IsNullOrEmpty(layername) && Layer.IsValidName(layername))
+                            layidx = Tools_QuickBake.GetLayerindex(layername, doc);
+
+                        Guid item_guid = Baker(item_b, baklay, Transform.Translation(_v));
+                        idList.Add(item_guid); //list of guid per branch
+
+                        if (!groupLay.ContainsKey(layidx))
+                        {
+                            groupLay.Add(layidx, new List<Guid>());
+                            Lname[layidx] = layername;
+                        }
+                        groupLay[layidx].Add(item_guid);
+
+                        oldG.AddRange(idList);
+                        j++;
+                    }
+                    if (GetValue("grouptest", true)&& !this.GetValue("GroupByLayer", false))
+                        doc.Groups.Add(String.Format("Ovulate {0}-{1}",Count, idx), idList);
+                }
+
+                if(GetValue("grouptest", true)&&  this.GetValue("GroupByLayer", false))
+                    foreach(var gro in groupLay)                    
+                        doc.Groups.Add(String.Format("Ovulate {0}-{1}", Count, Lname[gro.Key]), gro.Value);                    
+
+                //Number count
+                double scale = h;
+                string num = s.Replace("_step", Count.ToString("000"));
+
+                scale = Math.Abs(scale);
+                nxt_txt_center += new Vector3d(4 * scale, scale, 0);
+
+                //setting output data
+                Da.SetData(1, Count);
+                Da.SetData(0, this._v);
+
+                ///boundary box visualization
+                _histoframe = rec;
+                _histoframe.Transform(Transform.Translation(_v));
+                Da.SetData(2, _histoframe);
+
+                //Bake step 
+                Plane plane = Rhino.Geometry.Plane.WorldXY;
+                plane.Translate(new Vector3d(nxt_txt_center));
+
+                var frame_curv = _histoframe.ToNurbsCurve();
+
+                TextEntity textEntity = new TextEntity
+                {
+                    Plane = plane,
+                    PlainText = num,
+                    Justification = TextJustification.BottomLeft,
+                    TextHeight = scale,
+                };
+                var frame_goo = new GH_Curve(frame_curv);
+                var gh_line_guid = new Guid();
+                frame_goo.BakeGeometry(doc, new ObjectAttributes(), ref gh_line_guid);
+                oldG.Add(gh_line_guid);
+                oldG.Add(doc.Objects.AddText(textEntity));
+
+                if (GetValue("GroupAll", false))
+                    RhinoDoc.ActiveDoc.Groups.Add(oldG);
+
+            }
+        }
+
+        
+        private static string Format(Color c) =>
+           new StringBuilder("A").Append(c.A.ToString()).Append("R").Append(c.R.ToString()).Append("G").Append(c.G.ToString()).Append("B").Append(c.B.ToString())
+                                 .ToString();
+        
+
+        private Guid Baker(object g, ObjectAttributes attrib, Rhino.Geometry.Transform transform)
+        {
+
+            Guid guid = new Guid();
+
+            string[] geom = new string[] { "Point", "Line", "Rectangle", "Circle", "Curve", "Surface", "Box", "Brep", "Mesh", "" };
+            int n = 0;
+            RhinoDoc doc = RhinoDoc.ActiveDoc;
+
+            string x = g.GetType().ToString();
+            string y = x.Split('_')[1];
+            while (n < 8 && y != geom[n])
+                n++;
+
+            if (n == 0)
+                (g as GH_Point).BakeGeometry(doc, attrib, ref guid);
+
+            else if (n == 1)
+                (g as GH_Line).BakeGeometry(doc, attrib, ref guid);
+
+            else if (n == 2)
+                (g as GH_Rectangle).BakeGeometry(doc, attrib, ref guid);
+
+            else if (n == 3)
+                (g as GH_Circle).BakeGeometry(doc, attrib, ref guid);
+
+            else if (n == 4)
+                (g as GH_Curve).BakeGeometry(doc, attrib, ref guid);
+
+            else if (n == 5)
+                (g as GH_Surface).BakeGeometry(doc, attrib, ref guid);
+
+            else if (n == 6)
+                (g as GH_Box).BakeGeometry(doc, attrib, ref guid);
+
+            else if (n == 7)
+                (g as GH_Brep).BakeGeometry(doc, attrib, ref guid);
+
+            else if (n == 8)
+                (g as GH_Mesh).BakeGeometry(doc, attrib, ref guid);
+
+            doc.Objects.Transform(guid, transform, true);
+            return guid;
+        }
+
+        private List<string> stringize_list(List<GH_String> pk)
+        {
+            List<string> names = new List<string>();
+
+            foreach (IGH_Goo item in pk)
+            {
+                string value;
+                item.CastTo<string>(out value);
+                names.Add(value);
+            }
+
+            return names;
+        }
+
+    }
+}

@@ -1,0 +1,304 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+
+using Grasshopper;
+using Grasshopper.Kernel;
+using netCore;
+using Heteroptera.Properties;
+using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
+using Grasshopper.Kernel.Data;
+using System.Linq;
+
+namespace Heteroptera
+{
+    public class InterTopologyComponent : GH_Component
+    {
+        DataTree<Point3d> _p;
+        public bool _Reset;
+        public List<TCon> Cons = new List<TCon>();
+        public List<HyperCon> Hcons;
+        public bool Linear;
+        public List<int> NodeCounts = new List<int>();
+        public static double Pi = 3.141592653589793;
+        int StructureHash = 0;
+        public TCon tcon;
+        public List<InterNode> Internodes;
+        List<TCon> readingcons;
+        public List<List<string>> tags = new List<List<string>>();
+        public InterTopologyComponent() : base("Inter Topology", "InterTopologyComponent", "Topology of connected nodes of different branches", Resources.HeteroTitle, Resources.NetSub)
+        {
+            Internodes = new List<InterNode>();
+            Hcons = new List<HyperCon>();
+        }
+
+        public override GH_Exposure Exposure { get { return GH_Exposure.quarternary; } }
+        bool Reset
+        {
+            get
+            {
+                if (_Reset) RecordUndoEvent("Reset");
+                return _Reset;
+            }
+            set { _Reset = value; }
+        }
+        protected override System.Drawing.Bitmap Icon { get { return Resources.MultiTOPO; } }
+
+        public override Guid ComponentGuid
+        {
+            get { return new Guid("{35e18f5c-e3ed-4fda-95c5-4ec473b288f2}"); }
+        }
+
+        public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu)
+        {
+
+            Menu_AppendSeparator(menu);
+            Menu_AppendItem(menu, "Live", Menu_Clicked, true, GetValue("live", false)).ToolTipText = "Auto-responsible to PIT change";
+            Menu_AppendSeparator(menu);
+            Menu_AppendItem(menu, "Top", Menu_mod, true, GetValue("MODE", "Center") == "Top");
+            Menu_AppendItem(menu, "Center", Menu_mod, true, GetValue("MODE", "Center") == "Center");
+            Menu_AppendItem(menu, "Bottom", Menu_mod, true, GetValue("MODE", "Center") == "BT");
+            Menu_AppendItem(menu, "Stretch", Menu_mod, true, GetValue("MODE", "Center") == "Stretch");
+            Menu_AppendSeparator(menu);
+            Menu_AppendItem(menu, "Linear", Menu_Clicked, true, GetValue("linear", false)).ToolTipText = "Switches between linear or curvy style";
+            Menu_AppendItem(menu, "Arcobreanch", Menu_mod, true, GetValue("Arcobreanch", true)).ToolTipText = Resources.InterTopology_AppendAdditionalMenuItems_Draws_arc_for_connection_within_a_branch__intra_connections_;
+            Menu_AppendItem(menu, "Upside-Down", Menu_mod, true, GetValue("UD", false)).ToolTipText = "Makes points ordered up to down";
+        }
+        private void Menu_mod(object sender, EventArgs e)
+        {
+            RecordUndoEvent("Mode");
+            switch (sender.ToString())
+            {
+                case "Top": SetValue("MODE", "Top"); break;
+                case "Center": SetValue("MODE", "Center"); break;
+                case "Bottom": SetValue("MODE", "BT"); break;
+                case "Stretch": SetValue("MODE", "Stretch"); break;
+                case "Arcobreanch": SetValue("Arcobreanch", !GetValue("Arcobreanch", true)); break;
+                case "Upside-Down": SetValue("UD", !GetValue("UD", false)); break;
+            }
+            ExpireSolution(true);
+        }
+        private void Menu_Clicked(object sender, EventArgs e)
+        {
+            switch (sender.ToString())
+            {
+                case "Linear": RecordUndoEvent("linear Mode"); SetValue("linear", !GetValue("linear", false)); break;
+                default: RecordUndoEvent("Live Mode"); SetValue("live", !GetValue("live", false)); break;
+            }
+            ExpireSolution(true);
+        }
+        public override void CreateAttributes()
+        {
+            m_attributes = new AttInterTopology(this);
+        }
+        List<string> bb = new List<string>() { "BT", "Center", "Top" };
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddIntegerParameter("Number", "N", "Node-Branch capacities as a list of integer numbers", GH_ParamAccess.list);
+            pManager.AddPointParameter("Points", "P", "Topology nodes as a Data-Tree of points", GH_ParamAccess.tree);
+            pManager.AddParameter(new HyperItemParam(), "PIT", Resources.PIT, "Point Inter-Topology", GH_ParamAccess.tree);
+            pManager.AddRectangleParameter("Rect", "R", "Rectangle frame to fit diagram within the viewport frame", GH_ParamAccess.item);
+            pManager.AddTextParameter("Tags", "S", "Strings as items' tag", GH_ParamAccess.tree);
+
+            for (int i = 0; i < pManager.ParamCount; i++)
+                pManager[i].Optional = true;
+        }
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.Register_StringParam("Rep", "REP", "Data Report", GH_ParamAccess.list);
+            pManager.RegisterParam(new HyperItemParam(), "PIT", Resources.PIT, "Point Inter-Topology", GH_ParamAccess.tree);
+            pManager.RegisterParam(new HyperItemParam(), "CIT", Resources.CIT, "Connection Inter-Topology", GH_ParamAccess.tree);
+            pManager.Register_LineParam("Lines", "L", "Connection lines", GH_ParamAccess.item);
+            pManager.Register_PointParam("Points", "P", "Remap points branched within the frame", GH_ParamAccess.tree);
+            pManager.AddCurveParameter("Curves", "C", "Remap connections within the rectangle frame ", GH_ParamAccess.list);
+        }
+
+        List<int> statistics(IEnumerable<GH_Path> paths)
+       => paths.GroupBy(i => i.Indices[i.Indices.Length - 2]).ToDictionary(i => i.Key, i => i.Count()).Values.ToList();
+        protected override void BeforeSolveInstance() => Linear = GetValue("linear", false);
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            GH_Structure<HyperindexGoo> PIT;
+            DA.GetDataTree(2, out PIT);
+            GH_Structure<GH_Point> TT;
+            DA.GetDataTree(1, out TT);
+
+            List<int> NumT = new List<int>();
+            bool TTnotThere = TT.Any();
+            if (TTnotThere) NumT = TT.Branches.Select(i => i.Count).ToList();
+
+            GH_Structure<GH_String> GTT; DA.GetDataTree(4, out GTT); if (GTT.Count() > 0) tags = GTT.Branches.Select(b => b.Select(i => i.Value).ToList()).ToList(); else tags.Clear();
+
+
+            if (PIT.Any())
+            {
+                NodeCounts = statistics(PIT.Paths);
+                if (TTnotThere && !NodeCounts.SequenceEqual(NumT))
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The Number of BackNodes doesn't match the structure !!");
+                    return;
+                }
+                if (tags.Any() && (NodeCounts.Sum() != tags.Count))
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The Number of Tags doesn't match the structure !!");
+                    return;
+                }
+            }
+            else
+            {
+                List<int> nn = new List<int>();
+                NodeCounts = TTnotThere ? NumT : tags.Any() ? tags.Select(i => i.Count).ToList() : DA.GetDataList(0, nn) ? nn : new List<int>();
+            }
+
+
+            if (NodeCounts.GetHashCode() != StructureHash)
+            {
+                Internodes.Clear();
+                for (int g = 0; g < NodeCounts.Count; g++)
+                    for (int j = 0; j < NodeCounts[g]; j++)
+                        Internodes.Add(new InterNode(g, j) { GlobalID = Internodes.Count });
+
+                Hcons.RemoveAll(Excess);
+                Hcons = Hcons.Select(i => new HyperCon(Retrieve(i.A), Retrieve(i.B), i.Tc)).ToList();
+                StructureHash = NodeCounts.GetHashCode();
+            }
+
+            var c = NodeCounts.Count;
+
+            if (tcon != null)
+            {
+                RecordUndoEvent("Connection");
+                var hc = new HyperCon(Internodes[tcon.A], Internodes[tcon.B], tcon);
+                if (Hcons.Contains(hc)) Hcons.Remove(hc);
+                else
+                {
+                    Hcons.Add(hc);
+                    Hcons.Sort();
+                }
+                tcon = null;
+            }
+
+            _p = new DataTree<Point3d>();
+            if ((Reset || GetValue("live", false)) && PIT.Any())
+            {
+                Hcons.Clear();
+                Hcons = HyperCon.RetriveHyperCons(PIT, Internodes);
+                Reset = false;
+            }
+
+            if (_p.DataCount > 1 && Hcons.Count > 0) DA.SetDataList("Lines", Hcons.Select(Liner));
+            DA.SetDataList("Rep", Hcons.Select(i =>
+            $"A:{i.A.Level};{i.A.Index}  " +
+            $"B:{i.B.Level};{i.B.Index}"));                     //Report
+
+            netCore ReadingCon = new netCore(Internodes, Hcons);
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, ReadingCon.Count.ToString());
+            DA.SetDataTree(1, ReadingCon.GetPIT());
+            DA.SetDataTree(2, ReadingCon.GetCIT());
+
+            Rectangle3d FR = default(Rectangle3d);
+            if (!DA.GetData(3, ref FR) || c == 0) return;
+
+            FR.RecenterPlane(Point3d.Origin);
+            double gapX = c < 3 ? FR.Width : FR.Width / (c - 1);
+
+            DataTree<Point3d> DP = new DataTree<Point3d>();   //Remap
+
+            double gapY = FR.Height / (NodeCounts.Max() - 1);
+            var mod = GetValue("MODE", "Center");
+            bool UD = GetValue("UD", false);
+            for (int i = 0; i < c; i++)
+            {
+
+                var bl = new List<Point3d>();
+                var kk = NodeCounts[i];
+                var dX = i * gapX + FR.X.T0;
+                double dYS = 0;
+                var LL = (kk - 1) * gapY;
+
+                switch (mod)
+                {
+                    case "Stretch":
+                        if (kk == 1) { bl.Add(new Point3d(dX, FR.Center.Y, 0)); break; }
+                        gapY = FR.Height / (kk - 1);
+                        dYS = FR.Y.T0;
+                        for (int z = 0; z < kk; z++) bl.Add(new Point3d(dX, dYS + z * gapY, 0));
+                        break;
+                    case "Top":
+                        dYS = FR.Y.T1 - LL;
+                        for (int j = 0; j < kk; j++) bl.Add(new Point3d(dX, dYS + gapY * j, 0));
+                        break;
+                    case "Center":
+                        dYS = (FR.Y.T0) + (FR.Height - LL) / 2;
+                        for (int j = 0; j < kk; j++) bl.Add(new Point3d(dX, dYS + gapY * j, 0));
+                        break;
+                    case "BT":
+                        dYS = FR.Y.T0;
+                        for (int j = 0; j < kk; j++) bl.Add(new Point3d(dX, dYS + gapY * j, 0));
+                        break;
+                    case "do":
+                        for (int j = 0; j < kk; j++) bl.Add(new Point3d(dX, dYS + gapY * j, 0));
+                        break;
+                }
+                if (UD) bl.Reverse();
+                DP.AddRange(bl.ToList(), new GH_Path(i));
+            }
+            DA.SetDataTree(4, DP);
+
+            bool arcB = GetValue("Arcobreanch", true);
+            List<Curve> chains = new List<Curve>();
+            foreach (var C in Hcons)
+            {
+                var g = new Line(DP.Branches[C.A.Level][C.A.Index], DP.Branches[C.B.Level][C.B.Index]);
+                if (C.SameLevel) chains.Add(arcB ? Arcer(g).ToNurbsCurve() : g.ToNurbsCurve()); else chains.Add(Linear ? g.ToNurbsCurve() : Bezier(g));
+            }
+            DA.SetDataList(5, chains);
+        }
+        InterNode Retrieve(InterNode a) => Internodes[Internodes.IndexOf(a)];
+        Arc Arcer(Line line)
+        {
+            if (line.Direction.Y < 0) line.Flip();
+            return new Arc(line.From, Vector3d.XAxis, line.To);
+        }
+        List<Point3d> gapper(Point3d p, int n, double g, int m)
+        {
+            double h = g * (n - 1);
+            var s = p.Y - (h / 2) * m;
+            List<Point3d> l = new List<Point3d>();
+            for (int i = 0; i < n; i++) l.Add(new Point3d(p.X, s + g * i, 0));
+            return l;
+        }
+        static Curve Bezier(Line l)
+        {
+            var pne = new List<Point3d>() { l.From, l.To }; pne.Sort();
+            Vector3d d = Vector3d.XAxis * (pne[1].X - pne[0].X) / 2;
+            Point3d P0 = pne[0], P3 = pne[1];
+            pne = new List<Point3d>() { P0, P0 + d, P3 - d, P3 };
+            return NurbsCurve.Create(false, 3, pne);
+        }
+        Line Liner(HyperCon c) => new Line(_p.Branches[c.A.Level][c.A.Index], _p.Branches[c.B.Level][c.B.Index]);
+        public override bool Write(GH_IO.Serialization.GH_IWriter writer)
+        {
+            var ik = 0;
+            writer.SetInt32("C.Count", Hcons.Count);
+            foreach (HyperCon c in Hcons) { writer.SetInt32("HCON", ik++, c.A.GlobalID); writer.SetInt32("HCON", ik++, c.B.GlobalID); }
+            return base.Write(writer);
+
+        }
+        public override bool Read(GH_IO.Serialization.GH_IReader reader)
+        {
+            var c = reader.GetInt32("C.Count"); Hcons.Clear();
+            for (int i = 0; i < c; i++)
+            {
+                var p = i * 4;
+                Hcons.Add(new HyperCon(Internodes[reader.GetInt32("HCON", p++)], Internodes[reader.GetInt32("HCON", p++)], null));
+            }
+            return base.Read(reader);
+        }
+
+        bool Excess(InterNode a) => (a.Level >= NodeCounts.Count || a.Index >= NodeCounts[a.Level]);
+        bool Excess(HyperCon con) => Excess(con.A) || Excess(con.B);
+
+    }
+}

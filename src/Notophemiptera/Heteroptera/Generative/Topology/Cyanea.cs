@@ -1,0 +1,317 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Parameters;
+using Grasshopper.Kernel.Types;
+using JetBrains.Annotations;
+using Rhino.Geometry;
+
+namespace Heteroptera {
+    /// <summary>
+    ///     Represents an output of a component.
+    /// </summary>
+    [PublicAPI]
+    public class Ovulataion : GH_Component, ICounter {
+        /// <summary>
+        ///     Initializes a new instance of the Ovulataion class.
+        ///     Baking components are hidden
+        /// </summary>
+        public Ovulataion()
+            : base("Ovulate", "Ovulate", "Bake separate items ordered in a grid ,you can use a button to ovulate new ones (You can also use F5 key or Grasshopper Timer to refresh the component)\n" +
+                                         @"You can Right click on the Ovulate icon and choose ""Grouping"" mode to group baked geometries " +
+                                         @"in each step, or choose both ""Grouping"" & ""Layer"" modes to group baked objects having the same layer",
+                Properties.Resources.HeteroTitle, Properties.Resources.ToolSub) {
+        }
+
+        /// <summary>
+        ///     Gets or sets count.
+        /// </summary>
+        public int Count {
+            get;
+            set;
+        }
+
+        /// <summary>
+        ///     Adds a new tick box in the context menu.
+        /// </summary>
+        /// <param name="menu"></param>
+        public override void AppendAdditionalMenuItems(
+            System.Windows.Forms.ToolStripDropDown menu) {
+
+            Menu_AppendSeparator(menu);
+            Menu_AppendItem(menu, "Grouping:", Menu_Clicked, true, GetValue("grouptest", true))
+                .ToolTipText = "Grouping the results in each step";
+            Menu_AppendItem(menu, "By Branch", Menu_Clicked, GetValue("grouptest", true), !GetValue("GroupByLayer", false))
+                .ToolTipText = @"Group objects in same Brace of the tree";
+            Menu_AppendItem(menu, "By Layer", Menu_Clicked, GetValue("grouptest", true), GetValue("GroupByLayer", false))
+                .ToolTipText = @"Group objects in a same Layer";
+
+            Menu_AppendSeparator(menu);
+            Menu_AppendItem(menu, "By Sequence", Menu_Clicked, GetValue("grouptest", true), GetValue("GroupAll", false))
+                .ToolTipText = @"Group All objects including the frame and the text";
+
+            Menu_AppendSeparator(menu);
+        }
+
+
+        /// <summary>
+        ///     update grouping mode
+        /// </summary>
+        private void Menu_Clicked(object sender, EventArgs e) {
+            RecordUndoEvent("Ovulation Grouping Mode");
+            switch (sender.ToString()) {
+                case "Grouping:": {
+                    SetValue("grouptest", !GetValue("grouptest", true));
+                    break;
+                }
+
+                case "By Branch": {
+                    SetValue("GroupByLayer", false);
+                    break;
+                }
+
+                case "By Layer": {
+                    SetValue("GroupByLayer", true);
+                    break;
+                }
+                case "By Sequence": {
+                    SetValue("GroupAll", !GetValue("GroupAll", false));
+                    break;
+                }
+            }
+            ExpireSolution(true);
+        }
+
+        //Custom UI
+        /// <summary>
+        ///     Creates an specialized Attributes for Ovulataion
+        /// </summary>
+        public override void CreateAttributes() {
+            m_attributes = new AttCounterButt(this, "Ovulate !", 80, -6, 25);
+        }
+
+        /// <summary>
+        ///     Registers all the input parameters for this component.
+        /// </summary>
+        /// <param name="pManager"></param>
+        protected override void RegisterInputParams(GH_InputParamManager pManager) {
+            pManager.AddGeometryParameter(Properties.Resources.GeoSub, "G", "Geometry to bake",
+                GH_ParamAccess.tree);
+            pManager.AddTextParameter("Layer Name(Optional)", "L", "LayerName per each object",
+                GH_ParamAccess.tree);
+            pManager.AddRectangleParameter("Boundary", "R", "Bounding rectangle bound for baking geometry",
+                GH_ParamAccess.item);
+            pManager.AddTextParameter("Text", "T",
+                "an string to bake with geometry (use '_step' to retrieve the item number",
+                GH_ParamAccess.item, "Gereration _step");
+            pManager.AddIntegerParameter("Control",
+                "C",
+                "Control Parameter which could be used for" +
+                "  reset or holding  add key..\n" +
+                "   0: Normal State -> Ready to add frame via Add_Frame button \n" +
+                "   1:Reset -> Clearing all saved key frames from memory\n" +
+                "   2:Hold -> Adding frame by each iteration" + Properties.Resources.ParamOption,
+                GH_ParamAccess.item, 0);
+            var p = pManager[4] as Param_Integer;
+            for (var i = 0; i < AttButt.Controles.Count; i++)
+                p.AddNamedValue(AttButt.Controles[i], i);
+
+            pManager[0].Optional = true;
+            pManager[1].Optional = true;
+            pManager[2].Optional = true;
+        }
+
+        /// <summary>
+        ///     Registers all the output parameters for this component.
+        /// </summary>
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager) {
+            pManager.Register_VectorParam("Vector", "V", "Vector of current position", GH_ParamAccess.item);
+            pManager.Register_IntegerParam("Number", "N", "Number of iteration", GH_ParamAccess.item);
+            pManager.Register_RectangleParam("Rectangle", "R", "The latest baking frame");
+        }
+
+
+        /// <summary>
+        ///     This is the method that actually does the work.
+        /// </summary>
+        /// <param name="Da">
+        ///     The DataAccess component that retrieves and stores data for this instance of component.
+        ///     See the DataAccess class documentation for more information.
+        /// </param>
+        protected override void SolveInstance(IGH_DataAccess Da) {
+            var control = 0;
+            var rec = default(Rectangle3d);
+            var stext = "";
+            Da.GetData("Control", ref control);
+            //messaging
+            var s1 = !GetValue("grouptest", true)
+                ? "NoGroup"
+                : "InGroup by " + (GetValue("GroupByLayer", false) ? "Layer" : "Branch");
+
+            var s2 = "\n Control: " + (control == 2 ? "Hold" : control == 1 ? "Reset" : "Normal");
+            Message = s1 + s2;
+
+            if (control == 1 || (m_attributes as AttCounterButt).Reset) Count = 0;
+
+            // normal process starts from here
+            Da.GetDataTree(0, out GH_Structure<IGH_GeometricGoo> gt);
+            Da.GetDataTree(1, out GH_Structure<GH_String> Ltext);
+
+            if (Ltext.DataCount < 1) Ltext.Append(new GH_String("Ovulation"));
+            if (control == 2 || (m_attributes as AttCounterButt).Activate) {
+                if (!Da.GetData(2, ref rec)) {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Use a Rectangle as boundary");
+                    return;
+                }
+
+                // counter -->x=Count mod hh , y= (Count-x)/hh
+                var nn = Ltext.Branches.Count;
+                var j = -1;
+                Count++;
+                Da.GetData("Text", ref stext);
+                var hh = 8; // number of rows
+                var i = 0;
+
+                i = Count % hh;
+                var charheight = rec.Y.Length / 65;
+
+                var pt = new Point3d(i * rec.X.Length, (Count - i) / hh * rec.Y.Length, 0);
+                var location = pt + rec.Corner(0);
+                _v = new Vector3d(pt);
+
+                var m = 0; // counter for accessing layer names
+
+
+
+                var idlist = new List<System.Collections.Generic.List<Guid>>(); //list of selection grouping
+
+
+                var odict = new Dictionary<int, System.Collections.Generic.List<Guid>>(); // for LayerMode grouping
+                var ldictinv = new Dictionary<int, string>(); // for LayerMode grouping;
+                var idAll = new System.Collections.Generic.List<Guid>();
+                foreach (var gk in gt.Branches) // j  (0 to 4 if generated by point grid) base on muiltiple input
+                {
+                    var id0 = new System.Collections.Generic.List<Guid>();
+                    idlist.Add(id0);
+                    j++;
+                    // examining Layer names and filling null ones by the last layer
+
+                    var SL = new List<string>();
+                    SL = stringize_list(j < nn ? Ltext.Branches[j] : Ltext.Branches.Last()); //create layer tag
+                    var n = SL.Count;
+                    var l = SL.Last();
+                    foreach (var o in new List<object>(gk)) //principal task for baking geometry
+                    {
+                        var laynum = -1;
+                        var lay = m < n ? SL[m] : l; // index might be beyond what provided
+                        var attrib = new Rhino.DocObjects.ObjectAttributes();
+                        if (!string.IsNullOrEmpty(lay) && Rhino.DocObjects.Layer.IsValidName(lay)) {
+                            var table = Rhino.RhinoDoc.ActiveDoc.Layers;
+                            laynum = table.Find(lay, true);
+                            if (laynum < 0) {
+                                var layer = new Rhino.DocObjects.Layer { Name = lay };
+                                laynum = table.Add(layer);
+                            }
+
+                            if (!ldictinv.ContainsKey(laynum)) ldictinv.Add(laynum, lay);
+                            attrib.LayerIndex = laynum;
+                        }
+
+                        var bakedId = Baker(o, attrib, Rhino.Geometry.Transform.Translation(_v));
+                        id0.Add(bakedId);
+                        if (!odict.ContainsKey(laynum)) odict.Add(laynum, new System.Collections.Generic.List<Guid>());
+                        odict[laynum].Add(bakedId);
+                        idAll.AddRange(id0);
+                        m++;
+                    }
+
+                    if (GetValue("grouptest", true) && !GetValue("GroupByLayer", false))
+                        Rhino.RhinoDoc.ActiveDoc.Groups.Add($"Ovulate {Count}-{j}", id0);
+                }
+
+                if (GetValue("grouptest", true) && GetValue("GroupByLayer", false))
+                    foreach (var kvp in odict)
+                        Rhino.RhinoDoc.ActiveDoc.Groups.Add($"Ovulate {Count}-{ldictinv[kvp.Key]}", kvp.Value);
+
+                // bake text frame
+                var textout = stext.Replace("_step", Count.ToString("000"));
+                charheight = Math.Abs(charheight);
+                location += new Vector3d(4 * charheight, charheight, 0);
+                Da.SetData(1, Count);
+                Da.SetData(0, _v);
+
+                _histoframe = rec;
+                _histoframe.Transform(Rhino.Geometry.Transform.Translation(_v));
+                Da.SetData(2, _histoframe);
+
+                var textplane = Rhino.Geometry.Plane.WorldXY;
+                textplane.Translate(new Vector3d(location));
+                var crvframe = _histoframe.ToNurbsCurve();
+                var textentity = new Rhino.Geometry.TextEntity {
+                    Plane = textplane,
+                    Text = textout,
+                    Justification = Rhino.Geometry.TextJustification.BottomLeft,
+                    FontIndex = Rhino.RhinoDoc.ActiveDoc.Fonts.FindOrCreate("Arial", false, false),
+                    TextHeight = charheight
+                };
+
+                idAll.Add(Rhino.RhinoDoc.ActiveDoc.Objects.AddCurve(crvframe));
+                idAll.Add(Rhino.RhinoDoc.ActiveDoc.Objects.AddText(textentity));
+
+                // group all  baked stuff and text and frame ->optioanl
+
+                if (GetValue("GroupAll", false))
+                    Rhino.RhinoDoc.ActiveDoc.Groups.Add(idAll);
+
+            }
+        }
+
+        private Guid Baker(object g, Rhino.DocObjects.ObjectAttributes attrib, Rhino.Geometry.Transform transform) {
+            var id = new Guid();
+            var list = new[] { "Point", "Line", "Rectangle", "Circle", "Curve", "Surface", "Box", "Brep", "Mesh", "" };
+            var i = 0;
+            var rh_doc = Rhino.RhinoDoc.ActiveDoc;
+            var s = g.GetType().ToString().Split('_')[1];
+            while (i < 9 && s != list[i]) {
+                i++;
+            }
+            if (i == 0) (g as GH_Point).BakeGeometry(rh_doc, attrib, ref id);
+            else if (i == 1) (g as GH_Line).BakeGeometry(rh_doc, attrib, ref id);
+            else if (i == 2) (g as GH_Rectangle).BakeGeometry(rh_doc, attrib, ref id);
+            else if (i == 3) (g as GH_Circle).BakeGeometry(rh_doc, attrib, ref id);
+            else if (i == 4) (g as GH_Curve).BakeGeometry(rh_doc, attrib, ref id);
+            else if (i == 5) (g as GH_Surface).BakeGeometry(rh_doc, attrib, ref id);
+            else if (i == 6) (g as GH_Box).BakeGeometry(rh_doc, attrib, ref id);
+            else if (i == 7) (g as GH_Brep).BakeGeometry(rh_doc, attrib, ref id);
+            else if (i == 8) (g as GH_Mesh).BakeGeometry(rh_doc, attrib, ref id);
+
+            rh_doc.Objects.Transform(id, transform, true);
+
+            return id;
+        }
+        private List<string> stringize_list(System.Collections.Generic.List<GH_String> pk) {
+            var sl = new List<string>();
+            foreach (var ghs in pk) {
+                ghs.CastTo(out string s);
+                sl.Add(s);
+            }
+            return sl;
+        }
+
+        /// <summary>
+        ///     Provides an Icon for the component.
+        /// </summary>
+        protected override System.Drawing.Bitmap Icon => Properties.Resources.ovl;
+
+        /// <summary>
+        ///     Gets the unique ID for this component. Do not change this ID after release.
+        /// </summary>
+        public override Guid ComponentGuid =>
+            new Guid("cf5ce624-83ac-4913-b0f7-761f115a7d3a");
+
+        private Rhino.Geometry.Vector3d _v;
+        private Rhino.Geometry.Rectangle3d _histoframe;
+    }
+}

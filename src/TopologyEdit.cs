@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
+using Grasshopper;
+
+namespace Heteroptera
+{
+    public class TopologyEdit : GH_Component
+    {
+        public List<Con> Cons = new List<Con>();
+        public double Forsize;
+        public bool Reset;
+        public double Size;
+        public List<int[]> Straits;
+        public Con Wait;
+        public bool Waiting;
+        public static double Pi = Math.PI;
+        public TopologyEdit() : base("Network Editor", "NetworkEditor", "Edit the topology of a network or create a network by topology", Properties.Resources.HeteroTitle, Properties.Resources.NetSub)
+        {
+        }
+        protected override Bitmap Icon => Properties.Resources.te;
+        public override Guid ComponentGuid => new Guid("{e5c0836b-4b6c-4bba-96d7-b116625ce07e}");
+        public int Nn = 8;
+        public DataTree<int> PTopo = new DataTree<int>();
+
+        public override void CreateAttributes() { m_attributes = new AttTopoedit(this); }
+
+        protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
+        {
+            pManager.AddIntegerParameter("Number", "", "Node Number", GH_ParamAccess.item);
+            pManager.AddIntegerParameter("P.Topo", "", "Point Topology", GH_ParamAccess.tree);
+            pManager[0].Optional = true;
+            pManager[1].Optional = true;
+        }
+        protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
+        {
+            pManager.AddIntegerParameter("P.Topo", "", "Point Topology", GH_ParamAccess.tree);
+            pManager.AddIntegerParameter("C.Topo", "", Properties.Resources.CT_s, GH_ParamAccess.tree);
+        }
+        protected override void BeforeSolveInstance()
+        {
+            Straits = new List<int[]>();
+            Forsize = 100;
+        }
+
+        protected override void SolveInstance(IGH_DataAccess da)
+        {
+            if (Reset)
+            {
+                RecordUndoEvent("Reset.PIT");
+                Reset = false;
+                GH_Structure<GH_Integer> ptopo;
+                da.GetDataTree(1, out ptopo);
+                Nn = ptopo.PathCount < 2 ? 8 : ptopo.PathCount;
+                Cons = Coner(ptopo);
+            }
+            var nn = 0;
+            if (da.GetData(0, ref nn))
+                if (nn > 1)
+                {
+                    Nn = nn;
+                    if (Nn < 2) Nn = 2;
+                    Cons = Cons.Where(i => i.B < Nn).ToList();
+                }
+            Forsize = 40 * (float)Math.Sqrt(Nn);
+            if (Waiting)
+            {
+                Waiting = false;
+                if (Wait.IsNormal)
+                {
+                    RecordUndoEvent("Connection");
+                    var f = Cons.IndexOf(Wait);
+                    if (f < 0) Cons.Add(Wait);
+                    else Cons.RemoveAt(f);
+                }
+            }
+
+            Cons = Cons.OrderBy(i => i.A).ThenBy(i => i.B).ToList();
+            PTopo = Pt(Cons, Nn);
+            da.SetDataTree(0, PTopo);
+            da.SetDataTree(1, Ct(Cons));
+        }
+
+        public override bool Write(GH_IO.Serialization.GH_IWriter writer)
+        {
+            var s = 0;
+            writer.SetInt32("NN", Nn);
+            writer.SetInt32("Count", Cons.Count);
+            foreach (var i in Cons)
+            {
+                writer.SetInt32("cons", s++, i.A);
+                writer.SetInt32("cons", s++, i.B);
+            }
+            return base.Write(writer);
+        }
+        public override bool Read(GH_IO.Serialization.GH_IReader reader)
+        {
+            Nn = reader.GetInt32("NN");
+            var c = reader.GetInt32("Count");
+            Cons.Clear();
+            for (var i = 0; i < c; i++)
+                Cons.Add(new Con(reader.GetInt32("cons", i * 2), reader.GetInt32("cons", i * 2 + 1)));
+            return base.Read(reader);
+        }
+
+        private DataTree<int> Treemaker(GH_Structure<GH_Integer> s)
+        {
+            var tree = new DataTree<int>();
+            foreach (var path in s.Paths)
+                tree.AddRange(s.EnsurePath(path).Select(i => i.Value), path);
+            return tree;
+        }
+
+        private static List<Con> Coner(GH_Structure<GH_Integer> s)
+        {
+            var r = new List<Con>();
+            for (var i = 0; i < s.Branches.Count; i++)
+            {
+                var ts = s.Branches[i].Select(j => j.Value).Where(j => j > i).ToList();
+                ts.ForEach(j => r.Add(new Con(i, j)));
+            }
+            return r;
+        }
+
+        private static DataTree<int> Pt(List<Con> a, int n)
+        {
+            var Pt = new DataTree<int>();
+            foreach (var i in a)
+            {
+                Pt.Add(i.A, new GH_Path(i.B));
+                Pt.Add(i.B, new GH_Path(i.A));
+            }
+            foreach (var i in Pt.Branches)
+                i.Sort();
+            for (var i = 0; i < n; ++i)
+                Pt.EnsurePath(i);
+            return Pt;
+        }
+        private static DataTree<int> Ct(List<Con> a)
+        {
+            var t = new DataTree<int>();
+            var k = 0;
+            foreach (var i in a)
+            {
+                var p = new GH_Path(k++);
+                t.Add(i.A, p);
+                t.Add(i.B, p);
+            }
+            return t;
+        }
+        public struct Con
+        {
+            public int A;
+            public int B;
+            public bool IsNormal;
+            public Con(int a, int b)
+            {
+                IsNormal = a != b;
+                if (a > b)
+                {
+                    A = b;
+                    B = a;
+                }
+                else
+                {
+                    A = a;
+                    B = b;
+                }
+            }
+        }
+    }
+}

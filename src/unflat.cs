@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using System.Linq;
+
+using netCore;
+using Heteroptera.Properties;
+using Grasshopper.Kernel.Data;
+
+namespace Heteroptera
+{
+    public class Network_InterUnflat : GH_Component
+    {
+        List<netCore> nnn;
+        public Network_InterUnflat()
+          : base("Unflatten Topology", "Unflatten", "Create Inter-Topology from flat topology by partitioning the nodes", Resources.HeteroTitle, Resources.NetSub)
+        {}
+
+        public override GH_Exposure Exposure { get { return GH_Exposure.quarternary; } }
+
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddIntegerParameter(Resources.t_pp + " (Optional)", Resources.PPT, "Optional topology lists of each node", GH_ParamAccess.tree);
+            pManager.AddIntegerParameter("Partition", "N", "List of numbers indicating the size of each level", GH_ParamAccess.list);
+        }
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.RegisterParam(new HyperItemParam(), Resources.PPIT, Resources.PIT, Resources.CPIT,GH_ParamAccess.tree);
+            pManager.RegisterParam(new HyperItemParam(), Resources.CPIT, Resources.CIT, Resources.CPIT, GH_ParamAccess.tree);
+        }
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            if (DA.Iteration == 0)
+            {
+                GH_Structure<GH_Integer> PP;
+                DA.GetDataTree<GH_Integer>(0, out PP);
+                nnn = netCore.TreeSlicerToNet(PP);
+            }
+            netCore nn = nnn[DA.Iteration];
+            if (nn.Ct.Count == 0) return;
+
+            List<int> Nums = new List<int>();            
+            DA.GetDataList(1, Nums);
+
+            var NT = new GH_Structure<HyperindexGoo>();
+            var CT = new GH_Structure<HyperindexGoo>();
+
+            nn.InitMatrix(Nums);
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, nn.Count.ToString());
+            NT.MergeStructure(nn.GetPIT());
+            CT.MergeStructure(nn.GetCIT());
+            DA.SetDataTree(0, NT);
+            DA.SetDataTree(1, CT);
+
+        }
+        
+        protected override System.Drawing.Bitmap Icon { get { return Heteroptera.Properties.Resources.unflatt; } }
+
+        public override Guid ComponentGuid
+        {
+            get { return new Guid("9f1b9b49-8332-400e-bad8-23354d907e2c"); }
+        }
+    }
+}
