@@ -1,0 +1,173 @@
+// Stand-in for Grasshopper, written for Heteroptera: the canvas (over a System.Drawing Graphics), its mouse
+// events and the attributes that lay out, draw and answer the mouse for each object on it.
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Grasshopper.Kernel;
+
+namespace Grasshopper.GUI.Canvas
+{
+    public enum GH_CanvasChannel { Groups, Wires, Objects, Overlay }
+    public enum GH_ObjectResponse { Ignore, Capture, Release, Handled }
+
+    /// <summary>The canvas a host draws on: here any System.Drawing surface.</summary>
+    public class GH_Canvas
+    {
+        public GH_Canvas(Graphics graphics) { Graphics = graphics; }
+        public Graphics Graphics { get; }
+    }
+
+    public class GH_CanvasMouseEvent
+    {
+        public GH_CanvasMouseEvent(PointF canvasLocation, MouseButtons button, int clicks)
+        {
+            CanvasLocation = canvasLocation;
+            Button = button;
+            Clicks = clicks;
+        }
+        public PointF CanvasLocation { get; }
+        public float CanvasX => CanvasLocation.X;
+        public float CanvasY => CanvasLocation.Y;
+        public MouseButtons Button { get; }
+        public int Clicks { get; }
+    }
+}
+
+namespace Grasshopper.Kernel
+{
+    using Grasshopper.GUI.Canvas;
+
+    public interface IGH_Attributes
+    {
+        IGH_DocumentObject DocObject { get; }
+        IGH_Attributes Parent { get; }
+        IGH_Attributes GetTopLevel { get; }
+        RectangleF Bounds { get; set; }
+        PointF Pivot { get; set; }
+        bool Selected { get; set; }
+        bool HasInputGrip { get; }
+        bool HasOutputGrip { get; }
+        PointF InputGrip { get; }
+        PointF OutputGrip { get; }
+        void ExpireLayout();
+        void PerformLayout();
+        void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel);
+        GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e);
+        GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e);
+        GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e);
+        GH_ObjectResponse RespondToMouseDoubleClick(GH_Canvas sender, GH_CanvasMouseEvent e);
+    }
+
+    public abstract class GH_Attributes<T> : IGH_Attributes where T : IGH_DocumentObject
+    {
+        protected GH_Attributes(T owner) { Owner = owner; }
+        public T Owner { get; }
+        public IGH_DocumentObject DocObject => Owner;
+        public virtual IGH_Attributes Parent => null;
+        public IGH_Attributes GetTopLevel => Parent?.GetTopLevel ?? this;
+        public RectangleF Bounds { get; set; }
+        public PointF Pivot { get; set; }
+        public bool Selected { get; set; }
+        public virtual bool HasInputGrip => false;
+        public virtual bool HasOutputGrip => false;
+        public virtual PointF InputGrip => new PointF(Bounds.Left, (Bounds.Top + Bounds.Bottom) / 2);
+        public virtual PointF OutputGrip => new PointF(Bounds.Right, (Bounds.Top + Bounds.Bottom) / 2);
+
+        public virtual void ExpireLayout() { }
+        public void PerformLayout() => Layout();
+        protected virtual void Layout() => Bounds = new RectangleF(Pivot, new SizeF(50, 20));
+
+        public void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel) => Render(canvas, canvas.Graphics, channel);
+        protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
+
+        public virtual GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+        public virtual GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+        public virtual GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+        public virtual GH_ObjectResponse RespondToMouseDoubleClick(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+    }
+}
+
+namespace Grasshopper.Kernel.Attributes
+{
+    using Grasshopper.GUI.Canvas;
+
+    /// <summary>A parameter that belongs to a component: a grip on the component's left or right side.</summary>
+    public class GH_LinkedParamAttributes : GH_Attributes<IGH_Param>
+    {
+        private readonly IGH_Component _component;
+        public GH_LinkedParamAttributes(IGH_Param param, IGH_Component component) : base(param) { _component = component; }
+        public override IGH_Attributes Parent => _component.Attributes;
+        public override bool HasInputGrip => Owner.Kind == GH_ParamKind.input;
+        public override bool HasOutputGrip => Owner.Kind == GH_ParamKind.output;
+    }
+
+    /// <summary>A parameter on its own on the canvas.</summary>
+    public class GH_FloatingParamAttributes : GH_Attributes<IGH_Param>
+    {
+        public GH_FloatingParamAttributes(IGH_Param param) : base(param) { }
+        public override bool HasInputGrip => true;
+        public override bool HasOutputGrip => true;
+    }
+
+    /// <summary>A component's box: inputs on the left, its nickname in the middle, outputs on the right.</summary>
+    public class GH_ComponentAttributes : GH_Attributes<IGH_Component>
+    {
+        private const float Row = 20, Side = 40;
+        protected RectangleF m_innerBounds;
+        public GH_ComponentAttributes(IGH_Component owner) : base(owner) { }
+
+        protected override void Layout()
+        {
+            var inputs = Owner.Params.Input;
+            var outputs = Owner.Params.Output;
+            var height = Math.Max(2, Math.Max(inputs.Count, outputs.Count)) * Row;
+            var inner = Math.Max(30, 7 * (Owner.NickName ?? "").Length);
+            var left = Pivot.X - inner / 2 - Side;
+            var top = Pivot.Y - height / 2;
+            Bounds = new RectangleF(left, top, inner + 2 * Side, height);
+            m_innerBounds = new RectangleF(left + Side, top, inner, height);
+            LayoutParams(inputs, left, top, height);
+            LayoutParams(outputs, m_innerBounds.Right, top, height);
+        }
+
+        private static void LayoutParams(System.Collections.Generic.List<IGH_Param> list, float x, float top, float height)
+        {
+            for (var i = 0; i < list.Count; i++)
+            {
+                var step = height / list.Count;
+                var bounds = new RectangleF(x, top + i * step, Side, step);
+                list[i].Attributes.Bounds = bounds;
+                list[i].Attributes.Pivot = new PointF(bounds.X + Side / 2, bounds.Y + step / 2);
+            }
+        }
+
+        protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
+        {
+            switch (channel)
+            {
+                case GH_CanvasChannel.Wires:
+                    using (var pen = new Pen(Color.Black, 1.5f))
+                        foreach (var input in Owner.Params.Input)
+                            foreach (var source in input.Sources)
+                                graphics.DrawLine(pen, source.Attributes.OutputGrip, input.Attributes.InputGrip);
+                    break;
+                case GH_CanvasChannel.Objects:
+                    using (var font = new Font(FontFamily.GenericSansSerif, 7f))
+                    {
+                        graphics.FillRectangle(Selected ? Brushes.LightGreen : Brushes.LightGray, Bounds);
+                        graphics.FillRectangle(Brushes.DimGray, m_innerBounds);
+                        graphics.DrawRectangle(Pens.Black, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
+                        var centre = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
+                        graphics.DrawString(Owner.NickName, font, Brushes.White, m_innerBounds, centre);
+                        foreach (var p in Owner.Params)
+                            graphics.DrawString(p.NickName, font, Brushes.Black, p.Attributes.Bounds, centre);
+                        if (!string.IsNullOrEmpty(Owner.Message))
+                            graphics.DrawString(Owner.Message, font, Brushes.Black,
+                                new RectangleF(Bounds.X, Bounds.Bottom, Bounds.Width, 2 * Row), centre);
+                    }
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,131 @@
+// Stand-in for Grasshopper, written for Heteroptera: data trees (paths, branches) as Grasshopper keeps them.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Grasshopper.Kernel.Types;
+
+namespace Grasshopper.Kernel.Data
+{
+    public enum GH_SimplificationMode { None, CollapseLeadingOverlaps, CollapseAllOverlaps }
+
+    /// <summary>A branch address such as {0;2;1}.</summary>
+    public class GH_Path : IComparable<GH_Path>, IEquatable<GH_Path>
+    {
+        private readonly int[] _indices;
+        public GH_Path() : this(0) { }
+        public GH_Path(params int[] indices) { _indices = (int[])indices.Clone(); }
+        public GH_Path(GH_Path other) : this(other._indices) { }
+        public int[] Indices => (int[])_indices.Clone();
+        public int Length => _indices.Length;
+        public int this[int index] => _indices[index];
+        public GH_Path AppendElement(int element) => new GH_Path(_indices.Concat(new[] { element }).ToArray());
+        public GH_Path CullElement() => new GH_Path(_indices.Take(Math.Max(0, _indices.Length - 1)).ToArray());
+        public override string ToString() => "{" + string.Join(";", _indices) + "}";
+        public static bool TryParse(string text, out GH_Path path)
+        {
+            path = null;
+            var t = text.Trim().TrimStart('{').TrimEnd('}');
+            var parts = t.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            var idx = new int[parts.Length];
+            for (var i = 0; i < parts.Length; i++)
+                if (!int.TryParse(parts[i].Trim(), out idx[i])) return false;
+            path = new GH_Path(idx);
+            return true;
+        }
+        public int CompareTo(GH_Path other)
+        {
+            for (var i = 0; i < Math.Min(Length, other.Length); i++)
+                if (_indices[i] != other._indices[i]) return _indices[i].CompareTo(other._indices[i]);
+            return Length.CompareTo(other.Length);
+        }
+        public bool Equals(GH_Path other) => other is object && _indices.SequenceEqual(other._indices);
+        public override bool Equals(object obj) => obj is GH_Path p && Equals(p);
+        public override int GetHashCode() => _indices.Aggregate(17, (h, i) => h * 31 + i);
+        public static bool operator ==(GH_Path a, GH_Path b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(GH_Path a, GH_Path b) => !(a == b);
+    }
+
+    /// <summary>What every data tree of a parameter offers, whatever its goo type.</summary>
+    public interface IGH_Structure
+    {
+        IList<GH_Path> Paths { get; }
+        int PathCount { get; }
+        int DataCount { get; }
+        bool IsEmpty { get; }
+        IList get_Branch(int index);
+        IList get_Branch(GH_Path path);
+        IList EnsurePath(GH_Path path);
+        IEnumerable<IGH_Goo> AllData(bool skipNulls);
+        void Clear();
+    }
+
+    /// <summary>A sorted set of paths, each with a list of goo.</summary>
+    public class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo
+    {
+        private readonly SortedList<GH_Path, List<T>> _data = new SortedList<GH_Path, List<T>>();
+
+        public GH_Structure() { }
+
+        public IList<GH_Path> Paths => _data.Keys;
+        public IList<List<T>> Branches => _data.Values;
+        public int PathCount => _data.Count;
+        public int DataCount => _data.Values.Sum(b => b.Count);
+        public bool IsEmpty => DataCount == 0;
+
+        public List<T> EnsurePath(GH_Path path)
+        {
+            if (!_data.TryGetValue(path, out var list)) _data.Add(path, list = new List<T>());
+            return list;
+        }
+        public List<T> get_Branch(GH_Path path) => _data.TryGetValue(path, out var l) ? l : null;
+        public List<T> get_Branch(int index) => _data.Values[index];
+        IList IGH_Structure.get_Branch(int index) => get_Branch(index);
+        IList IGH_Structure.get_Branch(GH_Path path) => get_Branch(path);
+        IList IGH_Structure.EnsurePath(GH_Path path) => EnsurePath(path);
+        public void Append(T data, GH_Path path) => EnsurePath(path).Add(data);
+        public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
+        public void Clear() => _data.Clear();
+        public List<T> FlattenData() => _data.Values.SelectMany(b => b).ToList();
+        public IEnumerable<IGH_Goo> AllData(bool skipNulls) =>
+            FlattenData().Where(g => !skipNulls || g != null).Cast<IGH_Goo>();
+        public IEnumerator<T> GetEnumerator() => FlattenData().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        /// <summary>A copy with its own branches and duplicated goo.</summary>
+        public GH_Structure<T> Duplicate()
+        {
+            var copy = new GH_Structure<T>();
+            foreach (var kv in _data)
+                copy.AppendRange(kv.Value.Select(g => g == null ? g : (T)g.Duplicate()), kv.Key);
+            return copy;
+        }
+
+        public override string ToString() => $"{PathCount} branches, {DataCount} items";
+    }
+}
+
+namespace Grasshopper
+{
+    using Grasshopper.Kernel.Data;
+
+    /// <summary>Grasshopper's tree of plain values (not goo).</summary>
+    public class DataTree<T>
+    {
+        private readonly SortedList<GH_Path, List<T>> _data = new SortedList<GH_Path, List<T>>();
+        public IList<GH_Path> Paths => _data.Keys;
+        public IList<List<T>> Branches => _data.Values;
+        public int BranchCount => _data.Count;
+        public int DataCount => _data.Values.Sum(b => b.Count);
+        public List<T> EnsurePath(GH_Path path)
+        {
+            if (!_data.TryGetValue(path, out var list)) _data.Add(path, list = new List<T>());
+            return list;
+        }
+        public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
+        public void AddRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
+        public List<T> Branch(GH_Path path) => _data.TryGetValue(path, out var l) ? l : null;
+        public List<T> Branch(int index) => _data.Values[index];
+        public List<T> AllData() => _data.Values.SelectMany(b => b).ToList();
+    }
+}

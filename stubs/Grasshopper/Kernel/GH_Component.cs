@@ -1,0 +1,299 @@
+// Stand-in for Grasshopper, written for Heteroptera: components, their parameter managers and their solution,
+// which matches the inputs' data the way Grasshopper does (longest list, last item repeated, branches by index).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Grasshopper.Kernel.Attributes;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Parameters;
+using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel
+{
+    public interface IGH_Component : IGH_ActiveObject
+    {
+        GH_ComponentParamServer Params { get; }
+        string Message { get; set; }
+        int RunCount { get; }
+    }
+
+    public abstract class GH_Component : GH_ActiveObject, IGH_Component
+    {
+        protected GH_Component(string name, string nickname, string description, string category, string subCategory)
+            : base(name, nickname, description, category, subCategory)
+        {
+            Params = new GH_ComponentParamServer(this);
+            RegisterInputParams(new GH_InputParamManager(this));
+            RegisterOutputParams(new GH_OutputParamManager(this));
+        }
+
+        public GH_ComponentParamServer Params { get; }
+        public string Message { get; set; }
+        public int RunCount { get; private set; }
+
+        protected abstract void RegisterInputParams(GH_InputParamManager pManager);
+        protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
+        protected abstract void SolveInstance(IGH_DataAccess DA);
+        protected virtual void BeforeSolveInstance() { }
+        protected virtual void AfterSolveInstance() { }
+
+        public override void CreateAttributes() => m_attributes = new GH_ComponentAttributes(this);
+
+        public override bool AppendMenuItems(ToolStripDropDown menu)
+        {
+            AppendAdditionalComponentMenuItems(menu);
+            AppendAdditionalMenuItems(menu);
+            return true;
+        }
+        protected virtual void AppendAdditionalComponentMenuItems(ToolStripDropDown menu) { }
+
+        internal override IEnumerable<IGH_ActiveObject> Downstream() =>
+            Params.Output.SelectMany(o => o.Recipients).Select(r => (IGH_ActiveObject)r.Attributes?.GetTopLevel.DocObject ?? r).Distinct();
+
+        public override void ClearData()
+        {
+            base.ClearData();
+            foreach (var p in Params) p.ClearData();
+        }
+
+        public override void CollectData()
+        {
+            foreach (var p in Params.Input) p.CollectData();
+        }
+
+        /// <summary>Collects the inputs and runs SolveInstance once per matched set of items, lists or trees.</summary>
+        public override void ComputeData()
+        {
+            RunCount = 0;
+            foreach (var p in Params.Output) p.ClearData();
+            CollectData();
+            foreach (var p in Params.Input.Where(p => !p.Optional && p.VolatileData.IsEmpty))
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Input parameter {p.NickName} failed to collect data");
+                Phase = GH_SolutionPhase.Computed;
+                return;
+            }
+            BeforeSolveInstance();
+            var iterated = Params.Input.Where(p => p.Access != GH_ParamAccess.tree).ToList();
+            var branchCount = iterated.Count == 0 ? 1 : Math.Max(1, iterated.Max(p => p.VolatileData.PathCount));
+            var lead = iterated.FirstOrDefault(p => p.VolatileData.PathCount == branchCount);
+            for (var b = 0; b < branchCount; b++)
+            {
+                var path = lead == null ? new GH_Path(0) : lead.VolatileData.Paths[b];
+                var items = Params.Input.Where(p => p.Access == GH_ParamAccess.item)
+                    .Select(p => GH_DataAccess.BranchOf(p, b)?.Count ?? 0).DefaultIfEmpty(1).Max();
+                items = Math.Max(1, items);
+                for (var i = 0; i < items; i++)
+                {
+                    var access = new GH_DataAccess(this, b, i, items > 1 ? path.AppendElement(i) : path, path);
+                    try { SolveInstance(access); }
+                    catch (Exception e)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + e.Message);
+                    }
+                    RunCount++;
+                }
+            }
+            AfterSolveInstance();
+            Phase = GH_SolutionPhase.Computed;
+        }
+    }
+
+    public class GH_ComponentParamServer : IEnumerable<IGH_Param>
+    {
+        private readonly GH_Component _owner;
+        internal GH_ComponentParamServer(GH_Component owner) { _owner = owner; }
+        public List<IGH_Param> Input { get; } = new List<IGH_Param>();
+        public List<IGH_Param> Output { get; } = new List<IGH_Param>();
+
+        public bool RegisterInputParam(IGH_Param param) => Register(param, Input, GH_ParamKind.input);
+        public bool RegisterOutputParam(IGH_Param param) => Register(param, Output, GH_ParamKind.output);
+
+        private bool Register(IGH_Param param, List<IGH_Param> list, GH_ParamKind kind)
+        {
+            ((IGH_OwnedParam)param).Own(_owner, kind);
+            param.Attributes = new GH_LinkedParamAttributes(param, _owner);
+            list.Add(param);
+            return true;
+        }
+
+        public IEnumerator<IGH_Param> GetEnumerator() => Input.Concat(Output).GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public abstract class GH_ParamManager
+    {
+        protected readonly GH_Component m_owner;
+        protected GH_ParamManager(GH_Component owner) { m_owner = owner; }
+        protected abstract List<IGH_Param> List { get; }
+        protected abstract void Register(IGH_Param param);
+        public IGH_Param this[int index] => List[index];
+        public int ParamCount => List.Count;
+
+        protected int Add<T>(GH_PersistentParam<T> param, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults)
+            where T : class, IGH_Goo
+        {
+            param.Name = name;
+            param.NickName = nickname;
+            param.Description = description;
+            param.Access = access;
+            if (defaults.Length > 0) param.SetPersistentData(defaults);
+            Register(param);
+            return List.Count - 1;
+        }
+    }
+
+    public class GH_InputParamManager : GH_ParamManager
+    {
+        internal GH_InputParamManager(GH_Component owner) : base(owner) { }
+        protected override List<IGH_Param> List => m_owner.Params.Input;
+        protected override void Register(IGH_Param param) => m_owner.Params.RegisterInputParam(param);
+
+        public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+            Add(new Param_Number(), name, nickname, description, access);
+        public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) =>
+            Add(new Param_Number(), name, nickname, description, access, @default);
+        public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+            Add(new Param_Integer(), name, nickname, description, access);
+        public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) =>
+            Add(new Param_Integer(), name, nickname, description, access, @default);
+        public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+            Add(new Param_Interval(), name, nickname, description, access);
+        public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default) =>
+            Add(new Param_Interval(), name, nickname, description, access, @default);
+    }
+
+    public class GH_OutputParamManager : GH_ParamManager
+    {
+        internal GH_OutputParamManager(GH_Component owner) : base(owner) { }
+        protected override List<IGH_Param> List => m_owner.Params.Output;
+        protected override void Register(IGH_Param param) => m_owner.Params.RegisterOutputParam(param);
+
+        public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+            Add(new Param_Integer(), name, nickname, description, access);
+        public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+            Add(new Param_Vector(), name, nickname, description, access);
+        public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+            Add(new Param_Interval(), name, nickname, description, access);
+        public void Register_DoubleParam(string name, string nickname, string description, GH_ParamAccess access) =>
+            Add(new Param_Number(), name, nickname, description, access);
+        public void Register_IntervalParam(string name, string nickname, string description, GH_ParamAccess access) =>
+            Add(new Param_Interval(), name, nickname, description, access);
+    }
+
+    public interface IGH_DataAccess
+    {
+        int Iteration { get; }
+        bool GetData<T>(int index, ref T destination);
+        bool GetDataList<T>(int index, List<T> list);
+        bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
+        bool SetData(int index, object data);
+        bool SetDataList(int index, IEnumerable data);
+        bool SetDataTree(int index, IGH_Structure tree);
+    }
+
+    /// <summary>One iteration of a component's solution: branch b and item i of the matched inputs.</summary>
+    internal class GH_DataAccess : IGH_DataAccess
+    {
+        private readonly GH_Component _component;
+        private readonly int _branch, _item;
+        private readonly GH_Path _itemPath, _branchPath;
+
+        internal GH_DataAccess(GH_Component component, int branch, int item, GH_Path itemPath, GH_Path branchPath)
+        {
+            _component = component; _branch = branch; _item = item; _itemPath = itemPath; _branchPath = branchPath;
+        }
+
+        public int Iteration => _component.RunCount;
+
+        /// <summary>The branch an iterated input offers in branch iteration b: its last one once it runs out.</summary>
+        internal static IList BranchOf(IGH_Param p, int b)
+        {
+            var data = p.VolatileData;
+            return data.PathCount == 0 ? null : data.get_Branch(Math.Min(b, data.PathCount - 1));
+        }
+
+        private bool Convert<T>(object item, out T value)
+        {
+            value = default;
+            if (item == null) return false;
+            if (item is T t) { value = t; return true; }
+            var goo = (IGH_Goo)item;
+            if (goo.CastTo(out value)) return true;
+            if (typeof(IGH_Goo).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract && !typeof(T).IsInterface)
+            {
+                var target = (IGH_Goo)Activator.CreateInstance(typeof(T));
+                if (target.CastFrom(item)) { value = (T)target; return true; }
+            }
+            _component.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Data conversion failed from {goo.TypeName} to {typeof(T).Name}");
+            return false;
+        }
+
+        public bool GetData<T>(int index, ref T destination)
+        {
+            var branch = BranchOf(_component.Params.Input[index], _branch);
+            if (branch == null || branch.Count == 0) return false;
+            if (!Convert(branch[Math.Min(_item, branch.Count - 1)], out T value)) return false;
+            destination = value;
+            return true;
+        }
+
+        public bool GetDataList<T>(int index, List<T> list)
+        {
+            var branch = BranchOf(_component.Params.Input[index], _branch);
+            if (branch == null || branch.Count == 0) return false;
+            foreach (var item in branch)
+                if (Convert(item, out T value)) list.Add(value);
+            return true;
+        }
+
+        public bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo
+        {
+            var data = _component.Params.Input[index].VolatileData;
+            tree = data as GH_Structure<T>;
+            if (tree != null) return true;
+            tree = new GH_Structure<T>();
+            for (var b = 0; b < data.PathCount; b++)
+            {
+                var branch = tree.EnsurePath(data.Paths[b]);
+                foreach (var item in data.get_Branch(b))
+                    if (Convert(item, out T value)) branch.Add(value);
+            }
+            return true;
+        }
+
+        private GH_Path TargetPath(IGH_Param output) => output.Access == GH_ParamAccess.item ? _branchPath : _itemPath;
+
+        public bool SetData(int index, object data)
+        {
+            var output = _component.Params.Output[index];
+            output.AddVolatileData(TargetPath(output), GH_Convert.ToGoo(data));
+            return true;
+        }
+
+        public bool SetDataList(int index, IEnumerable data)
+        {
+            var output = _component.Params.Output[index];
+            var path = TargetPath(output);
+            var any = false;
+            foreach (var item in data) { output.AddVolatileData(path, GH_Convert.ToGoo(item)); any = true; }
+            if (!any) output.VolatileData.EnsurePath(path);
+            return true;
+        }
+
+        public bool SetDataTree(int index, IGH_Structure tree)
+        {
+            var output = _component.Params.Output[index];
+            for (var b = 0; b < tree.PathCount; b++)
+            {
+                var path = tree.Paths[b];
+                foreach (var item in tree.get_Branch(b)) output.AddVolatileData(path, GH_Convert.ToGoo(item));
+                if (tree.get_Branch(b).Count == 0) output.VolatileData.EnsurePath(path);
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,202 @@
+// Stand-in for Grasshopper, written for Heteroptera: parameters, their wires (sources), persistent data and the
+// data they collect, cast into their own goo type.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel
+{
+    public interface IGH_Param : IGH_ActiveObject
+    {
+        GH_ParamAccess Access { get; set; }
+        bool Optional { get; set; }
+        GH_ParamKind Kind { get; }
+        Type Type { get; }
+        string TypeName { get; }
+        IList<IGH_Param> Sources { get; }
+        IList<IGH_Param> Recipients { get; }
+        IGH_Structure VolatileData { get; }
+        int VolatileDataCount { get; }
+        int SourceCount { get; }
+        void AddSource(IGH_Param source);
+        void RemoveAllSources();
+        void AddVolatileData(GH_Path path, IGH_Goo data);
+        /// <summary>Sets the persistent data from plain values or goo, one list a branch.</summary>
+        bool SetPersistentValues(IList<IList<object>> branches);
+    }
+
+    /// <summary>How a component takes a parameter as its input or output.</summary>
+    internal interface IGH_OwnedParam
+    {
+        void Own(GH_Component owner, GH_ParamKind kind);
+    }
+
+    public abstract class GH_Param<T> : GH_ActiveObject, IGH_Param, IGH_OwnedParam where T : class, IGH_Goo
+    {
+        protected GH_Structure<T> m_data = new GH_Structure<T>();
+        private readonly List<IGH_Param> _sources = new List<IGH_Param>();
+        private readonly List<IGH_Param> _recipients = new List<IGH_Param>();
+        internal GH_Component Owner;
+        internal GH_ParamKind m_kind = GH_ParamKind.floating;
+
+        protected GH_Param(string name, string nickname, string description, string category, string subCategory, GH_ParamAccess access)
+            : base(name, nickname, description, category, subCategory) { Access = access; }
+        protected GH_Param(GH_InstanceDescription tag) : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory, GH_ParamAccess.item) { }
+
+        void IGH_OwnedParam.Own(GH_Component owner, GH_ParamKind kind)
+        {
+            Owner = owner;
+            m_kind = kind;
+        }
+
+        public GH_ParamAccess Access { get; set; }
+        public bool Optional { get; set; }
+        public GH_ParamKind Kind => m_kind;
+        public Type Type => typeof(T);
+        public virtual string TypeName => typeof(T).Name.Replace("GH_", "");
+        public IList<IGH_Param> Sources => _sources;
+        public IList<IGH_Param> Recipients => _recipients;
+        public int SourceCount => _sources.Count;
+        public GH_Structure<T> VolatileData => m_data;
+        IGH_Structure IGH_Param.VolatileData => m_data;
+        public int VolatileDataCount => m_data.DataCount;
+
+        public override void CreateAttributes() => m_attributes = new Attributes.GH_FloatingParamAttributes(this);
+
+        public void AddSource(IGH_Param source)
+        {
+            if (_sources.Contains(source)) return;
+            _sources.Add(source);
+            source.Recipients.Add(this);
+            ExpireSolution(false);
+        }
+        public void RemoveAllSources()
+        {
+            foreach (var s in _sources) s.Recipients.Remove(this);
+            _sources.Clear();
+            ExpireSolution(false);
+        }
+
+        internal override IEnumerable<IGH_ActiveObject> Downstream()
+        {
+            if (Owner != null && m_kind == GH_ParamKind.input) return new IGH_ActiveObject[] { Owner };
+            return _recipients.Select(r => (IGH_ActiveObject)r.Attributes?.GetTopLevel.DocObject ?? r);
+        }
+
+        public override void ClearData()
+        {
+            base.ClearData();
+            m_data.Clear();
+        }
+
+        /// <summary>A goo of this parameter's type made from any value; null when it can't be cast.</summary>
+        protected virtual T InstantiateT() => Activator.CreateInstance<T>();
+        internal T Cast(object data)
+        {
+            if (data == null) return null;
+            if (data is T t) return t;
+            if (typeof(T) == typeof(IGH_Goo)) return (T)GH_Convert.ToGoo(data);
+            var goo = InstantiateT();
+            if (goo.CastFrom(data)) return goo;
+            var from = data is IGH_Goo g ? g.TypeName : data.GetType().Name;
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Data conversion failed from {from} to {TypeName}");
+            return null;
+        }
+
+        public void AddVolatileData(GH_Path path, IGH_Goo data) => m_data.Append(Cast(data), path);
+
+        /// <summary>Gathers the data of the sources (cast to T), or this parameter's own persistent data.</summary>
+        public override void CollectData()
+        {
+            m_data.Clear();
+            if (_sources.Count == 0)
+            {
+                CollectPersistentData();
+                return;
+            }
+            foreach (var source in _sources)
+            {
+                var data = source.VolatileData;
+                for (var b = 0; b < data.PathCount; b++)
+                {
+                    var branch = m_data.EnsurePath(data.Paths[b]);
+                    foreach (var item in data.get_Branch(b))
+                        branch.Add(Cast(item));
+                }
+            }
+        }
+        protected virtual void CollectPersistentData() { }
+
+        public virtual bool SetPersistentValues(IList<IList<object>> branches) => false;
+
+        /// <summary>A free-floating parameter passes its data on unchanged.</summary>
+        public override void ComputeData() => Phase = GH_SolutionPhase.Computed;
+    }
+
+    public abstract class GH_PersistentParam<T> : GH_Param<T> where T : class, IGH_Goo
+    {
+        private GH_Structure<T> _persistent = new GH_Structure<T>();
+        protected GH_PersistentParam(string name, string nickname, string description, string category, string subCategory)
+            : base(name, nickname, description, category, subCategory, GH_ParamAccess.item) { }
+        protected GH_PersistentParam(GH_InstanceDescription tag) : base(tag) { }
+
+        public GH_Structure<T> PersistentData => _persistent;
+        public int PersistentDataCount => _persistent.DataCount;
+        public void SetPersistentData(params object[] values)
+        {
+            _persistent.Clear();
+            foreach (var v in values) _persistent.Append(Cast(v), new GH_Path(0));
+        }
+        public override bool SetPersistentValues(IList<IList<object>> branches)
+        {
+            _persistent.Clear();
+            for (var b = 0; b < branches.Count; b++)
+                foreach (var v in branches[b])
+                {
+                    var goo = Cast(v);
+                    if (goo == null) return false;
+                    _persistent.Append(goo, new GH_Path(b));
+                }
+            ExpireSolution(false);
+            return true;
+        }
+        protected override void CollectPersistentData()
+        {
+            foreach (var path in _persistent.Paths)
+                m_data.AppendRange(_persistent.get_Branch(path).Select(g => (T)g?.Duplicate()), path);
+        }
+    }
+}
+
+namespace Grasshopper.Kernel.Parameters
+{
+    public class Param_Number : GH_PersistentParam<GH_Number>
+    {
+        public Param_Number() : base("Number", "Num", "Contains a collection of floating point numbers", "Params", "Primitive") { }
+        public override Guid ComponentGuid => new Guid("3581f42a-9592-4549-bd6b-1c0fc39d067b");
+    }
+
+    public class Param_Integer : GH_PersistentParam<GH_Integer>
+    {
+        private readonly Dictionary<int, string> _named = new Dictionary<int, string>();
+        public Param_Integer() : base("Integer", "Int", "Contains a collection of integer numbers", "Params", "Primitive") { }
+        public override Guid ComponentGuid => new Guid("2e3ab970-8545-46bb-836c-1c11e5610bce");
+        /// <summary>A name shown for one value of this parameter (Grasshopper lists them in the menu).</summary>
+        public void AddNamedValue(string name, int value) => _named[value] = name;
+    }
+
+    public class Param_Interval : GH_PersistentParam<GH_Interval>
+    {
+        public Param_Interval() : base("Domain", "Dom", "Contains a collection of one-dimensional domains", "Params", "Primitive") { }
+        public override Guid ComponentGuid => new Guid("15b7afe5-d0d0-43e1-b894-34fcfe3be384");
+    }
+
+    public class Param_Vector : GH_PersistentParam<GH_Vector>
+    {
+        public Param_Vector() : base("Vector", "Vec", "Contains a collection of three-dimensional vectors", "Params", "Geometry") { }
+        public override Guid ComponentGuid => new Guid("16ef3e75-e315-4899-b531-d3166b42dac9");
+    }
+}
