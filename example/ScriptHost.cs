@@ -79,6 +79,7 @@ namespace Example
                 case "solve": Solve(words.Length > 1 ? int.Parse(words[1]) : 1); break;
                 case "print": Print(words[1]); break;
                 case "draw": Draw(words[1], words[2]); break;
+                case "preview": Preview(words[1]); break;
                 default: throw new ScriptException("unknown command: " + line);
             }
         }
@@ -133,7 +134,7 @@ namespace Example
                 throw new ScriptException($"{name}.{input} does not take {value}");
         }
 
-        /// <summary>A typed literal: number, integer, boolean, point/vector, interval or text.</summary>
+        /// <summary>A typed literal: number, integer, boolean, point/vector, interval, geometry or text.</summary>
         public static object Literal(string text)
         {
             text = text.Trim();
@@ -142,12 +143,25 @@ namespace Example
             if (Regex.IsMatch(text, @"^-?\d+$")) return int.Parse(text, inv);
             if (double.TryParse(text, NumberStyles.Float, inv, out var d)) return d;
             if (text == "true" || text == "false") return text == "true";
-            if ((m = Regex.Match(text, @"^\{([^,]+),([^,]+),([^,]+)\}$")).Success)
-                return new Point3d(double.Parse(m.Groups[1].Value, inv), double.Parse(m.Groups[2].Value, inv), double.Parse(m.Groups[3].Value, inv));
             if ((m = Regex.Match(text, @"^(\S+)\s+To\s+(\S+)$")).Success)
                 return new Interval(double.Parse(m.Groups[1].Value, inv), double.Parse(m.Groups[2].Value, inv));
             if (text.Length >= 2 && text.StartsWith("\"") && text.EndsWith("\"")) return text.Substring(1, text.Length - 2);
-            return text;
+            var points = Regex.Matches(text, @"\{([^,}]+),([^,}]+),([^,}]+)\}").Cast<Match>()
+                .Select(p => new Point3d(double.Parse(p.Groups[1].Value, inv), double.Parse(p.Groups[2].Value, inv), double.Parse(p.Groups[3].Value, inv)))
+                .ToList();
+            var numbers = Regex.Replace(text, @"\{[^}]*\}", " ").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1)
+                .Select(n => double.Parse(n, inv)).ToList();
+            switch (text.Split(' ', '{')[0])
+            {
+                case "" when points.Count == 1: return points[0];
+                case "line": return new Line(points[0], points[1]);
+                case "polyline": return new Polyline(points);
+                case "circle": return new Circle(points[0], numbers[0]);
+                case "rect": return new Rectangle3d(new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis), numbers[0], numbers[1]);
+                case "box": return new Box(new BoundingBox(points));
+                case "plane": return points.Count > 1 ? new Plane(points[0], new Vector3d(points[1])) : new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis);
+                default: return text;
+            }
         }
 
         /// <summary>Builds the object's right-click menu and clicks the item with that text.</summary>
@@ -225,6 +239,20 @@ namespace Example
                 foreach (GH_RuntimeMessageLevel level in Enum.GetValues(typeof(GH_RuntimeMessageLevel)))
                     foreach (var message in active.RuntimeMessages(level))
                         _out.WriteLine($"  {level}: {message}");
+        }
+
+        /// <summary>Redraws the viewport and prints what the component drew there.</summary>
+        public void Preview(string name)
+        {
+            var display = new Rhino.Display.DisplayPipeline();
+            var args = new GH_PreviewArgs(display);
+            if (Find(name) is GH_Component component)
+            {
+                component.DrawViewportMeshes(args);
+                component.DrawViewportWires(args);
+            }
+            _out.WriteLine($"preview {name}: {display.Drawn.Count} drawn");
+            foreach (var drawn in display.Drawn) _out.WriteLine("  " + drawn);
         }
 
         /// <summary>Renders the object's attributes on a canvas to a PNG and prints their bounds.</summary>

@@ -1,3 +1,4 @@
+using Grasshopper.Kernel;
 using Xunit;
 
 namespace Heteroptera.Tests
@@ -101,6 +102,88 @@ namespace Heteroptera.Tests
             Assert.Equal(new[] { "{0} 0; 1; 2; 0" }, s.Out("g", "C"));
             Assert.Equal(new[] { "{0} 0; 0; 0; 1" }, s.Out("g", "R"));
             Assert.Equal(new[] { "{0} {0,0,0}; {2,0,0}; {4,0,0}; {0,1,0}" }, s.Out("g", "V"));
+        }
+
+        [Fact]
+        public void WeightedAverageTakesTheMeanOfEachComponent()
+        {
+            var s = new Script("w = Maths_Generic_WeightedAverage", "w.I = {0,0,0}; {2,0,0}; {0,4,0}", "w.W = 1; 1; 2", "solve");
+            Assert.Equal(new[] { "{0} {0.5,2,0}" }, s.Out("w", "AM"));
+            Assert.Equal("Point", s["w"].Message);
+        }
+
+        [Theory]
+        [InlineData("1; 2; 3", "1; 1", "You must supply equal amounts of weights and values")]
+        [InlineData("1; 2", "1; -1", "The added weights of all values equals zero, this is not valid")]
+        [InlineData("1; {1,2,3}", "1; 1", "Averaging requires lists of identical data types")]
+        public void WeightedAverageWarnsOnWhatItCanNotAverage(string values, string weights, string warning)
+        {
+            var s = new Script("w = Maths_Generic_WeightedAverage", "w.I = " + values, "w.W = " + weights, "solve");
+            Assert.Empty(s.Out("w", "AM"));
+            Assert.Equal(new[] { warning }, s.Messages("w", GH_RuntimeMessageLevel.Warning));
+        }
+
+        [Theory]
+        [InlineData("Cubic Smooth", "13.75")]
+        [InlineData("Linear Change", "15")]
+        [InlineData("Nearest Neighbour", "20")]
+        [InlineData("Catmull Rom", "14.375")]
+        public void InterpolatePlusInterpolatesAtTheFractionalIndex(string mode, string expected)
+        {
+            var s = new Script("i = Math_InterpolatePlus", "i.D = 0; 10; 20; 40", "i.t = 0.5", "menu i " + mode, "solve");
+            Assert.Equal(new[] { "{0} " + expected }, s.Out("i", "AM"));
+            Assert.Equal(mode + "\nInteger", s["i"].Message);
+        }
+
+        [Fact]
+        public void InterpolatePlusTurnsVectorsThroughTheirAngles()
+        {
+            var s = new Script("i = Math_InterpolatePlus", "i.t = 0.5", "menu i Linear Change");
+            s["i"].Params.Input[0].SetPersistentValues(new[] { new object[] { new Rhino.Geometry.Vector3d(2, 0, 0), new Rhino.Geometry.Vector3d(0, 2, 0) } });
+            s.Then("solve");
+            var v = (Rhino.Geometry.Vector3d)((Grasshopper.Kernel.Types.IGH_Goo)s["i"].Params.Output[0].VolatileData.get_Branch(0)[0]).ScriptVariable();
+            Assert.Equal(2.0, v.Length, 6);
+            Assert.Equal(1.4142, v.X, 4);
+            Assert.Equal("Linear Change\nVector", s["i"].Message);
+        }
+
+        [Fact]
+        public void NumbersBiaserFollowsTheConicCurveOrItsSymmetricalFold()
+        {
+            var s = new Script("b = CubicMapper", "b.x = 0; 0.5; 1", "b.t = 0.2", "solve");
+            Assert.Equal(new[] { "{0} 0; 0.223016035051566; 1" }, s.Out("b", "V"));
+            s.Then("menu b Symmetrical");
+            Assert.Equal(new[] { "{0} 0; 0.5; 1" }, s.Out("b", "V"));
+            Assert.Equal("Symmetric", s["b"].Message);
+        }
+
+        [Fact]
+        public void GraphMapperReadsTheCurveInItsBoundary()
+        {
+            var s = new Script("m = ExternalGraphMapper", "m.C = polyline {0,0,0} {1,1,0} {2,1,0}", "m.x = 0; 0.25; 0.5; 1", "solve", "preview m");
+            Assert.Equal(new[] { "{0} 0; 0.5; 1; 1" }, s.Out("m", "N"));
+            Assert.Contains("polygon Brown {0,0,0} {2,0,0} {2,1,0} {0,1,0} {0,0,0}", s.Printed.ToString());
+            s.Then("menu m AutoDomain", "m.x = 2; 4; 6");
+            s.Then("solve");
+            Assert.Equal(new[] { "{0} 2; 6; 6" }, s.Out("m", "N"));
+            Assert.Equal("Autofit", s["m"].Message);
+        }
+
+        [Fact]
+        public void MapperAttributesDrawTheirGraphAboveTheComponent()
+        {
+            foreach (var (component, input) in new[] { ("CubicMapper", "m.x = 0; 1"), ("ExternalGraphMapper", "m.C = line {0,0,0} {1,1,0}") })
+            {
+                var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), component + ".png");
+                var s = new Script("m = " + component, input, "solve", $"draw m {file}");
+                var bounds = s["m"].Attributes.Bounds;
+                using (var image = new System.Drawing.Bitmap(file))
+                {
+                    // the image starts 20 px left of and 200 px above the component; the graph is 10..110 px above it
+                    var pixel = image.GetPixel((int)(20 + bounds.Width / 2), 200 - 60);
+                    Assert.NotEqual(System.Drawing.Color.White.ToArgb(), pixel.ToArgb());
+                }
+            }
         }
     }
 }

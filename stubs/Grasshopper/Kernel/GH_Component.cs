@@ -50,6 +50,10 @@ namespace Grasshopper.Kernel
         }
         protected virtual void AppendAdditionalComponentMenuItems(ToolStripDropDown menu) { }
 
+        /// <summary>What the component draws in the Rhino viewport.</summary>
+        public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
+        public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
+
         internal override IEnumerable<IGH_ActiveObject> Downstream() =>
             Params.Output.SelectMany(o => o.Recipients).Select(r => (IGH_ActiveObject)r.Attributes?.GetTopLevel.DocObject ?? r).Distinct();
 
@@ -100,6 +104,88 @@ namespace Grasshopper.Kernel
             AfterSolveInstance();
             Phase = GH_SolutionPhase.Computed;
         }
+
+        public abstract class GH_ParamManager
+        {
+            protected readonly GH_Component m_owner;
+            protected GH_ParamManager(GH_Component owner) { m_owner = owner; }
+            protected abstract List<IGH_Param> List { get; }
+            protected abstract void Register(IGH_Param param);
+            public IGH_Param this[int index] => List[index];
+            public int ParamCount => List.Count;
+
+            protected int Add<T>(GH_PersistentParam<T> param, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults)
+                where T : class, IGH_Goo
+            {
+                param.Name = name;
+                param.NickName = nickname;
+                param.Description = description;
+                param.Access = access;
+                if (defaults.Length > 0) param.SetPersistentData(defaults);
+                Register(param);
+                return List.Count - 1;
+            }
+        }
+
+        public class GH_InputParamManager : GH_ParamManager
+        {
+            internal GH_InputParamManager(GH_Component owner) : base(owner) { }
+            protected override List<IGH_Param> List => m_owner.Params.Input;
+            protected override void Register(IGH_Param param) => m_owner.Params.RegisterInputParam(param);
+
+            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_Number(), name, nickname, description, access);
+            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) =>
+                Add(new Param_Number(), name, nickname, description, access, @default);
+            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_Integer(), name, nickname, description, access);
+            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) =>
+                Add(new Param_Integer(), name, nickname, description, access, @default);
+            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<double> @default) =>
+                Add(new Param_Number(), name, nickname, description, access, @default.Cast<object>().ToArray());
+            public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_GenericObject(), name, nickname, description, access);
+            public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_Curve(), name, nickname, description, access);
+            public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_Rectangle(), name, nickname, description, access);
+            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_Interval(), name, nickname, description, access);
+            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default) =>
+                Add(new Param_Interval(), name, nickname, description, access, @default);
+        }
+
+        public class GH_OutputParamManager : GH_ParamManager
+        {
+            internal GH_OutputParamManager(GH_Component owner) : base(owner) { }
+            protected override List<IGH_Param> List => m_owner.Params.Output;
+            protected override void Register(IGH_Param param) => m_owner.Params.RegisterOutputParam(param);
+
+            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_Integer(), name, nickname, description, access);
+            public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_Vector(), name, nickname, description, access);
+            public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_GenericObject(), name, nickname, description, access);
+            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_Interval(), name, nickname, description, access);
+            public void Register_DoubleParam(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_Number(), name, nickname, description, access);
+            public void Register_IntervalParam(string name, string nickname, string description, GH_ParamAccess access) =>
+                Add(new Param_Interval(), name, nickname, description, access);
+        }
+    }
+
+    public interface IGH_PreviewArgs
+    {
+        Rhino.Display.DisplayPipeline Display { get; }
+    }
+
+    /// <summary>The arguments of a viewport redraw.</summary>
+    public class GH_PreviewArgs : IGH_PreviewArgs
+    {
+        public GH_PreviewArgs(Rhino.Display.DisplayPipeline display) { Display = display; }
+        public Rhino.Display.DisplayPipeline Display { get; }
     }
 
     public class GH_ComponentParamServer : IEnumerable<IGH_Param>
@@ -122,66 +208,6 @@ namespace Grasshopper.Kernel
 
         public IEnumerator<IGH_Param> GetEnumerator() => Input.Concat(Output).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public abstract class GH_ParamManager
-    {
-        protected readonly GH_Component m_owner;
-        protected GH_ParamManager(GH_Component owner) { m_owner = owner; }
-        protected abstract List<IGH_Param> List { get; }
-        protected abstract void Register(IGH_Param param);
-        public IGH_Param this[int index] => List[index];
-        public int ParamCount => List.Count;
-
-        protected int Add<T>(GH_PersistentParam<T> param, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults)
-            where T : class, IGH_Goo
-        {
-            param.Name = name;
-            param.NickName = nickname;
-            param.Description = description;
-            param.Access = access;
-            if (defaults.Length > 0) param.SetPersistentData(defaults);
-            Register(param);
-            return List.Count - 1;
-        }
-    }
-
-    public class GH_InputParamManager : GH_ParamManager
-    {
-        internal GH_InputParamManager(GH_Component owner) : base(owner) { }
-        protected override List<IGH_Param> List => m_owner.Params.Input;
-        protected override void Register(IGH_Param param) => m_owner.Params.RegisterInputParam(param);
-
-        public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-            Add(new Param_Number(), name, nickname, description, access);
-        public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) =>
-            Add(new Param_Number(), name, nickname, description, access, @default);
-        public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-            Add(new Param_Integer(), name, nickname, description, access);
-        public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) =>
-            Add(new Param_Integer(), name, nickname, description, access, @default);
-        public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-            Add(new Param_Interval(), name, nickname, description, access);
-        public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default) =>
-            Add(new Param_Interval(), name, nickname, description, access, @default);
-    }
-
-    public class GH_OutputParamManager : GH_ParamManager
-    {
-        internal GH_OutputParamManager(GH_Component owner) : base(owner) { }
-        protected override List<IGH_Param> List => m_owner.Params.Output;
-        protected override void Register(IGH_Param param) => m_owner.Params.RegisterOutputParam(param);
-
-        public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-            Add(new Param_Integer(), name, nickname, description, access);
-        public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-            Add(new Param_Vector(), name, nickname, description, access);
-        public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-            Add(new Param_Interval(), name, nickname, description, access);
-        public void Register_DoubleParam(string name, string nickname, string description, GH_ParamAccess access) =>
-            Add(new Param_Number(), name, nickname, description, access);
-        public void Register_IntervalParam(string name, string nickname, string description, GH_ParamAccess access) =>
-            Add(new Param_Interval(), name, nickname, description, access);
     }
 
     public interface IGH_DataAccess

@@ -32,3 +32,9 @@ namespace SquishyXMorphs
         public override IGH_Goo Duplicate() => new GH_TwistedBox(new Point3dList(m_value));
     }
 }
+
+namespace Grasshopper.Kernel.Special
+{
+    /// <summary>Grasshopper's special objects (sliders, panels, gene pools); none is called yet.</summary>
+    internal static class SpecialObjects { }
+}

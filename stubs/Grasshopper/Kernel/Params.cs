@@ -194,6 +194,25 @@ namespace Grasshopper.Kernel.Parameters
         public override Guid ComponentGuid => new Guid("15b7afe5-d0d0-43e1-b894-34fcfe3be384");
     }
 
+    public class Param_GenericObject : GH_PersistentParam<IGH_Goo>
+    {
+        public Param_GenericObject() : base("Generic Data", "Generic", "Contains a collection of generic data", "Params", "Primitive") { }
+        public override Guid ComponentGuid => new Guid("8ec86459-bf01-4409-baee-174d0d2b13d0");
+        public override string TypeName => "Generic Data";
+    }
+
+    public class Param_Curve : GH_PersistentParam<GH_Curve>
+    {
+        public Param_Curve() : base("Curve", "Crv", "Contains a collection of generic curves", "Params", "Geometry") { }
+        public override Guid ComponentGuid => new Guid("d5967b9f-e8ee-436b-a8ad-29fdcecf32d5");
+    }
+
+    public class Param_Rectangle : GH_PersistentParam<GH_Rectangle>
+    {
+        public Param_Rectangle() : base("Rectangle", "Rec", "Contains a collection of rectangles", "Params", "Geometry") { }
+        public override Guid ComponentGuid => new Guid("83da014b-a550-4bf5-89ff-16e54225bd5d");
+    }
+
     public class Param_Vector : GH_PersistentParam<GH_Vector>
     {
         public Param_Vector() : base("Vector", "Vec", "Contains a collection of three-dimensional vectors", "Params", "Geometry") { }

@@ -1,7 +1,9 @@
 // Stand-in for Grasshopper, written for Heteroptera: the goo types (Grasshopper's wrapped values) and their
 // casting between the common types, as parameters use it when data flows along wires.
 using System;
+using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
@@ -17,7 +19,18 @@ namespace Grasshopper.Kernel.Types
         object ScriptVariable();
     }
 
-    public abstract class GH_Goo<T> : IGH_Goo
+    /// <summary>Fast conversions of primitive goo; a conversion that does not apply throws InvalidCastException.</summary>
+    public interface IGH_QuickCast
+    {
+        double QC_Num();
+        Color QC_Col();
+        Point3d QC_Pt();
+        Vector3d QC_Vec();
+        Complex QC_Complex();
+        Interval QC_Interval();
+    }
+
+    public abstract class GH_Goo<T> : IGH_Goo, IGH_QuickCast
     {
         public T m_value;
         protected GH_Goo() { }
@@ -45,6 +58,19 @@ namespace Grasshopper.Kernel.Types
             if (this is Q self) { target = self; return true; }
             return false;
         }
+
+        private Q QuickCast<Q>()
+        {
+            var q = default(Q);
+            if (CastTo(ref q)) return q;
+            throw new InvalidCastException($"{TypeName} can not be cast to {typeof(Q).Name}");
+        }
+        public double QC_Num() => QuickCast<double>();
+        public Color QC_Col() => QuickCast<Color>();
+        public Point3d QC_Pt() => QuickCast<Point3d>();
+        public Vector3d QC_Vec() => QuickCast<Vector3d>();
+        public Complex QC_Complex() => QuickCast<Complex>();
+        public Interval QC_Interval() => QuickCast<Interval>();
 
         bool IGH_Goo.CastTo<Q>(out Q target)
         {
@@ -84,6 +110,8 @@ namespace Grasshopper.Kernel.Types
         {
             if (typeof(Q) == typeof(int)) { target = (Q)(object)(int)Math.Round(m_value); return true; }
             if (typeof(Q) == typeof(GH_Integer)) { target = (Q)(object)new GH_Integer((int)Math.Round(m_value)); return true; }
+            if (typeof(Q) == typeof(Complex)) { target = (Q)(object)new Complex(m_value, 0); return true; }
+            if (typeof(Q) == typeof(Interval)) { target = (Q)(object)new Interval(0, m_value); return true; }
             return base.CastTo(ref target);
         }
     }
@@ -116,6 +144,11 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName => "Boolean";
         public override string TypeDescription => "A boolean value";
         public override IGH_Goo Duplicate() => new GH_Boolean(m_value);
+        public override bool CastTo<Q>(ref Q target)
+        {
+            if (typeof(Q) == typeof(double)) { target = (Q)(object)(m_value ? 1.0 : 0.0); return true; }
+            return base.CastTo(ref target);
+        }
         public override bool CastFrom(object source)
         {
             if (source is IGH_Goo goo) source = goo.ScriptVariable();
@@ -212,6 +245,202 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
+    public struct Complex
+    {
+        public Complex(double real, double imaginary) { Real = real; Imaginary = imaginary; }
+        public double Real { get; set; }
+        public double Imaginary { get; set; }
+        public override string ToString() =>
+            Real.ToString(CultureInfo.InvariantCulture) + (Imaginary < 0 ? "-" : "+") + Math.Abs(Imaginary).ToString(CultureInfo.InvariantCulture) + "i";
+    }
+
+    public struct UVInterval
+    {
+        public UVInterval(Interval u, Interval v) { U = u; V = v; }
+        public Interval U { get; set; }
+        public Interval V { get; set; }
+        public double U0 => U.T0;
+        public double U1 => U.T1;
+        public double V0 => V.T0;
+        public double V1 => V.T1;
+        public override string ToString() => $"u:{U.T0} To {U.T1} v:{V.T0} To {V.T1}";
+    }
+
+    public class GH_Colour : GH_Goo<Color>
+    {
+        public GH_Colour() { }
+        public GH_Colour(Color value) : base(value) { }
+        public override string TypeName => "Colour";
+        public override string TypeDescription => "An ARGB colour";
+        public override IGH_Goo Duplicate() => new GH_Colour(m_value);
+        public override string ToString() => $"{m_value.A},{m_value.R},{m_value.G},{m_value.B}";
+        public override bool CastFrom(object source)
+        {
+            if (base.CastFrom(source)) return true;
+            if (source is IGH_Goo goo) source = goo.ScriptVariable();
+            if (!(source is string s)) return false;
+            var parts = s.Split(',');
+            if (parts.Length >= 3 && parts.All(x => int.TryParse(x, out _)))
+            {
+                var c = parts.Select(int.Parse).ToArray();
+                m_value = c.Length == 4 ? Color.FromArgb(c[0], c[1], c[2], c[3]) : Color.FromArgb(c[0], c[1], c[2]);
+                return true;
+            }
+            m_value = Color.FromName(s);
+            return m_value.IsKnownColor;
+        }
+    }
+
+    public class GH_ComplexNumber : GH_Goo<Complex>
+    {
+        public GH_ComplexNumber() { }
+        public GH_ComplexNumber(Complex value) : base(value) { }
+        public override string TypeName => "Complex";
+        public override string TypeDescription => "A complex number";
+        public override IGH_Goo Duplicate() => new GH_ComplexNumber(m_value);
+    }
+
+    public class GH_Interval2D : GH_Goo<UVInterval>
+    {
+        public GH_Interval2D() { }
+        public GH_Interval2D(UVInterval value) : base(value) { }
+        public override string TypeName => "Domain²";
+        public override string TypeDescription => "A two-dimensional domain";
+        public override IGH_Goo Duplicate() => new GH_Interval2D(m_value);
+    }
+
+    public class GH_Line : GH_Goo<Line>
+    {
+        public GH_Line() { }
+        public GH_Line(Line value) : base(value) { }
+        public override string TypeName => "Line";
+        public override string TypeDescription => "A straight line segment";
+        public override IGH_Goo Duplicate() => new GH_Line(m_value);
+        public override string ToString() => $"Line {{{m_value.From}}} {{{m_value.To}}}";
+    }
+
+    public class GH_Plane : GH_Goo<Plane>
+    {
+        public GH_Plane() { }
+        public GH_Plane(Plane value) : base(value) { }
+        public override string TypeName => "Plane";
+        public override string TypeDescription => "A plane";
+        public override IGH_Goo Duplicate() => new GH_Plane(m_value);
+        public override string ToString() => $"Plane {{{m_value.Origin}}} x{{{m_value.XAxis}}} y{{{m_value.YAxis}}}";
+    }
+
+    public class GH_Circle : GH_Goo<Circle>
+    {
+        public GH_Circle() { }
+        public GH_Circle(Circle value) : base(value) { }
+        public override string TypeName => "Circle";
+        public override string TypeDescription => "A circle";
+        public override IGH_Goo Duplicate() => new GH_Circle(m_value);
+        public override string ToString() => $"Circle {{{m_value.Center}}} R={RhinoFormat(m_value.Radius)}";
+        internal static string RhinoFormat(double x) => x.ToString("0.####", CultureInfo.InvariantCulture);
+    }
+
+    public class GH_Arc : GH_Goo<Arc>
+    {
+        public GH_Arc() { }
+        public GH_Arc(Arc value) : base(value) { }
+        public override string TypeName => "Arc";
+        public override string TypeDescription => "A circular arc";
+        public override IGH_Goo Duplicate() => new GH_Arc(m_value);
+        public override string ToString() => $"Arc {{{m_value.StartPoint}}} {{{m_value.MidPoint}}} {{{m_value.EndPoint}}}";
+    }
+
+    public class GH_Rectangle : GH_Goo<Rectangle3d>
+    {
+        public GH_Rectangle() { }
+        public GH_Rectangle(Rectangle3d value) : base(value) { }
+        public override string TypeName => "Rectangle";
+        public override string TypeDescription => "A rectangle";
+        public override IGH_Goo Duplicate() => new GH_Rectangle(m_value);
+        public override string ToString() => $"Rectangle {{{m_value.Corner(0)}}} {{{m_value.Corner(2)}}}";
+    }
+
+    public class GH_Box : GH_Goo<Box>
+    {
+        public GH_Box() { }
+        public GH_Box(Box value) : base(value) { }
+        public override string TypeName => "Box";
+        public override string TypeDescription => "A box";
+        public override IGH_Goo Duplicate() => new GH_Box(m_value);
+        public override string ToString() => $"Box {m_value.BoundingBox}";
+        public override bool CastFrom(object source)
+        {
+            if (base.CastFrom(source)) return true;
+            if (source is IGH_Goo goo) source = goo.ScriptVariable();
+            if (!(source is BoundingBox b)) return false;
+            m_value = new Box(b);
+            return true;
+        }
+    }
+
+    public class GH_Transform : GH_Goo<Transform>
+    {
+        public GH_Transform() { }
+        public GH_Transform(Transform value) : base(value) { }
+        public override string TypeName => "Transform";
+        public override string TypeDescription => "A 4x4 transformation";
+        public override IGH_Goo Duplicate() => new GH_Transform(m_value);
+    }
+
+    public class GH_Curve : GH_Goo<Curve>
+    {
+        public GH_Curve() { }
+        public GH_Curve(Curve value) : base(value) { }
+        public override string TypeName => "Curve";
+        public override string TypeDescription => "A curve";
+        public override IGH_Goo Duplicate() => new GH_Curve(m_value?.DuplicateCurve());
+        public override string ToString() => m_value == null ? "Null" :
+            $"Curve {{{m_value.PointAtStart}}} .. {{{m_value.PointAtEnd}}} L={GH_Circle.RhinoFormat(m_value.GetLength())}";
+        public override bool CastFrom(object source)
+        {
+            if (base.CastFrom(source)) return true;
+            if (source is IGH_Goo goo) source = goo.ScriptVariable();
+            switch (source)
+            {
+                case Line l: m_value = new LineCurve(l); return true;
+                case Polyline p: m_value = new PolylineCurve(p); return true;
+                case Rectangle3d r: m_value = new PolylineCurve(r.ToPolyline()); return true;
+                case Circle c: m_value = new ArcCurve(c); return true;
+                case Arc a: m_value = new ArcCurve(a); return true;
+                default: return false;
+            }
+        }
+    }
+
+    public class GH_Mesh : GH_Goo<Mesh>
+    {
+        public GH_Mesh() { }
+        public GH_Mesh(Mesh value) : base(value) { }
+        public override string TypeName => "Mesh";
+        public override string TypeDescription => "A polygon mesh";
+        public override IGH_Goo Duplicate() => new GH_Mesh((Mesh)m_value?.Duplicate());
+        public override string ToString() => m_value == null ? "Null" : $"Mesh V={m_value.Vertices.Count} F={m_value.Faces.Count}";
+    }
+
+    public class GH_Surface : GH_Goo<Brep>
+    {
+        public GH_Surface() { }
+        public GH_Surface(Brep value) : base(value) { }
+        public GH_Surface(Surface value) : base(Brep.CreateFromSurface(value)) { }
+        public override string TypeName => "Surface";
+        public override string TypeDescription => "A surface";
+        public override IGH_Goo Duplicate() => new GH_Surface((Brep)m_value?.Duplicate());
+        public override string ToString() => m_value == null ? "Null" : $"Surface {m_value.GetBoundingBox(true)}";
+        public override bool CastFrom(object source)
+        {
+            if (base.CastFrom(source)) return true;
+            if (source is IGH_Goo goo) source = goo.ScriptVariable();
+            if (!(source is Surface s)) return false;
+            m_value = Brep.CreateFromSurface(s);
+            return true;
+        }
+    }
+
     /// <summary>Any other object, as a generic parameter carries it.</summary>
     public class GH_ObjectWrapper : GH_Goo<object>
     {
@@ -248,6 +477,20 @@ namespace Grasshopper.Kernel
                 case Point3d p: return new GH_Point(p);
                 case Vector3d v: return new GH_Vector(v);
                 case Interval iv: return new GH_Interval(iv);
+                case Color c: return new GH_Colour(c);
+                case Complex c: return new GH_ComplexNumber(c);
+                case UVInterval uv: return new GH_Interval2D(uv);
+                case Line l: return new GH_Line(l);
+                case Plane p: return new GH_Plane(p);
+                case Circle c: return new GH_Circle(c);
+                case Arc a: return new GH_Arc(a);
+                case Rectangle3d r: return new GH_Rectangle(r);
+                case Box b: return new GH_Box(b);
+                case Transform t: return new GH_Transform(t);
+                case Curve c: return new GH_Curve(c);
+                case Mesh m: return new GH_Mesh(m);
+                case Brep b: return new GH_Surface(b);
+                case Surface s: return new GH_Surface(s);
                 default: return new GH_ObjectWrapper(data);
             }
         }

@@ -29,6 +29,7 @@ namespace Rhino.Geometry
         public static Point3d Unset => new Point3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
         public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
         public double DistanceTo(Point3d other) => (this - other).Length;
+        public void Transform(Transform xform) => this = xform * this;
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d operator +(Point3d p, Point3d q) => new Point3d(p.X + q.X, p.Y + q.Y, p.Z + q.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
@@ -69,6 +70,29 @@ namespace Rhino.Geometry
             X /= l; Y /= l; Z /= l;
             return true;
         }
+        /// <summary>The angle between two vectors, 0..π.</summary>
+        public static double VectorAngle(Vector3d a, Vector3d b)
+        {
+            if (!a.Unitize() || !b.Unitize()) return RhinoMath.UnsetValue;
+            return Math.Acos(Math.Max(-1, Math.Min(1, a * b)));
+        }
+        /// <summary>The angle from a to b measured counter-clockwise in the plane, 0..2π.</summary>
+        public static double VectorAngle(Vector3d a, Vector3d b, Plane plane)
+        {
+            var a2 = new Vector3d(a * plane.XAxis, a * plane.YAxis, 0);
+            var b2 = new Vector3d(b * plane.XAxis, b * plane.YAxis, 0);
+            if (a2.IsZero || b2.IsZero) return RhinoMath.UnsetValue;
+            var angle = Math.Atan2(b2.Y, b2.X) - Math.Atan2(a2.Y, a2.X);
+            return angle < 0 ? angle + 2 * Math.PI : angle;
+        }
+        /// <summary>Makes this a vector perpendicular to the given one.</summary>
+        public bool PerpendicularTo(Vector3d v)
+        {
+            var ax = Math.Abs(v.X); var ay = Math.Abs(v.Y); var az = Math.Abs(v.Z);
+            this = ax <= ay && ax <= az ? new Vector3d(0, -v.Z, v.Y) : ay <= az ? new Vector3d(-v.Z, 0, v.X) : new Vector3d(-v.Y, v.X, 0);
+            return !IsZero;
+        }
+        public void Transform(Transform xform) => this = xform * this;
         public static Vector3d CrossProduct(Vector3d a, Vector3d b) =>
             new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
@@ -95,5 +119,15 @@ namespace Rhino.Collections
         public Point3dList(int capacity) : base(capacity) { }
         public Point3dList(System.Collections.Generic.IEnumerable<Rhino.Geometry.Point3d> points) : base(points) { }
         public void Add(double x, double y, double z) => Add(new Rhino.Geometry.Point3d(x, y, z));
+    }
+}
+
+namespace Rhino.Geometry
+{
+    public struct Point2d
+    {
+        public double X, Y;
+        public Point2d(double x, double y) { X = x; Y = y; }
+        public override string ToString() => $"{RhinoMath.Format(X)},{RhinoMath.Format(Y)}";
     }
 }

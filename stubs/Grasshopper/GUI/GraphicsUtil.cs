@@ -1,0 +1,37 @@
+// Stand-in for Grasshopper, written for Heteroptera: canvas drawing helpers and the undo record type.
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using Rhino.Geometry;
+
+namespace Grasshopper.GUI
+{
+    public static class GH_GraphicsUtil
+    {
+        /// <summary>Draws a grid of lines every spacing pixels inside the area.</summary>
+        public static void Grid(Graphics graphics, Rectangle area, int spacing)
+        {
+            using (var pen = new Pen(Color.FromArgb(60, Color.Black)))
+            {
+                for (var x = area.Left + spacing; x < area.Right; x += spacing) graphics.DrawLine(pen, x, area.Top, x, area.Bottom);
+                for (var y = area.Top + spacing; y < area.Bottom; y += spacing) graphics.DrawLine(pen, area.Left, y, area.Right, y);
+            }
+        }
+
+        /// <summary>Appends the arc from start, leaving along the tangent, to end (canvas X and Y).</summary>
+        public static void AppendArc(Point3d start, Point3d end, Vector3d tangent, GraphicsPath path)
+        {
+            var arc = new Arc(start, tangent, end);
+            path.AddLines(Enumerable.Range(0, 33).Select(i => arc.PointAt(arc.AngleDomain.ParameterAt(i / 32.0)))
+                .Select(p => new PointF((float)p.X, (float)p.Y)).ToArray());
+        }
+    }
+}
+
+namespace Grasshopper.Kernel.Undo
+{
+    /// <summary>A record of undo actions; the stand-in keeps no undo stack.</summary>
+    public class GH_UndoRecord
+    {
+    }
+}
