@@ -103,8 +103,9 @@ namespace Example
         public IGH_DocumentObject Place(string name, string component)
         {
             var obj = (IGH_DocumentObject)Activator.CreateInstance(FindType(component));
-            Document.AddObject(obj, false);
+            obj.CreateAttributes();
             obj.Attributes.Pivot = new PointF(100, 100 + 100 * _placed.Count);
+            Document.AddObject(obj, false);
             _placed[name] = obj;
             return obj;
         }
@@ -169,7 +170,7 @@ namespace Example
         {
             var menu = new ToolStripDropDownMenu();
             Find(name).AppendMenuItems(menu);
-            var item = Items(menu.Items).FirstOrDefault(i => i.Text == text)
+            var item = Items(menu.Items).FirstOrDefault(i => Regex.Replace(i.Text, @"\s+", " ").Trim() == text)
                 ?? throw new ScriptException($"{name} has no menu item '{text}'");
             if (!item.Enabled) throw new ScriptException($"menu item '{text}' of {name} is disabled");
             item.PerformClick();
@@ -207,8 +208,9 @@ namespace Example
             original.Write(chunk);
             var pasted = Instances.ComponentServer.EmitObject(original.ComponentGuid);
             pasted.Read(chunk);
-            Document.AddObject(pasted, false);
+            pasted.CreateAttributes();
             pasted.Attributes.Pivot = new PointF(original.Attributes.Pivot.X + 200, original.Attributes.Pivot.Y);
+            Document.AddObject(pasted, false);
             _placed[copy] = pasted;
         }
 
@@ -272,7 +274,7 @@ namespace Example
                     attributes.RenderToCanvas(canvas, channel);
                 bitmap.Save(file, System.Drawing.Imaging.ImageFormat.Png);
             }
-            _out.WriteLine($"draw {name}: {Format(attributes.Bounds)}");
+            _out.WriteLine($"draw {name}: {Format(attributes.Bounds)} pivot {attributes.Pivot.X.ToString(CultureInfo.InvariantCulture)},{attributes.Pivot.Y.ToString(CultureInfo.InvariantCulture)}");
             if (Find(name) is IGH_Component component)
                 foreach (var p in component.Params)
                     _out.WriteLine($"  {p.NickName}: {Format(p.Attributes.Bounds)}");

@@ -35,6 +35,10 @@ namespace Heteroptera.Tests
                 .ToArray();
         }
 
+        /// <summary>The plain values of every item of an output (by index), all branches in order.</summary>
+        public T[] Values<T>(string name, int output) =>
+            this[name].Params.Output[output].VolatileData.AllData(true).Select(g => (T)g.ScriptVariable()).ToArray();
+
         public string[] Messages(string name, GH_RuntimeMessageLevel level) => this[name].RuntimeMessages(level).ToArray();
     }
 }

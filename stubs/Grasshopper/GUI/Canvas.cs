@@ -16,6 +16,8 @@ namespace Grasshopper.GUI.Canvas
     {
         public GH_Canvas(Graphics graphics) { Graphics = graphics; }
         public Graphics Graphics { get; }
+        /// <summary>Grasshopper repaints the canvas; the host draws on demand, so there is nothing to do.</summary>
+        public void Refresh() { }
     }
 
     public class GH_CanvasMouseEvent

@@ -92,6 +92,39 @@ namespace Grasshopper.Kernel.Data
         public IEnumerator<T> GetEnumerator() => FlattenData().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
+        /// <summary>All items in one branch {0}.</summary>
+        public void Flatten()
+        {
+            var all = FlattenData();
+            _data.Clear();
+            AppendRange(all, new GH_Path(0));
+        }
+
+        /// <summary>Each item in a branch of its own: the branch path with the item index appended.</summary>
+        public void Graft()
+        {
+            var old = _data.ToList();
+            _data.Clear();
+            foreach (var kv in old)
+                for (var i = 0; i < kv.Value.Count; i++) Append(kv.Value[i], kv.Key.AppendElement(i));
+        }
+
+        /// <summary>Removes the path elements that all paths share (all overlaps), keeping at least one.</summary>
+        public void Simplify(GH_SimplificationMode mode)
+        {
+            if (mode == GH_SimplificationMode.None || _data.Count < 2) return;
+            var old = _data.ToList();
+            var length = old.Min(kv => kv.Key.Length);
+            var keep = Enumerable.Range(0, length).Where(i => old.Any(kv => kv.Key[i] != old[0].Key[i])).ToList();
+            if (keep.Count == 0) keep.Add(length - 1);
+            _data.Clear();
+            foreach (var kv in old)
+            {
+                var indices = keep.Select(i => kv.Key[i]).Concat(kv.Key.Indices.Skip(length));
+                AppendRange(kv.Value, new GH_Path(indices.ToArray()));
+            }
+        }
+
         /// <summary>A copy with its own branches and duplicated goo.</summary>
         public GH_Structure<T> Duplicate()
         {

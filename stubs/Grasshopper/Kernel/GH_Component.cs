@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Grasshopper.Kernel.Attributes;
@@ -133,26 +134,45 @@ namespace Grasshopper.Kernel
             protected override List<IGH_Param> List => m_owner.Params.Input;
             protected override void Register(IGH_Param param) => m_owner.Params.RegisterInputParam(param);
 
-            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_Number(), name, nickname, description, access);
-            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) =>
+            public int AddParameter(IGH_Param parameter, string name, string nickname, string description, GH_ParamAccess access)
+            {
+                parameter.Name = name; parameter.NickName = nickname; parameter.Description = description; parameter.Access = access;
+                Register(parameter);
+                return List.Count - 1;
+            }
+            public int AddAngleParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) =>
                 Add(new Param_Number(), name, nickname, description, access, @default);
-            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_Integer(), name, nickname, description, access);
-            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) =>
-                Add(new Param_Integer(), name, nickname, description, access, @default);
+            public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Boolean(), name, nickname, description, access);
+            public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default) => Add(new Param_Boolean(), name, nickname, description, access, @default);
+            public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Box(), name, nickname, description, access);
+            public int AddCircleParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Circle(), name, nickname, description, access);
+            public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Colour(), name, nickname, description, access);
+            public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access, Color @default) => Add(new Param_Colour(), name, nickname, description, access, @default);
+            public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Curve(), name, nickname, description, access);
+            public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_GenericObject(), name, nickname, description, access);
+            public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Geometry(), name, nickname, description, access);
+            public int AddIntegerParameter(string name, string nickname, string description) => Add(new Param_Integer(), name, nickname, description, GH_ParamAccess.item);
+            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Integer(), name, nickname, description, access);
+            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) => Add(new Param_Integer(), name, nickname, description, access, @default);
+            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Interval(), name, nickname, description, access);
+            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default) => Add(new Param_Interval(), name, nickname, description, access, @default);
+            public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Line(), name, nickname, description, access);
+            public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Mesh(), name, nickname, description, access);
+            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Number(), name, nickname, description, access);
+            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => Add(new Param_Number(), name, nickname, description, access, @default);
             public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<double> @default) =>
                 Add(new Param_Number(), name, nickname, description, access, @default.Cast<object>().ToArray());
-            public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_GenericObject(), name, nickname, description, access);
-            public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_Curve(), name, nickname, description, access);
-            public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_Rectangle(), name, nickname, description, access);
-            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_Interval(), name, nickname, description, access);
-            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default) =>
-                Add(new Param_Interval(), name, nickname, description, access, @default);
+            public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Plane(), name, nickname, description, access);
+            public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access, Plane @default) => Add(new Param_Plane(), name, nickname, description, access, @default);
+            public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Point(), name, nickname, description, access);
+            public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access, Point3d @default) => Add(new Param_Point(), name, nickname, description, access, @default);
+            public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Rectangle(), name, nickname, description, access);
+            public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access, Rectangle3d @default) => Add(new Param_Rectangle(), name, nickname, description, access, @default);
+            public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_String(), name, nickname, description, access);
+            public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access, string @default) => Add(new Param_String(), name, nickname, description, access, @default);
+            public int AddTransformParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Transform(), name, nickname, description, access);
+            public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Vector(), name, nickname, description, access);
+            public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access, Vector3d @default) => Add(new Param_Vector(), name, nickname, description, access, @default);
         }
 
         public class GH_OutputParamManager : GH_ParamManager
@@ -161,18 +181,30 @@ namespace Grasshopper.Kernel
             protected override List<IGH_Param> List => m_owner.Params.Output;
             protected override void Register(IGH_Param param) => m_owner.Params.RegisterOutputParam(param);
 
-            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_Integer(), name, nickname, description, access);
-            public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_Vector(), name, nickname, description, access);
-            public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_GenericObject(), name, nickname, description, access);
-            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_Interval(), name, nickname, description, access);
-            public void Register_DoubleParam(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_Number(), name, nickname, description, access);
-            public void Register_IntervalParam(string name, string nickname, string description, GH_ParamAccess access) =>
-                Add(new Param_Interval(), name, nickname, description, access);
+            public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Curve(), name, nickname, description, access);
+            public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_GenericObject(), name, nickname, description, access);
+            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Integer(), name, nickname, description, access);
+            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Interval(), name, nickname, description, access);
+            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Number(), name, nickname, description, access);
+            public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Plane(), name, nickname, description, access);
+            public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Point(), name, nickname, description, access);
+            public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Vector(), name, nickname, description, access);
+
+            public void Register_BooleanParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Boolean(), name, nickname, description, access);
+            public void Register_BRepParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Brep(), name, nickname, description, access);
+            public void Register_ColourParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Colour(), name, nickname, description, access);
+            public void Register_CurveParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Curve(), name, nickname, description, access);
+            public void Register_DoubleParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Number(), name, nickname, description, access);
+            public void Register_GenericParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_GenericObject(), name, nickname, description, access);
+            public void Register_GeometryParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Geometry(), name, nickname, description, access);
+            public void Register_IntegerParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Integer(), name, nickname, description, access);
+            public void Register_IntervalParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Interval(), name, nickname, description, access);
+            public void Register_LineParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Line(), name, nickname, description, access);
+            public void Register_PlaneParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Plane(), name, nickname, description, access);
+            public void Register_PointParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Point(), name, nickname, description, access);
+            public void Register_RectangleParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Rectangle(), name, nickname, description, access);
+            public void Register_StringParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_String(), name, nickname, description, access);
+            public void Register_VectorParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Vector(), name, nickname, description, access);
         }
     }
 

@@ -21,7 +21,7 @@ namespace Grasshopper.Kernel
         {
             Objects.Add(obj);
             ((GH_DocumentObject)obj).Document = this;
-            obj.CreateAttributes();
+            if (obj.Attributes == null) obj.CreateAttributes();
             if (obj is IGH_ActiveObject active) active.AddedToDocument(this);
             if (update) NewSolution(false);
             return true;

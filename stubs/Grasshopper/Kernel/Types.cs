@@ -92,6 +92,37 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
+    /// <summary>Goo that holds geometry.</summary>
+    public interface IGH_GeometricGoo : IGH_Goo
+    {
+        BoundingBox Boundingbox { get; }
+    }
+
+    public abstract class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo
+    {
+        protected GH_GeometricGoo() { }
+        protected GH_GeometricGoo(T value) : base(value) { }
+
+        public BoundingBox Boundingbox
+        {
+            get
+            {
+                switch (m_value)
+                {
+                    case Point3d p: return new BoundingBox(new[] { p });
+                    case Plane p: return new BoundingBox(new[] { p.Origin });
+                    case Line l: return l.BoundingBox;
+                    case Circle c: return c.BoundingBox;
+                    case Arc a: return a.BoundingBox();
+                    case Rectangle3d r: return r.BoundingBox;
+                    case Box b: return b.BoundingBox;
+                    case GeometryBase g: return g.GetBoundingBox(true);
+                    default: return BoundingBox.Empty;
+                }
+            }
+        }
+    }
+
     public class GH_Number : GH_Goo<double>
     {
         public GH_Number() { }
@@ -201,7 +232,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Point : GH_Goo<Point3d>
+    public class GH_Point : GH_GeometricGoo<Point3d>
     {
         public GH_Point() { }
         public GH_Point(Point3d value) : base(value) { }
@@ -309,7 +340,7 @@ namespace Grasshopper.Kernel.Types
         public override IGH_Goo Duplicate() => new GH_Interval2D(m_value);
     }
 
-    public class GH_Line : GH_Goo<Line>
+    public class GH_Line : GH_GeometricGoo<Line>
     {
         public GH_Line() { }
         public GH_Line(Line value) : base(value) { }
@@ -319,7 +350,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => $"Line {{{m_value.From}}} {{{m_value.To}}}";
     }
 
-    public class GH_Plane : GH_Goo<Plane>
+    public class GH_Plane : GH_GeometricGoo<Plane>
     {
         public GH_Plane() { }
         public GH_Plane(Plane value) : base(value) { }
@@ -329,7 +360,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => $"Plane {{{m_value.Origin}}} x{{{m_value.XAxis}}} y{{{m_value.YAxis}}}";
     }
 
-    public class GH_Circle : GH_Goo<Circle>
+    public class GH_Circle : GH_GeometricGoo<Circle>
     {
         public GH_Circle() { }
         public GH_Circle(Circle value) : base(value) { }
@@ -340,7 +371,7 @@ namespace Grasshopper.Kernel.Types
         internal static string RhinoFormat(double x) => x.ToString("0.####", CultureInfo.InvariantCulture);
     }
 
-    public class GH_Arc : GH_Goo<Arc>
+    public class GH_Arc : GH_GeometricGoo<Arc>
     {
         public GH_Arc() { }
         public GH_Arc(Arc value) : base(value) { }
@@ -350,7 +381,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => $"Arc {{{m_value.StartPoint}}} {{{m_value.MidPoint}}} {{{m_value.EndPoint}}}";
     }
 
-    public class GH_Rectangle : GH_Goo<Rectangle3d>
+    public class GH_Rectangle : GH_GeometricGoo<Rectangle3d>
     {
         public GH_Rectangle() { }
         public GH_Rectangle(Rectangle3d value) : base(value) { }
@@ -360,7 +391,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => $"Rectangle {{{m_value.Corner(0)}}} {{{m_value.Corner(2)}}}";
     }
 
-    public class GH_Box : GH_Goo<Box>
+    public class GH_Box : GH_GeometricGoo<Box>
     {
         public GH_Box() { }
         public GH_Box(Box value) : base(value) { }
@@ -387,7 +418,7 @@ namespace Grasshopper.Kernel.Types
         public override IGH_Goo Duplicate() => new GH_Transform(m_value);
     }
 
-    public class GH_Curve : GH_Goo<Curve>
+    public class GH_Curve : GH_GeometricGoo<Curve>
     {
         public GH_Curve() { }
         public GH_Curve(Curve value) : base(value) { }
@@ -412,7 +443,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Mesh : GH_Goo<Mesh>
+    public class GH_Mesh : GH_GeometricGoo<Mesh>
     {
         public GH_Mesh() { }
         public GH_Mesh(Mesh value) : base(value) { }
@@ -422,7 +453,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value == null ? "Null" : $"Mesh V={m_value.Vertices.Count} F={m_value.Faces.Count}";
     }
 
-    public class GH_Surface : GH_Goo<Brep>
+    public class GH_Surface : GH_GeometricGoo<Brep>
     {
         public GH_Surface() { }
         public GH_Surface(Brep value) : base(value) { }
@@ -431,6 +462,24 @@ namespace Grasshopper.Kernel.Types
         public override string TypeDescription => "A surface";
         public override IGH_Goo Duplicate() => new GH_Surface((Brep)m_value?.Duplicate());
         public override string ToString() => m_value == null ? "Null" : $"Surface {m_value.GetBoundingBox(true)}";
+        public override bool CastFrom(object source)
+        {
+            if (base.CastFrom(source)) return true;
+            if (source is IGH_Goo goo) source = goo.ScriptVariable();
+            if (!(source is Surface s)) return false;
+            m_value = Brep.CreateFromSurface(s);
+            return true;
+        }
+    }
+
+    public class GH_Brep : GH_GeometricGoo<Brep>
+    {
+        public GH_Brep() { }
+        public GH_Brep(Brep value) : base(value) { }
+        public override string TypeName => "Brep";
+        public override string TypeDescription => "A boundary representation";
+        public override IGH_Goo Duplicate() => new GH_Brep((Brep)m_value?.Duplicate());
+        public override string ToString() => m_value == null ? "Null" : $"Brep F={m_value.Surfaces.Count} {m_value.GetBoundingBox(true)}";
         public override bool CastFrom(object source)
         {
             if (base.CastFrom(source)) return true;
@@ -489,7 +538,7 @@ namespace Grasshopper.Kernel
                 case Transform t: return new GH_Transform(t);
                 case Curve c: return new GH_Curve(c);
                 case Mesh m: return new GH_Mesh(m);
-                case Brep b: return new GH_Surface(b);
+                case Brep b: return b.Surfaces.Count == 1 ? (IGH_Goo)new GH_Surface(b) : new GH_Brep(b);
                 case Surface s: return new GH_Surface(s);
                 default: return new GH_ObjectWrapper(data);
             }

@@ -96,6 +96,23 @@ namespace Rhino.Geometry
             t = Domain.T1;
             return segmentLength <= sum + RhinoMath.SqrtEpsilon;
         }
+        /// <summary>The parameter at a fraction (0..1) of the curve's length.</summary>
+        public bool NormalizedLengthParameter(double s, out double t) => LengthParameter(s * GetLength(), out t);
+
+        /// <summary>A frame on the curve: X along the tangent, Y toward the centre of curvature (or any perpendicular where straight).</summary>
+        public bool FrameAt(double t, out Plane plane)
+        {
+            var tangent = TangentAt(t);
+            var h = Domain.Length * 1e-4;
+            var a = Math.Max(Domain.T0, t - h);
+            var b = Math.Min(Domain.T1, t + h);
+            var bend = TangentAt(b) - TangentAt(a);
+            var y = bend - (bend * tangent) * tangent;
+            if (y.Length < 1e-9) y.PerpendicularTo(tangent);
+            plane = new Plane(PointAt(t), tangent, y);
+            return true;
+        }
+
         public double[] DivideByCount(int segmentCount, bool includeEnds)
         {
             if (segmentCount < 1) return null;

@@ -93,6 +93,11 @@ namespace Rhino.Geometry
             return !IsZero;
         }
         public void Transform(Transform xform) => this = xform * this;
+        public bool Rotate(double angleRadians, Vector3d rotationAxis)
+        {
+            Transform(Geometry.Transform.Rotation(angleRadians, rotationAxis, Point3d.Origin));
+            return true;
+        }
         public static Vector3d CrossProduct(Vector3d a, Vector3d b) =>
             new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
