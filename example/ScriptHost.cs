@@ -39,6 +39,7 @@ namespace Example
         public ScriptHost(TextWriter output)
         {
             _out = output;
+            Rhino.RhinoDoc.ActiveDoc = Rhino.RhinoDoc.CreateHeadless(null);
             Plugin.Value.GetName();
         }
 
@@ -80,6 +81,7 @@ namespace Example
                 case "print": Print(words[1]); break;
                 case "draw": Draw(words[1], words[2]); break;
                 case "preview": Preview(words[1]); break;
+                case "doc": PrintDocument(); break;
                 default: throw new ScriptException("unknown command: " + line);
             }
         }
@@ -255,6 +257,15 @@ namespace Example
             }
             _out.WriteLine($"preview {name}: {display.Drawn.Count} drawn");
             foreach (var drawn in display.Drawn) _out.WriteLine("  " + drawn);
+        }
+
+        /// <summary>The Rhino document's objects.</summary>
+        public void PrintDocument()
+        {
+            var objects = Rhino.RhinoDoc.ActiveDoc.Objects;
+            _out.WriteLine($"doc: {objects.Count} objects");
+            foreach (var o in objects)
+                _out.WriteLine($"  {o.TypeName} colour {o.Attributes.ObjectColor.Name} ({o.Attributes.ColorSource}) box {o.BoundingBox()}");
         }
 
         /// <summary>Renders the object's attributes on a canvas to a PNG and prints their bounds.</summary>

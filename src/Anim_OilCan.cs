@@ -56,7 +56,7 @@ namespace Heteroptera
             m %= 4;
 
             if (r)
-                _cpon = 0;
+                _cpon = -1;
             else
             {
                 if (d) _cpon++;

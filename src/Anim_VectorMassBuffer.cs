@@ -70,7 +70,7 @@ namespace Heteroptera
             if (bLen < nLen)
             {
                 for (int i = bLen; i < nLen; i++)
-                    bufR.Add(vecs[i]);
+                    bufR.Add(Vector3d.Zero);
             }
             else if (bLen > nLen)
                 bufR.RemoveRange(nLen, bLen - nLen);

@@ -123,7 +123,7 @@ namespace Heteroptera
             if (!System.IO.Directory.Exists(_path)) { System.IO.Directory.CreateDirectory(_path); AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Creates " + _path); }
             _filename = _filename + (GetValue("CounterOff", false) ? "" : Counter.ToString("000")) + _tps[_type];
             _namebuf = _filename + "\n";
-            string fn = _path + "\\" + _filename;
+            string fn = System.IO.Path.Combine(_path, _filename);
             if (_type == 6)
             {
                 XmlDocument x = ViewCapture.CaptureToSvg(new ViewCaptureSettings(view, size, 72));

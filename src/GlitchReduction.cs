@@ -31,6 +31,7 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             List<double> smoothList = new List<double>();
+            List<double> deglitched = new List<double>();
             double tol = 10;
             List<double> num = new List<double>();
             DA.GetDataList(0, num);
@@ -79,9 +80,10 @@ namespace Heteroptera
                     _set[i].Dequeue();
                     _set[i].Enqueue(corr);
                     smoothList.Add(smooth);
+                    deglitched.Add(corr);
                 }
                 DA.SetDataList(0, smoothList);
-                DA.SetDataList(1, num);
+                DA.SetDataList(1, deglitched);
             }
         }
     }

@@ -70,7 +70,7 @@ namespace Heteroptera
             if (bLen < nLen)
             {
                 for (int i = bLen; i < nLen; i++)
-                    bufR.Add(numbers[i]);
+                    bufR.Add(0);
             }
             else if (bLen > nLen)
                 bufR.RemoveRange(nLen, bLen - nLen);

@@ -35,3 +35,22 @@ namespace Grasshopper.Kernel.Undo
     {
     }
 }
+
+namespace Grasshopper.Kernel
+{
+    /// <summary>The fonts of the canvas.</summary>
+    public static class GH_FontServer
+    {
+        public static FontFamily FamilyStandard => FontFamily.GenericSansSerif;
+        public static Font Standard { get; } = new Font(FamilyStandard, 8f);
+        public static Font Small { get; } = new Font(FamilyStandard, 6f);
+        public static Font ConsoleSmall { get; } = new Font(FontFamily.GenericMonospace, 6f);
+
+        public static Size MeasureString(string text, Font font)
+        {
+            using (var bitmap = new Bitmap(1, 1))
+            using (var g = Graphics.FromImage(bitmap))
+                return Size.Ceiling(g.MeasureString(text, font));
+        }
+    }
+}

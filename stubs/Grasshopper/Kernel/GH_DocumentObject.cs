@@ -199,7 +199,7 @@ namespace Grasshopper.Kernel
         /// <summary>Objects downstream of this one, which must expire with it.</summary>
         internal abstract IEnumerable<IGH_ActiveObject> Downstream();
 
-        public virtual void ExpireDownStreamObjects()
+        protected internal virtual void ExpireDownStreamObjects()
         {
             foreach (var r in Downstream())
                 if (r.Phase != GH_SolutionPhase.Blank) r.ExpireSolution(false);

@@ -78,3 +78,9 @@ namespace Grasshopper.Kernel.Special
     /// <summary>Grasshopper's special objects (sliders, panels, gene pools); none is called yet.</summary>
     internal static class SpecialObjects { }
 }
+
+namespace Grasshopper.Plugin
+{
+    /// <summary>Grasshopper's scripting interface for Rhino; nothing of it is called.</summary>
+    internal static class Placeholder { }
+}

@@ -503,6 +503,23 @@ namespace Grasshopper.Kernel.Types
             m_value = source is IGH_Goo goo ? goo.ScriptVariable() : source;
             return true;
         }
+
+        /// <summary>Adds the wrapped geometry to the document; false when it is not geometry.</summary>
+        public bool BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, out Guid obj_guid)
+        {
+            obj_guid = Guid.Empty;
+            switch (m_value)
+            {
+                case Point3d p: obj_guid = doc.Objects.AddPoint(p, att); break;
+                case Line l: obj_guid = doc.Objects.AddLine(l, att); break;
+                case Circle c: obj_guid = doc.Objects.AddCircle(c, att); break;
+                case Arc a: obj_guid = doc.Objects.AddCurve(new ArcCurve(a), att); break;
+                case Rectangle3d r: obj_guid = doc.Objects.AddCurve(new PolylineCurve(r.ToPolyline()), att); break;
+                case GeometryBase g: obj_guid = doc.Objects.Add(g, att); break;
+                default: return false;
+            }
+            return true;
+        }
     }
 }
 
