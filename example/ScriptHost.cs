@@ -118,8 +118,11 @@ namespace Example
             return list.FirstOrDefault(p => p.NickName == key) ?? list.FirstOrDefault(p => p.Name == key)
                 ?? throw new ScriptException($"{owner} has no parameter {key}");
         }
-        private IGH_Param Input(string name, string key) => Param(((IGH_Component)Find(name)).Params.Input, key, name);
-        private IGH_Param Output(string name, string key) => Param(((IGH_Component)Find(name)).Params.Output, key, name);
+        // a parameter on its own is its own input and output
+        private IGH_Param Input(string name, string key) =>
+            Find(name) is IGH_Param p ? p : Param(((IGH_Component)Find(name)).Params.Input, key, name);
+        private IGH_Param Output(string name, string key) =>
+            Find(name) is IGH_Param p ? p : Param(((IGH_Component)Find(name)).Params.Output, key, name);
 
         public void SetInput(string name, string input, string value)
         {
@@ -227,10 +230,10 @@ namespace Example
         {
             var obj = Find(name);
             _out.WriteLine($"{name} ({obj.Name})");
-            if (obj is IGH_Component component)
+            var outputs = obj is IGH_Component component ? component.Params.Output : new List<IGH_Param> { (IGH_Param)obj };
+            if (obj is IGH_Component c && !string.IsNullOrEmpty(c.Message)) _out.WriteLine($"  message: {c.Message.Replace("\n", " / ")}");
             {
-                if (!string.IsNullOrEmpty(component.Message)) _out.WriteLine($"  message: {component.Message.Replace("\n", " / ")}");
-                foreach (var output in component.Params.Output)
+                foreach (var output in outputs)
                 {
                     _out.WriteLine($"  {output.NickName}:");
                     var data = output.VolatileData;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Rhino.Geometry;
 
 namespace Heteroptera
 {
@@ -24,5 +25,38 @@ namespace Heteroptera
         {
             return x.Select(v => (v - min) / (max - min)).ToList();
         }
+
+        /// <summary>
+        /// Turns weights into consecutive domains that share [0,1] in proportion to the weights
+        /// </summary>
+        public static List<Interval> Sumerdoms(List<double> weights)
+        {
+            var sum = weights.Sum();
+            var start = 0.0;
+            return weights.Select(w => new Interval(start / sum, (start += w) / sum)).ToList();
+        }
+
+        /// <summary>
+        /// The index of the first domain that holds the value
+        /// </summary>
+        public static int Domfinder(List<Interval> domains, double value)
+        {
+            return domains.FindIndex(i => i.IncludesParameter(value));
+        }
+    }
+
+    /// <summary>
+    /// A key and an item
+    /// </summary>
+    public class ag<TKey, TItem>
+    {
+        public ag(TKey key, TItem item)
+        {
+            Key = key;
+            Item = item;
+        }
+
+        public TKey Key { get; }
+        public TItem Item { get; }
     }
 }

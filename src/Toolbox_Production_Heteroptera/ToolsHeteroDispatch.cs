@@ -60,7 +60,7 @@ namespace Heteroptera
 				index.CastTo(out val);
 				integerlist.Add(val);
 			}
-			var max = integerlist.Max(); if (max == Params.Output.Count) return;
+			var max = integerlist.Max() + 1; if (max == Params.Output.Count) return;
 			while (Params.Output.Count > max) {
 				var param = Params.Output[Params.Output.Count - 1];
 				Params.UnregisterOutputParameter(param);

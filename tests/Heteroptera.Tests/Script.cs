@@ -24,12 +24,12 @@ namespace Heteroptera.Tests
             return this;
         }
 
-        public IGH_Component this[string name] => (IGH_Component)Host[name];
+        public IGH_Component this[string name] => Host[name] as IGH_Component;
 
-        /// <summary>Each branch of an output as "{path} item; item".</summary>
+        /// <summary>Each branch of an output (or of a parameter on its own) as "{path} item; item".</summary>
         public string[] Out(string name, string output)
         {
-            var data = this[name].Params.Output.First(p => p.NickName == output || p.Name == output).VolatileData;
+            var data = (Host[name] as IGH_Param ?? this[name].Params.Output.First(p => p.NickName == output || p.Name == output)).VolatileData;
             return Enumerable.Range(0, data.PathCount)
                 .Select(b => $"{data.Paths[b]} " + string.Join("; ", data.get_Branch(b).Cast<IGH_Goo>().Select(g => g?.ToString() ?? "<null>")))
                 .ToArray();

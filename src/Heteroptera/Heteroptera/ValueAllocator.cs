@@ -157,7 +157,7 @@ namespace Heteroptera
                     }
                     
                     OutI.AddRange(doms,current);
-                    outD.AddRange(indices, current);
+                    outD.AddRange(vals.Select(mi => DomFind(doms, mi)), current);
                 }
             else
             {

@@ -1,6 +1,7 @@
 // Stand-in for Grasshopper, written for Heteroptera: the canvas (over a System.Drawing Graphics), its mouse
 // events and the attributes that lay out, draw and answer the mouse for each object on it.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,8 +15,13 @@ namespace Grasshopper.GUI.Canvas
     /// <summary>The canvas a host draws on: here any System.Drawing surface.</summary>
     public class GH_Canvas
     {
-        public GH_Canvas(Graphics graphics) { Graphics = graphics; }
+        public GH_Canvas(Graphics graphics)
+        {
+            Graphics = graphics;
+            Painter = new GH_Painter(graphics);
+        }
         public Graphics Graphics { get; }
+        public GH_Painter Painter { get; }
         /// <summary>Grasshopper repaints the canvas; the host draws on demand, so there is nothing to do.</summary>
         public void Refresh() { }
     }
@@ -82,6 +88,13 @@ namespace Grasshopper.Kernel
 
         public void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel) => Render(canvas, canvas.Graphics, channel);
         protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
+
+        /// <summary>Draws the wires from the sources' outputs to this object's input grip.</summary>
+        protected void RenderIncomingWires(GH_Painter painter, IEnumerable<IGH_Param> sources, GH_ParamWireDisplay style)
+        {
+            if (style == GH_ParamWireDisplay.hidden) return;
+            foreach (var source in sources) painter.DrawConnection(source.Attributes.OutputGrip, InputGrip);
+        }
 
         public virtual GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
         public virtual GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;

@@ -60,6 +60,13 @@ namespace Grasshopper.Kernel.Data
         void Clear();
     }
 
+    /// <summary>What every tree of plain values offers.</summary>
+    public interface IGH_DataTree
+    {
+        IList<GH_Path> Paths { get; }
+        IList get_Branch(int index);
+    }
+
     /// <summary>A sorted set of paths, each with a list of goo.</summary>
     public class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo
     {
@@ -80,6 +87,10 @@ namespace Grasshopper.Kernel.Data
         }
         public List<T> get_Branch(GH_Path path) => _data.TryGetValue(path, out var l) ? l : null;
         public List<T> get_Branch(int index) => _data.Values[index];
+        public GH_Path get_Path(int index) => _data.Keys[index];
+        public bool PathExists(GH_Path path) => _data.ContainsKey(path);
+        /// <summary>The branches themselves, in path order.</summary>
+        public IList<List<T>> StructureProxy => _data.Values;
         IList IGH_Structure.get_Branch(int index) => get_Branch(index);
         IList IGH_Structure.get_Branch(GH_Path path) => get_Branch(path);
         IList IGH_Structure.EnsurePath(GH_Path path) => EnsurePath(path);
@@ -125,6 +136,14 @@ namespace Grasshopper.Kernel.Data
             }
         }
 
+        /// <summary>A copy with its own branches holding the same goo.</summary>
+        public GH_Structure<T> ShallowDuplicate()
+        {
+            var copy = new GH_Structure<T>();
+            foreach (var kv in _data) copy.AppendRange(kv.Value, kv.Key);
+            return copy;
+        }
+
         /// <summary>A copy with its own branches and duplicated goo.</summary>
         public GH_Structure<T> Duplicate()
         {
@@ -143,7 +162,7 @@ namespace Grasshopper
     using Grasshopper.Kernel.Data;
 
     /// <summary>Grasshopper's tree of plain values (not goo).</summary>
-    public class DataTree<T>
+    public class DataTree<T> : IGH_DataTree
     {
         private readonly SortedList<GH_Path, List<T>> _data = new SortedList<GH_Path, List<T>>();
         public IList<GH_Path> Paths => _data.Keys;
@@ -157,6 +176,14 @@ namespace Grasshopper
         }
         public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
         public void AddRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
+        /// <summary>Adds to the last branch, or to a new branch {0} in an empty tree.</summary>
+        public void AddRange(IEnumerable<T> data) => AddRange(data, _data.Count == 0 ? new GH_Path(0) : _data.Keys[_data.Count - 1]);
+        /// <summary>Appends the other tree's branches to the branches of the same paths.</summary>
+        public void MergeTree(DataTree<T> other)
+        {
+            foreach (var kv in other._data) AddRange(kv.Value, kv.Key);
+        }
+        IList IGH_DataTree.get_Branch(int index) => _data.Values[index];
         public List<T> Branch(GH_Path path) => _data.TryGetValue(path, out var l) ? l : null;
         public List<T> Branch(int index) => _data.Values[index];
         public List<T> AllData() => _data.Values.SelectMany(b => b).ToList();

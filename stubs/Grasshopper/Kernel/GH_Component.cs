@@ -114,6 +114,11 @@ namespace Grasshopper.Kernel
             protected abstract void Register(IGH_Param param);
             public IGH_Param this[int index] => List[index];
             public int ParamCount => List.Count;
+            /// <summary>Hides the preview of a parameter; an index the component does not have is ignored.</summary>
+            public void HideParameter(int index)
+            {
+                if (index >= 0 && index < List.Count) ((GH_ActiveObject)List[index]).Hidden = true;
+            }
 
             protected int Add<T>(GH_PersistentParam<T> param, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults)
                 where T : class, IGH_Goo
@@ -154,6 +159,8 @@ namespace Grasshopper.Kernel
             public int AddIntegerParameter(string name, string nickname, string description) => Add(new Param_Integer(), name, nickname, description, GH_ParamAccess.item);
             public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Integer(), name, nickname, description, access);
             public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) => Add(new Param_Integer(), name, nickname, description, access, @default);
+            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<int> @default) =>
+                Add(new Param_Integer(), name, nickname, description, access, @default.Cast<object>().ToArray());
             public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Interval(), name, nickname, description, access);
             public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default) => Add(new Param_Interval(), name, nickname, description, access, @default);
             public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Line(), name, nickname, description, access);
@@ -208,6 +215,18 @@ namespace Grasshopper.Kernel
         }
     }
 
+    public enum GH_ParameterSide { Input, Output }
+
+    /// <summary>A component whose inputs or outputs are added and removed at run time.</summary>
+    public interface IGH_VariableParameterComponent
+    {
+        bool CanInsertParameter(GH_ParameterSide side, int index);
+        bool CanRemoveParameter(GH_ParameterSide side, int index);
+        IGH_Param CreateParameter(GH_ParameterSide side, int index);
+        bool DestroyParameter(GH_ParameterSide side, int index);
+        void VariableParameterMaintenance();
+    }
+
     public interface IGH_PreviewArgs
     {
         Rhino.Display.DisplayPipeline Display { get; }
@@ -227,16 +246,35 @@ namespace Grasshopper.Kernel
         public List<IGH_Param> Input { get; } = new List<IGH_Param>();
         public List<IGH_Param> Output { get; } = new List<IGH_Param>();
 
-        public bool RegisterInputParam(IGH_Param param) => Register(param, Input, GH_ParamKind.input);
-        public bool RegisterOutputParam(IGH_Param param) => Register(param, Output, GH_ParamKind.output);
+        public bool RegisterInputParam(IGH_Param param) => Register(param, Input, GH_ParamKind.input, Input.Count);
+        public bool RegisterInputParam(IGH_Param param, int index) => Register(param, Input, GH_ParamKind.input, index);
+        public bool RegisterOutputParam(IGH_Param param) => Register(param, Output, GH_ParamKind.output, Output.Count);
+        public bool RegisterOutputParam(IGH_Param param, int index) => Register(param, Output, GH_ParamKind.output, index);
 
-        private bool Register(IGH_Param param, List<IGH_Param> list, GH_ParamKind kind)
+        private bool Register(IGH_Param param, List<IGH_Param> list, GH_ParamKind kind, int index)
         {
             ((IGH_OwnedParam)param).Own(_owner, kind);
             param.Attributes = new GH_LinkedParamAttributes(param, _owner);
-            list.Add(param);
+            list.Insert(Math.Min(Math.Max(0, index), list.Count), param);
             return true;
         }
+
+        /// <summary>Removes an output and the wires that leave it.</summary>
+        public bool UnregisterOutputParameter(IGH_Param param)
+        {
+            foreach (var recipient in param.Recipients.ToList()) recipient.RemoveSource(param);
+            return Output.Remove(param);
+        }
+
+        /// <summary>Removes an input and the wires that reach it.</summary>
+        public bool UnregisterInputParameter(IGH_Param param)
+        {
+            param.RemoveAllSources();
+            return Input.Remove(param);
+        }
+
+        /// <summary>Tells the component its parameters changed: its layout is out of date.</summary>
+        public void OnParametersChanged() => _owner.Attributes?.ExpireLayout();
 
         public IEnumerator<IGH_Param> GetEnumerator() => Input.Concat(Output).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -251,6 +289,7 @@ namespace Grasshopper.Kernel
         bool SetData(int index, object data);
         bool SetDataList(int index, IEnumerable data);
         bool SetDataTree(int index, IGH_Structure tree);
+        bool SetDataTree(int index, IGH_DataTree tree);
     }
 
     /// <summary>One iteration of a component's solution: branch b and item i of the matched inputs.</summary>
@@ -342,14 +381,16 @@ namespace Grasshopper.Kernel
             return true;
         }
 
-        public bool SetDataTree(int index, IGH_Structure tree)
+        public bool SetDataTree(int index, IGH_Structure tree) => SetBranches(index, tree.Paths, tree.get_Branch);
+        public bool SetDataTree(int index, IGH_DataTree tree) => SetBranches(index, tree.Paths, tree.get_Branch);
+
+        private bool SetBranches(int index, IList<GH_Path> paths, Func<int, IList> branch)
         {
             var output = _component.Params.Output[index];
-            for (var b = 0; b < tree.PathCount; b++)
+            for (var b = 0; b < paths.Count; b++)
             {
-                var path = tree.Paths[b];
-                foreach (var item in tree.get_Branch(b)) output.AddVolatileData(path, GH_Convert.ToGoo(item));
-                if (tree.get_Branch(b).Count == 0) output.VolatileData.EnsurePath(path);
+                output.VolatileData.EnsurePath(paths[b]);
+                foreach (var item in branch(b)) output.AddVolatileData(paths[b], GH_Convert.ToGoo(item));
             }
             return true;
         }

@@ -177,6 +177,8 @@ namespace Grasshopper.Kernel
             : base(name, nickname, description, category, subCategory) { }
 
         public bool Locked { get; set; }
+        /// <summary>Whether the object's preview is hidden.</summary>
+        public bool Hidden { get; set; }
         public GH_SolutionPhase Phase { get; set; }
 
         public virtual void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text) =>
@@ -205,12 +207,24 @@ namespace Grasshopper.Kernel
                 if (r.Phase != GH_SolutionPhase.Blank) r.ExpireSolution(false);
         }
 
-        /// <summary>Clears the data and expires everything downstream; with recompute a new solution runs now.</summary>
+        /// <summary>Clears the data and expires everything downstream; with recompute a new solution runs now.
+        /// During a solution the document decides when the object expires.</summary>
         public override void ExpireSolution(bool recompute)
+        {
+            var document = OnPingDocument();
+            if (document != null && document.IsSolving)
+            {
+                document.ExpireDuringSolution(this);
+                return;
+            }
+            Expire();
+            if (recompute) document?.NewSolution(false);
+        }
+
+        internal void Expire()
         {
             ClearData();
             ExpireDownStreamObjects();
-            if (recompute) Document?.NewSolution(false);
         }
     }
 }

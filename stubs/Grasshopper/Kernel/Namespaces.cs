@@ -84,3 +84,15 @@ namespace Grasshopper.Plugin
     /// <summary>Grasshopper's scripting interface for Rhino; nothing of it is called.</summary>
     internal static class Placeholder { }
 }
+
+namespace Grasshopper.GUI.Base
+{
+    /// <summary>Grasshopper's base GUI controls; nothing of them is called.</summary>
+    internal static class Placeholder { }
+}
+
+namespace Grasshopper.Kernel.Parameters.Hints
+{
+    /// <summary>Grasshopper's type hints of script parameters; nothing of them is called.</summary>
+    internal static class Placeholder { }
+}

@@ -26,7 +26,9 @@ namespace Grasshopper.Kernel
         IGH_Structure VolatileData { get; }
         int VolatileDataCount { get; }
         int SourceCount { get; }
+        bool MutableNickName { get; set; }
         void AddSource(IGH_Param source);
+        void RemoveSource(IGH_Param source);
         void RemoveAllSources();
         void AddVolatileData(GH_Path path, IGH_Goo data);
         /// <summary>Sets the persistent data from plain values or goo, one list a branch.</summary>
@@ -60,6 +62,8 @@ namespace Grasshopper.Kernel
         public GH_ParamAccess Access { get; set; }
         public bool Optional { get; set; }
         public GH_DataMapping DataMapping { get; set; }
+        public bool MutableNickName { get; set; } = true;
+        public Grasshopper.GUI.Canvas.GH_ParamWireDisplay WireDisplay { get; set; }
         public bool Reverse { get; set; }
         public bool Simplify { get; set; }
         public GH_ParamKind Kind => m_kind;
@@ -79,6 +83,12 @@ namespace Grasshopper.Kernel
             if (_sources.Contains(source)) return;
             _sources.Add(source);
             source.Recipients.Add(this);
+            ExpireSolution(false);
+        }
+        public void RemoveSource(IGH_Param source)
+        {
+            if (!_sources.Remove(source)) return;
+            source.Recipients.Remove(this);
             ExpireSolution(false);
         }
         public void RemoveAllSources()
@@ -126,7 +136,13 @@ namespace Grasshopper.Kernel
             if (Simplify) m_data.Simplify(GH_SimplificationMode.CollapseAllOverlaps);
             if (DataMapping == GH_DataMapping.Flatten) m_data.Flatten();
             if (DataMapping == GH_DataMapping.Graft) m_data.Graft();
+            OnVolatileDataCollected();
         }
+
+        /// <summary>Called once the data are collected, before anything reads them.</summary>
+        protected virtual void OnVolatileDataCollected() { }
+
+        public override GH_Document OnPingDocument() => Owner?.OnPingDocument() ?? base.OnPingDocument();
 
         private void CollectSourceData()
         {
@@ -145,8 +161,12 @@ namespace Grasshopper.Kernel
 
         public virtual bool SetPersistentValues(IList<IList<object>> branches) => false;
 
-        /// <summary>A free-floating parameter passes its data on unchanged.</summary>
-        public override void ComputeData() => Phase = GH_SolutionPhase.Computed;
+        /// <summary>A free-floating parameter collects its data and passes them on.</summary>
+        public override void ComputeData()
+        {
+            CollectData();
+            Phase = GH_SolutionPhase.Computed;
+        }
     }
 
     public abstract class GH_PersistentParam<T> : GH_Param<T> where T : class, IGH_Goo

@@ -7,6 +7,8 @@ using Rhino.Geometry;
 
 namespace Rhino.Display
 {
+    public enum PointStyle { Simple, ControlPoint, RoundControlPoint, ActivePoint, RoundActivePoint, X }
+
     public class DisplayPipeline
     {
         /// <summary>One line of text for each thing drawn, in order.</summary>
@@ -17,6 +19,8 @@ namespace Rhino.Display
 
         public void DrawPolygon(IEnumerable<Point3d> points, Color color, bool filled) =>
             Drawn.Add($"polygon{(filled ? " filled" : "")} {Name(color)} {Points(points)}");
+        public void DrawPoints(IEnumerable<Point3d> points, PointStyle style, int radius, Color color) =>
+            Drawn.Add($"points {Name(color)} {Points(points)}");
         public void DrawLines(IEnumerable<Line> lines, Color color)
         {
             foreach (var l in lines) Drawn.Add($"line {Name(color)} {{{l.From}}} {{{l.To}}}");

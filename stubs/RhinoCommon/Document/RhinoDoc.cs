@@ -30,6 +30,15 @@ namespace Rhino
         public double ModelAngleToleranceRadians { get; set; } = Math.PI / 180;
         public ObjectTable Objects { get; }
         public ViewTable Views { get; }
+
+        /// <summary>The names of the undo records, in the order they were begun.</summary>
+        public List<string> UndoRecords { get; } = new List<string>();
+        public uint BeginUndoRecord(string description)
+        {
+            UndoRecords.Add(description);
+            return (uint)UndoRecords.Count;
+        }
+        public bool EndUndoRecord(uint undoRecordSerialNumber) => undoRecordSerialNumber > 0 && undoRecordSerialNumber <= UndoRecords.Count;
     }
 }
 
