@@ -29,7 +29,7 @@ namespace GH_IO.Serialization
     }
 
     /// <summary>An in-memory archive chunk: typed items by name (and index).</summary>
-    public class GH_LooseChunk : GH_IWriter, GH_IReader
+    public partial class GH_LooseChunk : GH_IWriter, GH_IReader
     {
         private readonly Dictionary<string, object> _items = new Dictionary<string, object>();
         public GH_LooseChunk(string name) { Name = name; }

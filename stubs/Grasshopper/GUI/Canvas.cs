@@ -13,7 +13,7 @@ namespace Grasshopper.GUI.Canvas
     public enum GH_ObjectResponse { Ignore, Capture, Release, Handled }
 
     /// <summary>The canvas a host draws on: here any System.Drawing surface.</summary>
-    public class GH_Canvas
+    public partial class GH_Canvas
     {
         public GH_Canvas(Graphics graphics)
         {
@@ -26,7 +26,7 @@ namespace Grasshopper.GUI.Canvas
         public void Refresh() { }
     }
 
-    public class GH_CanvasMouseEvent
+    public partial class GH_CanvasMouseEvent
     {
         public GH_CanvasMouseEvent(PointF canvasLocation, MouseButtons button, int clicks)
         {
@@ -67,7 +67,7 @@ namespace Grasshopper.Kernel
         GH_ObjectResponse RespondToMouseDoubleClick(GH_Canvas sender, GH_CanvasMouseEvent e);
     }
 
-    public abstract class GH_Attributes<T> : IGH_Attributes where T : IGH_DocumentObject
+    public abstract partial class GH_Attributes<T> : IGH_Attributes where T : IGH_DocumentObject
     {
         protected GH_Attributes(T owner) { Owner = owner; }
         public T Owner { get; }
@@ -108,7 +108,7 @@ namespace Grasshopper.Kernel.Attributes
     using Grasshopper.GUI.Canvas;
 
     /// <summary>A parameter that belongs to a component: a grip on the component's left or right side.</summary>
-    public class GH_LinkedParamAttributes : GH_Attributes<IGH_Param>
+    public partial class GH_LinkedParamAttributes : GH_Attributes<IGH_Param>
     {
         private readonly IGH_Component _component;
         public GH_LinkedParamAttributes(IGH_Param param, IGH_Component component) : base(param) { _component = component; }
@@ -118,7 +118,7 @@ namespace Grasshopper.Kernel.Attributes
     }
 
     /// <summary>A parameter on its own on the canvas.</summary>
-    public class GH_FloatingParamAttributes : GH_Attributes<IGH_Param>
+    public partial class GH_FloatingParamAttributes : GH_Attributes<IGH_Param>
     {
         public GH_FloatingParamAttributes(IGH_Param param) : base(param) { }
         public override bool HasInputGrip => true;
@@ -126,7 +126,7 @@ namespace Grasshopper.Kernel.Attributes
     }
 
     /// <summary>A component's box: inputs on the left, its nickname in the middle, outputs on the right.</summary>
-    public class GH_ComponentAttributes : GH_Attributes<IGH_Component>
+    public partial class GH_ComponentAttributes : GH_Attributes<IGH_Component>
     {
         private const float Row = 20, Side = 40;
         protected RectangleF m_innerBounds;

@@ -6,7 +6,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.GUI
 {
-    public static class GH_GraphicsUtil
+    public static partial class GH_GraphicsUtil
     {
         /// <summary>Draws a grid of lines every spacing pixels inside the area.</summary>
         public static void Grid(Graphics graphics, Rectangle area, int spacing)
@@ -31,7 +31,7 @@ namespace Grasshopper.GUI
 namespace Grasshopper.Kernel.Undo
 {
     /// <summary>A record of undo actions; the stand-in keeps no undo stack.</summary>
-    public class GH_UndoRecord
+    public partial class GH_UndoRecord
     {
     }
 }
@@ -39,7 +39,7 @@ namespace Grasshopper.Kernel.Undo
 namespace Grasshopper.Kernel
 {
     /// <summary>The fonts of the canvas.</summary>
-    public static class GH_FontServer
+    public static partial class GH_FontServer
     {
         public static FontFamily FamilyStandard => FontFamily.GenericSansSerif;
         public static Font Standard { get; } = new Font(FamilyStandard, 8f);

@@ -10,7 +10,7 @@ namespace Grasshopper.Kernel.Data
     public enum GH_SimplificationMode { None, CollapseLeadingOverlaps, CollapseAllOverlaps }
 
     /// <summary>A branch address such as {0;2;1}.</summary>
-    public class GH_Path : IComparable<GH_Path>, IEquatable<GH_Path>
+    public partial class GH_Path : IComparable<GH_Path>, IEquatable<GH_Path>
     {
         private readonly int[] _indices;
         public GH_Path() : this(0) { }
@@ -68,7 +68,7 @@ namespace Grasshopper.Kernel.Data
     }
 
     /// <summary>A sorted set of paths, each with a list of goo.</summary>
-    public class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo
+    public partial class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo
     {
         private readonly SortedList<GH_Path, List<T>> _data = new SortedList<GH_Path, List<T>>();
 
@@ -162,7 +162,7 @@ namespace Grasshopper
     using Grasshopper.Kernel.Data;
 
     /// <summary>Grasshopper's tree of plain values (not goo).</summary>
-    public class DataTree<T> : IGH_DataTree
+    public partial class DataTree<T> : IGH_DataTree
     {
         private readonly SortedList<GH_Path, List<T>> _data = new SortedList<GH_Path, List<T>>();
         public IList<GH_Path> Paths => _data.Keys;

@@ -21,7 +21,7 @@ namespace Grasshopper.Kernel
         int RunCount { get; }
     }
 
-    public abstract class GH_Component : GH_ActiveObject, IGH_Component
+    public abstract partial class GH_Component : GH_ActiveObject, IGH_Component
     {
         protected GH_Component(string name, string nickname, string description, string category, string subCategory)
             : base(name, nickname, description, category, subCategory)
@@ -106,7 +106,7 @@ namespace Grasshopper.Kernel
             Phase = GH_SolutionPhase.Computed;
         }
 
-        public abstract class GH_ParamManager
+        public abstract partial class GH_ParamManager
         {
             protected readonly GH_Component m_owner;
             protected GH_ParamManager(GH_Component owner) { m_owner = owner; }
@@ -133,7 +133,7 @@ namespace Grasshopper.Kernel
             }
         }
 
-        public class GH_InputParamManager : GH_ParamManager
+        public partial class GH_InputParamManager : GH_ParamManager
         {
             internal GH_InputParamManager(GH_Component owner) : base(owner) { }
             protected override List<IGH_Param> List => m_owner.Params.Input;
@@ -182,7 +182,7 @@ namespace Grasshopper.Kernel
             public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access, Vector3d @default) => Add(new Param_Vector(), name, nickname, description, access, @default);
         }
 
-        public class GH_OutputParamManager : GH_ParamManager
+        public partial class GH_OutputParamManager : GH_ParamManager
         {
             internal GH_OutputParamManager(GH_Component owner) : base(owner) { }
             protected override List<IGH_Param> List => m_owner.Params.Output;
@@ -233,13 +233,13 @@ namespace Grasshopper.Kernel
     }
 
     /// <summary>The arguments of a viewport redraw.</summary>
-    public class GH_PreviewArgs : IGH_PreviewArgs
+    public partial class GH_PreviewArgs : IGH_PreviewArgs
     {
         public GH_PreviewArgs(Rhino.Display.DisplayPipeline display) { Display = display; }
         public Rhino.Display.DisplayPipeline Display { get; }
     }
 
-    public class GH_ComponentParamServer : IEnumerable<IGH_Param>
+    public partial class GH_ComponentParamServer : IEnumerable<IGH_Param>
     {
         private readonly GH_Component _owner;
         internal GH_ComponentParamServer(GH_Component owner) { _owner = owner; }

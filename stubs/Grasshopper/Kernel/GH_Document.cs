@@ -6,13 +6,13 @@ using System.Linq;
 
 namespace Grasshopper.Kernel
 {
-    public class GH_SolutionEventArgs : EventArgs
+    public partial class GH_SolutionEventArgs : EventArgs
     {
         internal GH_SolutionEventArgs(GH_Document document) { Document = document; }
         public GH_Document Document { get; }
     }
 
-    public class GH_Document
+    public partial class GH_Document
     {
         public delegate void GH_ScheduleDelegate(GH_Document document);
         private const int MaximumPasses = 10;

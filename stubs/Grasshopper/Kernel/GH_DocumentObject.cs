@@ -19,7 +19,7 @@ namespace Grasshopper.Kernel
     public enum GH_RuntimeMessageLevel { Blank, Remark, Warning, Error }
     public enum GH_SolutionPhase { Blank, Collecting, Collected, Computing, Computed, Failed }
 
-    public class GH_InstanceDescription
+    public partial class GH_InstanceDescription
     {
         public GH_InstanceDescription() { }
         public GH_InstanceDescription(string name, string nickname, string description, string category, string subCategory)
@@ -53,7 +53,7 @@ namespace Grasshopper.Kernel
         bool Read(GH_IReader reader);
     }
 
-    public abstract class GH_DocumentObject : GH_InstanceDescription, IGH_DocumentObject
+    public abstract partial class GH_DocumentObject : GH_InstanceDescription, IGH_DocumentObject
     {
         private const string ValuePrefix = "Value:";
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
@@ -168,7 +168,7 @@ namespace Grasshopper.Kernel
         void AddedToDocument(GH_Document document);
     }
 
-    public abstract class GH_ActiveObject : GH_DocumentObject, IGH_ActiveObject
+    public abstract partial class GH_ActiveObject : GH_DocumentObject, IGH_ActiveObject
     {
         private readonly List<KeyValuePair<GH_RuntimeMessageLevel, string>> _messages =
             new List<KeyValuePair<GH_RuntimeMessageLevel, string>>();

@@ -13,7 +13,7 @@ namespace Grasshopper.Kernel.Types.Transforms
 namespace Grasshopper.Kernel.Geometry
 {
     /// <summary>A 2D node of Grasshopper's planar geometry kernel.</summary>
-    public class Node2
+    public partial class Node2
     {
         public Node2(double x, double y) { X = x; Y = y; }
         public double X { get; set; }
@@ -23,7 +23,7 @@ namespace Grasshopper.Kernel.Geometry
     public enum LineCircleX { None, Tangent, Secant }
 
     /// <summary>A 2D line from A (parameter 0) to B (parameter 1).</summary>
-    public class Line2
+    public partial class Line2
     {
         public Line2(double ax, double ay, double bx, double by) { A = new Node2(ax, ay); B = new Node2(bx, by); }
         public Node2 A { get; }
@@ -31,7 +31,7 @@ namespace Grasshopper.Kernel.Geometry
         public Node2 PointAt(double t) => new Node2(A.X + t * (B.X - A.X), A.Y + t * (B.Y - A.Y));
     }
 
-    public class Circle2
+    public partial class Circle2
     {
         public Circle2(Node2 center, double radius) { Center = center; Radius = radius; }
         public Node2 Center { get; }
@@ -63,7 +63,7 @@ namespace Grasshopper.Kernel.Geometry
 namespace SquishyXMorphs
 {
     /// <summary>XMorphs' twisted box: its eight corners.</summary>
-    public class GH_TwistedBox : GH_Goo<Point3dList>
+    public partial class GH_TwistedBox : GH_Goo<Point3dList>
     {
         public GH_TwistedBox() { }
         public GH_TwistedBox(Point3dList corners) : base(corners) { }

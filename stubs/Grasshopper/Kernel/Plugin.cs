@@ -10,12 +10,12 @@ namespace Grasshopper.Kernel
 {
     public enum GH_LoadingInstruction { Proceed, Abort }
 
-    public abstract class GH_AssemblyPriority
+    public abstract partial class GH_AssemblyPriority
     {
         public abstract GH_LoadingInstruction PriorityLoad();
     }
 
-    public abstract class GH_AssemblyInfo
+    public abstract partial class GH_AssemblyInfo
     {
         public virtual string Name => null;
         public virtual Bitmap Icon => null;
@@ -28,7 +28,7 @@ namespace Grasshopper.Kernel
         public string AssemblyVersion => GetType().Assembly.GetName().Version.ToString();
     }
 
-    public class GH_ComponentServer
+    public partial class GH_ComponentServer
     {
         private readonly Dictionary<string, Bitmap> _categoryIcons = new Dictionary<string, Bitmap>();
         private readonly Dictionary<Guid, Type> _objects = new Dictionary<Guid, Type>();
@@ -66,7 +66,7 @@ namespace Grasshopper.Kernel
 
 namespace Grasshopper
 {
-    public static class Instances
+    public static partial class Instances
     {
         public static Kernel.GH_ComponentServer ComponentServer { get; } = new Kernel.GH_ComponentServer();
     }

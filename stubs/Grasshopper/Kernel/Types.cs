@@ -30,7 +30,7 @@ namespace Grasshopper.Kernel.Types
         Interval QC_Interval();
     }
 
-    public abstract class GH_Goo<T> : IGH_Goo, IGH_QuickCast
+    public abstract partial class GH_Goo<T> : IGH_Goo, IGH_QuickCast
     {
         public T m_value;
         protected GH_Goo() { }
@@ -98,7 +98,7 @@ namespace Grasshopper.Kernel.Types
         BoundingBox Boundingbox { get; }
     }
 
-    public abstract class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo
+    public abstract partial class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo
     {
         protected GH_GeometricGoo() { }
         protected GH_GeometricGoo(T value) : base(value) { }
@@ -123,7 +123,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Number : GH_Goo<double>
+    public partial class GH_Number : GH_Goo<double>
     {
         public GH_Number() { }
         public GH_Number(double value) : base(value) { }
@@ -147,7 +147,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Integer : GH_Goo<int>
+    public partial class GH_Integer : GH_Goo<int>
     {
         public GH_Integer() { }
         public GH_Integer(int value) : base(value) { }
@@ -168,7 +168,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Boolean : GH_Goo<bool>
+    public partial class GH_Boolean : GH_Goo<bool>
     {
         public GH_Boolean() { }
         public GH_Boolean(bool value) : base(value) { }
@@ -190,7 +190,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_String : GH_Goo<string>
+    public partial class GH_String : GH_Goo<string>
     {
         public GH_String() { }
         public GH_String(string value) : base(value) { }
@@ -206,7 +206,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Interval : GH_Goo<Interval>
+    public partial class GH_Interval : GH_Goo<Interval>
     {
         public GH_Interval() { }
         public GH_Interval(Interval value) : base(value) { }
@@ -232,7 +232,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Point : GH_GeometricGoo<Point3d>
+    public partial class GH_Point : GH_GeometricGoo<Point3d>
     {
         public GH_Point() { }
         public GH_Point(Point3d value) : base(value) { }
@@ -254,7 +254,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Vector : GH_Goo<Vector3d>
+    public partial class GH_Vector : GH_Goo<Vector3d>
     {
         public GH_Vector() { }
         public GH_Vector(Vector3d value) : base(value) { }
@@ -276,7 +276,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public struct Complex
+    public partial struct Complex
     {
         public Complex(double real, double imaginary) { Real = real; Imaginary = imaginary; }
         public double Real { get; set; }
@@ -285,7 +285,7 @@ namespace Grasshopper.Kernel.Types
             Real.ToString(CultureInfo.InvariantCulture) + (Imaginary < 0 ? "-" : "+") + Math.Abs(Imaginary).ToString(CultureInfo.InvariantCulture) + "i";
     }
 
-    public struct UVInterval
+    public partial struct UVInterval
     {
         public UVInterval(Interval u, Interval v) { U = u; V = v; }
         public Interval U { get; set; }
@@ -297,7 +297,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => $"u:{U.T0} To {U.T1} v:{V.T0} To {V.T1}";
     }
 
-    public class GH_Colour : GH_Goo<Color>
+    public partial class GH_Colour : GH_Goo<Color>
     {
         public GH_Colour() { }
         public GH_Colour(Color value) : base(value) { }
@@ -322,7 +322,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_ComplexNumber : GH_Goo<Complex>
+    public partial class GH_ComplexNumber : GH_Goo<Complex>
     {
         public GH_ComplexNumber() { }
         public GH_ComplexNumber(Complex value) : base(value) { }
@@ -331,7 +331,7 @@ namespace Grasshopper.Kernel.Types
         public override IGH_Goo Duplicate() => new GH_ComplexNumber(m_value);
     }
 
-    public class GH_Interval2D : GH_Goo<UVInterval>
+    public partial class GH_Interval2D : GH_Goo<UVInterval>
     {
         public GH_Interval2D() { }
         public GH_Interval2D(UVInterval value) : base(value) { }
@@ -340,7 +340,7 @@ namespace Grasshopper.Kernel.Types
         public override IGH_Goo Duplicate() => new GH_Interval2D(m_value);
     }
 
-    public class GH_Line : GH_GeometricGoo<Line>
+    public partial class GH_Line : GH_GeometricGoo<Line>
     {
         public GH_Line() { }
         public GH_Line(Line value) : base(value) { }
@@ -350,7 +350,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => $"Line {{{m_value.From}}} {{{m_value.To}}}";
     }
 
-    public class GH_Plane : GH_GeometricGoo<Plane>
+    public partial class GH_Plane : GH_GeometricGoo<Plane>
     {
         public GH_Plane() { }
         public GH_Plane(Plane value) : base(value) { }
@@ -360,7 +360,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => $"Plane {{{m_value.Origin}}} x{{{m_value.XAxis}}} y{{{m_value.YAxis}}}";
     }
 
-    public class GH_Circle : GH_GeometricGoo<Circle>
+    public partial class GH_Circle : GH_GeometricGoo<Circle>
     {
         public GH_Circle() { }
         public GH_Circle(Circle value) : base(value) { }
@@ -371,7 +371,7 @@ namespace Grasshopper.Kernel.Types
         internal static string RhinoFormat(double x) => x.ToString("0.####", CultureInfo.InvariantCulture);
     }
 
-    public class GH_Arc : GH_GeometricGoo<Arc>
+    public partial class GH_Arc : GH_GeometricGoo<Arc>
     {
         public GH_Arc() { }
         public GH_Arc(Arc value) : base(value) { }
@@ -381,7 +381,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => $"Arc {{{m_value.StartPoint}}} {{{m_value.MidPoint}}} {{{m_value.EndPoint}}}";
     }
 
-    public class GH_Rectangle : GH_GeometricGoo<Rectangle3d>
+    public partial class GH_Rectangle : GH_GeometricGoo<Rectangle3d>
     {
         public GH_Rectangle() { }
         public GH_Rectangle(Rectangle3d value) : base(value) { }
@@ -391,7 +391,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => $"Rectangle {{{m_value.Corner(0)}}} {{{m_value.Corner(2)}}}";
     }
 
-    public class GH_Box : GH_GeometricGoo<Box>
+    public partial class GH_Box : GH_GeometricGoo<Box>
     {
         public GH_Box() { }
         public GH_Box(Box value) : base(value) { }
@@ -409,7 +409,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Transform : GH_Goo<Transform>
+    public partial class GH_Transform : GH_Goo<Transform>
     {
         public GH_Transform() { }
         public GH_Transform(Transform value) : base(value) { }
@@ -418,7 +418,7 @@ namespace Grasshopper.Kernel.Types
         public override IGH_Goo Duplicate() => new GH_Transform(m_value);
     }
 
-    public class GH_Curve : GH_GeometricGoo<Curve>
+    public partial class GH_Curve : GH_GeometricGoo<Curve>
     {
         public GH_Curve() { }
         public GH_Curve(Curve value) : base(value) { }
@@ -443,7 +443,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Mesh : GH_GeometricGoo<Mesh>
+    public partial class GH_Mesh : GH_GeometricGoo<Mesh>
     {
         public GH_Mesh() { }
         public GH_Mesh(Mesh value) : base(value) { }
@@ -453,7 +453,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value == null ? "Null" : $"Mesh V={m_value.Vertices.Count} F={m_value.Faces.Count}";
     }
 
-    public class GH_Surface : GH_GeometricGoo<Brep>
+    public partial class GH_Surface : GH_GeometricGoo<Brep>
     {
         public GH_Surface() { }
         public GH_Surface(Brep value) : base(value) { }
@@ -472,7 +472,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Brep : GH_GeometricGoo<Brep>
+    public partial class GH_Brep : GH_GeometricGoo<Brep>
     {
         public GH_Brep() { }
         public GH_Brep(Brep value) : base(value) { }
@@ -491,7 +491,7 @@ namespace Grasshopper.Kernel.Types
     }
 
     /// <summary>Any other object, as a generic parameter carries it.</summary>
-    public class GH_ObjectWrapper : GH_Goo<object>
+    public partial class GH_ObjectWrapper : GH_Goo<object>
     {
         public GH_ObjectWrapper() { }
         public GH_ObjectWrapper(object value) : base(value) { }
@@ -527,7 +527,7 @@ namespace Grasshopper.Kernel
 {
     using Grasshopper.Kernel.Types;
 
-    public static class GH_Convert
+    public static partial class GH_Convert
     {
         /// <summary>The goo Grasshopper wraps a plain value in.</summary>
         public static IGH_Goo ToGoo(object data)

@@ -9,7 +9,7 @@ namespace Rhino.Display
 {
     public enum PointStyle { Simple, ControlPoint, RoundControlPoint, ActivePoint, RoundActivePoint, X }
 
-    public class DisplayPipeline
+    public partial class DisplayPipeline
     {
         /// <summary>One line of text for each thing drawn, in order.</summary>
         public List<string> Drawn { get; } = new List<string>();

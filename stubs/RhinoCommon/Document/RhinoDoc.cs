@@ -13,7 +13,7 @@ using Rhino.Geometry;
 
 namespace Rhino
 {
-    public class RhinoDoc
+    public partial class RhinoDoc
     {
         private RhinoDoc()
         {
@@ -46,7 +46,7 @@ namespace Rhino.DocObjects
 {
     public enum ObjectColorSource { ColorFromLayer, ColorFromObject, ColorFromMaterial, ColorFromParent }
 
-    public class ObjectAttributes
+    public partial class ObjectAttributes
     {
         public Color ObjectColor { get; set; } = Color.Black;
         public ObjectColorSource ColorSource { get; set; } = ObjectColorSource.ColorFromLayer;
@@ -54,7 +54,7 @@ namespace Rhino.DocObjects
     }
 
     /// <summary>An object of the document: its id, geometry and attributes.</summary>
-    public class RhinoObject
+    public partial class RhinoObject
     {
         internal RhinoObject(Guid id, object geometry, ObjectAttributes attributes)
         {
@@ -82,7 +82,7 @@ namespace Rhino.DocObjects
 
 namespace Rhino.DocObjects.Tables
 {
-    public class ObjectTable : IEnumerable<RhinoObject>
+    public partial class ObjectTable : IEnumerable<RhinoObject>
     {
         private readonly RhinoDoc _doc;
         private readonly List<RhinoObject> _objects = new List<RhinoObject>();
@@ -109,7 +109,7 @@ namespace Rhino.DocObjects.Tables
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class ViewTable
+    public partial class ViewTable
     {
         /// <summary>The view with focus: one perspective view here.</summary>
         public RhinoView ActiveView { get; } = new RhinoView();
@@ -118,13 +118,13 @@ namespace Rhino.DocObjects.Tables
 
 namespace Rhino.Display
 {
-    public class RhinoViewport
+    public partial class RhinoViewport
     {
         public Size Size { get; set; } = new Size(800, 600);
         public double ScreenPortAspect => (double)Size.Width / Size.Height;
     }
 
-    public class RhinoView
+    public partial class RhinoView
     {
         public RhinoViewport ActiveViewport { get; } = new RhinoViewport();
 
@@ -137,7 +137,7 @@ namespace Rhino.Display
         }
     }
 
-    public class ViewCaptureSettings
+    public partial class ViewCaptureSettings
     {
         public ViewCaptureSettings(RhinoView sourceView, Size mediaSize, double dpi)
         {
@@ -150,7 +150,7 @@ namespace Rhino.Display
         public double Resolution { get; }
     }
 
-    public class ViewCapture
+    public partial class ViewCapture
     {
         public bool TransparentBackground { get; set; }
         public int Width { get; set; }

@@ -8,7 +8,7 @@ using Rhino.Geometry.Collections;
 
 namespace Rhino.Runtime
 {
-    public abstract class CommonObject : IDisposable
+    public abstract partial class CommonObject : IDisposable
     {
         public void Dispose() { }
     }
@@ -16,7 +16,7 @@ namespace Rhino.Runtime
 
 namespace Rhino.Geometry
 {
-    public abstract class GeometryBase : Runtime.CommonObject
+    public abstract partial class GeometryBase : Runtime.CommonObject
     {
         public abstract bool Transform(Transform xform);
         public abstract GeometryBase Duplicate();
@@ -29,7 +29,7 @@ namespace Rhino.Geometry
         public bool Scale(double scaleFactor) => Transform(Geometry.Transform.Scale(Point3d.Origin, scaleFactor));
     }
 
-    public abstract class Curve : GeometryBase
+    public abstract partial class Curve : GeometryBase
     {
         protected const int SamplesPerSpan = 64;
         public abstract Interval Domain { get; set; }
@@ -181,7 +181,7 @@ namespace Rhino.Geometry
         public bool IsPolyline() => this is PolylineCurve || this is LineCurve || (this is NurbsCurve n && n.Degree == 1);
     }
 
-    public class LineCurve : Curve
+    public partial class LineCurve : Curve
     {
         private Interval _domain;
         public LineCurve(Line line) { Line = line; _domain = new Interval(0, line.Length); }
@@ -194,7 +194,7 @@ namespace Rhino.Geometry
         public override NurbsCurve ToNurbsCurve() { var n = NurbsCurve.Create(false, 1, new[] { Line.From, Line.To }); n.Domain = _domain; return n; }
     }
 
-    public class PolylineCurve : Curve
+    public partial class PolylineCurve : Curve
     {
         private Polyline _points;
         public PolylineCurve(IEnumerable<Point3d> points) { _points = new Polyline(points); }
@@ -210,7 +210,7 @@ namespace Rhino.Geometry
         public Polyline ToPolyline() => new Polyline(_points);
     }
 
-    public class ArcCurve : Curve
+    public partial class ArcCurve : Curve
     {
         public ArcCurve(Arc arc) { Arc = arc; }
         public ArcCurve(Circle circle) : this(new Arc(circle, 2 * Math.PI)) { }
@@ -249,14 +249,14 @@ namespace Rhino.Geometry
         }
     }
 
-    public struct ControlPoint
+    public partial struct ControlPoint
     {
         public ControlPoint(Point3d location, double weight) { Location = location; Weight = weight; }
         public Point3d Location;
         public double Weight;
     }
 
-    public class NurbsCurve : Curve
+    public partial class NurbsCurve : Curve
     {
         public NurbsCurve(int degree, int pointCount)
         {
@@ -336,13 +336,13 @@ namespace Rhino.Geometry
 
 namespace Rhino.Geometry.Collections
 {
-    public class NurbsCurvePointList : List<ControlPoint>
+    public partial class NurbsCurvePointList : List<ControlPoint>
     {
         public bool SetPoint(int index, Point3d point, double weight) { this[index] = new ControlPoint(point, weight); return true; }
         public bool SetPoint(int index, Point3d point) => SetPoint(index, point, this[index].Weight);
     }
 
     /// <summary>Rhino's knot list: the control point count plus the degree, less one (no end knots repeated twice).</summary>
-    public class NurbsCurveKnotList : List<double> { }
+    public partial class NurbsCurveKnotList : List<double> { }
 
 }

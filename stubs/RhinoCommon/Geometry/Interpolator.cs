@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Rhino.Geometry
 {
-    public class Interpolator : List<double>
+    public partial class Interpolator : List<double>
     {
         public Interpolator(IEnumerable<double> collection) : base(collection) { }
         /// <summary>Wraps around the ends instead of repeating them.</summary>
@@ -56,7 +56,7 @@ namespace Rhino.Geometry
 
 namespace Rhino.Geometry.Intersect
 {
-    public class IntersectionEvent
+    public partial class IntersectionEvent
     {
         public Point3d PointA { get; internal set; }
         public Point3d PointB { get; internal set; }
@@ -64,9 +64,9 @@ namespace Rhino.Geometry.Intersect
         public bool IsPoint => true;
     }
 
-    public class CurveIntersections : List<IntersectionEvent> { }
+    public partial class CurveIntersections : List<IntersectionEvent> { }
 
-    public static class Intersection
+    public static partial class Intersection
     {
         /// <summary>Where the curve crosses or touches the plane, in curve parameter order.</summary>
         public static CurveIntersections CurvePlane(Curve curve, Plane plane, double tolerance)

@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.Geometry
 {
-    public struct Interval : IEquatable<Interval>
+    public partial struct Interval : IEquatable<Interval>
     {
         private double _t0, _t1;
         public Interval(double t0, double t1) { _t0 = t0; _t1 = t1; }

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Rhino.Geometry
 {
-    public struct Plane : IEquatable<Plane>
+    public partial struct Plane : IEquatable<Plane>
     {
         private Point3d _origin;
         private Vector3d _x, _y, _z;
@@ -76,7 +76,7 @@ namespace Rhino.Geometry
     }
 
     /// <summary>A 4x4 matrix acting on points (w=1) and vectors (w=0).</summary>
-    public struct Transform : IEquatable<Transform>
+    public partial struct Transform : IEquatable<Transform>
     {
         public double M00, M01, M02, M03, M10, M11, M12, M13, M20, M21, M22, M23, M30, M31, M32, M33;
 

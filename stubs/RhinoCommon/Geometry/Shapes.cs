@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Rhino.Geometry
 {
-    public struct Line : IEquatable<Line>
+    public partial struct Line : IEquatable<Line>
     {
         public Point3d From, To;
         public Line(Point3d from, Point3d to) { From = from; To = to; }
@@ -44,7 +44,7 @@ namespace Rhino.Geometry
         public override string ToString() => $"{From},{To}";
     }
 
-    public class Polyline : List<Point3d>
+    public partial class Polyline : List<Point3d>
     {
         public Polyline() { }
         public Polyline(int capacity) : base(capacity) { }
@@ -90,7 +90,7 @@ namespace Rhino.Geometry
         public NurbsCurve ToNurbsCurve() => NurbsCurve.Create(false, 1, this);
     }
 
-    public struct Circle
+    public partial struct Circle
     {
         public Plane Plane;
         public double Radius;
@@ -123,7 +123,7 @@ namespace Rhino.Geometry
         public NurbsCurve ToNurbsCurve() => new ArcCurve(new Arc(this, new Interval(0, 2 * Math.PI))).ToNurbsCurve();
     }
 
-    public struct Arc
+    public partial struct Arc
     {
         public Plane Plane;
         public double Radius;
@@ -182,7 +182,7 @@ namespace Rhino.Geometry
         public NurbsCurve ToNurbsCurve() => new ArcCurve(this).ToNurbsCurve();
     }
 
-    public struct Rectangle3d
+    public partial struct Rectangle3d
     {
         private Plane _plane;
         private Interval _x, _y;
@@ -227,7 +227,7 @@ namespace Rhino.Geometry
         public NurbsCurve ToNurbsCurve() => ToPolyline().ToNurbsCurve();
     }
 
-    public struct Box
+    public partial struct Box
     {
         public Plane Plane;
         public Interval X, Y, Z;
@@ -255,7 +255,7 @@ namespace Rhino.Geometry
         }
     }
 
-    public struct BoundingBox
+    public partial struct BoundingBox
     {
         public Point3d Min, Max;
         public BoundingBox(Point3d min, Point3d max) { Min = min; Max = max; }

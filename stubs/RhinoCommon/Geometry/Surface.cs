@@ -7,7 +7,7 @@ using Rhino.Geometry.Collections;
 
 namespace Rhino.Geometry
 {
-    public abstract class Surface : GeometryBase
+    public abstract partial class Surface : GeometryBase
     {
         public abstract Interval Domain(int direction);
         public abstract Point3d PointAt(double u, double v);
@@ -22,7 +22,7 @@ namespace Rhino.Geometry
         }
     }
 
-    public class NurbsSurface : Surface
+    public partial class NurbsSurface : Surface
     {
         private readonly NurbsCurve _uBasis, _vBasis;
 
@@ -87,7 +87,7 @@ namespace Rhino.Geometry
     }
 
     /// <summary>A boundary representation: here a set of untrimmed surface faces.</summary>
-    public class Brep : GeometryBase
+    public partial class Brep : GeometryBase
     {
         public List<Surface> Surfaces { get; } = new List<Surface>();
         public static Brep CreateFromSurface(Surface surface)
@@ -111,7 +111,7 @@ namespace Rhino.Geometry
         }
     }
 
-    public struct MeshFace
+    public partial struct MeshFace
     {
         public int A, B, C, D;
         public MeshFace(int a, int b, int c) { A = a; B = b; C = c; D = c; }
@@ -120,7 +120,7 @@ namespace Rhino.Geometry
         public bool IsQuad => C != D;
     }
 
-    public class Mesh : GeometryBase
+    public partial class Mesh : GeometryBase
     {
         public MeshVertexList Vertices { get; } = new MeshVertexList();
         public MeshFaceList Faces { get; } = new MeshFaceList();
@@ -142,7 +142,7 @@ namespace Rhino.Geometry
 
 namespace Rhino.Geometry.Collections
 {
-    public class NurbsSurfacePointList
+    public partial class NurbsSurfacePointList
     {
         private readonly ControlPoint[,] _points;
         internal NurbsSurfacePointList(int countU, int countV) { _points = new ControlPoint[countU, countV]; }
@@ -153,13 +153,13 @@ namespace Rhino.Geometry.Collections
         public bool SetPoint(int u, int v, Point3d point) => SetControlPoint(u, v, new ControlPoint(point, _points[u, v].Weight));
     }
 
-    public class MeshVertexList : List<Point3d>
+    public partial class MeshVertexList : List<Point3d>
     {
         public bool SetVertex(int index, Point3d vertex) { this[index] = vertex; return true; }
         public Point3d[] ToPoint3dArray() => ToArray();
     }
 
-    public class MeshFaceList : List<MeshFace>
+    public partial class MeshFaceList : List<MeshFace>
     {
         public int AddFace(int a, int b, int c) { Add(new MeshFace(a, b, c)); return Count - 1; }
         public int AddFace(int a, int b, int c, int d) { Add(new MeshFace(a, b, c, d)); return Count - 1; }

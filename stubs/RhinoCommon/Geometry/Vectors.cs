@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace Rhino
 {
-    public static class RhinoMath
+    public static partial class RhinoMath
     {
         public const double UnsetValue = -1.23432101234321E+308;
         public const double ZeroTolerance = 2.3283064365386963E-10;
@@ -20,7 +20,7 @@ namespace Rhino
 
 namespace Rhino.Geometry
 {
-    public struct Point3d : IEquatable<Point3d>
+    public partial struct Point3d : IEquatable<Point3d>
     {
         public double X, Y, Z;
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
@@ -49,7 +49,7 @@ namespace Rhino.Geometry
         public override string ToString() => $"{RhinoMath.Format(X)},{RhinoMath.Format(Y)},{RhinoMath.Format(Z)}";
     }
 
-    public struct Vector3d : IEquatable<Vector3d>
+    public partial struct Vector3d : IEquatable<Vector3d>
     {
         public double X, Y, Z;
         public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
@@ -118,7 +118,7 @@ namespace Rhino.Geometry
 
 namespace Rhino.Collections
 {
-    public class Point3dList : System.Collections.Generic.List<Rhino.Geometry.Point3d>
+    public partial class Point3dList : System.Collections.Generic.List<Rhino.Geometry.Point3d>
     {
         public Point3dList() { }
         public Point3dList(int capacity) : base(capacity) { }
@@ -129,7 +129,7 @@ namespace Rhino.Collections
 
 namespace Rhino.Geometry
 {
-    public struct Point2d
+    public partial struct Point2d
     {
         public double X, Y;
         public Point2d(double x, double y) { X = x; Y = y; }
