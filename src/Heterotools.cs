@@ -59,4 +59,19 @@ namespace Heteroptera
         public TKey Key { get; }
         public TItem Item { get; }
     }
+
+    /// <summary>
+    /// A value and its number
+    /// </summary>
+    public class af<T1, T2>
+    {
+        public af(T1 v, T2 n)
+        {
+            this.v = v;
+            this.n = n;
+        }
+
+        public readonly T1 v;
+        public readonly T2 n;
+    }
 }

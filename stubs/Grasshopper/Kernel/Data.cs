@@ -12,16 +12,28 @@ namespace Grasshopper.Kernel.Data
     /// <summary>A branch address such as {0;2;1}.</summary>
     public partial class GH_Path : IComparable<GH_Path>, IEquatable<GH_Path>
     {
-        private readonly int[] _indices;
+        private int[] _indices;
         public GH_Path() : this(0) { }
         public GH_Path(params int[] indices) { _indices = (int[])indices.Clone(); }
         public GH_Path(GH_Path other) : this(other._indices) { }
-        public int[] Indices => (int[])_indices.Clone();
+        public int[] Indices
+        {
+            get => (int[])_indices.Clone();
+            set => _indices = (int[])value.Clone();
+        }
         public int Length => _indices.Length;
         public int this[int index] => _indices[index];
         public GH_Path AppendElement(int element) => new GH_Path(_indices.Concat(new[] { element }).ToArray());
         public GH_Path CullElement() => new GH_Path(_indices.Take(Math.Max(0, _indices.Length - 1)).ToArray());
         public override string ToString() => "{" + string.Join(";", _indices) + "}";
+        /// <summary>Takes the indices of a path written as {a;b;c}; false (unchanged) when the text is no path.</summary>
+        public bool FromString(string path)
+        {
+            if (!TryParse(path, out var parsed)) return false;
+            _indices = parsed._indices;
+            return true;
+        }
+
         public static bool TryParse(string text, out GH_Path path)
         {
             path = null;
