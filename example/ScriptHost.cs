@@ -164,7 +164,7 @@ namespace Example
                 case "polyline": return new Polyline(points);
                 case "circle": return new Circle(points[0], numbers[0]);
                 case "rect": return new Rectangle3d(new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis), numbers[0], numbers[1]);
-                case "box": return new Box(new BoundingBox(points));
+                case "box": return Brep.CreateFromBox(new Box(new BoundingBox(points)));
                 case "plane": return points.Count > 1 ? new Plane(points[0], new Vector3d(points[1])) : new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis);
                 default: return text;
             }

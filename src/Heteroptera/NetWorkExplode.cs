@@ -18,6 +18,7 @@ namespace Heteroptera
                 Properties.Resources.HeteroTitle, Properties.Resources.NetSub)
         {
         }
+        public override void CreateAttributes() => m_attributes = new TopoAnaAtt(this);
         public override GH_Exposure Exposure
         {
             get { return GH_Exposure.secondary; }

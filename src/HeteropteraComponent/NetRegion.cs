@@ -102,8 +102,10 @@ namespace Heteroptera
                         Message += " -Largest";
                         break;
                 }
+                rr[index].Dispose();
                 rpll.RemoveAt(index);
                 rr.RemoveAt(index);
+                for (var i = 0; i < rr.Count; i++) rr[i].ID = i;
             }
             
             DA.SetDataList(0, rpll);

@@ -22,6 +22,8 @@ namespace Grasshopper.GUI.Canvas
         }
         public Graphics Graphics { get; }
         public GH_Painter Painter { get; }
+        /// <summary>How much of the zoomed-in detail shows: 0 when zoomed far out, 255 at full size (the host draws at full size).</summary>
+        public static int ZoomFadeLow => 255;
         /// <summary>Grasshopper repaints the canvas; the host draws on demand, so there is nothing to do.</summary>
         public void Refresh() { }
     }
@@ -134,24 +136,33 @@ namespace Grasshopper.Kernel.Attributes
 
         protected override void Layout()
         {
-            var inputs = Owner.Params.Input;
-            var outputs = Owner.Params.Output;
-            var height = Math.Max(2, Math.Max(inputs.Count, outputs.Count)) * Row;
+            var height = Math.Max(2, Math.Max(Owner.Params.Input.Count, Owner.Params.Output.Count)) * Row;
             var inner = Math.Max(30, 7 * (Owner.NickName ?? "").Length);
-            var left = Pivot.X - inner / 2 - Side;
-            var top = Pivot.Y - height / 2;
-            Bounds = new RectangleF(left, top, inner + 2 * Side, height);
-            m_innerBounds = new RectangleF(left + Side, top, inner, height);
-            LayoutParams(inputs, left, top, height);
-            LayoutParams(outputs, m_innerBounds.Right, top, height);
+            m_innerBounds = new RectangleF(Pivot.X - inner / 2, Pivot.Y - height / 2, inner, height);
+            LayoutInputParams(Owner, m_innerBounds);
+            LayoutOutputParams(Owner, m_innerBounds);
+            Bounds = LayoutBounds(Owner, m_innerBounds);
         }
 
-        private static void LayoutParams(System.Collections.Generic.List<IGH_Param> list, float x, float top, float height)
+        /// <summary>Stacks the inputs in a column left of the inner box.</summary>
+        public static void LayoutInputParams(IGH_Component owner, RectangleF componentBox) =>
+            LayoutParams(owner.Params.Input, componentBox.Left - Side, componentBox);
+        /// <summary>Stacks the outputs in a column right of the inner box.</summary>
+        public static void LayoutOutputParams(IGH_Component owner, RectangleF componentBox) =>
+            LayoutParams(owner.Params.Output, componentBox.Right, componentBox);
+        /// <summary>The inner box and the parameters around it.</summary>
+        public static RectangleF LayoutBounds(IGH_Component owner, RectangleF bounds)
+        {
+            foreach (var p in owner.Params) bounds = RectangleF.Union(bounds, p.Attributes.Bounds);
+            return bounds;
+        }
+
+        private static void LayoutParams(System.Collections.Generic.List<IGH_Param> list, float x, RectangleF box)
         {
             for (var i = 0; i < list.Count; i++)
             {
-                var step = height / list.Count;
-                var bounds = new RectangleF(x, top + i * step, Side, step);
+                var step = box.Height / list.Count;
+                var bounds = new RectangleF(x, box.Top + i * step, Side, step);
                 list[i].Attributes.Bounds = bounds;
                 list[i].Attributes.Pivot = new PointF(bounds.X + Side / 2, bounds.Y + step / 2);
             }
@@ -162,26 +173,38 @@ namespace Grasshopper.Kernel.Attributes
             switch (channel)
             {
                 case GH_CanvasChannel.Wires:
-                    using (var pen = new Pen(Color.Black, 1.5f))
-                        foreach (var input in Owner.Params.Input)
-                            foreach (var source in input.Sources)
-                                graphics.DrawLine(pen, source.Attributes.OutputGrip, input.Attributes.InputGrip);
+                    foreach (var input in Owner.Params.Input)
+                        foreach (var source in input.Sources)
+                            canvas.Painter.DrawConnection(source.Attributes.OutputGrip, input.Attributes.InputGrip);
                     break;
                 case GH_CanvasChannel.Objects:
-                    using (var font = new Font(FontFamily.GenericSansSerif, 7f))
-                    {
-                        graphics.FillRectangle(Selected ? Brushes.LightGreen : Brushes.LightGray, Bounds);
-                        graphics.FillRectangle(Brushes.DimGray, m_innerBounds);
-                        graphics.DrawRectangle(Pens.Black, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
-                        var centre = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
-                        graphics.DrawString(Owner.NickName, font, Brushes.White, m_innerBounds, centre);
-                        foreach (var p in Owner.Params)
-                            graphics.DrawString(p.NickName, font, Brushes.Black, p.Attributes.Bounds, centre);
-                        if (!string.IsNullOrEmpty(Owner.Message))
-                            graphics.DrawString(Owner.Message, font, Brushes.Black,
-                                new RectangleF(Bounds.X, Bounds.Bottom, Bounds.Width, 2 * Row), centre);
-                    }
+                    RenderComponentCapsule(canvas, graphics, true, true, true, true, true, true);
                     break;
+            }
+        }
+
+        /// <summary>Draws the box, its nickname, the parameters and the message.</summary>
+        protected void RenderComponentCapsule(GH_Canvas canvas, Graphics graphics, bool drawComponentBaseBox, bool drawComponentNameBox,
+            bool drawJaggedEdges, bool drawParameterGrips, bool drawParameterNames, bool drawZuiElements)
+        {
+            using (var font = new Font(FontFamily.GenericSansSerif, 7f))
+            using (var centre = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
+            {
+                if (drawComponentBaseBox)
+                {
+                    graphics.FillRectangle(Selected ? Brushes.LightGreen : Brushes.LightGray, Bounds);
+                    graphics.DrawRectangle(Pens.Black, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
+                }
+                if (drawComponentNameBox)
+                {
+                    graphics.FillRectangle(Brushes.DimGray, m_innerBounds);
+                    graphics.DrawString(Owner.NickName, font, Brushes.White, m_innerBounds, centre);
+                }
+                if (drawParameterNames)
+                    foreach (var p in Owner.Params)
+                        graphics.DrawString(p.NickName, font, Brushes.Black, p.Attributes.Bounds, centre);
+                if (!string.IsNullOrEmpty(Owner.Message))
+                    graphics.DrawString(Owner.Message, font, Brushes.Black, new RectangleF(Bounds.X, Bounds.Bottom, Bounds.Width, 2 * Row), centre);
             }
         }
     }

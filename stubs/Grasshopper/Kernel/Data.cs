@@ -7,7 +7,7 @@ using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.Kernel.Data
 {
-    public enum GH_SimplificationMode { None, CollapseLeadingOverlaps, CollapseAllOverlaps }
+    public enum GH_SimplificationMode { None, CollapseLeadingOverlaps, CollapseAllOverlaps, CullDuplicates }
 
     /// <summary>A branch address such as {0;2;1}.</summary>
     public partial class GH_Path : IComparable<GH_Path>, IEquatable<GH_Path>
@@ -99,6 +99,7 @@ namespace Grasshopper.Kernel.Data
         }
         public List<T> get_Branch(GH_Path path) => _data.TryGetValue(path, out var l) ? l : null;
         public List<T> get_Branch(int index) => _data.Values[index];
+        public List<T> this[int index] => _data.Values[index];
         public GH_Path get_Path(int index) => _data.Keys[index];
         public bool PathExists(GH_Path path) => _data.ContainsKey(path);
         /// <summary>The branches themselves, in path order.</summary>
@@ -135,6 +136,16 @@ namespace Grasshopper.Kernel.Data
         /// <summary>Removes the path elements that all paths share (all overlaps), keeping at least one.</summary>
         public void Simplify(GH_SimplificationMode mode)
         {
+            if (mode == GH_SimplificationMode.CullDuplicates)
+            {
+                foreach (var branch in _data.Values)
+                {
+                    var distinct = branch.GroupBy(g => g?.ScriptVariable()).Select(d => d.First()).ToList();
+                    branch.Clear();
+                    branch.AddRange(distinct);
+                }
+                return;
+            }
             if (mode == GH_SimplificationMode.None || _data.Count < 2) return;
             var old = _data.ToList();
             var length = old.Min(kv => kv.Key.Length);

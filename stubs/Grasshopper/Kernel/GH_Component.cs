@@ -197,6 +197,12 @@ namespace Grasshopper.Kernel
             public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Point(), name, nickname, description, access);
             public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Vector(), name, nickname, description, access);
 
+            public int RegisterParam(IGH_Param param, string name, string nickname, string description, GH_ParamAccess access)
+            {
+                param.Name = name; param.NickName = nickname; param.Description = description; param.Access = access;
+                Register(param);
+                return List.Count - 1;
+            }
             public void Register_BooleanParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Boolean(), name, nickname, description, access);
             public void Register_BRepParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Brep(), name, nickname, description, access);
             public void Register_ColourParam(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Colour(), name, nickname, description, access);
@@ -284,9 +290,16 @@ namespace Grasshopper.Kernel
     {
         int Iteration { get; }
         bool GetData<T>(int index, ref T destination);
+        bool GetData<T>(string name, ref T destination);
+        bool SetData(string name, object data);
+        bool SetDataList(string name, IEnumerable data);
         bool GetDataList<T>(int index, List<T> list);
         bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
         bool SetData(int index, object data);
+        bool SetData(int index, object data, int itemIndexOverride);
+        GH_Path ParameterTargetPath(int index);
+        void DisableGapLogic();
+        void IncrementIteration();
         bool SetDataList(int index, IEnumerable data);
         bool SetDataTree(int index, IGH_Structure tree);
         bool SetDataTree(int index, IGH_DataTree tree);
@@ -304,7 +317,13 @@ namespace Grasshopper.Kernel
             _component = component; _branch = branch; _item = item; _itemPath = itemPath; _branchPath = branchPath;
         }
 
-        public int Iteration => _component.RunCount;
+        private int _iterationOffset;
+        public int Iteration => _component.RunCount + _iterationOffset;
+        /// <summary>Grasshopper fills skipped items with nulls; the stand-in never skips, so there is nothing to turn off.</summary>
+        public void DisableGapLogic() { }
+        /// <summary>Counts one more iteration within this call.</summary>
+        public void IncrementIteration() => _iterationOffset++;
+        public GH_Path ParameterTargetPath(int index) => TargetPath(_component.Params.Output[index]);
 
         /// <summary>The branch an iterated input offers in branch iteration b: its last one once it runs out.</summary>
         internal static IList BranchOf(IGH_Param p, int b)
@@ -338,6 +357,11 @@ namespace Grasshopper.Kernel
             return true;
         }
 
+        private int Index(List<IGH_Param> list, string name) => list.FindIndex(p => p.Name == name);
+        public bool GetData<T>(string name, ref T destination) => GetData(Index(_component.Params.Input, name), ref destination);
+        public bool SetData(string name, object data) => SetData(Index(_component.Params.Output, name), data);
+        public bool SetDataList(string name, IEnumerable data) => SetDataList(Index(_component.Params.Output, name), data);
+
         public bool GetDataList<T>(int index, List<T> list)
         {
             var branch = BranchOf(_component.Params.Input[index], _branch);
@@ -367,6 +391,16 @@ namespace Grasshopper.Kernel
         public bool SetData(int index, object data)
         {
             var output = _component.Params.Output[index];
+            output.AddVolatileData(TargetPath(output), GH_Convert.ToGoo(data));
+            return true;
+        }
+
+        /// <summary>Puts the item at that index of the target branch, filling the gap with nulls.</summary>
+        public bool SetData(int index, object data, int itemIndexOverride)
+        {
+            var output = _component.Params.Output[index];
+            var branch = output.VolatileData.EnsurePath(TargetPath(output));
+            while (branch.Count < itemIndexOverride) branch.Add(null);
             output.AddVolatileData(TargetPath(output), GH_Convert.ToGoo(data));
             return true;
         }

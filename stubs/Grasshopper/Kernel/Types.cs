@@ -403,6 +403,7 @@ namespace Grasshopper.Kernel.Types
         {
             if (base.CastFrom(source)) return true;
             if (source is IGH_Goo goo) source = goo.ScriptVariable();
+            if (source is Brep brep) source = brep.GetBoundingBox(true);
             if (!(source is BoundingBox b)) return false;
             m_value = new Box(b);
             return true;

@@ -122,8 +122,13 @@ namespace Rhino.Geometry
 
     public partial class Mesh : GeometryBase
     {
-        public MeshVertexList Vertices { get; } = new MeshVertexList();
-        public MeshFaceList Faces { get; } = new MeshFaceList();
+        public Mesh()
+        {
+            Vertices = new MeshVertexList { Mesh = this };
+            Faces = new MeshFaceList { Mesh = this };
+        }
+        public MeshVertexList Vertices { get; }
+        public MeshFaceList Faces { get; }
         public override bool Transform(Transform xform)
         {
             for (var i = 0; i < Vertices.Count; i++) Vertices[i] = xform * Vertices[i];
@@ -155,12 +160,14 @@ namespace Rhino.Geometry.Collections
 
     public partial class MeshVertexList : List<Point3d>
     {
+        internal Mesh Mesh;
         public bool SetVertex(int index, Point3d vertex) { this[index] = vertex; return true; }
         public Point3d[] ToPoint3dArray() => ToArray();
     }
 
     public partial class MeshFaceList : List<MeshFace>
     {
+        internal Mesh Mesh;
         public int AddFace(int a, int b, int c) { Add(new MeshFace(a, b, c)); return Count - 1; }
         public int AddFace(int a, int b, int c, int d) { Add(new MeshFace(a, b, c, d)); return Count - 1; }
     }

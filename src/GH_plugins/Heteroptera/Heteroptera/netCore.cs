@@ -1890,6 +1890,7 @@ namespace Heteroptera
 			{
 				if (_halfChain.Contains(a)) return false;
 				_halfChain.Add(a);
+				hash = -1;
 
 				Ahead = a;
 				Declining = false;
@@ -1928,6 +1929,7 @@ namespace Heteroptera
 			{
 				var b = a._halfChain.Last();
 				a._halfChain.Remove(b);
+				a.hash = -1;
 				a.IndexChain.Remove(b.Index);
 				a.Ahead = (a.Count == 0) ? null : a._halfChain.Last();
 				a.Declining = true;
