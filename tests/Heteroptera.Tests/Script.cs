@@ -29,7 +29,8 @@ namespace Heteroptera.Tests
         /// <summary>Each branch of an output (or of a parameter on its own) as "{path} item; item".</summary>
         public string[] Out(string name, string output)
         {
-            var data = (Host[name] as IGH_Param ?? this[name].Params.Output.First(p => p.NickName == output || p.Name == output)).VolatileData;
+            var outputs = this[name]?.Params.Output;
+            var data = (Host[name] as IGH_Param ?? (int.TryParse(output, out var i) ? outputs[i] : outputs.First(p => p.NickName == output || p.Name == output))).VolatileData;
             return Enumerable.Range(0, data.PathCount)
                 .Select(b => $"{data.Paths[b]} " + string.Join("; ", data.get_Branch(b).Cast<IGH_Goo>().Select(g => g?.ToString() ?? "<null>")))
                 .ToArray();

@@ -1,0 +1,110 @@
+using System.Linq;
+using Xunit;
+
+namespace Heteroptera.Tests
+{
+    public class NetworkTests
+    {
+        private const string Square = "1; 2; 3 | 0; 2 | 0; 1; 3 | 0; 2";
+        private const string SquarePoints = "{0,0,0}; {1,0,0}; {1,1,0}; {0,1,0}";
+
+        [Fact]
+        public void NetworkFromLinesSplitsCrossingLines()
+        {
+            var s = new Script("n = NetworkTopoNet", "n.L = line {0,0,0} {2,0,0}; line {1,-1,0} {1,1,0}", "solve");
+            Assert.Equal(new[] { "{0;0} 4", "{0;1} 4", "{0;2} 4", "{0;3} 4", "{0;4} 0; 1; 2; 3" }, s.Out("n", "0"));
+            Assert.Equal(new[] { "{0;0} 0; 4", "{0;1} 1; 4", "{0;2} 2; 4", "{0;3} 3; 4" }, s.Out("n", "1"));
+            Assert.Equal("{0} {0,0,0}; {2,0,0}; {1,-1,0}; {1,1,0}; {1,0,0}", s.Out("n", "P").Single());
+        }
+
+        [Fact]
+        public void NetworkFromGeometryTabulatesABoxBrep()
+        {
+            var s = new Script("g = Network_FromGeometry", "g.G = box {0,0,0} {1,1,1}", "solve");
+            Assert.Equal(8, s.Out("g", "PP").Length);
+            Assert.All(s.Out("g", "PP"), b => Assert.Equal(3, b.Split(';').Length - 1));
+            Assert.Equal(12, s.Out("g", "CP").Length);
+            Assert.All(s.Out("g", "CF"), b => Assert.Equal(2, b.Split(';').Length - 1));
+            Assert.All(s.Out("g", "FF"), b => Assert.Equal(4, b.Split(';').Length - 1));
+            s.Then("g.G = {1,2,3}", "solve");
+            Assert.Equal(new[] { "Input Mesh or Brep, you just used Point" }, s.Messages("g", Grasshopper.Kernel.GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
+        public void RebuildNetworkMergesCurveEndsAndDrawsItsPicture()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "heteroptera-rnet.png");
+            var s = new Script("r = NetworkAnalyzeTopology", "r.C = line {0,0,0} {1,0,0}; line {1,0,0} {0,1,0}; line {0,1,0} {0,0,0}", "solve", $"draw r {file}");
+            Assert.Equal(new[] { "{0;0} 1; 2", "{0;1} 0; 2", "{0;2} 0; 1" }, s.Out("r", "0"));
+            Assert.Equal(new[] { "{0;0} 2; 1", "{0;1} 2; 0", "{0;2} 1; 0" }, s.Out("r", "2"));
+            Assert.IsType<TopoAnaAtt>(s["r"].Attributes);
+            Assert.Contains("draw r: ", s.Printed.ToString());
+        }
+
+        [Fact]
+        public void PerceptiveRegionsDropTheLargestAndRenumberTheRest()
+        {
+            var s = new Script("g = NetworkRegion", "g.0 = " + Square, "g.P = " + SquarePoints, "solve");
+            Assert.Equal(3, s.Out("g", "2").Length);
+            s.Then("g.N = 0", "x = Network_RegionExplode", "x.R = g.R", "solve");
+            Assert.Equal("Planar -CX", s["g"].Message);
+            Assert.Equal(2, s.Out("g", "P").Single().Split(';').Length);
+            Assert.Equal(new[] { "{0;0} 0", "{0;1} 0; 1", "{0;2} 1", "{0;3} 0", "{0;4} 1" }, s.Out("x", "CR"));
+            Assert.Equal(new[] { "{0} 1; 2; 1; 1; 1" }, s.Out("x", "T"));
+        }
+
+        [Fact]
+        public void TopologicRegionsFindEveryCellOfAGrid()
+        {
+            const string grid = "1; 3 | 2; 0; 4 | 1; 5 | 4; 6; 0 | 5; 3; 7; 1 | 4; 8; 2 | 7; 3 | 8; 6; 4 | 7; 5";
+            var s = new Script();
+            for (var i = 0; i < 40; i++) s.Then($"t{i} = NetworkToporegion", $"t{i}.0 = {grid}", $"t{i}.N = 4");
+            s.Then("solve");
+            for (var i = 0; i < 40; i++) Assert.Equal(4, s.Out("t" + i, "0").Length);
+        }
+
+        [Fact]
+        public void RegionTopologyGivesTheRegionsOfAnEdgeAndItsNeighbours()
+        {
+            var s = new Script("t = NetworkToporegion", "t.0 = " + Square, "x = Network_RegionExplode", "x.R = t.R", "solve");
+            Assert.Equal(2, s.Out("t", "0").Length);
+            Assert.Equal(new[] { "{0} 1; 2; 1; 1; 1" }, s.Out("x", "T"));
+            Assert.Equal(2, s.Out("x", "RR").Length);
+        }
+
+        [Fact]
+        public void EmbodyDrawsLinesOrClosedPolylines()
+        {
+            var s = new Script("e = Network_PolylineEmbody", "e.i = 0; 1 | 1; 2", "e.P = {0,0,0}; {1,0,0}; {1,1,0}", "solve");
+            Assert.Equal(new[] { "{0} Curve {0,0,0} .. {1,0,0} L=1; Curve {1,0,0} .. {1,1,0} L=1" }, s.Out("e", "C"));
+            s.Then("e.i = 0; 1; 2", "solve");
+            Assert.Equal(new[] { "{0} Curve {0,0,0} .. {0,0,0} L=3.4142" }, s.Out("e", "C"));
+        }
+
+        [Fact]
+        public void SpaceSyntaxListsTheChainsOfEachDepth()
+        {
+            var s = new Script("x = Network_SpaceSyntax", "x.0 = 1; 3 | 0; 2 | 1; 3 | 0; 2", "x.I = 0", "x.D = 2", "solve");
+            Assert.Equal(new[] { "{1;0} 0; 1", "{1;1} 0; 3", "{2;0} 0; 1; 2", "{2;1} 0; 3; 2" }, s.Out("x", "NS"));
+            Assert.Equal(new[] { "{1;0} 0", "{1;1} 1", "{2;0} 0; 2", "{2;1} 1; 3" }, s.Out("x", "CS"));
+        }
+
+        [Fact]
+        public void PathFinderWalksAlongTheCurve()
+        {
+            var s = new Script("p = SimpleNetwork", "p.P = {0,0,0}; {1,0,0}; {2,0,0}; {1,1,0}", "p.1 = 1; 3 | 0; 2 | 1 | 0",
+                "p.C = line {0,0,0} {2,0,0}", "solve");
+            Assert.Equal(new[] { "{0} 0; 1; 2" }, s.Out("p", "I"));
+        }
+
+        [Fact]
+        public void GeometricRegionFindsTheInnerFaces()
+        {
+            var s = new Script("g = GeometryRegion", "g.C = line {0,0,0} {1,0,0}; line {1,0,0} {1,1,0}; line {1,1,0} {0,1,0}; line {0,1,0} {0,0,0}; line {0,0.5,0} {1,0.5,0}", "solve");
+            var regions = s.Values<Rhino.Geometry.Curve>("g", 0);
+            Assert.Equal(2, regions.Length);
+            Assert.All(regions, c => Assert.True(c.IsClosed));
+            Assert.All(regions, c => Assert.Equal(3, c.GetLength(), 6));
+        }
+    }
+}
