@@ -4,7 +4,7 @@ using System.Drawing;
 
 using Grasshopper;
 using Grasshopper.Kernel;
-using netCore;
+using static Heteroptera.netCore;
 using Heteroptera.Properties;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
@@ -17,15 +17,15 @@ namespace Heteroptera
     {
         DataTree<Point3d> _p;
         public bool _Reset;
-        public List<TCon> Cons = new List<TCon>();
+        public List<netCore.TCon> Cons = new List<netCore.TCon>();
         public List<HyperCon> Hcons;
         public bool Linear;
         public List<int> NodeCounts = new List<int>();
         public static double Pi = 3.141592653589793;
         int StructureHash = 0;
-        public TCon tcon;
+        public netCore.TCon tcon;
         public List<InterNode> Internodes;
-        List<TCon> readingcons;
+        List<netCore.TCon> readingcons;
         public List<List<string>> tags = new List<List<string>>();
         public InterTopologyComponent() : base("Inter Topology", "InterTopologyComponent", "Topology of connected nodes of different branches", Resources.HeteroTitle, Resources.NetSub)
         {
@@ -166,7 +166,7 @@ namespace Heteroptera
 
             var c = NodeCounts.Count;
 
-            if (tcon != null)
+            if ((object) tcon != null)
             {
                 RecordUndoEvent("Connection");
                 var hc = new HyperCon(Internodes[tcon.A], Internodes[tcon.B], tcon);
@@ -282,7 +282,7 @@ namespace Heteroptera
         {
             var ik = 0;
             writer.SetInt32("C.Count", Hcons.Count);
-            foreach (HyperCon c in Hcons) { writer.SetInt32("HCON", ik++, c.A.GlobalID); writer.SetInt32("HCON", ik++, c.B.GlobalID); }
+            foreach (HyperCon c in Hcons) { writer.SetInt32("HCON", ik++, c.A.Level); writer.SetInt32("HCON", ik++, c.A.Index); writer.SetInt32("HCON", ik++, c.B.Level); writer.SetInt32("HCON", ik++, c.B.Index); }
             return base.Write(writer);
 
         }
@@ -292,7 +292,7 @@ namespace Heteroptera
             for (int i = 0; i < c; i++)
             {
                 var p = i * 4;
-                Hcons.Add(new HyperCon(Internodes[reader.GetInt32("HCON", p++)], Internodes[reader.GetInt32("HCON", p++)], null));
+                Hcons.Add(new HyperCon(new InterNode(reader.GetInt32("HCON", p++), reader.GetInt32("HCON", p++)), new InterNode(reader.GetInt32("HCON", p++), reader.GetInt32("HCON", p++)), null));
             }
             return base.Read(reader);
         }

@@ -13,7 +13,7 @@ namespace Heteroptera
     public class TopologyEdit : GH_Component
     {
         public List<Con> Cons = new List<Con>();
-        public double Forsize;
+        public float Forsize;
         public bool Reset;
         public double Size;
         public List<int[]> Straits;

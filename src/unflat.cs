@@ -5,7 +5,7 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using System.Linq;
 
-using netCore;
+using static Heteroptera.netCore;
 using Heteroptera.Properties;
 using Grasshopper.Kernel.Data;
 

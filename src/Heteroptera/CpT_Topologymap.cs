@@ -7,7 +7,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using netUtils;
 using Rhino.Geometry;
-using UtilityTrig;
 using Rhino;
 using Rhino.DocObjects;
 using Grasshopper.Kernel.Types;
@@ -31,7 +30,7 @@ namespace Heteroptera
 
         public List<Garc> Garclist;
         List<netCore.TCon> allcons;
-        public double Forsize;
+        public float Forsize;
 
         public int Nn;
         public double Size;

@@ -49,7 +49,10 @@ namespace Heteroptera.Tests
             s.Then("g.N = 0", "x = Network_RegionExplode", "x.R = g.R", "solve");
             Assert.Equal("Planar -CX", s["g"].Message);
             Assert.Equal(2, s.Out("g", "P").Single().Split(';').Length);
-            Assert.Equal(new[] { "{0;0} 0", "{0;1} 0; 1", "{0;2} 1", "{0;3} 0", "{0;4} 1" }, s.Out("x", "CR"));
+            // region order is random: the diagonal (connection 1) lies between both, every other edge on one, ids 0 and 1 only
+            var cr = s.Out("x", "CR").Select(b => b.Substring(b.IndexOf(' ') + 1).Split(';').Select(int.Parse).ToList()).ToList();
+            Assert.Equal(new[] { 1, 2, 1, 1, 1 }, cr.Select(r => r.Count));
+            Assert.All(cr.SelectMany(r => r), id => Assert.InRange(id, 0, 1));
             Assert.Equal(new[] { "{0} 1; 2; 1; 1; 1" }, s.Out("x", "T"));
         }
 
@@ -85,8 +88,10 @@ namespace Heteroptera.Tests
         public void SpaceSyntaxListsTheChainsOfEachDepth()
         {
             var s = new Script("x = Network_SpaceSyntax", "x.0 = 1; 3 | 0; 2 | 1; 3 | 0; 2", "x.I = 0", "x.D = 2", "solve");
-            Assert.Equal(new[] { "{1;0} 0; 1", "{1;1} 0; 3", "{2;0} 0; 1; 2", "{2;1} 0; 3; 2" }, s.Out("x", "NS"));
-            Assert.Equal(new[] { "{1;0} 0", "{1;1} 1", "{2;0} 0; 2", "{2;1} 1; 3" }, s.Out("x", "CS"));
+            // the chains of one depth come in random order
+            string[] Chains(string output) => s.Out("x", output).Select(b => b.Substring(1, 1) + ":" + b.Substring(b.IndexOf(' ') + 1)).OrderBy(c => c).ToArray();
+            Assert.Equal(new[] { "1:0; 1", "1:0; 3", "2:0; 1; 2", "2:0; 3; 2" }, Chains("NS"));
+            Assert.Equal(new[] { "1:0", "1:1", "2:0; 2", "2:1; 3" }, Chains("CS"));
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
-using netCore;
+using static Heteroptera.netCore;
 using Rhino.Geometry;
 using System;
 using System.Collections.Generic;
@@ -99,10 +99,10 @@ namespace Heteroptera
 
             foreach (var con in hypercons)
             {
-                sp.Add(spt.Branch(con.A.Level)[con.A.Index]);
-                ep.Add(spt.Branch(con.B.Level)[con.B.Index]);
-                sv.Add(spv.Branch(con.A.Level)[con.A.Index]);
-                ev.Add(-spv.Branch(con.B.Level)[con.B.Index] * rev);
+                sp.Add(spt.Branches[con.A.Level][con.A.Index]);
+                ep.Add(spt.Branches[con.B.Level][con.B.Index]);
+                sv.Add(spv.Branches[con.A.Level][con.A.Index]);
+                ev.Add(-spv.Branches[con.B.Level][con.B.Index] * rev);
             }
 
             DA.SetDataTree(0, spt);
@@ -111,7 +111,7 @@ namespace Heteroptera
             DA.SetDataList(3, ep);
             DA.SetDataList(4, ev);
 
-            var cit = new HyperCon(pit);
+            var cit = new netCore(pit);
             var r = cit.GetCIT();
             DA.SetDataTree(5, r);
         }

@@ -1,7 +1,7 @@
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Attributes;
-using netCore;
+using static Heteroptera.netCore;
 using System;
 using System.Collections.Generic;
 

@@ -22,10 +22,17 @@ namespace Grasshopper.GUI.Canvas
         }
         public Graphics Graphics { get; }
         public GH_Painter Painter { get; }
+        public GH_Viewport Viewport { get; } = new GH_Viewport();
         /// <summary>How much of the zoomed-in detail shows: 0 when zoomed far out, 255 at full size (the host draws at full size).</summary>
         public static int ZoomFadeLow => 255;
         /// <summary>Grasshopper repaints the canvas; the host draws on demand, so there is nothing to do.</summary>
         public void Refresh() { }
+    }
+
+    /// <summary>The canvas view; the host draws at full size.</summary>
+    public class GH_Viewport
+    {
+        public float Zoom { get; set; } = 1f;
     }
 
     public partial class GH_CanvasMouseEvent

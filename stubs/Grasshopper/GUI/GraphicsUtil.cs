@@ -18,6 +18,10 @@ namespace Grasshopper.GUI
             }
         }
 
+        /// <summary>Appends the arc from start, leaving along the tangent, to end.</summary>
+        public static void AppendArc(PointF start, PointF end, SizeF tangent, GraphicsPath path) =>
+            AppendArc(new Point3d(start.X, start.Y, 0), new Point3d(end.X, end.Y, 0), new Vector3d(tangent.Width, tangent.Height, 0), path);
+
         /// <summary>Appends the arc from start, leaving along the tangent, to end (canvas X and Y).</summary>
         public static void AppendArc(Point3d start, Point3d end, Vector3d tangent, GraphicsPath path)
         {

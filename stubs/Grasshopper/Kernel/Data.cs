@@ -159,6 +159,12 @@ namespace Grasshopper.Kernel.Data
             }
         }
 
+        /// <summary>Appends the other structure's branches to the branches of the same paths.</summary>
+        public void MergeStructure(GH_Structure<T> other)
+        {
+            foreach (var kv in other._data) AppendRange(kv.Value, kv.Key);
+        }
+
         /// <summary>A copy with its own branches holding the same goo.</summary>
         public GH_Structure<T> ShallowDuplicate()
         {
@@ -208,7 +214,8 @@ namespace Grasshopper
         }
         IList IGH_DataTree.get_Branch(int index) => _data.Values[index];
         public List<T> Branch(GH_Path path) => _data.TryGetValue(path, out var l) ? l : null;
-        public List<T> Branch(int index) => _data.Values[index];
+        public List<T> EnsurePath(params int[] path) => EnsurePath(new GH_Path(path));
+        public List<T> Branch(params int[] path) => Branch(new GH_Path(path));
         public List<T> AllData() => _data.Values.SelectMany(b => b).ToList();
     }
 }

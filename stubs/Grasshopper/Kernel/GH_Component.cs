@@ -16,6 +16,7 @@ namespace Grasshopper.Kernel
 {
     public interface IGH_Component : IGH_ActiveObject
     {
+        bool Hidden { get; set; }
         GH_ComponentParamServer Params { get; }
         string Message { get; set; }
         int RunCount { get; }
@@ -43,13 +44,35 @@ namespace Grasshopper.Kernel
 
         public override void CreateAttributes() => m_attributes = new GH_ComponentAttributes(this);
 
+        /// <summary>Grasshopper's own items first (here "Bake", which bakes into the active document), then the component's.</summary>
         public override bool AppendMenuItems(ToolStripDropDown menu)
         {
+            Menu_AppendItem(menu, "Bake", (s, e) => BakeGeometry(Rhino.RhinoDoc.ActiveDoc, new List<Guid>()));
             AppendAdditionalComponentMenuItems(menu);
             AppendAdditionalMenuItems(menu);
             return true;
         }
         protected virtual void AppendAdditionalComponentMenuItems(ToolStripDropDown menu) { }
+
+        /// <summary>Adds the geometry of the outputs to the document.</summary>
+        public virtual void BakeGeometry(Rhino.RhinoDoc doc, List<Guid> obj_ids) => BakeGeometry(doc, null, obj_ids);
+        public virtual void BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, List<Guid> obj_ids)
+        {
+            foreach (var goo in Params.Output.SelectMany(p => p.VolatileData.AllData(true)).OfType<IGH_GeometricGoo>())
+                if (new GH_ObjectWrapper(goo.ScriptVariable()).BakeGeometry(doc, att ?? new Rhino.DocObjects.ObjectAttributes(), out var id))
+                    obj_ids.Add(id);
+        }
+
+        /// <summary>The box that holds the preview.</summary>
+        public virtual BoundingBox ClippingBox
+        {
+            get
+            {
+                var box = BoundingBox.Empty;
+                foreach (var goo in Params.Output.SelectMany(p => p.VolatileData.AllData(true)).OfType<IGH_GeometricGoo>()) box.Union(goo.Boundingbox);
+                return box;
+            }
+        }
 
         /// <summary>What the component draws in the Rhino viewport.</summary>
         public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
@@ -197,6 +220,8 @@ namespace Grasshopper.Kernel
             public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Point(), name, nickname, description, access);
             public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access = GH_ParamAccess.item) => Add(new Param_Vector(), name, nickname, description, access);
 
+            public int AddParameter(IGH_Param param, string name, string nickname, string description, GH_ParamAccess access) =>
+                RegisterParam(param, name, nickname, description, access);
             public int RegisterParam(IGH_Param param, string name, string nickname, string description, GH_ParamAccess access)
             {
                 param.Name = name; param.NickName = nickname; param.Description = description; param.Access = access;

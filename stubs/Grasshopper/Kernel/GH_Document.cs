@@ -22,6 +22,8 @@ namespace Grasshopper.Kernel
 
         public List<IGH_DocumentObject> Objects { get; } = new List<IGH_DocumentObject>();
         public bool IsSolving { get; private set; }
+        /// <summary>The colour of selected objects' previews.</summary>
+        public System.Drawing.Color PreviewColourSelected { get; set; } = System.Drawing.Color.FromArgb(80, 180, 40);
         /// <summary>The interval of the solution waiting to run, or -1.</summary>
         public int ScheduleDelay { get; private set; } = -1;
 

@@ -69,5 +69,7 @@ namespace Grasshopper
     public static partial class Instances
     {
         public static Kernel.GH_ComponentServer ComponentServer { get; } = new Kernel.GH_ComponentServer();
+        /// <summary>The canvas on screen; the host has none (it draws on demand).</summary>
+        public static GUI.Canvas.GH_Canvas ActiveCanvas => null;
     }
 }

@@ -83,6 +83,18 @@ namespace Rhino.Geometry
         public int CompareTo(Point2d other) => X != other.X ? X.CompareTo(other.X) : Y.CompareTo(other.Y);
     }
 
+    public partial struct Rectangle3d
+    {
+        /// <summary>Moves the plane's origin to the point, keeping the rectangle where it is.</summary>
+        public void RecenterPlane(Point3d origin)
+        {
+            _plane.ClosestParameter(origin, out var u, out var v);
+            _plane.Origin = _plane.PointAt(u, v);
+            _x = new Interval(_x.T0 - u, _x.T1 - u);
+            _y = new Interval(_y.T0 - v, _y.T1 - v);
+        }
+    }
+
     public partial struct Line
     {
         public double FromZ { get => From.Z; set => From.Z = value; }

@@ -20,7 +20,7 @@ namespace Rhino
 
 namespace Rhino.Geometry
 {
-    public partial struct Point3d : IEquatable<Point3d>
+    public partial struct Point3d : IEquatable<Point3d>, IComparable<Point3d>
     {
         public double X, Y, Z;
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
@@ -42,6 +42,8 @@ namespace Rhino.Geometry
         public static bool operator !=(Point3d a, Point3d b) => !a.Equals(b);
         public static implicit operator Point3d(Vector3d v) => new Point3d(v);
         public bool Equals(Point3d o) => X == o.X && Y == o.Y && Z == o.Z;
+        /// <summary>By X, then Y, then Z.</summary>
+        public int CompareTo(Point3d o) => X != o.X ? X.CompareTo(o.X) : Y != o.Y ? Y.CompareTo(o.Y) : Z.CompareTo(o.Z);
         public override bool Equals(object obj) => obj is Point3d p && Equals(p);
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
         public bool EpsilonEquals(Point3d o, double epsilon) =>

@@ -855,6 +855,7 @@ namespace Heteroptera
 			InterNodes = nodes.ToList();
 			if (hyperCons.Any())
 				HyperCons = hyperCons.ToList();
+			else Topology = InterNodes.Select(i => new List<Int32>()).ToList();
 		}
 
 		/// <summary>

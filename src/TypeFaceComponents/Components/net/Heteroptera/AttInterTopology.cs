@@ -8,7 +8,7 @@ using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Attributes;
-using netCore;
+using static Heteroptera.netCore;
 
 namespace Heteroptera
 {
@@ -26,7 +26,7 @@ namespace Heteroptera
         private readonly StringFormat right = new StringFormat { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Center };
         private readonly StringFormat left = new StringFormat { Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Center };
         protected readonly float Mingrip;
-        public List<TCon> Acons = new List<TCon>();
+        public List<netCore.TCon> Acons = new List<netCore.TCon>();
         private int clickindex;
         private bool _linear;
         private List<PointF> _nodes = new List<PointF>();
@@ -234,7 +234,7 @@ namespace Heteroptera
             if (_waiting)
             {
                 if(_prevIndex!=clickindex)
-                    _comp.tcon = new TCon(-1, _prevIndex, clickindex);
+                    _comp.tcon = new netCore.TCon(-1, _prevIndex, clickindex);
             }
             _prevIndex = clickindex;
             _waiting = !_waiting;
