@@ -52,7 +52,7 @@ namespace Grasshopper.Kernel
         protected virtual void AppendAdditionalComponentMenuItems(ToolStripDropDown menu) { }
 
         /// <summary>What the component draws in the Rhino viewport.</summary>
-        public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
+        public virtual void DrawViewportWires(IGH_PreviewArgs args) => Preview_DrawWires(args);
         public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
 
         internal override IEnumerable<IGH_ActiveObject> Downstream() =>
@@ -227,7 +227,7 @@ namespace Grasshopper.Kernel
         void VariableParameterMaintenance();
     }
 
-    public interface IGH_PreviewArgs
+    public partial interface IGH_PreviewArgs
     {
         Rhino.Display.DisplayPipeline Display { get; }
     }
@@ -280,7 +280,7 @@ namespace Grasshopper.Kernel
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public interface IGH_DataAccess
+    public partial interface IGH_DataAccess
     {
         int Iteration { get; }
         bool GetData<T>(int index, ref T destination);
@@ -293,7 +293,7 @@ namespace Grasshopper.Kernel
     }
 
     /// <summary>One iteration of a component's solution: branch b and item i of the matched inputs.</summary>
-    internal class GH_DataAccess : IGH_DataAccess
+    internal partial class GH_DataAccess : IGH_DataAccess
     {
         private readonly GH_Component _component;
         private readonly int _branch, _item;

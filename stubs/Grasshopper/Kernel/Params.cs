@@ -118,7 +118,7 @@ namespace Grasshopper.Kernel
             if (data is T t) return t;
             if (typeof(T).IsInterface && GH_Convert.ToGoo(data) is T wrapped) return wrapped;
             var goo = typeof(T).IsInterface ? null : InstantiateT();
-            if (goo != null && goo.CastFrom(data)) return goo;
+            if (goo != null && (goo.CastFrom(data) || data is GH_ObjectWrapper w && goo.CastFrom(w.Value))) return goo;
             var from = data is IGH_Goo g ? g.TypeName : data.GetType().Name;
             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Data conversion failed from {from} to {TypeName}");
             return null;

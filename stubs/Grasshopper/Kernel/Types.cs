@@ -466,6 +466,7 @@ namespace Grasshopper.Kernel.Types
         {
             if (base.CastFrom(source)) return true;
             if (source is IGH_Goo goo) source = goo.ScriptVariable();
+            if (source is Rectangle3d r) source = NurbsSurface.CreateFromCorners(r.Corner(0), r.Corner(1), r.Corner(2), r.Corner(3));
             if (!(source is Surface s)) return false;
             m_value = Brep.CreateFromSurface(s);
             return true;

@@ -7,7 +7,7 @@ using Rhino.Geometry;
 
 namespace Rhino.Display
 {
-    public enum PointStyle { Simple, ControlPoint, RoundControlPoint, ActivePoint, RoundActivePoint, X }
+    public enum PointStyle { Simple, RoundSimple, ControlPoint, RoundControlPoint, ActivePoint, RoundActivePoint, X }
 
     public partial class DisplayPipeline
     {

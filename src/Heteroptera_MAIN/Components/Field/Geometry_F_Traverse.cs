@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
-using SpecialExposures;
 
 namespace Heteroptera
 {
