@@ -89,7 +89,7 @@ namespace Grasshopper.Kernel
         {
             var colour = Attributes != null && Attributes.Selected ? args.WireColour_Selected : args.WireColour;
             var wires = new GH_PreviewWireArgs(args.Viewport, args.Display, colour, 1);
-            foreach (var p in Params.Output.Where(p => !((GH_ActiveObject)p).Hidden))
+            foreach (var p in Params.Output)
                 foreach (var d in p.VolatileData.AllData(true).OfType<IGH_PreviewData>()) d.DrawViewportWires(wires);
         }
 
