@@ -69,13 +69,15 @@ namespace Grasshopper.Kernel
             get
             {
                 var box = BoundingBox.Empty;
-                foreach (var goo in Params.Output.SelectMany(p => p.VolatileData.AllData(true)).OfType<IGH_GeometricGoo>()) box.Union(goo.Boundingbox);
+                foreach (var goo in Params.Output.SelectMany(p => p.VolatileData.AllData(true)))
+                    if (goo is IGH_GeometricGoo g) box.Union(g.Boundingbox);
+                    else if (goo is IGH_PreviewData d) box.Union(d.ClippingBox);
                 return box;
             }
         }
 
         /// <summary>What the component draws in the Rhino viewport.</summary>
-        public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
+        public virtual void DrawViewportWires(IGH_PreviewArgs args) => Preview_DrawWires(args);
         public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
 
         internal override IEnumerable<IGH_ActiveObject> Downstream() =>
@@ -258,7 +260,7 @@ namespace Grasshopper.Kernel
         void VariableParameterMaintenance();
     }
 
-    public interface IGH_PreviewArgs
+    public partial interface IGH_PreviewArgs
     {
         Rhino.Display.DisplayPipeline Display { get; }
     }
@@ -311,13 +313,11 @@ namespace Grasshopper.Kernel
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public interface IGH_DataAccess
+    public partial interface IGH_DataAccess
     {
         int Iteration { get; }
         bool GetData<T>(int index, ref T destination);
-        bool GetData<T>(string name, ref T destination);
         bool SetData(string name, object data);
-        bool SetDataList(string name, IEnumerable data);
         bool GetDataList<T>(int index, List<T> list);
         bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
         bool SetData(int index, object data);
@@ -331,7 +331,7 @@ namespace Grasshopper.Kernel
     }
 
     /// <summary>One iteration of a component's solution: branch b and item i of the matched inputs.</summary>
-    internal class GH_DataAccess : IGH_DataAccess
+    internal partial class GH_DataAccess : IGH_DataAccess
     {
         private readonly GH_Component _component;
         private readonly int _branch, _item;
@@ -382,10 +382,7 @@ namespace Grasshopper.Kernel
             return true;
         }
 
-        private int Index(List<IGH_Param> list, string name) => list.FindIndex(p => p.Name == name);
-        public bool GetData<T>(string name, ref T destination) => GetData(Index(_component.Params.Input, name), ref destination);
-        public bool SetData(string name, object data) => SetData(Index(_component.Params.Output, name), data);
-        public bool SetDataList(string name, IEnumerable data) => SetDataList(Index(_component.Params.Output, name), data);
+        public bool SetData(string name, object data) => SetData(IndexOf(_component.Params.Output, name), data);
 
         public bool GetDataList<T>(int index, List<T> list)
         {

@@ -351,16 +351,22 @@ namespace Rhino.Geometry.Collections
         public int[] AdjacentFaces() => Faces.ToArray();
     }
 
-    public class BrepFace
+    /// <summary>A face of a brep: its (untrimmed) surface, and the edges and faces around it.</summary>
+    public class BrepFace : Surface
     {
         private readonly BrepFaceList _list;
-        internal BrepFace(BrepFaceList list, int index, Surface surface) { _list = list; FaceIndex = index; Surface = surface; }
+        private readonly Surface _surface;
+        internal BrepFace(BrepFaceList list, int index, Surface surface) { _list = list; FaceIndex = index; _surface = surface; }
         public int FaceIndex { get; }
-        public Surface Surface { get; }
         internal List<int> Edges { get; } = new List<int>();
         public int[] AdjacentEdges() => Edges.ToArray();
         /// <summary>The faces that share an edge with this one.</summary>
         public int[] AdjacentFaces() => _list.Where(f => f != this && f.Edges.Intersect(Edges).Any()).Select(f => f.FaceIndex).ToArray();
+        public override Interval Domain(int direction) => _surface.Domain(direction);
+        public override Point3d PointAt(double u, double v) => _surface.PointAt(u, v);
+        public override NurbsSurface ToNurbsSurface() => _surface.ToNurbsSurface();
+        public override bool Transform(Transform xform) => _surface.Transform(xform);
+        public override GeometryBase Duplicate() => _surface.Duplicate();
     }
 
     public class BrepVertexList : List<BrepVertex> { }
