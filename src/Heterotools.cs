@@ -27,6 +27,14 @@ namespace Heteroptera
         }
 
         /// <summary>
+        /// Bounds a value between 0~1
+        /// </summary>
+        public static double Bound(double x)
+        {
+            return x < 0 ? 0 : x > 1 ? 1 : x;
+        }
+
+        /// <summary>
         /// Turns weights into consecutive domains that share [0,1] in proportion to the weights
         /// </summary>
         public static List<Interval> Sumerdoms(List<double> weights)

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Geometry;
-using ExtensionMethods;
 using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
 using Heteroptera.Properties;

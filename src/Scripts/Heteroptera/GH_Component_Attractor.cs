@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Grasshopper;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.GUI.Gradient;
 using Grasshopper.Kernel;

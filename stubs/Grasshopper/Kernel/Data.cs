@@ -12,7 +12,7 @@ namespace Grasshopper.Kernel.Data
     /// <summary>A branch address such as {0;2;1}.</summary>
     public partial class GH_Path : IComparable<GH_Path>, IEquatable<GH_Path>
     {
-        private readonly int[] _indices;
+        private int[] _indices;
         public GH_Path() : this(0) { }
         public GH_Path(params int[] indices) { _indices = (int[])indices.Clone(); }
         public GH_Path(GH_Path other) : this(other._indices) { }

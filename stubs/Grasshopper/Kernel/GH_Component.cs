@@ -94,12 +94,12 @@ namespace Grasshopper.Kernel
                 for (var i = 0; i < items; i++)
                 {
                     var access = new GH_DataAccess(this, b, i, items > 1 ? path.AppendElement(i) : path, path);
+                    RunCount++;
                     try { SolveInstance(access); }
                     catch (Exception e)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + e.Message);
                     }
-                    RunCount++;
                 }
             }
             AfterSolveInstance();
@@ -290,6 +290,7 @@ namespace Grasshopper.Kernel
         bool SetDataList(int index, IEnumerable data);
         bool SetDataTree(int index, IGH_Structure tree);
         bool SetDataTree(int index, IGH_DataTree tree);
+        GH_Path ParameterTargetPath(int index);
     }
 
     /// <summary>One iteration of a component's solution: branch b and item i of the matched inputs.</summary>
@@ -304,7 +305,7 @@ namespace Grasshopper.Kernel
             _component = component; _branch = branch; _item = item; _itemPath = itemPath; _branchPath = branchPath;
         }
 
-        public int Iteration => _component.RunCount;
+        public int Iteration => _component.RunCount - 1;
 
         /// <summary>The branch an iterated input offers in branch iteration b: its last one once it runs out.</summary>
         internal static IList BranchOf(IGH_Param p, int b)
@@ -363,6 +364,7 @@ namespace Grasshopper.Kernel
         }
 
         private GH_Path TargetPath(IGH_Param output) => output.Access == GH_ParamAccess.item ? _branchPath : _itemPath;
+        public GH_Path ParameterTargetPath(int index) => TargetPath(_component.Params.Output[index]);
 
         public bool SetData(int index, object data)
         {

@@ -5,7 +5,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Geometry;
-using SpecialExposures;
 
 namespace Heteroptera
 {

@@ -1,0 +1,35 @@
+// Stand-in for Grasshopper, written for Heteroptera: what the geometry components read from paths, goo and
+// number parameters.
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel.Data
+{
+    public partial class GH_Path
+    {
+        /// <summary>Takes the indices of a path written as "{0;2;1}"; false (unchanged) when the text is no path.</summary>
+        public bool FromString(string path)
+        {
+            if (path == null || !TryParse(path, out var parsed)) return false;
+            _indices = parsed.Indices;
+            return true;
+        }
+    }
+}
+
+namespace Grasshopper.Kernel.Types
+{
+    public abstract partial class GH_GeometricGoo<T>
+    {
+        /// <summary>The box the preview of the geometry stays in: its bounding box.</summary>
+        public BoundingBox ClippingBox => Boundingbox;
+    }
+}
+
+namespace Grasshopper.Kernel.Parameters
+{
+    public partial class Param_Number
+    {
+        /// <summary>Whether an angle parameter takes its values in degrees (the component converts them).</summary>
+        public bool UseDegrees { get; set; }
+    }
+}
