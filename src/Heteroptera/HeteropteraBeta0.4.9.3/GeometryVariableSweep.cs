@@ -96,7 +96,7 @@ namespace Heteroptera
                 r = "Roadlike";
             }
 
-            var dt = 1 / (c - 1.0);
+            var dt = c > 1 ? 1 / (c - 1.0) : 0;
             var dr = gc.Value.Domain.Length * dt;
 
             var futuretrims = new List<Curve>();
