@@ -398,6 +398,14 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void MeshTravelerMovesAPointOnTheMeshAlongIt()
+        {
+            var s = new Script("m = GeometryShellFromGrid", "m.P = {0,0,0}; {10,0,0} | {0,10,0}; {10,10,0}",
+                "t = MeshTraveler", "t.P = {5,5,0}", "t.V = {0.1,0,0}", "t.M = m.G", "t.R = true", "solve", "t.R = false", "solve", "solve");
+            Assert.Equal(new Point3d(5.1, 5, 0), s.Values<Point3d>("t", 0)[0]);
+        }
+
+        [Fact]
         public void MeshTravelerStartsAgainOnADoubleClick()
         {
             var s = new Script("m = GeometryShellFromGrid", "m.P = {0,0,0}; {10,0,0} | {0,10,0}; {10,10,0}",
