@@ -119,12 +119,12 @@ namespace Grasshopper.Kernel
                 for (var i = 0; i < items; i++)
                 {
                     var access = new GH_DataAccess(this, b, i, items > 1 ? path.AppendElement(i) : path, path);
+                    RunCount++;
                     try { SolveInstance(access); }
                     catch (Exception e)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + e.Message);
                     }
-                    RunCount++;
                 }
             }
             AfterSolveInstance();
@@ -343,12 +343,11 @@ namespace Grasshopper.Kernel
         }
 
         private int _iterationOffset;
-        public int Iteration => _component.RunCount + _iterationOffset;
+        public int Iteration => _component.RunCount - 1 + _iterationOffset;
         /// <summary>Grasshopper fills skipped items with nulls; the stand-in never skips, so there is nothing to turn off.</summary>
         public void DisableGapLogic() { }
         /// <summary>Counts one more iteration within this call.</summary>
         public void IncrementIteration() => _iterationOffset++;
-        public GH_Path ParameterTargetPath(int index) => TargetPath(_component.Params.Output[index]);
 
         /// <summary>The branch an iterated input offers in branch iteration b: its last one once it runs out.</summary>
         internal static IList BranchOf(IGH_Param p, int b)
@@ -409,6 +408,7 @@ namespace Grasshopper.Kernel
         }
 
         private GH_Path TargetPath(IGH_Param output) => output.Access == GH_ParamAccess.item ? _branchPath : _itemPath;
+        public GH_Path ParameterTargetPath(int index) => TargetPath(_component.Params.Output[index]);
 
         public bool SetData(int index, object data)
         {
