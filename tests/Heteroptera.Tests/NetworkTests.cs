@@ -31,6 +31,16 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void NetworkFromGeometryTabulatesAMesh()
+        {
+            var s = new Script("m = GeometryShellFromGrid", "m.P = {0,0,0}; {1,0,0} | {0,1,0}; {1,1,0}", "g = Network_FromGeometry", "g.G = m.0", "solve");
+            Assert.Equal(new[] { "{0;0} 1; 2", "{0;1} 0; 3", "{0;2} 3; 0", "{0;3} 1; 2" }, s.Out("g", "PP"));
+            Assert.Equal(new[] { "{0;0} 0; 1", "{0;1} 1; 3", "{0;2} 3; 2", "{0;3} 2; 0" }, s.Out("g", "CP"));
+            Assert.Equal(new[] { "{0;0} 0; 1; 3; 2" }, s.Out("g", "FP"));
+            Assert.Equal(new[] { "{0;0} " }, s.Out("g", "FF"));
+        }
+
+        [Fact]
         public void RebuildNetworkMergesCurveEndsAndDrawsItsPicture()
         {
             var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "heteroptera-rnet.png");

@@ -68,6 +68,8 @@ namespace Grasshopper.Kernel.Data
         IList get_Branch(int index);
         IList get_Branch(GH_Path path);
         IList EnsurePath(GH_Path path);
+        void Flatten();
+        IList<IList> StructureProxy { get; }
         IEnumerable<IGH_Goo> AllData(bool skipNulls);
         void Clear();
     }
@@ -107,6 +109,7 @@ namespace Grasshopper.Kernel.Data
         IList IGH_Structure.get_Branch(int index) => get_Branch(index);
         IList IGH_Structure.get_Branch(GH_Path path) => get_Branch(path);
         IList IGH_Structure.EnsurePath(GH_Path path) => EnsurePath(path);
+        IList<IList> IGH_Structure.StructureProxy => _data.Values.Cast<IList>().ToList();
         public void Append(T data, GH_Path path) => EnsurePath(path).Add(data);
         public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
         public void Clear() => _data.Clear();

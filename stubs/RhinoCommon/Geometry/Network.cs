@@ -75,6 +75,16 @@ namespace Rhino.Geometry
         }
     }
 
+    public partial struct Vector3d
+    {
+        /// <summary>Turns the vector around.</summary>
+        public bool Reverse()
+        {
+            this = -this;
+            return true;
+        }
+    }
+
     public partial struct Point2d : IComparable<Point2d>
     {
         public Point2d(Point3d point) : this(point.X, point.Y) { }
