@@ -262,13 +262,22 @@ namespace Example
             foreach (var drawn in display.Drawn) _out.WriteLine("  " + drawn);
         }
 
-        /// <summary>The Rhino document's objects.</summary>
+        /// <summary>The Rhino document's objects (type, name, layer, colour, box), then its groups and undo records.</summary>
         public void PrintDocument()
         {
-            var objects = Rhino.RhinoDoc.ActiveDoc.Objects;
+            var doc = Rhino.RhinoDoc.ActiveDoc;
+            var objects = doc.Objects;
             _out.WriteLine($"doc: {objects.Count} objects");
             foreach (var o in objects)
-                _out.WriteLine($"  {o.TypeName} colour {o.Attributes.ObjectColor.Name} ({o.Attributes.ColorSource}) box {o.BoundingBox()}");
+            {
+                var a = o.Attributes;
+                var layer = a.LayerIndex >= 0 && a.LayerIndex < doc.Layers.Count ? doc.Layers[a.LayerIndex].Name : a.LayerIndex.ToString();
+                var text = o.Geometry is TextEntity t ? $" \"{t.PlainText}\"" : o.Geometry is TextDot d ? $" \"{d.Text}\"" : "";
+                _out.WriteLine($"  {o.TypeName}{text}{(a.Name == null ? "" : " name " + a.Name)} layer {layer} colour {a.ObjectColor.Name} ({a.ColorSource}) box {o.BoundingBox()}");
+            }
+            for (var g = 0; g < doc.Groups.Count; g++)
+                _out.WriteLine($"  group {g} {doc.Groups.GroupName(g) ?? "(no name)"}: {doc.Groups.GroupMembers(g).Length} objects");
+            if (doc.UndoRecords.Count > 0) _out.WriteLine("  undo: " + string.Join("; ", doc.UndoRecords));
         }
 
         /// <summary>Renders the object's attributes on a canvas to a PNG and prints their bounds.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Grasshopper;
 using Grasshopper.GUI;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
@@ -207,7 +208,6 @@ namespace Heteroptera
             {
                 if (_udpSock != null)
                 {
-                    _udpSock.Shutdown(SocketShutdown.Both);
                     _udpSock.Close();
                 }
                 _udpSock = null;

@@ -145,7 +145,7 @@ namespace Heteroptera
                             var layerIndexa = 0;
                             if (!string.IsNullOrEmpty(layerNow) && Layer.IsValidName(layerNow))
                             {
-                                layerIndexa = Tools_QuickBake.GetLayerindex(layerNow, doc);
+                                layerIndexa = Tools_Quickbake.layerindex(layerNow);
                                 atr.LayerIndex = layerIndexa;
                             }
                             if (!layerNames.ContainsKey(layerIndexa)) layerNames.Add(layerIndexa, layerNow);

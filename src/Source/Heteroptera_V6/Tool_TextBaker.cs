@@ -84,7 +84,7 @@ namespace Heteroptera
             pManager.AddPlaneParameter("Location", "L", "Location of the Text", GH_ParamAccess.item);
             pManager.AddTextParameter("Text", "T", "Text to bake", GH_ParamAccess.item);
             pManager.AddNumberParameter("Size", "S", "Text Size", GH_ParamAccess.item, 1);
-            pManager.AddParameter(new Att_Par(), "Attribute", "A", Tools_QHatch.attdefine, GH_ParamAccess.item);
+            pManager.AddParameter(new Att_Par(), "Attribute", "A", QHatch.attdefine, GH_ParamAccess.item);
             pManager.AddIntegerParameter("Justification", "J", @"Text Justification" + Properties.Resources.ParamOption,
                 GH_ParamAccess.item, 6);
             pManager.AddBooleanParameter("Bake", "B", "Baking the text", GH_ParamAccess.item, false);
@@ -117,7 +117,7 @@ namespace Heteroptera
             _justiforms = new List<Transform>();
             _overcol = new List<Color>();
             _atts = new List<ObjectAttributes>();
-            _mask = GetValue("mask",false);
+            _mask = GetValue(Properties.Resources.Enable_Mask,false);
             ModList= new List<int>();
             _hasAttribute = false;
             _IsDotText = GetValue(Properties.Resources.Dot_Text,false);

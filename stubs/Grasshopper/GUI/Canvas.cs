@@ -46,7 +46,7 @@ namespace Grasshopper.Kernel
 {
     using Grasshopper.GUI.Canvas;
 
-    public interface IGH_Attributes
+    public partial interface IGH_Attributes
     {
         IGH_DocumentObject DocObject { get; }
         IGH_Attributes Parent { get; }

@@ -293,7 +293,7 @@ namespace Grasshopper.Kernel
     }
 
     /// <summary>One iteration of a component's solution: branch b and item i of the matched inputs.</summary>
-    internal class GH_DataAccess : IGH_DataAccess
+    internal partial class GH_DataAccess : IGH_DataAccess
     {
         private readonly GH_Component _component;
         private readonly int _branch, _item;
@@ -373,6 +373,7 @@ namespace Grasshopper.Kernel
 
         public bool SetDataList(int index, IEnumerable data)
         {
+            if (data == null) return false;
             var output = _component.Params.Output[index];
             var path = TargetPath(output);
             var any = false;

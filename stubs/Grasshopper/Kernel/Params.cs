@@ -117,6 +117,7 @@ namespace Grasshopper.Kernel
             if (data == null) return null;
             if (data is T t) return t;
             if (typeof(T).IsInterface && GH_Convert.ToGoo(data) is T wrapped) return wrapped;
+            if (typeof(T) == typeof(IGH_GeometricGoo) && GH_Convert.ToGeometricGoo(data) is T geometry) return geometry;
             var goo = typeof(T).IsInterface ? null : InstantiateT();
             if (goo != null && goo.CastFrom(data)) return goo;
             var from = data is IGH_Goo g ? g.TypeName : data.GetType().Name;

@@ -5,14 +5,12 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
-using JetBrains.Annotations;
 using Rhino.Geometry;
 
 namespace Heteroptera {
     /// <summary>
     ///     Represents an output of a component.
     /// </summary>
-    [PublicAPI]
     public class Ovulataion : GH_Component, ICounter {
         /// <summary>
         ///     Initializes a new instance of the Ovulataion class.
