@@ -275,6 +275,8 @@ namespace Example
                 var text = o.Geometry is TextEntity t ? $" \"{t.PlainText}\"" : o.Geometry is TextDot d ? $" \"{d.Text}\"" : "";
                 _out.WriteLine($"  {o.TypeName}{text}{(a.Name == null ? "" : " name " + a.Name)} layer {layer} colour {a.ObjectColor.Name} ({a.ColorSource}) box {o.BoundingBox()}");
             }
+            _out.WriteLine("  layers: " + string.Join("; ", doc.Layers.Select(l => l.Name)));
+            _out.WriteLine("  fonts: " + string.Join("; ", Enumerable.Range(0, doc.Fonts.Count).Select(f => doc.Fonts[f].FamilyPlusFaceName)));
             for (var g = 0; g < doc.Groups.Count; g++)
                 _out.WriteLine($"  group {g} {doc.Groups.GroupName(g) ?? "(no name)"}: {doc.Groups.GroupMembers(g).Length} objects");
             if (doc.UndoRecords.Count > 0) _out.WriteLine("  undo: " + string.Join("; ", doc.UndoRecords));

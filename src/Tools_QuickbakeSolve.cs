@@ -38,10 +38,7 @@ namespace Heteroptera
 
             var ids = new List<Guid>();
             foreach (var g in geometry)
-            {
-                Guid id;
-                if (g is IGH_BakeAwareData && ((IGH_BakeAwareData)g).BakeGeometry(doc, att, out id)) ids.Add(id);
-            }
+                if (g is IGH_BakeAwareData data && data.BakeGeometry(doc, att, out var id)) ids.Add(id);
             guids.AddRange(ids);
 
             switch (mod)

@@ -98,6 +98,14 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void QuickHatchPreviewsInTheColourOfItsAttribute()
+        {
+            var s = new Script("n = Random_SimplexVector", "n.P = {0.3,0.2,0}", "h = QHatch", "h.C = circle {0,0,0} 1", "h.A = n.C", "solve", "preview h");
+            var c = s.Values<System.Drawing.Color>("n", 1).Single();
+            Assert.Contains($"brep shaded {c.R},{c.G},{c.B} transparency 0.6", s.Printed.ToString());
+        }
+
+        [Fact]
         public void TextBakerBakesJustifiedTextWithItsAttributes()
         {
             var s = new Script("t = TextBaker", "t.L = plane {1,2,0}", "t.T = ABC", "t.S = 2", "t.A = label", "solve", "preview t");

@@ -86,7 +86,6 @@ namespace Rhino.DocObjects
                 Lines.Add(new KeyValuePair<double, double>(angleAndSpacing[i], angleAndSpacing[i + 1]));
         }
         public string Name { get; }
-        public int Index { get; internal set; }
         public HatchPatternFillType FillType { get; }
         internal List<KeyValuePair<double, double>> Lines { get; } = new List<KeyValuePair<double, double>>();
     }
@@ -233,12 +232,8 @@ namespace Rhino.DocObjects.Tables
             new HatchPattern("Hatch2", Math.PI / 4, 1, -Math.PI / 4, 1),
             new HatchPattern("Grid", 0, 1, Math.PI / 2, 1),
         };
-        internal HatchPatternTable()
-        {
-            for (var i = 0; i < _patterns.Count; i++) _patterns[i].Index = i;
-        }
+        internal HatchPatternTable() { }
 
-        public int Count => _patterns.Count;
         public HatchPattern this[int index] => _patterns[index];
 
         public IEnumerator<HatchPattern> GetEnumerator() => _patterns.GetEnumerator();
