@@ -30,7 +30,7 @@ namespace Heteroptera
 
         public List<Garc> Garclist;
         List<netCore.TCon> allcons;
-        public float Forsize;
+        public double Forsize;
 
         public int Nn;
         public double Size;

@@ -43,7 +43,7 @@ namespace Heteroptera
         {
             _nn = comp.Nn;
 
-            float dia = comp.Forsize;
+            float dia = (float)comp.Forsize;
             Bounds = new RectangleF(Pivot.X - dia / 2, Pivot.Y - dia / 2, dia, dia);
 
             float ya = Bounds.Top + Bounds.Height / 2;

@@ -54,15 +54,6 @@ namespace Grasshopper.Kernel
         }
         protected virtual void AppendAdditionalComponentMenuItems(ToolStripDropDown menu) { }
 
-        /// <summary>Adds the geometry of the outputs to the document.</summary>
-        public virtual void BakeGeometry(Rhino.RhinoDoc doc, List<Guid> obj_ids) => BakeGeometry(doc, null, obj_ids);
-        public virtual void BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, List<Guid> obj_ids)
-        {
-            foreach (var goo in Params.Output.SelectMany(p => p.VolatileData.AllData(true)).OfType<IGH_GeometricGoo>())
-                if (new GH_ObjectWrapper(goo.ScriptVariable()).BakeGeometry(doc, att ?? new Rhino.DocObjects.ObjectAttributes(), out var id))
-                    obj_ids.Add(id);
-        }
-
         /// <summary>The box that holds the preview.</summary>
         public virtual BoundingBox ClippingBox
         {
@@ -429,6 +420,7 @@ namespace Grasshopper.Kernel
 
         public bool SetDataList(int index, IEnumerable data)
         {
+            if (data == null) return false;
             var output = _component.Params.Output[index];
             var path = TargetPath(output);
             var any = false;
