@@ -105,7 +105,7 @@ namespace Heteroptera {
                 }
 
                 foreach (var p in _comp.Straits) {
-                    graphics.DrawLine(Pens.DarkSlateGray, _nodes[p[0]], _nodes[p[1]]);
+                    graphics.DrawLine(Pens.DarkSlateGray, _nodes[p.A], _nodes[p.B]);
                 }
 
 

@@ -121,5 +121,14 @@ namespace Heteroptera.Tests
             Assert.All(regions, c => Assert.True(c.IsClosed));
             Assert.All(regions, c => Assert.Equal(3, c.GetLength(), 6));
         }
+    
+        [Fact]
+        public void PointEnumeratorNumbersThePointsAndBakesTheirDots()
+        {
+            var s = new Script("e = NetworkPointNumber", "e.P = {0,0,0}; {1,0,0}; {2,0,0}", "solve", "preview e", "menu e Bake");
+            Assert.Equal(new[] { "{0} 0; 1; 2" }, s.Out("e", "N"));
+            Assert.Contains("dot \"1\" Black text White {1,0,0}", s.Printed.ToString());
+            Assert.Equal(3, Rhino.RhinoDoc.ActiveDoc.Objects.Count(o => o.Geometry is Rhino.Geometry.TextDot));
+        }
     }
 }
