@@ -199,7 +199,6 @@ namespace Grasshopper
         private readonly SortedList<GH_Path, List<T>> _data = new SortedList<GH_Path, List<T>>();
         public IList<GH_Path> Paths => _data.Keys;
         public IList<List<T>> Branches => _data.Values;
-        public int BranchCount => _data.Count;
         public int DataCount => _data.Values.Sum(b => b.Count);
         public List<T> EnsurePath(GH_Path path)
         {

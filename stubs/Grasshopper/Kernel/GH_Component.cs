@@ -290,13 +290,6 @@ namespace Grasshopper.Kernel
             return Output.Remove(param);
         }
 
-        /// <summary>Removes an input and the wires that reach it.</summary>
-        public bool UnregisterInputParameter(IGH_Param param)
-        {
-            param.RemoveAllSources();
-            return Input.Remove(param);
-        }
-
         /// <summary>Tells the component its parameters changed: its layout is out of date.</summary>
         public void OnParametersChanged() => _owner.Attributes?.ExpireLayout();
 

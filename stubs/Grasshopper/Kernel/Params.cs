@@ -178,7 +178,6 @@ namespace Grasshopper.Kernel
         protected GH_PersistentParam(GH_InstanceDescription tag) : base(tag) { }
 
         public GH_Structure<T> PersistentData => _persistent;
-        public int PersistentDataCount => _persistent.DataCount;
         public void SetPersistentData(params object[] values)
         {
             _persistent.Clear();

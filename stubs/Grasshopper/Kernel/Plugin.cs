@@ -35,7 +35,6 @@ namespace Grasshopper.Kernel
         public List<GH_AssemblyInfo> Libraries { get; } = new List<GH_AssemblyInfo>();
 
         public void AddCategoryIcon(string category, Bitmap icon) => _categoryIcons[category] = icon;
-        public Bitmap GetCategoryIcon(string category) => _categoryIcons.TryGetValue(category, out var b) ? b : null;
 
         /// <summary>Every public object type with a public parameterless constructor, by ComponentGuid.</summary>
         public IEnumerable<Type> ObjectTypes => _objects.Values;

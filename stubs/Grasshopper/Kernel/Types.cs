@@ -290,10 +290,6 @@ namespace Grasshopper.Kernel.Types
         public UVInterval(Interval u, Interval v) { U = u; V = v; }
         public Interval U { get; set; }
         public Interval V { get; set; }
-        public double U0 => U.T0;
-        public double U1 => U.T1;
-        public double V0 => V.T0;
-        public double V1 => V.T1;
         public override string ToString() => $"u:{U.T0} To {U.T1} v:{V.T0} To {V.T1}";
     }
 

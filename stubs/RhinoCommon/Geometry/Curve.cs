@@ -40,7 +40,6 @@ namespace Rhino.Geometry
         public Point3d PointAtStart => PointAt(Domain.T0);
         public Point3d PointAtEnd => PointAt(Domain.T1);
         public Vector3d TangentAtStart => TangentAt(Domain.T0);
-        public Vector3d TangentAtEnd => TangentAt(Domain.T1);
         public virtual bool IsClosed => PointAtStart.DistanceTo(PointAtEnd) <= RhinoMath.ZeroTolerance * 1000;
         public virtual bool IsValid => Domain.IsIncreasing;
 
@@ -265,7 +264,6 @@ namespace Rhino.Geometry
             for (var i = 0; i < pointCount + degree - 1; i++) Knots.Add(Math.Min(Math.Max(0, i - degree + 1), pointCount - degree));
         }
         public int Degree { get; }
-        public int Order => Degree + 1;
         public NurbsCurvePointList Points { get; } = new NurbsCurvePointList();
         public NurbsCurveKnotList Knots { get; } = new NurbsCurveKnotList();
 

@@ -61,7 +61,6 @@ namespace Rhino.Geometry.Intersect
         public Point3d PointA { get; internal set; }
         public Point3d PointB { get; internal set; }
         public double ParameterA { get; internal set; }
-        public bool IsPoint => true;
     }
 
     public partial class CurveIntersections : List<IntersectionEvent> { }

@@ -85,7 +85,6 @@ namespace Rhino.Geometry
             M00 = M11 = M22 = M33 = diagonal;
         }
         public static Transform Identity => new Transform(1);
-        public static Transform ZeroTransformation => new Transform(0);
 
         public double this[int row, int column]
         {

@@ -56,7 +56,6 @@ namespace Rhino.Geometry
         public Point3d Last => this[Count - 1];
         public double Length => Enumerable.Range(0, SegmentCount).Sum(i => this[i].DistanceTo(this[i + 1]));
         public Line SegmentAt(int index) => new Line(this[index], this[index + 1]);
-        public Line[] GetSegments() => Enumerable.Range(0, SegmentCount).Select(SegmentAt).ToArray();
         public Point3d PointAt(double t)
         {
             if (Count == 0) return Point3d.Unset;
@@ -78,7 +77,6 @@ namespace Rhino.Geometry
             return best;
         }
         public Point3d ClosestPoint(Point3d point) => PointAt(ClosestParameter(point));
-        public Point3d CenterPoint() => Count == 0 ? Point3d.Unset : this.Take(IsClosed ? Count - 1 : Count).Aggregate(Point3d.Origin, (a, p) => a + p) / (IsClosed ? Count - 1 : Count);
         public BoundingBox BoundingBox => new BoundingBox(this);
         public bool Transform(Transform xform)
         {
@@ -102,7 +100,6 @@ namespace Rhino.Geometry
         public Point3d Center { get => Plane.Origin; set => Plane.Origin = value; }
         public Vector3d Normal => Plane.ZAxis;
         public double Diameter => 2 * Radius;
-        public double Circumference => 2 * Math.PI * Radius;
         public Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
         public Vector3d TangentAt(double t) => -Math.Sin(t) * Plane.XAxis + Math.Cos(t) * Plane.YAxis;
         public double ClosestParameter(Point3d point)
@@ -236,7 +233,6 @@ namespace Rhino.Geometry
         public static Box Unset => new Box(Plane.Unset, Interval.Unset, Interval.Unset, Interval.Unset);
         public bool IsValid => Plane.IsValid && X.IsValid && Y.IsValid && Z.IsValid;
         public Point3d Center => Plane.PointAt(X.Mid, Y.Mid, Z.Mid);
-        public double Volume => Math.Abs(X.Length * Y.Length * Z.Length);
         public Point3d PointAt(double x, double y, double z) => Plane.PointAt(X.ParameterAt(x), Y.ParameterAt(y), Z.ParameterAt(z));
         /// <summary>The eight corners: the bottom four counter-clockwise, then the top four.</summary>
         public Point3d[] GetCorners()

@@ -116,7 +116,6 @@ namespace Rhino.Geometry
         public int A, B, C, D;
         public MeshFace(int a, int b, int c) { A = a; B = b; C = c; D = c; }
         public MeshFace(int a, int b, int c, int d) { A = a; B = b; C = c; D = d; }
-        public bool IsTriangle => C == D;
         public bool IsQuad => C != D;
     }
 

@@ -12,8 +12,6 @@ namespace Rhino
         public static double ToRadians(double degrees) => degrees * Math.PI / 180.0;
         public static double ToDegrees(double radians) => radians * 180.0 / Math.PI;
         public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
-        public static double Clamp(double value, double bound1, double bound2) =>
-            Math.Max(Math.Min(bound1, bound2), Math.Min(Math.Max(bound1, bound2), value));
         internal static string Format(double x) => x.ToString("0.###", CultureInfo.InvariantCulture);
     }
 }
