@@ -72,7 +72,7 @@ namespace Grasshopper.Kernel
         public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
 
         internal override IEnumerable<IGH_ActiveObject> Downstream() =>
-            Params.Output.SelectMany(o => o.Recipients).Select(r => (IGH_ActiveObject)r.Attributes?.GetTopLevel.DocObject ?? r).Distinct();
+            Params.Output.SelectMany(o => o.Recipients).Select(GH_Document.TopLevel).Distinct();
 
         public override void ClearData()
         {

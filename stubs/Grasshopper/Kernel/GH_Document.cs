@@ -77,7 +77,7 @@ namespace Grasshopper.Kernel
             {
                 var inputs = obj is IGH_Component c ? c.Params.Input : new List<IGH_Param> { (IGH_Param)obj };
                 foreach (var source in inputs.SelectMany(p => p.Sources).ToList())
-                    Solve((IGH_ActiveObject)source.Attributes?.GetTopLevel.DocObject ?? source);
+                    Solve(TopLevel(source));
                 obj.Phase = GH_SolutionPhase.Computing;
                 if (obj.Locked) obj.ClearData();
                 else obj.ComputeData();
@@ -85,6 +85,9 @@ namespace Grasshopper.Kernel
             }
             finally { _solving.Remove(obj); }
         }
+
+        /// <summary>The object a parameter belongs to: its component, or the parameter itself when it stands alone.</summary>
+        internal static IGH_ActiveObject TopLevel(IGH_Param param) => (IGH_ActiveObject)param.Attributes?.GetTopLevel.DocObject ?? param;
 
         /// <summary>Asks for a new solution after the interval, calling back first.</summary>
         public void ScheduleSolution(int interval, GH_ScheduleDelegate callback)

@@ -145,20 +145,8 @@ namespace Grasshopper.Kernel.Types
     {
         /// <summary>Adds the geometry to the document (a box as a brep, a rectangle as a polyline); false when it is
         /// no geometry the document keeps.</summary>
-        public bool BakeGeometry(RhinoDoc doc, ObjectAttributes att, ref Guid obj_guid)
-        {
-            switch (m_value)
-            {
-                case Point3d p: obj_guid = doc.Objects.AddPoint(p, att); return true;
-                case Line l: obj_guid = doc.Objects.AddLine(l, att); return true;
-                case Circle c: obj_guid = doc.Objects.AddCircle(c, att); return true;
-                case Arc a: obj_guid = doc.Objects.AddCurve(new ArcCurve(a), att); return true;
-                case Rectangle3d r: obj_guid = doc.Objects.AddCurve(new PolylineCurve(r.ToPolyline()), att); return true;
-                case Box b: obj_guid = doc.Objects.Add(Brep.CreateFromBox(b), att); return true;
-                case GeometryBase g: obj_guid = doc.Objects.Add(g, att); return true;
-                default: return false;
-            }
-        }
+        public bool BakeGeometry(RhinoDoc doc, ObjectAttributes att, ref Guid obj_guid) =>
+            GH_ObjectWrapper.Bake(m_value is Box b ? Brep.CreateFromBox(b) : (object)m_value, doc, att, ref obj_guid);
         bool IGH_BakeAwareData.BakeGeometry(RhinoDoc doc, ObjectAttributes att, out Guid obj_guid)
         {
             obj_guid = Guid.Empty;

@@ -101,7 +101,7 @@ namespace Grasshopper.Kernel
         internal override IEnumerable<IGH_ActiveObject> Downstream()
         {
             if (Owner != null && m_kind == GH_ParamKind.input) return new IGH_ActiveObject[] { Owner };
-            return _recipients.Select(r => (IGH_ActiveObject)r.Attributes?.GetTopLevel.DocObject ?? r);
+            return _recipients.Select(GH_Document.TopLevel);
         }
 
         public override void ClearData()

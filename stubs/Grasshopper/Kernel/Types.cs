@@ -506,17 +506,22 @@ namespace Grasshopper.Kernel.Types
         public bool BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, out Guid obj_guid)
         {
             obj_guid = Guid.Empty;
-            switch (m_value)
+            return Bake(m_value, doc, att, ref obj_guid);
+        }
+
+        /// <summary>Adds a point, line, circle, arc, rectangle (as a polyline) or geometry object to the document.</summary>
+        internal static bool Bake(object value, Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, ref Guid obj_guid)
+        {
+            switch (value)
             {
-                case Point3d p: obj_guid = doc.Objects.AddPoint(p, att); break;
-                case Line l: obj_guid = doc.Objects.AddLine(l, att); break;
-                case Circle c: obj_guid = doc.Objects.AddCircle(c, att); break;
-                case Arc a: obj_guid = doc.Objects.AddCurve(new ArcCurve(a), att); break;
-                case Rectangle3d r: obj_guid = doc.Objects.AddCurve(new PolylineCurve(r.ToPolyline()), att); break;
-                case GeometryBase g: obj_guid = doc.Objects.Add(g, att); break;
+                case Point3d p: obj_guid = doc.Objects.AddPoint(p, att); return true;
+                case Line l: obj_guid = doc.Objects.AddLine(l, att); return true;
+                case Circle c: obj_guid = doc.Objects.AddCircle(c, att); return true;
+                case Arc a: obj_guid = doc.Objects.AddCurve(new ArcCurve(a), att); return true;
+                case Rectangle3d r: obj_guid = doc.Objects.AddCurve(new PolylineCurve(r.ToPolyline()), att); return true;
+                case GeometryBase g: obj_guid = doc.Objects.Add(g, att); return true;
                 default: return false;
             }
-            return true;
         }
     }
 }
