@@ -212,8 +212,8 @@ namespace Example
             var chunk = new GH_LooseChunk("Object");
             original.Write(chunk);
             var pasted = Instances.ComponentServer.EmitObject(original.ComponentGuid);
-            pasted.Read(chunk);
             pasted.CreateAttributes();
+            pasted.Read(chunk);
             pasted.Attributes.Pivot = new PointF(original.Attributes.Pivot.X + 200, original.Attributes.Pivot.Y);
             Document.AddObject(pasted, false);
             _placed[copy] = pasted;

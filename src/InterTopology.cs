@@ -180,6 +180,7 @@ namespace Heteroptera
             }
 
             _p = new DataTree<Point3d>();
+            foreach (var path in TT.Paths) _p.AddRange(TT.EnsurePath(path).Select(i => i.Value), path);
             if ((Reset || GetValue("live", false)) && PIT.Any())
             {
                 Hcons.Clear();

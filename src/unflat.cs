@@ -40,6 +40,7 @@ namespace Heteroptera
                 nnn = netCore.TreeSlicerToNet(PP);
             }
             netCore nn = nnn[DA.Iteration];
+            nn.NeedingPath = true;
             if (nn.Ct.Count == 0) return;
 
             List<int> Nums = new List<int>();            

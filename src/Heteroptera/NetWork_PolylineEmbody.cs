@@ -72,10 +72,10 @@ namespace Heteroptera
                 foreach (var a in path)
                 {
                     pntr.MoveNext();
-                    var ptn = gtree[0].Count;
+                    var ind = a.Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList());
+                    var ptn = ind.First().Count;
                     if (ptn < 2) continue;
                     var cm = ptn == 2 ? (Curver) Line : Poly;
-                    var ind = a.Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList());
                     var pth = new GH_Path();
                     pth.FromString(a.Key);
                     var i1 = new pair(pntr.Current, ind, pth, cm);

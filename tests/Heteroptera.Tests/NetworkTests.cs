@@ -45,8 +45,8 @@ namespace Heteroptera.Tests
         {
             var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "heteroptera-rnet.png");
             var s = new Script("r = NetworkAnalyzeTopology", "r.C = line {0,0,0} {1,0,0}; line {1,0,0} {0,1,0}; line {0,1,0} {0,0,0}", "solve", $"draw r {file}");
-            Assert.Equal(new[] { "{0;0} 1; 2", "{0;1} 0; 2", "{0;2} 0; 1" }, s.Out("r", "0"));
-            Assert.Equal(new[] { "{0;0} 2; 1", "{0;1} 2; 0", "{0;2} 1; 0" }, s.Out("r", "2"));
+            Assert.Equal(new[] { "{0} 1; 2", "{1} 0; 2", "{2} 0; 1" }, s.Out("r", "0"));
+            Assert.Equal(new[] { "{0} 2; 1", "{1} 2; 0", "{2} 1; 0" }, s.Out("r", "2"));
             Assert.IsType<TopoAnaAtt>(s["r"].Attributes);
             Assert.Contains("draw r: ", s.Printed.ToString());
         }
@@ -95,6 +95,14 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void EmbodyPicksLineOrPolylineByEachGroupsOwnChains()
+        {
+            var s = new Script("x = Network_SpaceSyntax", "x.0 = " + Square, "x.I = 0", "x.D = 2",
+                "e = Network_PolylineEmbody", "e.i = x.NS", "e.P = " + SquarePoints, "solve");
+            Assert.Equal("{2} " + string.Join("; ", Enumerable.Repeat("Curve {0,0,0} .. {0,0,0} L=3.4142", 4)), s.Out("e", "C")[1]);
+        }
+
+        [Fact]
         public void SpaceSyntaxListsTheChainsOfEachDepth()
         {
             var s = new Script("x = Network_SpaceSyntax", "x.0 = 1; 3 | 0; 2 | 1; 3 | 0; 2", "x.I = 0", "x.D = 2", "solve");
@@ -129,6 +137,8 @@ namespace Heteroptera.Tests
             Assert.Equal(new[] { "{0} 0; 1; 2" }, s.Out("e", "N"));
             Assert.Contains("dot \"1\" Black text White {1,0,0}", s.Printed.ToString());
             Assert.Equal(3, Rhino.RhinoDoc.ActiveDoc.Objects.Count(o => o.Geometry is Rhino.Geometry.TextDot));
+            s.Then("copy e e2", "e2.P = {0,0,0}", "solve");
+            Assert.Equal(new[] { "{0} 0" }, s.Out("e2", "N"));
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Grasshopper.Kernel.Data
     public partial class GH_Path : IComparable<GH_Path>, IEquatable<GH_Path>
     {
         private int[] _indices;
-        public GH_Path() : this(0) { }
+        public GH_Path() : this(new int[0]) { }
         public GH_Path(params int[] indices) { _indices = (int[])indices.Clone(); }
         public GH_Path(GH_Path other) : this(other._indices) { }
         public int[] Indices

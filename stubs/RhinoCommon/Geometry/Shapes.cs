@@ -149,6 +149,8 @@ namespace Rhino.Geometry
         {
             var chord = pointB - pointA;
             var normal = Vector3d.CrossProduct(tangentA, chord);
+            // a tangent along the chord gives no arc
+            if (normal.Length <= RhinoMath.ZeroTolerance * tangentA.Length * chord.Length) { this = default(Arc); return; }
             var toCenter = Vector3d.CrossProduct(normal, tangentA); toCenter.Unitize();
             var radius = (chord * chord) / (2 * (chord * toCenter));
             var center = pointA + radius * toCenter;
