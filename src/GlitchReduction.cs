@@ -40,8 +40,8 @@ namespace Heteroptera
             int offSetSet = _set.Count - num.Count;
             if (offSetSet > 0) //Trim the stored streams if they exceed current input range
             {
-                _set.RemoveRange(0, offSetSet);
-                _err.RemoveRange(0, offSetSet);
+                _set.RemoveRange(num.Count, offSetSet);
+                _err.RemoveRange(num.Count, offSetSet);
             }
             else if (num.Count > 0)
             {

@@ -82,6 +82,7 @@ namespace Heteroptera
             da.GetData(2, ref sigma);
 
             _rnd = new Random(n);
+            _hasDeviate = false;
 
             var rec = new List<double>();
 

@@ -113,6 +113,14 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void GlitchReductionKeepsEachStreamsOwnHistoryWhenFewerStreamsCome()
+        {
+            var s = new Script("g = GlitchReduction", "g.N = 2; 50", "solve", "g.N = 2.2", "solve", "g.N = 2.4", "solve");
+            Assert.Equal(new[] { 2.0 }, s.Values<double>("g", 0));
+            Assert.Equal(new[] { 2.4 }, s.Values<double>("g", 1));
+        }
+
+        [Fact]
         public void CaptureWritesNumberedImagesOfTheViewIntoTheFolder()
         {
             var folder = Path.Combine(Path.GetTempPath(), "heteroptera-capture-" + Guid.NewGuid().ToString("N"));

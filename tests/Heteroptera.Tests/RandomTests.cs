@@ -110,6 +110,8 @@ namespace Heteroptera.Tests
             s.Then("menu w Self-Engine off", "menu w 2D Vetors", "solve 3");
             Assert.Equal(-1, s.Host.Document.ScheduleDelay);
             Assert.Equal("2D", s["w"].Message);
+            s.Then("copy w c");
+            Assert.Equal("2D", s["c"].Message);
         }
 
         [Fact]
@@ -167,7 +169,7 @@ namespace Heteroptera.Tests
         [Fact]
         public void GaussianRandomHasTheMeanAndSigmaAndRefusesAZeroSigma()
         {
-            var s = new Script("g = Random_Gaussian", "g.N = 2000", "g.M = 5", "g.2 = 2", "g.3 = 1", "solve");
+            var s = new Script("g = Random_Gaussian", "g.N = 2001", "g.M = 5", "g.2 = 2", "g.3 = 1", "solve");
             var v = s.Values<double>("g", 0);
             Assert.InRange(v.Average(), 4.8, 5.2);
             Assert.InRange(Math.Sqrt(v.Select(x => (x - 5) * (x - 5)).Average()), 1.8, 2.2);

@@ -162,7 +162,7 @@ namespace Heteroptera
             var par = new Param_GenericObject();
             par.Name = "Data";
             par.NickName = "D" + (index-1).ToString("0");
-            par.Access = GH_ParamAccess.list;
+            par.Access = GH_ParamAccess.tree;
             par.MutableNickName = false;
             return par;
         }
