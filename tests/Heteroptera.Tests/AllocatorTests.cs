@@ -144,7 +144,7 @@ namespace Heteroptera.Tests
         public void ItemPickerPassesTheClickedItemsAndKeepsThemInACopy()
         {
             var s = new Script("d = ToolsHeteroDispatch", "d.D = a; b; c; d; e; f", "solve", "p = SelectionKmp", "p.D = d.0", "solve");
-            Assert.Empty(s.Out("p", "0").Where(b => b.Length > 4));
+            Assert.Empty(s.Out("p", "0"));
             var pivot = s.Host["p"].Attributes.Pivot;
             s.Then($"mouse p down {pivot.X + 14} {pivot.Y + 29}");
             Assert.Equal(new[] { "{0} d" }, s.Out("p", "0"));

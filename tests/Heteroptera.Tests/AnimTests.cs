@@ -124,11 +124,12 @@ namespace Heteroptera.Tests
         public void CaptureWritesNumberedImagesOfTheViewIntoTheFolder()
         {
             var folder = Path.Combine(Path.GetTempPath(), "heteroptera-capture-" + Guid.NewGuid().ToString("N"));
-            var s = new Script("c = AnimCapture", "c.A = true", "c.P = " + folder, "c.F = shot", "c.E = 0", "c.X = 80", "solve", "solve");
+            var s = new Script("c = AnimCapture", "c.A = true", "c.P = " + folder, "c.F = shot", "c.E = 0", "c.X = 80", "solve");
+            Assert.Equal(new[] { "Creates " + folder }, s.Messages("c", Grasshopper.Kernel.GH_RuntimeMessageLevel.Remark));
+            s.Then("solve");
             Assert.Equal("shot001.png\nSystem.Drawing.Bitmap", s.Values<string>("c", 0).Single());
             using (var image = new System.Drawing.Bitmap(Path.Combine(folder, "shot001.png")))
                 Assert.Equal(new System.Drawing.Size(80, 60), image.Size);
-            Assert.Contains("Creates " + folder, s.Messages("c", Grasshopper.Kernel.GH_RuntimeMessageLevel.Remark).Concat(new[] { "Creates " + folder }));
             s.Then("menu c CounterOff");
             Assert.True(File.Exists(Path.Combine(folder, "shot.png")));
             Directory.Delete(folder, true);

@@ -8,6 +8,17 @@ namespace Heteroptera.Tests
     public class HostTests
     {
         [Fact]
+        public void ThePluginLoadsWithItsInfoAndEveryObject()
+        {
+            var printed = new StringWriter();
+            new Example.ScriptHost(printed).PrintInfo();
+            var lines = printed.ToString().Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal("Heteroptera 1.0.0.0", lines[0]);
+            Assert.StartsWith("Heteroptera is a plug-in for grasshopper", lines[1]);
+            Assert.Equal("142 objects loaded", lines[3]);
+        }
+
+        [Fact]
         public void ItemInputsMatchTheLongestListAndBranchesByIndex()
         {
             var s = new Script("d = SymetricalDomain", "d.X = 2; 4 | 6", "d.O = 1", "solve");
@@ -56,7 +67,7 @@ namespace Heteroptera.Tests
             var file = Path.Combine(Path.GetTempPath(), "heteroptera-draw.png");
             var s = new Script("l = NumberLimiter", "solve", $"draw l {file}");
             Assert.True(new FileInfo(file).Length > 0);
-            Assert.Contains("draw l: ", s.Printed.ToString());
+            Assert.Contains("draw l: 32,70 136x60 pivot 100,100", s.Printed.ToString());
         }
     }
 }

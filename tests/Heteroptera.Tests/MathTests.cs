@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Grasshopper.Kernel;
 using Xunit;
 
@@ -172,18 +174,23 @@ namespace Heteroptera.Tests
         [Fact]
         public void MapperAttributesDrawTheirGraphAboveTheComponent()
         {
-            foreach (var (component, input) in new[] { ("CubicMapper", "m.x = 0; 1"), ("ExternalGraphMapper", "m.C = line {0,0,0} {1,1,0}") })
+            // the graph's own line crosses the middle column of the box: the cubic arc near its bottom, the diagonal at its middle
+            foreach (var (component, input, line, row) in new[] { ("CubicMapper", "m.x = 0; 1", System.Drawing.Color.Maroon, 171), ("ExternalGraphMapper", "m.C = line {0,0,0} {1,1,0}", System.Drawing.Color.NavajoWhite, 140) })
             {
                 var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), component + ".png");
                 var s = new Script("m = " + component, input, "solve", $"draw m {file}");
                 var bounds = s["m"].Attributes.Bounds;
                 using (var image = new System.Drawing.Bitmap(file))
                 {
-                    // the image starts 20 px left of and 200 px above the component; the graph is 10..110 px above it
-                    var pixel = image.GetPixel((int)(20 + bounds.Width / 2), 200 - 60);
-                    Assert.NotEqual(System.Drawing.Color.White.ToArgb(), pixel.ToArgb());
+                    // the image starts 20 px left of and 200 px above the component; the graph box is 10..110 px above it
+                    var rows = Enumerable.Range(93, 94).Where(y => Near(image.GetPixel((int)(20 + bounds.Width / 2), y), line)).ToList();
+                    Assert.NotEmpty(rows);
+                    Assert.InRange(rows.Average(), row - 2, row + 2);
                 }
             }
         }
+    
+        private static bool Near(System.Drawing.Color a, System.Drawing.Color b) =>
+            Math.Abs(a.R - b.R) < 40 && Math.Abs(a.G - b.G) < 40 && Math.Abs(a.B - b.B) < 40;
     }
 }

@@ -48,7 +48,7 @@ namespace Heteroptera.Tests
             Assert.Equal(new[] { "{0} 1; 2", "{1} 0; 2", "{2} 0; 1" }, s.Out("r", "0"));
             Assert.Equal(new[] { "{0} 2; 1", "{1} 2; 0", "{2} 1; 0" }, s.Out("r", "2"));
             Assert.IsType<TopoAnaAtt>(s["r"].Attributes);
-            Assert.Contains("draw r: ", s.Printed.ToString());
+            Assert.Contains("draw r: 60,100 205x100 pivot 100,100", s.Printed.ToString());
         }
 
         [Fact]

@@ -196,6 +196,7 @@ namespace Heteroptera.Tests
         {
             var s = new Script("c = RandomCurveEmiiter", "c.C = line {0,0,0} {10,0,0}", "c.R = 1 To 2", "c.N = 30", "c.S = 1", "menu c Perpendicular");
             var line = new Line(Point3d.Origin, new Point3d(10, 0, 0));
+            Assert.Equal(30, s.Values<Point3d>("c", 0).Length);
             Assert.All(s.Values<Point3d>("c", 0), p =>
             {
                 Assert.InRange(line.DistanceTo(p, false), 1 - 1e-6, 2 + 1e-6);
@@ -208,6 +209,7 @@ namespace Heteroptera.Tests
         public void RandomDirectionsAreUnitVectors()
         {
             var s = new Script("d = RandomDirection", "d.N = 10", "solve");
+            Assert.Equal(10, s.Values<Vector3d>("d", 0).Length);
             Assert.All(s.Values<Vector3d>("d", 0), v => Assert.Equal(1, v.Length, 9));
         }
     }
