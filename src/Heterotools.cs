@@ -12,18 +12,18 @@ namespace Heteroptera
         /// <summary>
         /// Maps values between 0~1, by the minimum and the maximum of the list
         /// </summary>
-        public static IEnumerable<double> Normalize(this IEnumerable<double> x)
+        public static List<double> Normalize(this List<double> x)
         {
-            var list = x.ToList();
-            return list.Count == 0 ? list : list.Normalize(list.Min(), list.Max());
+            return x.Count == 0 ? x : x.Normalize(x.Min(), x.Max());
         }
 
         /// <summary>
         /// Maps values between 0~1, by the given minimum and maximum
         /// </summary>
-        public static IEnumerable<double> Normalize(this IEnumerable<double> x, double min, double max)
+        public static List<double> Normalize(this List<double> x, double min, double max)
         {
-            return x.Select(v => (v - min) / (max - min)).ToList();
+            for (var i = 0; i < x.Count; i++) x[i] = (x[i] - min) / (max - min);
+            return x;
         }
 
         /// <summary>

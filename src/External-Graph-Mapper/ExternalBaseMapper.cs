@@ -165,7 +165,7 @@ protected override Bitmap Icon
              }
              else
              {
-                ff.Add(new Point2d(xd.NormalizedParameterAt(border),sek?polyline.Max(i=>i.Y):polyline.Min(i=>i.Y)));
+                ff.Add(new Point2d(xd.NormalizedParameterAt(border),yd.NormalizedParameterAt(Limit(sek?polyline.Max(i=>i.Y):polyline.Min(i=>i.Y),yd))));
              }
              sek = true;
           }

@@ -125,7 +125,7 @@ namespace Heteroptera {
                     o = BL.Call(dataList.OfType<Render.Types.GH_Rectangle>().Select(i => i.Value));
                     break;
                 case "Domain²":
-                    o = BL.Call(dataList.OfType<Render.Types.UVInterval>());
+                    o = BL.Call(dataList.OfType<Render.Types.GH_Interval2D>().Select(i => i.Value));
                     break;
                 case "Arc":
                     o = BL.Call(dataList.OfType<Render.Types.GH_Arc>().Select(i => i.Value));

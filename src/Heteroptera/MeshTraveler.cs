@@ -73,7 +73,7 @@ namespace Heteroptera
                     Point3d pCp = m.ClosestPoint(p0);
 
                     Vector3d cp = new Vector3d(pCp - p0);
-                    cp /= Math.Pow(cp.Length, 1 - r);
+                    if (cp.Length > 0) cp /= Math.Pow(cp.Length, 1 - r);
                     cp *= f;
                     p0 += cp;
                     _hp[i] = p0;

@@ -162,6 +162,13 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void AMetaVectorIsCastToItsAverageVector()
+        {
+            var s = new Script("m = Geometry_MetaVector_Construct", "m.V = {2,0,0}; {0,3,0}", "v = Param_Vector", "v.0 = m.M", "solve");
+            Assert.Equal(new[] { "{0} {0.707,0.707,0}" }, s.Out("v", "0"));
+        }
+
+        [Fact]
         public void SimilarVectorPicksTheClosestElement()
         {
             var s = new Script("m = Geometry_MetaVector_Construct", "m.V = {2,0,0}; {0,3,0}", "v = Geometry_Meta_Vector_Datum",
@@ -237,6 +244,16 @@ namespace Heteroptera.Tests
             Near(new Vector3d(0, 0, 0), t[3]);
             Near(new Vector3d(-0.929, 0, 0), t[4]);
             Assert.Equal(Vector3d.Zero, t[5]);
+        }
+
+        [Fact]
+        public void InternalisedCurveFieldsAreCopiedWithTheirBounds()
+        {
+            var s = new Script("c = Param_Curve", "c.0 = circle {0,0,0} 10", "a = Geometry_Field_Curvature", "a.C = c.0", "b = Geometry_Field_Along", "b.0 = c.0",
+                "e = Geometry_Field_Curve", "e.C = c.0", "x = Param_Box", "x.0 = box {-1,-1,-1} {1,1,1}", "a.B = x.0", "b.B = x.0", "e.B = x.0",
+                "f = Param_Field", "f.0 = a.F", "f.0 = b.F", "f.0 = e.F", "solve", "menu f Internalise data", "copy f g",
+                "d = DisplayVector_in_field", "d.F = g.0", "d.P = {10.5,0,0}", "solve");
+            Assert.Equal(new[] { Vector3d.Zero, Vector3d.Zero, Vector3d.Zero }, s.Values<Vector3d>("d", 0));
         }
 
         [Fact]

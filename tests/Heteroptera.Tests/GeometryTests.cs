@@ -250,6 +250,14 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void BioAttractorPreviewColoursTheNormalizedValues()
+        {
+            var s = new Script("b = Pro_Attractor_OBSOLETE", "b.A = {0,0,0}", "b.P = {1,0,0}; {2,0,0}", "solve", "preview b");
+            Assert.Contains("point Simple 40,0,0 {1,0,0}", s.Printed.ToString());
+            Assert.Contains("point Simple 255,255,220 {2,0,0}", s.Printed.ToString());
+        }
+
+        [Fact]
         public void RectangleGridGivesARowOfPointsPerBranch()
         {
             var s = new Script("g = GeometryGrid", "solve");
@@ -395,6 +403,14 @@ namespace Heteroptera.Tests
             Near(new Point3d(5.1, 5, 0.3), s.Values<Point3d>("t", 0)[0]);
             Near(new Point3d(5.1, 5, 4 - 0.7 * 2), s.Values<Point3d>("t", 0)[1]);
             Assert.Equal(1, s.Values<int>("t", 1)[0]);
+        }
+
+        [Fact]
+        public void MeshTravelerMovesAPointOnTheMeshAlongIt()
+        {
+            var s = new Script("m = GeometryShellFromGrid", "m.P = {0,0,0}; {10,0,0} | {0,10,0}; {10,10,0}",
+                "t = MeshTraveler", "t.P = {5,5,0}", "t.V = {0.1,0,0}", "t.M = m.G", "t.R = true", "solve", "t.R = false", "solve", "solve");
+            Assert.Equal(new Point3d(5.1, 5, 0), s.Values<Point3d>("t", 0)[0]);
         }
 
         [Fact]

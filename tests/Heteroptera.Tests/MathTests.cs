@@ -1,3 +1,4 @@
+using System.Linq;
 using Grasshopper.Kernel;
 using Xunit;
 
@@ -112,6 +113,16 @@ namespace Heteroptera.Tests
             Assert.Equal("Point", s["w"].Message);
         }
 
+        [Fact]
+        public void WeightedAverageAndInterpolatePlusTake2DDomains()
+        {
+            const string domains = "0 To 4 x 0 To 8; 4 To 8 x 4 To 8";
+            var s = new Script("w = Maths_Generic_WeightedAverage", "w.I = " + domains, "w.W = 1; 3",
+                "i = Math_InterpolatePlus", "i.D = " + domains, "i.t = 0.5", "menu i Linear Change", "solve");
+            Assert.Equal(new[] { "{0} u:3 To 7 v:3 To 8" }, s.Out("w", "AM"));
+            Assert.Equal(new[] { "{0} u:2 To 6 v:2 To 8" }, s.Out("i", "AM"));
+        }
+
         [Theory]
         [InlineData("1; 2; 3", "1; 1", "You must supply equal amounts of weights and values")]
         [InlineData("1; 2", "1; -1", "The added weights of all values equals zero, this is not valid")]
@@ -167,6 +178,13 @@ namespace Heteroptera.Tests
             s.Then("solve");
             Assert.Equal(new[] { "{0} 2; 6; 6" }, s.Out("m", "N"));
             Assert.Equal("Autofit", s["m"].Message);
+        }
+
+        [Fact]
+        public void GraphMapperKeepsTheGraphEndsInItsBoundary()
+        {
+            var s = new Script("m = ExternalGraphMapper", "m.C = polyline {0,0,0} {2,4,0} {4,0,0}", "m.R = rect {-1,0,0} 6 4", "solve");
+            Assert.Equal(new Rhino.Geometry.Point2d(1, 1), ((ExternalGraphMapper)s["m"]).Curvestack[0].Last());
         }
 
         [Fact]

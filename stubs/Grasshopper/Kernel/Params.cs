@@ -120,6 +120,7 @@ namespace Grasshopper.Kernel
             if (typeof(T) == typeof(IGH_GeometricGoo) && GH_Convert.ToGeometricGoo(data) is T geometry) return geometry;
             var goo = typeof(T).IsInterface ? null : InstantiateT();
             if (goo != null && (goo.CastFrom(data) || data is GH_ObjectWrapper w && goo.CastFrom(w.Value))) return goo;
+            if (data is IGH_Goo source && source.CastTo(out T cast)) return cast;
             var from = data is IGH_Goo g ? g.TypeName : data.GetType().Name;
             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Data conversion failed from {from} to {TypeName}");
             return null;

@@ -28,7 +28,7 @@ namespace Heteroptera
                 writer.SetByteArray("Curve", input);
             writer.SetDouble("Distance", Distance);
             writer.SetDouble("Charge", Charge);
-            return true;
+            return base.Write(writer);
         }
 
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
@@ -39,7 +39,7 @@ namespace Heteroptera
             }
             Distance = reader.GetDouble("Distance");
             Charge = reader.GetDouble("Charge");
-            return true;
+            return base.Read(reader);
         }
 
 
@@ -261,7 +261,7 @@ namespace Heteroptera
             writer.SetDouble("Charge", Charge);
             writer.SetDouble("Intensity", CurvatureIntensity);
             writer.SetDouble("Angle", RotationAngle);
-            return true;
+            return base.Write(writer);
         }
 
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
@@ -274,7 +274,7 @@ namespace Heteroptera
             Charge = reader.GetDouble("Charge");
             CurvatureIntensity = reader.GetDouble("Intensity");
             RotationAngle = reader.GetDouble("Angle");
-            return true;
+            return base.Read(reader);
         }
         Field_Along()
         {
@@ -365,7 +365,7 @@ namespace Heteroptera
             writer.SetDouble("Distance", Distance);
             writer.SetDouble("Charge", Charge);
             writer.SetDouble("Angle", RotationAngle);
-            return true;
+            return base.Write(writer);
         }
 
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
@@ -377,7 +377,7 @@ namespace Heteroptera
             Distance = reader.GetDouble("Distance");
             Charge = reader.GetDouble("Charge");
             RotationAngle = reader.GetDouble("Angle");
-            return true;
+            return base.Read(reader);
         }
 
 

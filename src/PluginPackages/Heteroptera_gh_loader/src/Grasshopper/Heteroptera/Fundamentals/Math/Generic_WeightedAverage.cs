@@ -84,7 +84,7 @@ namespace Heteroptera
                         outList = wAverage.Call(input.OfType<GH_Rectangle>().Select(i => i.Value));
                         break;
                     case "Domain²":
-                        outList = wAverage.Call(input.OfType<UVInterval>());
+                        outList = wAverage.Call(input.OfType<GH_Interval2D>().Select(i => i.Value));
                         break;
                     case "Arc":
                         outList = wAverage.Call(input.OfType<GH_Arc>().Select(i => i.Value));
