@@ -23,6 +23,8 @@ namespace Heteroptera
             Value = attributes;
         }
 
+        public override bool IsValid => Value != null;
+
         public override string TypeName => "Attribute";
 
         public override string TypeDescription => "Attributes of a Rhino object: layer, name, colour";
@@ -40,7 +42,7 @@ namespace Heteroptera
             if (source is string)
             {
                 var text = (string)source;
-                if (text.StartsWith("%")) attributes.LayerIndex = Tools_Quickbake.layerindex(text.Substring(1));
+                if (text.StartsWith("%")) { if (Layer.IsValidName(text.Substring(1))) attributes.LayerIndex = Tools_Quickbake.layerindex(text.Substring(1)); }
                 else attributes.Name = text;
             }
             else if (source is Color)
@@ -79,5 +81,9 @@ namespace Heteroptera
         {
             get { return new Guid("{3C9E41A7-52D8-4B6F-8E0A-1F7D2C95B3E6}"); }
         }
+
+        protected override GH_GetterResult Prompt_Singular(ref Att_Goo value) => GH_GetterResult.cancel;
+
+        protected override GH_GetterResult Prompt_Plural(ref System.Collections.Generic.List<Att_Goo> values) => GH_GetterResult.cancel;
     }
 }

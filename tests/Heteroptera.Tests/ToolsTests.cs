@@ -60,6 +60,14 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void QuickBakerBakesAPolylineAsACurve()
+        {
+            new Script("qb = Tools_Quickbake", "qb.G = polyline {0,0,0} {2,0,0} {2,3,0}", "qb.B = true", "solve");
+            Assert.Equal(new[] { "PolylineCurve" }, Types());
+            Assert.Equal(new Point3d(2, 3, 0), Doc.Objects.Single().BoundingBox().Max);
+        }
+
+        [Fact]
         public void QuickBakerInTemporaryModeDeletesTheLastBakeAtTheNextSolution()
         {
             var s = new Script("qb = Tools_Quickbake", "menu qb Temporary Bake", "qb.G = {0,0,0}", "qb.B = true", "solve", "solve");
@@ -85,6 +93,13 @@ namespace Heteroptera.Tests
             var hatch = Doc.Objects.Single();
             Assert.Equal(new[] { "Hatch", "zone" }, new[] { hatch.TypeName, hatch.Attributes.Name });
             Assert.Equal(new[] { hatch.Id }, s.Values<Guid>("h", 0));
+        }
+
+        [Fact]
+        public void QuickHatchWithAPercentAndNoLayerNameBakesOnTheDefaultLayer()
+        {
+            new Script("h = QHatch", "h.C = circle {0,0,0} 5", "h.A = %", "h.B = true", "solve");
+            Assert.Equal(0, Doc.Objects.Single().Attributes.LayerIndex);
         }
 
         [Fact]

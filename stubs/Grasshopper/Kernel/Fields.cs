@@ -57,10 +57,10 @@ namespace Grasshopper.Kernel
 
     public abstract partial class GH_PersistentParam<T>
     {
-        /// <summary>Asks the Rhino user for one value (the "Set one" menu); with no one at the command line it cancels.</summary>
-        protected virtual GH_GetterResult Prompt_Singular(ref T value) => GH_GetterResult.cancel;
+        /// <summary>Asks the Rhino user for one value (the "Set one" menu).</summary>
+        protected abstract GH_GetterResult Prompt_Singular(ref T value);
         /// <summary>Asks the Rhino user for several values (the "Set multiple" menu).</summary>
-        protected virtual GH_GetterResult Prompt_Plural(ref List<T> values) => GH_GetterResult.cancel;
+        protected abstract GH_GetterResult Prompt_Plural(ref List<T> values);
     }
 
     public abstract partial class GH_DocumentObject
@@ -320,6 +320,8 @@ namespace Grasshopper.Kernel.Parameters
     {
         public Param_Field() : base("Field", "Field", "Contains a collection of vector fields", "Params", "Geometry") { }
         public override Guid ComponentGuid => new Guid("42fab0ce-14a2-4a2d-8e81-c93f96fbce8f");
+        protected override GH_GetterResult Prompt_Singular(ref GH_Field value) => GH_GetterResult.cancel;
+        protected override GH_GetterResult Prompt_Plural(ref List<GH_Field> values) => GH_GetterResult.cancel;
 
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
@@ -381,6 +383,8 @@ namespace Grasshopper.Kernel.Parameters
     {
         public Param_Surface() : base("Surface", "Srf", "Contains a collection of surfaces", "Params", "Geometry") { }
         public override Guid ComponentGuid => new Guid("290d50dd-1ca0-4c3c-96e9-5ad92fab2a81");
+        protected override GH_GetterResult Prompt_Singular(ref GH_Surface value) => GH_GetterResult.cancel;
+        protected override GH_GetterResult Prompt_Plural(ref List<GH_Surface> values) => GH_GetterResult.cancel;
     }
 }
 

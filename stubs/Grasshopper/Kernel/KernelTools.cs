@@ -164,6 +164,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Guid() { }
         public GH_Guid(Guid value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Guid";
         public override string TypeDescription => "A globally unique identifier";
         public override IGH_Goo Duplicate() => new GH_Guid(m_value);
@@ -198,6 +199,8 @@ namespace Grasshopper.Kernel.Parameters
     {
         public Param_Guid() : base("Guid", "ID", "Contains a collection of Guids", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("5d2a5b8c-4a3e-4f0e-9c61-7a2f0d9e3b14");
+        protected override GH_GetterResult Prompt_Singular(ref GH_Guid value) => GH_GetterResult.cancel;
+        protected override GH_GetterResult Prompt_Plural(ref List<GH_Guid> values) => GH_GetterResult.cancel;
     }
 }
 

@@ -67,6 +67,7 @@ namespace SquishyXMorphs
     {
         public GH_TwistedBox() { }
         public GH_TwistedBox(Point3dList corners) : base(corners) { }
+        public override bool IsValid => m_value != null;
         public override string TypeName => "Twisted Box";
         public override string TypeDescription => "A box with eight free corners";
         public override IGH_Goo Duplicate() => new GH_TwistedBox(new Point3dList(m_value));

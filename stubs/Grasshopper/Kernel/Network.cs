@@ -11,6 +11,7 @@ namespace Grasshopper.Kernel.Types
         public GH_GeometricGooWrapper() { }
         public GH_GeometricGooWrapper(IGH_GeometricGoo goo) : base(goo) { }
         public IGH_GeometricGoo InternalGoo => m_value;
+        public override bool IsValid => m_value != null;
         public override string TypeName => "{" + (m_value?.TypeName ?? "Null") + "}";
         public override string TypeDescription => "Wrapped geometry";
         public override IGH_Goo Duplicate() => new GH_GeometricGooWrapper((IGH_GeometricGoo)m_value?.Duplicate());

@@ -36,7 +36,7 @@ namespace Grasshopper.Kernel.Types
         protected GH_Goo() { }
         protected GH_Goo(T value) { m_value = value; }
         public virtual T Value { get => m_value; set => m_value = value; }
-        public virtual bool IsValid => m_value != null;
+        public abstract bool IsValid { get; }
         public abstract string TypeName { get; }
         public abstract string TypeDescription { get; }
         public abstract IGH_Goo Duplicate();
@@ -127,6 +127,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Number() { }
         public GH_Number(double value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Number";
         public override string TypeDescription => "A double precision floating point number";
         public override IGH_Goo Duplicate() => new GH_Number(m_value);
@@ -151,6 +152,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Integer() { }
         public GH_Integer(int value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Integer";
         public override string TypeDescription => "A 32-bit signed integer";
         public override IGH_Goo Duplicate() => new GH_Integer(m_value);
@@ -172,6 +174,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Boolean() { }
         public GH_Boolean(bool value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Boolean";
         public override string TypeDescription => "A boolean value";
         public override IGH_Goo Duplicate() => new GH_Boolean(m_value);
@@ -194,6 +197,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_String() { }
         public GH_String(string value) : base(value) { }
+        public override bool IsValid => m_value != null;
         public override string TypeName => "Text";
         public override string TypeDescription => "A string of characters";
         public override IGH_Goo Duplicate() => new GH_String(m_value);
@@ -210,6 +214,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Interval() { }
         public GH_Interval(Interval value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Domain";
         public override string TypeDescription => "A numeric domain";
         public override IGH_Goo Duplicate() => new GH_Interval(m_value);
@@ -236,6 +241,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Point() { }
         public GH_Point(Point3d value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Point";
         public override string TypeDescription => "A 3D point";
         public override IGH_Goo Duplicate() => new GH_Point(m_value);
@@ -258,6 +264,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Vector() { }
         public GH_Vector(Vector3d value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Vector";
         public override string TypeDescription => "A 3D vector";
         public override IGH_Goo Duplicate() => new GH_Vector(m_value);
@@ -297,6 +304,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Colour() { }
         public GH_Colour(Color value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Colour";
         public override string TypeDescription => "An ARGB colour";
         public override IGH_Goo Duplicate() => new GH_Colour(m_value);
@@ -322,6 +330,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_ComplexNumber() { }
         public GH_ComplexNumber(Complex value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Complex";
         public override string TypeDescription => "A complex number";
         public override IGH_Goo Duplicate() => new GH_ComplexNumber(m_value);
@@ -331,6 +340,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Interval2D() { }
         public GH_Interval2D(UVInterval value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Domain²";
         public override string TypeDescription => "A two-dimensional domain";
         public override IGH_Goo Duplicate() => new GH_Interval2D(m_value);
@@ -340,6 +350,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Line() { }
         public GH_Line(Line value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Line";
         public override string TypeDescription => "A straight line segment";
         public override IGH_Goo Duplicate() => new GH_Line(m_value);
@@ -350,6 +361,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Plane() { }
         public GH_Plane(Plane value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Plane";
         public override string TypeDescription => "A plane";
         public override IGH_Goo Duplicate() => new GH_Plane(m_value);
@@ -360,6 +372,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Circle() { }
         public GH_Circle(Circle value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Circle";
         public override string TypeDescription => "A circle";
         public override IGH_Goo Duplicate() => new GH_Circle(m_value);
@@ -371,6 +384,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Arc() { }
         public GH_Arc(Arc value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Arc";
         public override string TypeDescription => "A circular arc";
         public override IGH_Goo Duplicate() => new GH_Arc(m_value);
@@ -381,6 +395,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Rectangle() { }
         public GH_Rectangle(Rectangle3d value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Rectangle";
         public override string TypeDescription => "A rectangle";
         public override IGH_Goo Duplicate() => new GH_Rectangle(m_value);
@@ -391,6 +406,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Box() { }
         public GH_Box(Box value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Box";
         public override string TypeDescription => "A box";
         public override IGH_Goo Duplicate() => new GH_Box(m_value);
@@ -410,6 +426,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Transform() { }
         public GH_Transform(Transform value) : base(value) { }
+        public override bool IsValid => true;
         public override string TypeName => "Transform";
         public override string TypeDescription => "A 4x4 transformation";
         public override IGH_Goo Duplicate() => new GH_Transform(m_value);
@@ -419,6 +436,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Curve() { }
         public GH_Curve(Curve value) : base(value) { }
+        public override bool IsValid => m_value != null;
         public override string TypeName => "Curve";
         public override string TypeDescription => "A curve";
         public override IGH_Goo Duplicate() => new GH_Curve(m_value?.DuplicateCurve());
@@ -444,6 +462,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Mesh() { }
         public GH_Mesh(Mesh value) : base(value) { }
+        public override bool IsValid => m_value != null;
         public override string TypeName => "Mesh";
         public override string TypeDescription => "A polygon mesh";
         public override IGH_Goo Duplicate() => new GH_Mesh((Mesh)m_value?.Duplicate());
@@ -455,6 +474,7 @@ namespace Grasshopper.Kernel.Types
         public GH_Surface() { }
         public GH_Surface(Brep value) : base(value) { }
         public GH_Surface(Surface value) : base(Brep.CreateFromSurface(value)) { }
+        public override bool IsValid => m_value != null;
         public override string TypeName => "Surface";
         public override string TypeDescription => "A surface";
         public override IGH_Goo Duplicate() => new GH_Surface((Brep)m_value?.Duplicate());
@@ -474,6 +494,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Brep() { }
         public GH_Brep(Brep value) : base(value) { }
+        public override bool IsValid => m_value != null;
         public override string TypeName => "Brep";
         public override string TypeDescription => "A boundary representation";
         public override IGH_Goo Duplicate() => new GH_Brep((Brep)m_value?.Duplicate());
@@ -493,6 +514,7 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_ObjectWrapper() { }
         public GH_ObjectWrapper(object value) : base(value) { }
+        public override bool IsValid => m_value != null;
         public override string TypeName => m_value == null ? "Null" : m_value.GetType().Name;
         public override string TypeDescription => "A wrapped object";
         public override IGH_Goo Duplicate() => new GH_ObjectWrapper(m_value);
@@ -557,6 +579,7 @@ namespace Grasshopper.Kernel
                 case Box b: return new GH_Box(b);
                 case Transform t: return new GH_Transform(t);
                 case Curve c: return new GH_Curve(c);
+                case Polyline p: return new GH_Curve(new PolylineCurve(p));
                 case Mesh m: return new GH_Mesh(m);
                 case Brep b: return b.Surfaces.Count == 1 ? (IGH_Goo)new GH_Surface(b) : new GH_Brep(b);
                 case Surface s: return new GH_Surface(s);
