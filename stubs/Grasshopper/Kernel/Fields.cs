@@ -63,6 +63,15 @@ namespace Grasshopper.Kernel
         protected abstract GH_GetterResult Prompt_Plural(ref List<T> values);
     }
 
+    /// <summary>Grasshopper's own persistent parameters: with no one at Rhino's command line, their prompts cancel.</summary>
+    public abstract class GH_HostParam<T> : GH_PersistentParam<T> where T : class, IGH_Goo
+    {
+        protected GH_HostParam(string name, string nickname, string description, string category, string subCategory)
+            : base(name, nickname, description, category, subCategory) { }
+        protected override GH_GetterResult Prompt_Singular(ref T value) => GH_GetterResult.cancel;
+        protected override GH_GetterResult Prompt_Plural(ref List<T> values) => GH_GetterResult.cancel;
+    }
+
     public abstract partial class GH_DocumentObject
     {
         /// <summary>Grasshopper drops the object's preview cache and redraws the viewports; the stand-in draws
@@ -316,12 +325,10 @@ namespace Grasshopper.Kernel.Types
 namespace Grasshopper.Kernel.Parameters
 {
     /// <summary>The field parameter; its internalised fields are written with the document.</summary>
-    public partial class Param_Field : GH_PersistentParam<GH_Field>
+    public partial class Param_Field : GH_HostParam<GH_Field>
     {
         public Param_Field() : base("Field", "Field", "Contains a collection of vector fields", "Params", "Geometry") { }
         public override Guid ComponentGuid => new Guid("42fab0ce-14a2-4a2d-8e81-c93f96fbce8f");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Field value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Field> values) => GH_GetterResult.cancel;
 
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
@@ -379,12 +386,10 @@ namespace Grasshopper.Kernel.Parameters
         }
     }
 
-    public partial class Param_Surface : GH_PersistentParam<GH_Surface>
+    public partial class Param_Surface : GH_HostParam<GH_Surface>
     {
         public Param_Surface() : base("Surface", "Srf", "Contains a collection of surfaces", "Params", "Geometry") { }
         public override Guid ComponentGuid => new Guid("290d50dd-1ca0-4c3c-96e9-5ad92fab2a81");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Surface value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Surface> values) => GH_GetterResult.cancel;
     }
 }
 

@@ -195,12 +195,10 @@ namespace Grasshopper.Kernel.Types
 
 namespace Grasshopper.Kernel.Parameters
 {
-    public partial class Param_Guid : GH_PersistentParam<GH_Guid>
+    public partial class Param_Guid : GH_HostParam<GH_Guid>
     {
         public Param_Guid() : base("Guid", "ID", "Contains a collection of Guids", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("5d2a5b8c-4a3e-4f0e-9c61-7a2f0d9e3b14");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Guid value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Guid> values) => GH_GetterResult.cancel;
     }
 }
 

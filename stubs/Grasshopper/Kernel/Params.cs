@@ -209,160 +209,122 @@ namespace Grasshopper.Kernel.Parameters
 {
     using Grasshopper.Kernel.Types;
 
-    public partial class Param_Integer : GH_PersistentParam<GH_Integer>
+    public partial class Param_Integer : GH_HostParam<GH_Integer>
     {
         private readonly Dictionary<int, string> _named = new Dictionary<int, string>();
         public Param_Integer() : base("Integer", "Int", "Contains a collection of integers", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("2e3ab970-8545-46bb-836c-1c11e5610bce");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Integer value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Integer> values) => GH_GetterResult.cancel;
         /// <summary>A name shown for one value of this parameter (Grasshopper lists them in the menu).</summary>
         public void AddNamedValue(string name, int value) => _named[value] = name;
     }
 
-    public partial class Param_GenericObject : GH_PersistentParam<IGH_Goo>
+    public partial class Param_GenericObject : GH_HostParam<IGH_Goo>
     {
         public Param_GenericObject() : base("Generic Data", "Generic", "Contains a collection of generic data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("8ec86459-bf01-4409-baee-174d0d2b13d0");
-        protected override GH_GetterResult Prompt_Singular(ref IGH_Goo value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<IGH_Goo> values) => GH_GetterResult.cancel;
         public override string TypeName => "Generic Data";
     }
 
-    public partial class Param_Geometry : GH_PersistentParam<IGH_GeometricGoo>
+    public partial class Param_Geometry : GH_HostParam<IGH_GeometricGoo>
     {
         public Param_Geometry() : base("Geometry", "Geo", "Contains a collection of generic geometry", "Params", "Geometry") { }
         public override Guid ComponentGuid => new Guid("ac2bc2cb-70fb-4dd5-9c78-7e1ea97fe278");
-        protected override GH_GetterResult Prompt_Singular(ref IGH_GeometricGoo value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<IGH_GeometricGoo> values) => GH_GetterResult.cancel;
         public override string TypeName => "Geometry";
     }
 
-    public partial class Param_Number : GH_PersistentParam<GH_Number>
+    public partial class Param_Number : GH_HostParam<GH_Number>
     {
         public Param_Number() : base("Number", "Num", "Contains a collection of number data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("3581f42a-9592-4549-bd6b-1c0fc39d067b");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Number value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Number> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Interval : GH_PersistentParam<GH_Interval>
+    public partial class Param_Interval : GH_HostParam<GH_Interval>
     {
         public Param_Interval() : base("Interval", "Int", "Contains a collection of interval data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("15b7afe5-d0d0-43e1-b894-34fcfe3be384");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Interval value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Interval> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Boolean : GH_PersistentParam<GH_Boolean>
+    public partial class Param_Boolean : GH_HostParam<GH_Boolean>
     {
         public Param_Boolean() : base("Boolean", "Boo", "Contains a collection of boolean data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("cb95db89-6165-43b6-9c41-5702bc5bf137");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Boolean value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Boolean> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_String : GH_PersistentParam<GH_String>
+    public partial class Param_String : GH_HostParam<GH_String>
     {
         public Param_String() : base("String", "Str", "Contains a collection of string data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("3ede854e-c753-40eb-84cb-b48008f14fd4");
-        protected override GH_GetterResult Prompt_Singular(ref GH_String value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_String> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Colour : GH_PersistentParam<GH_Colour>
+    public partial class Param_Colour : GH_HostParam<GH_Colour>
     {
         public Param_Colour() : base("Colour", "Col", "Contains a collection of colour data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("203a91c3-287a-43b6-a9c5-ebb96240a650");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Colour value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Colour> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Point : GH_PersistentParam<GH_Point>
+    public partial class Param_Point : GH_HostParam<GH_Point>
     {
         public Param_Point() : base("Point", "Poi", "Contains a collection of point data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("fbac3e32-f100-4292-8692-77240a42fd1a");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Point value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Point> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Vector : GH_PersistentParam<GH_Vector>
+    public partial class Param_Vector : GH_HostParam<GH_Vector>
     {
         public Param_Vector() : base("Vector", "Vec", "Contains a collection of vector data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("16ef3e75-e315-4899-b531-d3166b42dac9");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Vector value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Vector> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Line : GH_PersistentParam<GH_Line>
+    public partial class Param_Line : GH_HostParam<GH_Line>
     {
         public Param_Line() : base("Line", "Lin", "Contains a collection of line data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("8529dbdf-9b6f-42e9-8e1f-c7a2bde56a70");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Line value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Line> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Plane : GH_PersistentParam<GH_Plane>
+    public partial class Param_Plane : GH_HostParam<GH_Plane>
     {
         public Param_Plane() : base("Plane", "Pla", "Contains a collection of plane data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("4f8984c4-7c7a-4d69-b0a2-183cbb330d20");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Plane value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Plane> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Circle : GH_PersistentParam<GH_Circle>
+    public partial class Param_Circle : GH_HostParam<GH_Circle>
     {
         public Param_Circle() : base("Circle", "Cir", "Contains a collection of circle data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("d1028c72-ff86-4057-9eb0-36c687a4d98c");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Circle value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Circle> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Rectangle : GH_PersistentParam<GH_Rectangle>
+    public partial class Param_Rectangle : GH_HostParam<GH_Rectangle>
     {
         public Param_Rectangle() : base("Rectangle", "Rec", "Contains a collection of rectangle data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("83da014b-a550-4bf5-89ff-16e54225bd5d");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Rectangle value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Rectangle> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Box : GH_PersistentParam<GH_Box>
+    public partial class Param_Box : GH_HostParam<GH_Box>
     {
         public Param_Box() : base("Box", "Box", "Contains a collection of box data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("c9482db6-bea9-448d-98ff-fed6d69a8efc");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Box value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Box> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Transform : GH_PersistentParam<GH_Transform>
+    public partial class Param_Transform : GH_HostParam<GH_Transform>
     {
         public Param_Transform() : base("Transform", "Tra", "Contains a collection of transform data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("2c55a7d2-e3d9-4b44-8c4f-0c5b6ad7e4e1");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Transform value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Transform> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Curve : GH_PersistentParam<GH_Curve>
+    public partial class Param_Curve : GH_HostParam<GH_Curve>
     {
         public Param_Curve() : base("Curve", "Cur", "Contains a collection of curve data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("d5967b9f-e8ee-436b-a8ad-29fdcecf32d5");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Curve value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Curve> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Mesh : GH_PersistentParam<GH_Mesh>
+    public partial class Param_Mesh : GH_HostParam<GH_Mesh>
     {
         public Param_Mesh() : base("Mesh", "Mes", "Contains a collection of mesh data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("1e936df3-0eea-4246-8549-514cb8862b7a");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Mesh value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Mesh> values) => GH_GetterResult.cancel;
     }
 
-    public partial class Param_Brep : GH_PersistentParam<GH_Brep>
+    public partial class Param_Brep : GH_HostParam<GH_Brep>
     {
         public Param_Brep() : base("Brep", "Bre", "Contains a collection of brep data", "Params", "Primitive") { }
         public override Guid ComponentGuid => new Guid("919e146f-30ae-4aae-be34-4d72f555e7da");
-        protected override GH_GetterResult Prompt_Singular(ref GH_Brep value) => GH_GetterResult.cancel;
-        protected override GH_GetterResult Prompt_Plural(ref List<GH_Brep> values) => GH_GetterResult.cancel;
     }
 }
