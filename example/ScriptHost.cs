@@ -149,9 +149,8 @@ namespace Example
             if (Regex.IsMatch(text, @"^-?\d+$")) return int.Parse(text, inv);
             if (double.TryParse(text, NumberStyles.Float, inv, out var d)) return d;
             if (text == "true" || text == "false") return text == "true";
-            if ((m = Regex.Match(text, @"^(\S+)\s+To\s+(\S+)\s+x\s+(\S+)\s+To\s+(\S+)$")).Success)
-                return new UVInterval(new Interval(double.Parse(m.Groups[1].Value, inv), double.Parse(m.Groups[2].Value, inv)),
-                    new Interval(double.Parse(m.Groups[3].Value, inv), double.Parse(m.Groups[4].Value, inv)));
+            if ((m = Regex.Match(text, @"^(\S+\s+To\s+\S+)\s+x\s+(\S+\s+To\s+\S+)$")).Success)
+                return new UVInterval((Interval)Literal(m.Groups[1].Value), (Interval)Literal(m.Groups[2].Value));
             if ((m = Regex.Match(text, @"^(\S+)\s+To\s+(\S+)$")).Success)
                 return new Interval(double.Parse(m.Groups[1].Value, inv), double.Parse(m.Groups[2].Value, inv));
             if (text.Length >= 2 && text.StartsWith("\"") && text.EndsWith("\"")) return text.Substring(1, text.Length - 2);
