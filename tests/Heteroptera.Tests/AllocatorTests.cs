@@ -65,7 +65,7 @@ namespace Heteroptera.Tests
         public void AllocatorsSolveMultiBranchDataOnce()
         {
             var s = new Script("k = BrachAllocatorTreesupport", "k.K = m; k; z; k; m; a", "solve", "k.D0 = 1; 2; 3 | 4; 5; 6", "menu k Preserve Structure",
-                "i = BranchAllocator", "i.Bi = 3; 1; 1; 0; 3", "solve", "i.D0 = a; b | c; d; e", "o = BranchAllocator_OBSOLETE", "o.I = 3; 1; 1; 0; 3", "o.D = a; b | c; d; e",
+                "i = BranchAllocator", "i.Bi = 3; 1 | 1; 0; 3", "solve", "i.D0 = a; b | c; d; e", "o = BranchAllocator_OBSOLETE", "o.I = 3; 1 | 1; 0; 3", "o.D = a; b | c; d; e",
                 "d = ValueAllocator", "d.N = 2", "d.V = 0; 1 | 2; 3; 4", "solve", "d.D0 = a; b; c; d; e", "solve");
             Assert.Equal(new[] { "{0;1} 2", "{0;2} 1", "{0;3} 3", "{1;0} 6", "{1;1} 4", "{1;2} 5" }, s.Out("k", "D0"));
             Assert.Equal(new[] { "{0} d", "{1} b; c", "{3} a; e" }, s.Out("i", "D0"));

@@ -80,7 +80,7 @@ namespace Heteroptera
         }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            pManager.AddIntegerParameter("Index", "Bi", "The list of indexes as branch per each item", GH_ParamAccess.list);
+            pManager.AddIntegerParameter("Index", "Bi", "The list of indexes as branch per each item", GH_ParamAccess.tree);
         }
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {

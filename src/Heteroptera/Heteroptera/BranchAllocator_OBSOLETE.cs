@@ -53,7 +53,7 @@ namespace Heteroptera
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddGenericParameter("Data", "D", "Data items for branching", GH_ParamAccess.tree);
-            pManager.AddIntegerParameter("Index", "I", "The list of indexes per each item", GH_ParamAccess.list);
+            pManager.AddIntegerParameter("Index", "I", "The list of indexes per each item", GH_ParamAccess.tree);
         }
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
