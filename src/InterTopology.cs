@@ -139,7 +139,7 @@ namespace Heteroptera
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The Number of BackNodes doesn't match the structure !!");
                     return;
                 }
-                if (tags.Any() && (NodeCounts.Sum() != tags.Count))
+                if (tags.Any() && (NodeCounts.Sum() != tags.Sum(i => i.Count)))
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The Number of Tags doesn't match the structure !!");
                     return;
@@ -206,7 +206,7 @@ namespace Heteroptera
 
             DataTree<Point3d> DP = new DataTree<Point3d>();   //Remap
 
-            double gapY = FR.Height / (NodeCounts.Max() - 1);
+            double gapY = NodeCounts.Max() > 1 ? FR.Height / (NodeCounts.Max() - 1) : 0;
             var mod = GetValue("MODE", "Center");
             bool UD = GetValue("UD", false);
             for (int i = 0; i < c; i++)

@@ -246,11 +246,11 @@ namespace Heteroptera
             cons = Hcons.Select(Coner).ToList();
             PTopo = Pt(cons, NodeCounts.Sum());
             if (_p.DataCount > 1 && Hcons.Count > 0)
-                DA.SetDataList("Lines", Hcons.Select(Liner));
+                DA.SetDataList("Lines", Hcons.Where(i => Inside(i.A) && Inside(i.B)).Select(Liner));
             DA.SetDataList("Rep",
                            Hcons.Select(i => string.Format("A:{0};{1}  ", i.A.Level, i.A.Index) +
                                              $"B:{i.B.Level};{i.B.Index}"));
-            var pigoo = new netCore(Hcons, ns.ToArray());
+            var pigoo = new netCore(Hcons, NodeCounts.ToArray());
             DA.SetDataTree(1, pigoo.PIT);
             DA.SetDataTree(2, pigoo.CIT);
             var rec = new Rectangle3d();
@@ -258,7 +258,7 @@ namespace Heteroptera
             rec.RecenterPlane(Point3d.Origin);
             double width = cnt < 3 ? rec.Width : (rec.Width / (cnt - 1)), hSteps;
             var points = new DataTree<Point3d>();
-            hSteps = rec.Height / (NodeCounts.Max() - 1); //max node count
+            hSteps = NodeCounts.Max() > 1 ? rec.Height / (NodeCounts.Max() - 1) : 0; //max node count
             var mod = GetValue("mod", "Center");
             var ud = GetValue("UD", false);
 
@@ -391,6 +391,11 @@ namespace Heteroptera
         private bool Excess(netCore.HyperCon con)
         {
             return Excess(con.A) || Excess(con.B);
+        }
+
+        private bool Inside(netCore.InterNode a)
+        {
+            return a.Level < _p.Branches.Count && a.Index < _p.Branches[a.Level].Count;
         }
 
         private netCore.TCon Coner(netCore.HyperCon x)

@@ -116,12 +116,16 @@ namespace Heteroptera
             DA.GetDataTree(0, out tr);
             var vvh = tr.P2P();
             Nn = vvh.Count;
+            plnas = new List<Plane>();
+            _locs = new List<Plane>();
+            _tags = new List<string>();
 
             _c = new Circle(Plane.WorldXY, 5);
             _hascircle = DA.GetData(1, ref _c);
             var tsize = 1.0;
             DA.GetData(2, ref tsize);
             _hastag = DA.GetDataList(3, _tags);
+            _tags = _tags.Take(Nn).ToList();
             Size = _c.Diameter / Nn * tsize;
             var nzen = 2 * Math.PI;
             var neach = nzen / Nn;
@@ -165,7 +169,7 @@ namespace Heteroptera
 
             DA.SetDataList(0, plnas);
             DA.SetDataList(1, _Curvelist);
-            DA.SetDataTree(2, allcons.Treemaker());
+            if (DA.Iteration == 0) DA.SetDataTree(2, allcons.Treemaker());
         }
 
         static double Bang(Arc arc)

@@ -118,7 +118,7 @@ namespace Heteroptera
 
         private List<Point3d> div(Curve c, int n, out List<Vector3d> vv)
         {
-            double[] t = c.DivideByCount(n - 1, true);
+            double[] t = n > 1 ? c.DivideByCount(n - 1, true) : new[] { c.Domain.Mid };
             vv = t.Select(i => pez(c, i)).ToList();
             var p = t.Select(c.PointAt).ToList();
             return p;
