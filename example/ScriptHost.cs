@@ -158,14 +158,14 @@ namespace Example
                 .Select(p => new Point3d(double.Parse(p.Groups[1].Value, inv), double.Parse(p.Groups[2].Value, inv), double.Parse(p.Groups[3].Value, inv)))
                 .ToList();
             var numbers = Regex.Replace(text, @"\{[^}]*\}", " ").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1)
-                .Select(n => double.Parse(n, inv)).ToList();
+                .Select(n => double.Parse(n, inv));
             switch (text.Split(' ', '{')[0])
             {
                 case "" when points.Count == 1: return points[0];
                 case "line": return new Line(points[0], points[1]);
                 case "polyline": return new Polyline(points);
-                case "circle": return new Circle(points[0], numbers[0]);
-                case "rect": return new Rectangle3d(new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis), numbers[0], numbers[1]);
+                case "circle": return new Circle(points[0], numbers.ElementAt(0));
+                case "rect": return new Rectangle3d(new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis), numbers.ElementAt(0), numbers.ElementAt(1));
                 case "box": return Brep.CreateFromBox(new Box(new BoundingBox(points)));
                 case "plane": return points.Count > 1 ? new Plane(points[0], new Vector3d(points[1])) : new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis);
                 default: return text;

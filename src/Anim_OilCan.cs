@@ -57,7 +57,7 @@ namespace Heteroptera
 
             if (r)
                 _cpon = -1;
-            else
+            else if (d || _cpon >= 0)
             {
                 if (d) _cpon++;
                 if (m > 3 || m < 0) m = 0;

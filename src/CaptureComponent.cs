@@ -146,6 +146,7 @@ namespace Heteroptera
 
                 image.Save(fn, _format[_type]);
                 _namebuf += image.ToString();
+                image.Dispose();
             }
 
             Counter += 1;

@@ -43,7 +43,7 @@ namespace Heteroptera
                 _set.RemoveRange(num.Count, offSetSet);
                 _err.RemoveRange(num.Count, offSetSet);
             }
-            else if (num.Count > 0)
+            if (num.Count > 0)
             {
                 int corrSetCount = _set.Count;
                 while (_set.Count < num.Count)

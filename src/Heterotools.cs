@@ -22,7 +22,7 @@ namespace Heteroptera
         /// </summary>
         public static List<double> Normalize(this List<double> x, double min, double max)
         {
-            for (var i = 0; i < x.Count; i++) x[i] = (x[i] - min) / (max - min);
+            for (var i = 0; i < x.Count; i++) x[i] = max == min ? 0 : (x[i] - min) / (max - min);
             return x;
         }
 

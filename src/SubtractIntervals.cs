@@ -81,6 +81,7 @@ namespace Heteroptera
         public List<Interval> Intermege(List<Interval> I)
         {
             var R = new List<Interval>();
+            if (I.Count == 0) return R;
 
             I.Sort((t, n) => t.Min.CompareTo(n.Min));
 

@@ -55,7 +55,7 @@ namespace Heteroptera
                 values.Select(rr => Poss(rr, rndness, poss, max)).ToList();
 
             var geos =
-                geometries.Where((n, i) => possibility[i]).ToList();
+                geometries.Where((n, i) => i < possibility.Count && possibility[i]).ToList();
 
             da.SetDataList(0, geos);
             da.SetDataList(1, possibility);

@@ -225,7 +225,7 @@ namespace Heteroptera
 
         private double Dig(double x, double s)
         {
-            return x < s ? x / s : (s - 1) * (x - 1);
+            return x < s ? x / s : (x - 1) / (s - 1);
         }
     }
 }

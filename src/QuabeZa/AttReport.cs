@@ -19,10 +19,9 @@ namespace Heteroptera
                 Owner.Params.Output.Where(i =>
                 {
                     var sb = i.VolatileData;
-                    sb.Flatten();
-                    return !sb.IsEmpty && sb.get_Branch(0).Count > 0 && sb.get_Branch(0)[0] != null;
+                    return !sb.IsEmpty && sb.AllData(false).FirstOrDefault() != null;
                 })
-                    .Select(i => i.Name + ": " + i.VolatileData.StructureProxy[0][0]));
+                    .Select(i => i.Name + ": " + i.VolatileData.AllData(false).First()));
             graphics.DrawString(res, new Font(FontFamily.GenericMonospace, 7), Brushes.Maroon, new PointF(Bounds.X, Bounds.Y + Bounds.Height + 10));
         }
     }

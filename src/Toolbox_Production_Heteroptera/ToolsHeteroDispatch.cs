@@ -28,8 +28,7 @@ namespace Heteroptera
 
 	    public IGH_Param CreateParameter(GH_ParameterSide side, int indexCr) {
 			var param = new Param_GenericObject { NickName = Params.Output.Count.ToString() };
-			Params.RegisterOutputParam(param, indexCr);
-			ExpireSolution(true);
+			OnPingDocument()?.ScheduleSolution(1, d => ExpireSolution(false));
 			return param;
 		}
 
@@ -86,7 +85,7 @@ namespace Heteroptera
 			var length_patt = pattern.Max() + 1;
 			if (Params.Output.Count < length_patt) {
 				while (Params.Output.Count < length_patt)
-					CreateParameter(GH_ParameterSide.Output, Params.Output.Count);
+					Params.RegisterOutputParam(CreateParameter(GH_ParameterSide.Output, Params.Output.Count));
 				Params.OnParametersChanged();
 				VariableParameterMaintenance();
 			}

@@ -113,6 +113,8 @@ namespace Heteroptera.Tests
             Assert.Contains("points DimGray", s.Printed.ToString());
             s.Then("b.A = 100", "solve");
             Assert.Contains(-1, s.Values<int>("b", 2));
+            s.Then("b.1 = {5,0,0}", "b.A = 0", "solve");
+            Assert.Equal(new[] { 0, 0, 0, 0 }, s.Values<int>("b", 2));
         }
 
         [Fact]
@@ -138,6 +140,25 @@ namespace Heteroptera.Tests
             s.Then("x = Extremums", "x.N = d.1", "menu d Purge outputs");
             Assert.Equal(new[] { "0", "1" }, s["d"].Params.Output.Select(p => p.NickName));
             Assert.Equal(new[] { "{0} 3" }, s.Out("x", "Min"));
+            // the canvas inserts the parameter that CreateParameter returns
+            s["d"].Params.RegisterOutputParam(((IGH_VariableParameterComponent)s["d"]).CreateParameter(GH_ParameterSide.Output, 2), 2);
+            Assert.Equal(3, s["d"].Params.Output.Count);
+        }
+
+        [Fact]
+        public void AllocatorsAddAndRemoveTheOutputOfAnInputTheCanvasAddsAndRemoves()
+        {
+            var s = new Script("k = BrachAllocatorTreesupport", "k.K = a; b", "solve", "d = ValueAllocator", "d.V = 0; 1", "solve");
+            foreach (var (name, index) in new[] { ("k", 2), ("d", 3) })
+            {
+                var k = (IGH_VariableParameterComponent)s[name];
+                s[name].Params.RegisterInputParam(k.CreateParameter(GH_ParameterSide.Input, index), index);
+                Assert.Equal(index + 1, s[name].Params.Input.Count);
+                s.Then("x = Extremums", $"x.N = {name}.{s[name].Params.Output[index].NickName}");
+                k.DestroyParameter(GH_ParameterSide.Input, index);
+                Assert.Equal(index, s[name].Params.Output.Count);
+                Assert.Empty(s["x"].Params.Input[0].Sources);
+            }
         }
 
         [Fact]

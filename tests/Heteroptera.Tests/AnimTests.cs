@@ -39,6 +39,16 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void OilCanDropsNothingUntilTheFirstDrop()
+        {
+            var s = new Script("o = AnimOilCan", "o.L = a; b; c", "o.D = false", "solve");
+            Assert.Empty(s.Messages("o", Grasshopper.Kernel.GH_RuntimeMessageLevel.Error));
+            Assert.Empty(s.Values<object>("o", 0));
+            s.Then("o.D = true");
+            Assert.Equal(new[] { "a", "b" }, Steps(s, "o", 0, 2));
+        }
+
+        [Fact]
         public void TapBufferCountsAndRunsOnItsOwnTimer()
         {
             var s = new Script("t = AnimTapBuffer");
@@ -115,8 +125,11 @@ namespace Heteroptera.Tests
         [Fact]
         public void GlitchReductionKeepsEachStreamsOwnHistoryWhenFewerStreamsCome()
         {
-            var s = new Script("g = GlitchReduction", "g.N = 2; 50", "solve", "g.N = 2.2", "solve", "g.N = 2.4", "solve");
+            var s = new Script("g = GlitchReduction", "g.N = 2; 50", "solve", "g.N = 2.2", "solve");
             Assert.Equal(new[] { 2.0 }, s.Values<double>("g", 0));
+            Assert.Equal(new[] { 2.2 }, s.Values<double>("g", 1));
+            s.Then("g.N = 2.4", "solve");
+            Assert.Equal(2.02, s.Values<double>("g", 0).Single(), 10);
             Assert.Equal(new[] { 2.4 }, s.Values<double>("g", 1));
         }
 

@@ -51,6 +51,7 @@ namespace Heteroptera.Tests
         public void ValuesThatDoNotCastAreRefused()
         {
             Assert.Throws<Example.ScriptException>(() => new Script("m = Extremums", "m.N = abc"));
+            Assert.Throws<Example.ScriptException>(() => new Script("m = Extremums", "m.N = abc def"));
         }
 
         [Fact]
@@ -58,7 +59,7 @@ namespace Heteroptera.Tests
         {
             var s = new Script("n = MathNormalizer", "menu n Tree Normalizer", "copy n c", "c.N = 1; 3 | 5", "solve");
             Assert.Equal("List", s["c"].Message);
-            Assert.Equal(new[] { "{0} 0; 1", "{1} NaN" }, s.Out("c", "N"));
+            Assert.Equal(new[] { "{0} 0; 1", "{1} 0" }, s.Out("c", "N"));
         }
 
         [Fact]

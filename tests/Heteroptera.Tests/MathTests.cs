@@ -50,6 +50,9 @@ namespace Heteroptera.Tests
         {
             var s = new Script("d = SubtractIntervals", "d.D = 0 To 10", "d.V = 5 To 6; 2 To 3", "solve");
             Assert.Equal(new[] { "{0} 0 To 2; 3 To 5; 6 To 10" }, s.Out("d", "D"));
+            s.Then("v = SubtractIntervals", "v.D = 0 To 1 | 0 To 5", "v.V = -1 To 2", "d.V = v.D", "u = UnionIntervals", "u.D = v.D", "solve");
+            Assert.Equal(new[] { "{0} 0 To 10", "{1} 0 To 2; 5 To 10" }, s.Out("d", "D"));
+            Assert.Equal(new[] { "{0} ", "{1} 2 To 5" }, s.Out("u", "D"));
         }
 
         [Fact]
@@ -95,6 +98,8 @@ namespace Heteroptera.Tests
             var s = new Script("c = Commonnumber", "c.N = 12; 18; 30 | 7", "solve");
             Assert.Equal(new[] { "{0} 6" }, s.Out("c", "GCD"));
             Assert.Equal(new[] { "{0} 180" }, s.Out("c", "LCM"));
+            s.Then("c.N = 50000; 60000 | -4; 6", "solve");
+            Assert.Equal(new[] { "{0} 300000", "{1} 12" }, s.Out("c", "LCM"));
         }
 
         [Fact]
@@ -167,6 +172,10 @@ namespace Heteroptera.Tests
             s.Then("menu b Symmetrical");
             Assert.Equal(new[] { "{0} 0; 0.5; 1" }, s.Out("b", "V"));
             Assert.Equal("Symmetric", s["b"].Message);
+            s.Then("b.x = 3; 3", "solve");
+            Assert.Equal(new[] { "{0} 3; 3" }, s.Out("b", "V"));
+            s.Then("menu b Symmetrical", "b.x = -1; 0; 2", "b.I = 0 To 1", "solve");
+            Assert.Equal(new[] { "{0} 0; 0; 1" }, s.Out("b", "V"));
         }
 
         [Fact]

@@ -120,6 +120,8 @@ namespace Heteroptera.Tests
             var s = new Script("p = RandomPossibleVal", "p.D = a; b; c", "p.V = 0; 5; 10", "p.R = 0", "p.3 = 3", "solve");
             Assert.Equal(new[] { "c" }, s.Values<string>("p", 0));
             Assert.Equal(new[] { false, false, true }, s.Values<bool>("p", 1));
+            s.Then("p.D = a; b; c; d", "solve");
+            Assert.Equal(new[] { "c" }, s.Values<string>("p", 0));
         }
 
         [Fact]

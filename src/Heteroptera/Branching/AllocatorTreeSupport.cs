@@ -32,14 +32,13 @@ namespace Heteroptera
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
         {
             var Input = BranchAllocator.Neopar(index);
-            Params.RegisterInputParam(Input, index);
             Params.RegisterOutputParam(BranchAllocator.Neopar(index), index);
-            ExpireSolution(true);
+            OnPingDocument()?.ScheduleSolution(1, d => ExpireSolution(false));
             return Input;
         }
         public bool DestroyParameter(GH_ParameterSide side, int index)
         {
-            Params.Output.RemoveAt(Params.Output.Count - 1);
+            Params.UnregisterOutputParameter(Params.Output[Params.Output.Count - 1]);
             return true;
         }
         public void VariableParameterMaintenance() { }
@@ -151,7 +150,7 @@ namespace Heteroptera
         {
             if (Params.Output.Count == 1)
             {
-                CreateParameter(GH_ParameterSide.Output, Params.Output.Count);
+                Params.RegisterInputParam(CreateParameter(GH_ParameterSide.Output, Params.Output.Count));
                 Params.OnParametersChanged();
                 VariableParameterMaintenance();
             }

@@ -141,6 +141,7 @@ namespace Heteroptera
 
             var bitmap = view.CaptureToBitmap(size, false, false, false);
             bitmap.Save(filename2, _format[fe]);
+            bitmap.Dispose();
             Delon();
             for (int i = 0; i < d.Count; i++)
             {

@@ -48,15 +48,14 @@ namespace Heteroptera
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
         {
            var par = BranchAllocator.Neopar(index - 1);
-           Params.RegisterInputParam(par, index);
            Params.RegisterOutputParam(BranchAllocator.Neopar(index - 1), index);
-           ExpireSolution(true);
+           OnPingDocument()?.ScheduleSolution(1, d => ExpireSolution(false));
            return par;
         } 
         
         public bool DestroyParameter(GH_ParameterSide side, int index)
         {
-            Params.Output.RemoveAt(Params.Output.Count - 1);
+            Params.UnregisterOutputParameter(Params.Output[Params.Output.Count - 1]);
             return true;
         }
          
@@ -198,7 +197,7 @@ namespace Heteroptera
         {
             if (Params.Output.Count < 3)
             {
-                CreateParameter(GH_ParameterSide.Input, Params.Input.Count);
+                Params.RegisterInputParam(CreateParameter(GH_ParameterSide.Input, Params.Input.Count));
                 Params.OnParametersChanged();
                 VariableParameterMaintenance();
             }

@@ -118,7 +118,7 @@ namespace Heteroptera
 			var sum = 0.0;
 			var cum = chances.Select(i => sum +=  i).ToList();
 			var sss = _rnd.NextDouble() * cum.Last();
-			return  cum.FindIndex(i => sss < i);
+			return  cum.FindIndex(i => sss <= i);
 		}
 
 		private static List<double> Evaluate(Point3d pt,GH_Structure<GH_Point> j, double bias)

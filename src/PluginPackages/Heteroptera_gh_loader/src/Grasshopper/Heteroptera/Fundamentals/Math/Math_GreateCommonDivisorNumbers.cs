@@ -68,7 +68,7 @@ namespace Heteroptera
         private int GetLcm(int num1, int num2)
         {
             int gcd = GetGcd(num1, num2);
-            return gcd == 0 ? 0 : (num1 * num2) / gcd;
+            return gcd == 0 ? 0 : Math.Abs(num1 / gcd * num2);
         }
     }
 }

@@ -141,7 +141,7 @@ namespace Heteroptera
             {
                 //Start the counter
                 cntr++;
-                plX.OriginX = normalt;
+                plX.OriginX = normalt > 0 ? Math.Min(normalt, 1) : 0;
                 CurveIntersections results = Intersection.CurvePlane(arc, plX, 0.01);
 
                 //The y Value on the control arc
