@@ -76,6 +76,7 @@ namespace Heteroptera
     {
         public Field_Project_MetaVector(bool isAbsolute)
         {
+            IsAbsolute = isAbsolute;
             CherryForce = isAbsolute
                 ? new Func<Point3d, Vector3d>(i => XForce(i).CherryVec)
                 : new Func<Point3d, Vector3d>(i => XForce(i).PsychoVec);
@@ -95,6 +96,7 @@ namespace Heteroptera
     {
         public Field_Project_Field(bool isAbsolute)
         {
+            IsAbsolute = isAbsolute;
             CherryForce = isAbsolute
                 ? new Func<Point3d, Vector3d>(i => XForce(i).CherryVec)
                 : new Func<Point3d, Vector3d>(i => XForce(i).PsychoVec);
@@ -108,6 +110,6 @@ namespace Heteroptera
         }
 
         public override IGH_FieldElement Duplicate() => Cloner(new Field_Project_Field(IsAbsolute));
-        public override Guid ElementGuid => new Guid("{950F1DD4-4828-4C27-8880-8FEC2D7BC755}");
+        public override Guid ElementGuid => new Guid("{72511757-96A9-43F2-953F-58BC5A5418D9}");
     }
 }

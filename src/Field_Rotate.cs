@@ -20,7 +20,7 @@ namespace Heteroptera
             return baseTensor;
         }
 
-        public override Guid ElementGuid { get; }
+        public override Guid ElementGuid => new Guid("{86F430EE-3B53-44A0-AA8D-71BC4706D787}");
         public override BoundingBox BoundingBox { get; }
         #endregion
 

@@ -22,7 +22,7 @@ namespace Heteroptera
             return bs * wp;
         }
 
-        public override Guid ElementGuid { get; }
+        public override Guid ElementGuid => new Guid("{50E38ECB-BCB4-4897-8EF5-8D3E70F6B1BB}");
         public override BoundingBox BoundingBox { get; }
     }
 }

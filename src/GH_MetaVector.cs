@@ -141,6 +141,7 @@ namespace Heteroptera
                             preview.Redraw();
                             break;
                         case GetResult.Point:
+                            gp.m_line = new Line(gp.m_base, gp.Point());
                             vectors.Add(new GH_Vector(gp.m_line.Direction));
                             preview.AddVector(gp.m_line);
                             preview.Redraw();

@@ -115,13 +115,13 @@ namespace Heteroptera
                  mm= "Roadlike";
             }
 
-            var step = 1.0 / (count - 1);
+            var step = count > 1 ? 1.0 / (count - 1) : 0;
 
-            double ll = rail.Value.Domain.ParameterAt(step);
+            double ll = rail.Value.Domain.Length * step;
             double t00 = rail.Value.Domain.T1;
             double r = rail.Value.Domain.Length / 50;
             var management = new List<Curve>();
-            double rs = 0;
+            double rs = rail.Value.Domain.T0;
 
             var basecurve = haschange ? curves[0].Value : new Rectangle3d(Plane.WorldXY, new Interval(-rail_X / 2, rail_X / 2), new Interval(-rail_Y / 2, rail_Y / 2)).ToNurbsCurve() as Curve;
             Plane dline = Plane.WorldXY;

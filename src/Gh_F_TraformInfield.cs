@@ -148,11 +148,11 @@ namespace Heteroptera
                         lines = (from j in i.OfType<GH_Line>() select j.Value).ToList();
                         break;
                     case "Curve":
-                        curves = Is_surgery ? (from j in i.OfType<GH_Curve>()select j.Value as NurbsCurve).ToList() :
+                        curves = Is_surgery ? (from j in i.OfType<GH_Curve>()select j.Value as NurbsCurve ?? j.Value.ToNurbsCurve()).ToList() :
                                               (from j in i.OfType<GH_Curve>()select j.Value.ToNurbsCurve()).ToList();
                         break;
                     case "Surface":
-                        surfes =Is_surgery? (from j in i.OfType<GH_Surface>() select j.Value.Surfaces[0] as NurbsSurface).ToList() :
+                        surfes =Is_surgery? (from j in i.OfType<GH_Surface>() select j.Value.Surfaces[0] as NurbsSurface ?? j.Value.Surfaces[0].ToNurbsSurface()).ToList() :
                                             (from j in i.OfType<GH_Surface>() select j.Value.Surfaces[0].ToNurbsSurface()).ToList();
                         break;
                     case "Mesh":

@@ -40,6 +40,7 @@ namespace Heteroptera
             Message = Names[iint];
             Vector3d X = iLine.To - iLine.From;
             Vector3d Y = Vector3d.CrossProduct(Vector3d.ZAxis, X);
+            if (Y.IsTiny()) Y.PerpendicularTo(X);
             Plane oPlane = new Plane();
             switch (iint)
             {

@@ -115,6 +115,24 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void CurveAlongFieldWithANegativeCurvatureIsZeroOnAStraightCurve()
+        {
+            var t = Tensors("Geometry_Field_Along", "{5,1,0}", "0 = line {0,0,0} {10,0,0}", "2 = -1");
+            Assert.Equal(Vector3d.Zero, t[0]);
+        }
+
+        [Theory]
+        [InlineData("Geometry_Field_Curvature")]
+        [InlineData("Geometry_Field_Along")]
+        [InlineData("Geometry_Field_Curve")]
+        public void CurveFieldsGiveNothingForAnItemThatIsNoCurve(string component)
+        {
+            var s = new Script("n = Param_Number", "n.0 = 1", "f = " + component, "f.0 = n.0", "solve");
+            Assert.Empty(s.Messages("f", GH_RuntimeMessageLevel.Error));
+            Assert.Empty(s.Values<GH_Field>("f", 0));
+        }
+
+        [Fact]
         public void CurveFieldPushesAwayFromTheCurveAndTurnsAboutTheTangent()
         {
             var s = new Script("l = Param_Curve", "l.0 = line {0,0,0} {10,0,0}", "f = Geometry_Field_Curve", "f.C = l.0",
@@ -216,6 +234,18 @@ namespace Heteroptera.Tests
             var upstream = (Mesh)((IGH_Param)s.Host["me"]).VolatileData.AllData(true).Single().ScriptVariable();
             Assert.Same(upstream, s.Values<Mesh>("x", 0).Single());
             Assert.Equal(3, upstream.Vertices.Min(v => v.Z));
+        }
+
+        [Fact]
+        public void TransformByFieldSurgeryMovesAPolylineAndAPlaneSurface()
+        {
+            var s = new Script("m = Geometry_Field_Vector", "x = Geometry_F_TraformInField", "x.F = m.F",
+                "c = Param_Curve", "c.0 = polyline {0,0,0} {1,0,0} {1,1,0}",
+                "r = Param_Surface", "r.0 = rect {0,0,0} 10 10", "x.G = c.0", "x.G = r.0", "x.I = 3", "menu x Surgery");
+            Assert.Empty(s.Messages("x", GH_RuntimeMessageLevel.Error));
+            var g = s.Values<object>("x", 0);
+            Near(new Point3d(1, 1, 3), ((Curve)g[0]).PointAtEnd);
+            Near(new Point3d(5, 5, 3), ((Brep)g[1]).Surfaces[0].PointAt(0.5, 0.5));
         }
 
         [Fact]

@@ -113,6 +113,18 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void PlaneByLineTakesAVerticalLine()
+        {
+            var s = new Script("p = Geometry_PlaneLine", "p.L = line {1,0,0} {1,0,2}", "p.A = 0; 1; 3; 4", "solve");
+            var planes = s.Values<Plane>("p", 0);
+            Assert.All(planes, p => Assert.True(p.IsValid));
+            Assert.Equal(new Vector3d(0, 0, 1), planes[0].XAxis);
+            Assert.Equal(new Vector3d(0, 0, 1), planes[1].YAxis);
+            Assert.Equal(new Vector3d(0, 0, -1), planes[2].XAxis);
+            Assert.Equal(new Vector3d(0, 0, -1), planes[3].YAxis);
+        }
+
+        [Fact]
         public void PlaneByLineGivesNothingForAnAxisOutOfRange()
         {
             var s = new Script("p = Geometry_PlaneLine", "p.L = line {1,0,0} {1,2,0}", "p.A = 7", "solve");
@@ -187,6 +199,13 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void JellumBulgerCountsARepeatedPointTwice()
+        {
+            var s = new Script("j = GeometryJellum", "j.P = {1,0,1}", "j.J = {0,0,0}; {0,0,0}", "solve");
+            Near(new Point3d(16, 0, 16), s.Values<Vector3d>("j", 0)[0]);
+        }
+
+        [Fact]
         public void AttractorNormalizesOverTheTreeOrEachBranch()
         {
             var s = new Script("a = Geometry_Attractor_Normal", "a.P = {1,0,0}; {2,0,0} | {3,0,0}; {4,0,0}", "a.A = {-1,0,0}", "solve");
@@ -217,6 +236,14 @@ namespace Heteroptera.Tests
                 "a.A = {-1,0,0}; line {0,-2,0} {0,-2,1}; circle {0,0,0} 1", "solve");
             double r0 = Jellum(1, 2), r1 = Jellum(2, Math.Sqrt(5)), r2 = Jellum(3, Math.Sqrt(8));
             Assert.Equal((r1 - r2) / (r0 - r2), s.Values<double>("a", 0)[1], 9);
+        }
+
+        [Fact]
+        public void AttractorWithNoPointsGivesNothing()
+        {
+            var s = new Script("a = Geometry_Attractor_Normal", "a.A = {-1,0,0}", "solve");
+            Assert.Empty(s.Messages("a", GH_RuntimeMessageLevel.Error));
+            Assert.Empty(s.Values<double>("a", 0));
         }
 
         [Fact]
@@ -362,6 +389,19 @@ namespace Heteroptera.Tests
             var brep = s.Values<Brep>("a", 0)[0];
             Assert.Equal("-1,-1,0 - 1,1,10", brep.GetBoundingBox(true).ToString());
             Near(new Point3d(1, 0, 5), brep.ClosestPoint(new Point3d(5, 0, 5)));
+        }
+
+        [Theory]
+        [InlineData("q = Hetrosweep", "q.X = 0.5")]
+        [InlineData("q = HetrosweepP", "q.P = {5,5,0}")]
+        public void SweepsLeaveTheirInputCurvesWhereTheyAre(string place, string feed)
+        {
+            var s = new Script("r = Param_Curve", "r.0 = polyline {0,0,0} {10,0,0} {10,10,0} {0,10,0} {0,0,0}", "c = Param_Curve", "c.0 = circle {5,5,0} 1",
+                place, "q.C = r.0", "q.S = c.0", feed, "solve");
+            Point3d Start(string p) => ((Curve)((IGH_Param)s.Host[p]).VolatileData.AllData(true).Single().ScriptVariable()).PointAtStart;
+            Assert.Single(s.Values<Brep>("q", 0));
+            Near(new Point3d(0, 0, 0), Start("r"));
+            Near(new Point3d(6, 5, 0), Start("c"));
         }
 
         [Fact]

@@ -49,7 +49,7 @@ namespace Heteroptera
             direction.Unitize();
             var dt = direction*Vector;
             var ratio = dt/Vector.Length;
-            dt *= Math.Pow(ratio, power + 1)/ratio;
+            if (dt > 0) dt *= Math.Pow(ratio, power + 1)/ratio;
             return dt <= 0 ? Vector3d.Zero : dt*direction;
         }
 

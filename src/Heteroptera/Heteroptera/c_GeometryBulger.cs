@@ -69,7 +69,7 @@ namespace Heteroptera
             da.GetDataList(1, myattractors);
             da.GetDataList(2, strengths);
             while (strengths.Count < myattractors.Count) strengths.Add(strengths.Last());
-            var dd = myattractors.Select((p, i) => new { p, i }).ToDictionary(x => x.p, x => strengths[x.i]);
+            var dd = myattractors.Select((p, i) => new { p, i }).Select(x => new KeyValuePair<Point3d, double>(x.p, strengths[x.i]));
             var rv = new Vector3d(0, 0, 0);
             foreach (var a in dd) {
                 var df = mypoint - a.Key;

@@ -51,7 +51,7 @@ namespace Heteroptera
             DA.GetData("Distance", ref dist);
             DA.GetData("Curvature", ref cur);
 
-            if (!c.IsValid) { return; }
+            if (c == null || !c.IsValid) { return; }
 
             // Bounds 
             Box b = Box.Unset;

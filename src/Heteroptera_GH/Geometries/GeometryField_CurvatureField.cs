@@ -46,7 +46,7 @@ namespace Heteroptera
             DA.GetData("Curve", ref c);
             DA.GetData("Distance", ref dist);
 
-            if (!c.IsValid) { return; }
+            if (c == null || !c.IsValid) { return; }
 
             // Bounds 
             Box b = Box.Unset;

@@ -49,7 +49,7 @@ namespace Heteroptera
             DA.GetData("Angle", ref angle);
             DA.GetData("Distance", ref dist);
 
-            if (!c.IsValid) { return; }
+            if (c == null || !c.IsValid) { return; }
 
             // Bounds 
             Box b = Box.Unset;

@@ -96,8 +96,8 @@ namespace Heteroptera
                     TensityType.Linear => x => GetForce(x) * GetDirection(x),
                     TensityType.Square => x => Math.Pow(GetForce(x), 2) * GetDirection(x),
                     TensityType.SignedUniform => x => GetDirection(x),
-                    TensityType.Logarithm => x => Math.Exp(GetForce(x)) * GetDirection(x),
-                    TensityType.Exponential => x => Math.Log(GetForce(x)) * GetDirection(x),
+                    TensityType.Logarithm => x => Math.Log(GetForce(x)) * GetDirection(x),
+                    TensityType.Exponential => x => Math.Exp(GetForce(x)) * GetDirection(x),
                     _ => x => (GetForce(x) < 0 ? -1d : 1d) * GetDirection(x),
                 };
             }

@@ -204,8 +204,8 @@ namespace Heteroptera
             }
 
             var ll = dt.AllData();
-            var minValue = ll.Min();
-            var maxValue = ll.Max();
+            var minValue = ll.DefaultIfEmpty().Min();
+            var maxValue = ll.DefaultIfEmpty().Max();
 
             foreach (var bd in dt.Branches)
             {

@@ -64,6 +64,7 @@ namespace Rhino.Input.Custom
             return _options.Count;
         }
         public CommandLineOption Option() => _option;
+        public Point3d Point() => Point3d.Unset;
         /// <summary>Waits for the user: there is none, so the get is cancelled.</summary>
         public GetResult Get() => GetResult.Cancel;
     }

@@ -30,6 +30,7 @@ namespace Heteroptera
             var vec = BaseField.TensorAt(location);
             var boost = Booster.TensorAt(location).Length;
             var len = vec.Length;
+            vec.Unitize();
             var outlen = len + Math.Pow(boost, BoostValue);
             return vec * outlen;
         }

@@ -310,7 +310,8 @@ namespace Heteroptera
 
 
 
-            if (CurvatureIntensity != 0) unitTangent *= Math.Pow(BaseCauve.CurvatureAt(t).Length, CurvatureIntensity);
+            double k = BaseCauve.CurvatureAt(t).Length;
+            if (CurvatureIntensity != 0) unitTangent *= k > 0 ? Math.Pow(k, CurvatureIntensity) : 0;
 
 
             if (Distance > 0) unitTangent *= VectorX.Gaussian(dist, Distance);

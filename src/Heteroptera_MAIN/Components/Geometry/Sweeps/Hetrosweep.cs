@@ -52,13 +52,13 @@ namespace Heteroptera
             da.GetData(1, ref x);
             da.GetData(2, ref y);
             bool custsect = da.GetData(3, ref C);
-            Curve Rail = Raili.Value;
+            Curve Rail = Raili.Value.DuplicateCurve();
             if (Rail.IsClosed && Rail.IsPolyline()) Rail.ChangeClosedCurveSeam(0.5);
             Brep[] brep = null;
             Plane ssrc;
             if (!GetValue("hb",false))
             {
-                Raili.Value.PerpendicularFrameAt(Raili.Value.Domain.T0, out ssrc);
+                Rail.PerpendicularFrameAt(Rail.Domain.T0, out ssrc);
             }
             else
             {

@@ -47,13 +47,13 @@ namespace Heteroptera
             da.GetData(0, ref Raili);
             da.GetData(2, ref aPoint);
             da.GetData(1, ref C);
-            Curve Custom = C.Value;
-            Curve Rail = Raili.Value;
+            Curve Custom = C.Value.DuplicateCurve();
+            Curve Rail = Raili.Value.DuplicateCurve();
             if (Rail.IsClosed && Rail.IsPolyline()) Rail.ChangeClosedCurveSeam(0.5);
             Plane ssrc;
             if (!GetValue("hb", false))
             {
-                Raili.Value.PerpendicularFrameAt(Raili.Value.Domain.T0, out ssrc);
+                Rail.PerpendicularFrameAt(Rail.Domain.T0, out ssrc);
             }
             else
             {
