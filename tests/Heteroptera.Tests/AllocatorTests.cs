@@ -148,15 +148,16 @@ namespace Heteroptera.Tests
         [Fact]
         public void AllocatorsAddAndRemoveTheOutputOfAnInputTheCanvasAddsAndRemoves()
         {
-            var s = new Script("k = BrachAllocatorTreesupport", "k.K = a; b", "solve", "d = ValueAllocator", "d.V = 0; 1", "solve");
-            foreach (var (name, index) in new[] { ("k", 2), ("d", 3) })
+            var s = new Script("k = BrachAllocatorTreesupport", "k.K = a; b", "solve", "d = ValueAllocator", "d.V = 0; 1", "i = BranchAllocator", "i.Bi = 0; 1", "solve");
+            foreach (var name in new[] { "k", "d", "i" })
             {
                 var k = (IGH_VariableParameterComponent)s[name];
+                int index = s[name].Params.Input.Count, outputs = s[name].Params.Output.Count;
                 s[name].Params.RegisterInputParam(k.CreateParameter(GH_ParameterSide.Input, index), index);
                 Assert.Equal(index + 1, s[name].Params.Input.Count);
-                s.Then("x = Extremums", $"x.N = {name}.{s[name].Params.Output[index].NickName}");
+                s.Then("x = Extremums", $"x.N = {name}.{s[name].Params.Output.Last().NickName}");
                 k.DestroyParameter(GH_ParameterSide.Input, index);
-                Assert.Equal(index, s[name].Params.Output.Count);
+                Assert.Equal(outputs, s[name].Params.Output.Count);
                 Assert.Empty(s["x"].Params.Input[0].Sources);
             }
         }

@@ -53,15 +53,14 @@ namespace Heteroptera
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
         {
            var par = Neopar(index);
-           Params.RegisterInputParam(par, index);
            Params.RegisterOutputParam(Neopar(index), index);
-           ExpireSolution(true);
+           OnPingDocument()?.ScheduleSolution(1, d => ExpireSolution(false));
            return par;
         } 
         
         public bool DestroyParameter(GH_ParameterSide side, int index)
         {
-            Params.Output.RemoveAt(Params.Output.Count - 1);
+            Params.UnregisterOutputParameter(Params.Output[Params.Output.Count - 1]);
             return true;
         }
          
@@ -151,7 +150,7 @@ namespace Heteroptera
         {
             if (Params.Input.Count == 1)
             {
-                CreateParameter(GH_ParameterSide.Input, Params.Input.Count);
+                Params.RegisterInputParam(CreateParameter(GH_ParameterSide.Input, Params.Input.Count));
                 Params.OnParametersChanged();
                 VariableParameterMaintenance();
             }
