@@ -63,6 +63,7 @@ namespace Heteroptera
             int cnt = 0;
             do
             {
+                if (adjs[indexnow].Count == 0) break;
                 cnt++;
                 IDlist.Add(indexnow);
                 int cthis = indexnow;

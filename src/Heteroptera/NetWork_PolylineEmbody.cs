@@ -66,7 +66,7 @@ namespace Heteroptera
             }
             else
             {
-                if (ptree.Count == 1)for (var i = 0; i < path.Count(); i++) ptree.Add(ptree[0]);
+                if (ptree.Count > 0)for (var i = 0; i < path.Count(); i++) ptree.Add(ptree.Last());
                 var pntr = ptree.GetEnumerator();
 
                 foreach (var a in path)

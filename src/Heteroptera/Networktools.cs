@@ -259,6 +259,7 @@ namespace Heteroptera
                     var cache = new List<Tuple<int, int>>() { new Tuple<int, int>(whereweare, next) };
 
                     counter = 0;
+                    isClosed = true;
                     do
                     {
                         temppath.Add(whereweare);
@@ -285,6 +286,7 @@ namespace Heteroptera
                             sortedDictionary[h.Item1][h.Item2] = false;
                     }
                 }
+                    else { sortedDictionary[currentpoint][cache[0].Item2] = false; }
             }
             }
             return rrr;
@@ -324,12 +326,12 @@ namespace Heteroptera
                     {
                         var tempTCon = path.ToList();
                         var link = new TCon(pointer, point);
-                        if (rolls.Exists(q => q.Equal(link)))
+                        if (rolls.Exists(q => q.Equal(link)) && point != path.Last().A)
                         {
                             tempTCon.Add(link);
                             if (point == likehalt)
                             {
-                                rrr[n].Add(path.Select(x => x.A).ToList());
+                                rrr[n].Add(tempTCon.Select(x => x.A).ToList());
 
                                 foreach (var m in path) { rolls.Remove(m); }
                             }
@@ -337,6 +339,8 @@ namespace Heteroptera
                         }
                     }
                 }
+                consider = counter;
+                counter = new List<List<TCon>>();
             }
 
             return rrr;

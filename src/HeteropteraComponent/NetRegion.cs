@@ -37,7 +37,8 @@ namespace Heteroptera
         {
             pManager.AddIntegerParameter(Properties.Resources.t_pp, Properties.Resources.PPT, netCore.PtDef, GH_ParamAccess.tree);
             pManager.AddPointParameter("Points", "P", "Topology nodes", GH_ParamAccess.list);
-            pManager.AddPlaneParameter("Base (Optional)", "B", "Optional coordinate system or center, based on which the regions will be found. Set the auto-fit Plan or central center by omitting this parameter ", GH_ParamAccess.item, Plane.WorldXY);
+            pManager.AddPlaneParameter("Base (Optional)", "B", "Optional coordinate system or center, based on which the regions will be found. Set the auto-fit Plan or central center by omitting this parameter ", GH_ParamAccess.item);
+            pManager[2].Optional = true;
             var a = pManager.AddIntegerParameter("SizeFilter (Optional)", "N", "Optional maximum number of points that the regions can have. Omitting this parameter would find the regions with unlimited nodes.\nAlso it is possible to filter only the biggest region with these two number:\n   0: The most complex (with the most number of nodes)\n   1: The longest (Length og the polyline)\n   2: The largest (Area of the polyline)", GH_ParamAccess.item, 12);
             var b = pManager.AddIntegerParameter("Method", "M", "Calculation method:\n 0:  Planar \n 1:  Spherical 2:  Terrain 3:  Dynamic Terrain", GH_ParamAccess.item, 0);
 
@@ -84,7 +85,7 @@ namespace Heteroptera
 
             var rr = cd.RegionsSorted(sizeefilter, czero, cpts, (netCore.AngelSortType)metchod);
             var rpll = rr.Select(i => i.ToPolyline(cpts)).ToList();
-            if (sizeefilter < 3)
+            if (sizeefilter >= 0 && sizeefilter < 3 && rr.Any())
             {
                 int index = -1;
                 switch (sizeefilter)

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using Rhino.Geometry;
 using Xunit;
 
 namespace Heteroptera.Tests
@@ -67,6 +69,50 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
+        public void PerceptiveRegionsFitTheirPlaneWithoutABaseAndFilterOnlyWhatTheyFound()
+        {
+            // the square stands in the XZ plane: the fitted plane finds its two triangles and its outline every time
+            var s = new Script();
+            for (var i = 0; i < 10; i++) s.Then($"v{i} = NetworkRegion", $"v{i}.0 = " + Square, $"v{i}.P = {{0,0,0}}; {{1,0,0}}; {{1,0,1}}; {{0,0,1}}");
+            s.Then("solve");
+            for (var i = 0; i < 10; i++) Assert.Equal(new[] { 3, 3, 4 }, s.Out("v" + i, "2").Select(b => b.Split(';').Length).OrderBy(n => n));
+            s.Then("g = NetworkRegion", "g.0 = " + Square, "g.P = " + SquarePoints, "g.N = -1", "solve");
+            Assert.Equal(3, s.Out("g", "2").Length);
+            s.Then("g.0 = 1 | 0", "g.P = {0,0,0}; {1,0,0}", "g.N = 0", "solve");
+            Assert.Empty(s.Out("g", "2"));
+            Assert.Empty(s.Messages("g", Grasshopper.Kernel.GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
+        public void NetCoreKeepsItsConnectionsNodesAndRegions()
+        {
+            var p = new List<Point3d> { new Point3d(0, 0, 1), new Point3d(1, 0, 0), new Point3d(2, 0, 1) };
+            Assert.Equal(2, new netCore(new List<netCore.TCon> { new netCore.TCon(-1, 0, 1), new netCore.TCon(-1, 1, 2) }, p).Ct.Count);
+            // heights out of order: the low middle node (level 0) links both high ends
+            var pit = new netCore(new List<List<int>> { new List<int> { 1 }, new List<int> { 0, 2 }, new List<int> { 1 } }, p).GetPIT();
+            Assert.Equal("1;0, 1;1", string.Join(", ", pit.get_Branch(new Grasshopper.Kernel.Data.GH_Path(0, 0)).Cast<object>()));
+            var grid = new netCore(new[] { new[] { 1, 3 }, new[] { 0, 2, 4 }, new[] { 1, 5 }, new[] { 0, 4, 6 }, new[] { 1, 3, 5, 7 }, new[] { 2, 4, 8 }, new[] { 3, 7 }, new[] { 4, 6, 8 }, new[] { 5, 7 } });
+            var cells = grid.RegionTopolic(4);
+            Assert.All(cells, r => Assert.True(r.Equals(r) && r.Continent.Contains(r)));
+            Assert.Equal(4, cells.Concat(cells).Distinct().Count());
+            // a square with both diagonals: a region that meets halves of another joins its continent without emptying it
+            var square = new List<Point3d> { new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(1, 1, 0), new Point3d(0, 1, 0) };
+            for (var i = 0; i < 20; i++)
+                Assert.DoesNotContain(new netCore(new[] { new[] { 1, 2, 3 }, new[] { 0, 2, 3 }, new[] { 0, 1, 3 }, new[] { 0, 1, 2 } })
+                    .RegionsSorted(12, Plane.WorldXY, square, netCore.AngelSortType.Flat), r => r.Continent.Empty);
+        }
+
+        [Fact]
+        public void OlderConnectionsAndIndicesCompareAlikeBothWays()
+        {
+            var c = new TCon(1, 2);
+            Assert.False(c == c.Reverse());
+            Assert.True(c != c.Reverse());
+            Assert.False(new Interindex(1, 2) < new Interindex(1, 2));
+            Assert.True(new Interindex(1, 2) < new Interindex(1, 3));
+        }
+
+        [Fact]
         public void TopologicRegionsFindEveryCellOfAGrid()
         {
             const string grid = "1; 3 | 2; 0; 4 | 1; 5 | 4; 6; 0 | 5; 3; 7; 1 | 4; 8; 2 | 7; 3 | 8; 6; 4 | 7; 5";
@@ -100,6 +146,10 @@ namespace Heteroptera.Tests
             var s = new Script("x = Network_SpaceSyntax", "x.0 = " + Square, "x.I = 0", "x.D = 2",
                 "e = Network_PolylineEmbody", "e.i = x.NS", "e.P = " + SquarePoints, "solve");
             Assert.Equal("{2} " + string.Join("; ", Enumerable.Repeat("Curve {0,0,0} .. {0,0,0} L=3.4142", 4)), s.Out("e", "C")[1]);
+            // three groups of chains and two point branches: the last group takes the last points
+            s.Then("x.D = 3", "e.P = " + SquarePoints + " | {0,0,5}; {1,0,5}; {1,1,5}; {0,1,5}", "solve");
+            Assert.Equal(3, s.Out("e", "C").Length);
+            Assert.StartsWith("{3} Curve {0,0,5}", s.Out("e", "C")[2]);
         }
 
         [Fact]
@@ -118,6 +168,9 @@ namespace Heteroptera.Tests
             var s = new Script("p = SimpleNetwork", "p.P = {0,0,0}; {1,0,0}; {2,0,0}; {1,1,0}", "p.1 = 1; 3 | 0; 2 | 1 | 0",
                 "p.C = line {0,0,0} {2,0,0}", "solve");
             Assert.Equal(new[] { "{0} 0; 1; 2" }, s.Out("p", "I"));
+            // the end is out of reach: the walk stops where no link is left and keeps what it walked
+            s.Then("p.P = {0,0,0}; {1,0,0}; {5,0,0}", "p.1 = 1 | 0", "p.C = line {0,0,0} {5,0,0}", "solve");
+            Assert.Equal(new[] { "{0} 0" }, s.Out("p", "I"));
         }
 
         [Fact]

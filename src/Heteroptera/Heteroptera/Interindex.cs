@@ -38,7 +38,7 @@ namespace Heteroptera
         public static bool operator <(Interindex a, Interindex b)
         {
           
-                return !(a > b);
+                return a.Level != b.Level ? a.Level < b.Level : a.Index < b.Index;
         
         }
         public static bool operator ==( Interindex a, Interindex b)

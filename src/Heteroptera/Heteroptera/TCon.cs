@@ -31,7 +31,7 @@ namespace Heteroptera
         }
         public static bool operator !=( TCon n, TCon m)
         {
-            return !n.Semi(m);
+            return !n.Equal(m);
         }
         public override bool Equals(object obj)
         {

@@ -92,7 +92,6 @@ namespace Heteroptera
 		/// <param name="nodes">Nodes</param>
 		public netCore(List<TCon> tc, List<Point3d> nodes)
 		{
-			_ct = new List<TCon>();
 			Topology = C2P(tc, nodes.Count);
 			ToInterNet(nodes);
 		}
@@ -1143,8 +1142,10 @@ namespace Heteroptera
 						string.Format("\nInput level Count: {0}\n", levs.Count) +
 						string.Format("BackNodes Count: {0}", _topo.Count));
 			var pool = new Int32[levs.Max() + 1];
-			InterNodes = levs.Zip(refs, (lev, i) => new InterNode(lev, pool[lev]++) {RefID = i }).ToList();
-			HyperCons = _ct.Select(i => new HyperCon(InterNodes[i.A], InterNodes[i.B], i)).ToList();
+			var nodes = levs.Zip(refs, (lev, i) => new InterNode(lev, pool[lev]++) {RefID = i }).ToList();
+			InterNodes = nodes.ToList();
+			HyperCons = _ct.Select(i => new HyperCon(nodes[i.A], nodes[i.B], i)).ToList();
+			Ct = _ct;
 			return HyperCons;
 		}
 
@@ -2060,10 +2061,10 @@ namespace Heteroptera
 				_chain = c.ToList();
 				foreach (var d in _chain)
 				{
-					if (d.Used)
+					if (d.Used && d.Region.Continent != continent)
 					{
 						TContinent xc = d.Region.Continent;
-						xc.InsideOut(); //Riverse all shapes if one of the half is used.
+						xc.InsideOut(); //Riverse all shapes if one of the half is used by another continent.
 						continent.Swallow(xc); //Kill the origin host and occupy all shapes.
 						spot = true;
 					}
@@ -2209,7 +2210,7 @@ namespace Heteroptera
 			/// <returns>A simple bool value shows TReg is EQUALS to other</returns>
 			public Boolean Equals(TRegion a)
 			{
-				return GetHashCode() == a.GetHashCode();
+				return NodeSet.SetEquals(a.NodeSet);
 			}
 
 			/// <summary>
@@ -2217,7 +2218,7 @@ namespace Heteroptera
 			/// </summary>
 			public override Int32 GetHashCode()
 			{
-				return NodeSet.GetHashCode();
+				return HashSet<Int32>.CreateSetComparer().GetHashCode(NodeSet);
 			}
 
 			//Get the next node in designated family of nodes
