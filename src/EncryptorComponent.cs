@@ -123,7 +123,7 @@ namespace Heteroptera
                 }
                 else if (GetValue("referenceAll", 0) == 2)
                 {
-                    j = Encrypt(_mac, j);
+                    j = Encrypt(j, _mac);
                 }
                 da.SetData(0, Encrypt(j, k));
             }
@@ -137,7 +137,7 @@ namespace Heteroptera
                 var toro = Decrypt(j, k);
                 if (GetValue("referenceAll", 0) == 2)
                 {
-                    toro = Encrypt(Decrypt(toro, "Hello World"), "mac");
+                    toro = Decrypt(toro, _mac);
                 }
                 da.SetData(0, toro);
             }

@@ -108,7 +108,7 @@ namespace Heteroptera
             }
 
             // ReSharper disable once InvertIf
-            if (da.GetData(2, ref b) && (Hist(ref _h[1], (int)(b.Min) * 100000) || Hist(ref _h[2], (int)(b.Max) * 100000)))
+            if (da.GetData(2, ref b) && (Hist(ref _h[1], (int)(b.Min * 100000)) || Hist(ref _h[2], (int)(b.Max * 100000))))
             {
                 foreach (var i in _k)
                 {

@@ -178,14 +178,16 @@ namespace Heteroptera
 
 		public override bool Read(GH_IReader reader) {
 			// treeindices
-			var data = reader.GetByteArray("nodes");
+			var wide = reader.ItemExists("nodes32");
+			var data = reader.GetByteArray(wide ? "nodes32" : "nodes");
 			var p = 0;
+			Func<int> next = () => wide ? BitConverter.ToInt32(data, (p += 4) - 4) : data[p++];
 			CheckedBank = new Dictionary<int, List<int>>();
 			while (p < data.Length) {
-				var g = (int)data[p++];
+				var g = next();
 				var nl = new List<int>();
-				var len = data[p++];
-				for (var i = 0; i < len; i++) nl.Add(data[p++]);
+				var len = next();
+				for (var i = 0; i < len; i++) nl.Add(next());
 				CheckedBank.Add(g, nl);
 			}
 			var flag = base.Read(reader);
@@ -193,13 +195,13 @@ namespace Heteroptera
 		}
 
 		public override bool Write(GH_IWriter writer) {
-			var list = new List<byte>();
+			var list = new List<int>();
 			foreach (var kvp in CheckedBank.Where(k => k.Value.Count > 0)) {
-				list.Add((byte)kvp.Key);
-				list.Add((byte)kvp.Value.Count);
-				list.AddRange(kvp.Value.Select(i => (byte)i));
+				list.Add(kvp.Key);
+				list.Add(kvp.Value.Count);
+				list.AddRange(kvp.Value);
 			}
-			writer.SetByteArray("nodes", list.ToArray());
+			writer.SetByteArray("nodes32", list.SelectMany(BitConverter.GetBytes).ToArray());
 			var flag = base.Write(writer);
 			return flag;
 		}

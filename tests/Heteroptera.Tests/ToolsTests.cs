@@ -3,8 +3,10 @@ using System.Globalization;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Grasshopper.Kernel;
 using Rhino;
 using Rhino.DocObjects;
@@ -270,6 +272,31 @@ namespace Heteroptera.Tests
             Assert.Equal(0, Doc.Objects.Count);
         }
 
+        [Theory]
+        [InlineData("Tools_Ovulate")]
+        [InlineData("Ovulataion")]
+        public void OvulateTakesEachBranchsLayerNamesFromTheirFirst(string component)
+        {
+            new Script("o = " + component, "o.G = {0,0,0}; {1,0,0} | {2,0,0}; {3,0,0}", "o.L = A; B | C; D", "o.R = rect {0,0,0} 10 10", "o.C = 2", "solve");
+            Assert.Equal(new[] { "A", "B", "C", "D" }, Doc.Objects.Where(o => o.TypeName == "Point3d").Select(Layer));
+        }
+
+        [Fact]
+        public void OvulateBakesNothingOfAGeometryTypeItDoesNotKnowAndGoesOn()
+        {
+            var s = new Script("o = Tools_Ovulate", "o.G = plane {0,0,0}", "o.R = rect {0,0,0} 10 10", "o.C = 2", "solve");
+            Assert.Empty(s.Messages("o", GH_RuntimeMessageLevel.Error));
+            Assert.Equal(new[] { "NurbsCurve", "TextEntity" }, Types());
+        }
+
+        [Fact]
+        public void OvulateGroupsByLayerAnItemWithoutALayerNameToo()
+        {
+            var s = new Script("o = Ovulataion", "menu o By Layer", "o.G = {0,0,0}; {1,0,0}", "o.L = \"\"; A", "o.R = rect {0,0,0} 10 10", "o.C = 2", "solve");
+            Assert.Empty(s.Messages("o", GH_RuntimeMessageLevel.Error));
+            Assert.Equal(new[] { "Ovulate 1-", "Ovulate 1-A" }, Doc.Groups.GroupNames(true));
+        }
+
         [Fact]
         public void GenePoolControllerSetsTheWiredGenePoolAndRandomizesItOnDoubleClick()
         {
@@ -302,12 +329,13 @@ namespace Heteroptera.Tests
         }
 
         [Fact]
-        public void NtsDecryptionGivesTheMachineTagOfAnEncryptedHelloWorld()
+        public void NtsEncryptionIsBoundToTheMachineAndGivesTheTextBack()
         {
-            var s = new Script("en = ToolsEncryptor", "menu en NTS mode", "de = ToolsEncryptor", "menu de Decryption",
+            var s = new Script("en = ToolsEncryptor", "menu en NTS mode", "en.S = \"Secret text\"", "de = ToolsEncryptor", "menu de Decryption",
                 "menu de NTS mode", "de.S = en.S", "solve");
             var mac = NetworkInterface.GetAllNetworkInterfaces()[0].GetPhysicalAddress().ToString();
-            Assert.Equal(new[] { ToolsEncryptor.Encrypt(mac, "mac") }, s.Values<string>("de", 0));
+            Assert.Equal(new[] { ToolsEncryptor.Encrypt(ToolsEncryptor.Encrypt("Secret text", mac), "1234") }, s.Values<string>("en", 0));
+            Assert.Equal(new[] { "Secret text" }, s.Values<string>("de", 0));
         }
 
         [Fact]
@@ -338,6 +366,55 @@ namespace Heteroptera.Tests
             Assert.Equal(Math.Pow(100, 0.3) / 20, s.Values<double>("u", 3).Single(), 12);
             Assert.Equal(new[] { new Point3d(0.25, 0.25, 0) }, s.Values<Point3d>("u", 4));
             Assert.Equal(100, s.Host.Document.ScheduleDelay);
+        }
+
+        [Fact]
+        public void UdpListenerGoesOnAfterADatagramItCannotReadAndReadsPointDecimalsInAnyCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var s = new Script("u = ToolsUdplistener_OBSOLETE", "solve");
+                void Send(string text, Func<bool> waiting)
+                {
+                    using (var client = new UdpClient())
+                        client.Send(Encoding.ASCII.GetBytes(text), text.Length, "127.0.0.1", 50025);
+                    for (var i = 0; i < 100 && waiting(); i++)
+                    {
+                        Thread.Sleep(20);
+                        s.Then("solve 2");
+                    }
+                }
+                Send("0;0", () => s.Messages("u", GH_RuntimeMessageLevel.Warning).Length == 0);
+                Send("0;0;9.81;0;0;0;100;false", () => s.Values<object>("u", 0).Length == 0);
+                Assert.Equal(new Vector3d(0, 0, 9.81), s.Values<Vector3d>("u", 0).Single());
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void UdpListenerKeepsItsPortWhenTheTypedPortIsNoNumber()
+        {
+            var s = new Script("u = ToolsUdplistener_OBSOLETE");
+            var menu = new ToolStripDropDownMenu();
+            ((GH_DocumentObject)s.Host["u"]).AppendMenuItems(menu);
+            var box = menu.Items.OfType<ToolStripMenuItem>().SelectMany(i => i.DropDownItems.OfType<ToolStripTextBox>()).Single();
+            box.Text = "port";
+            typeof(ToolStripControlHost).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Enter) });
+            Assert.Equal(50025, ((ToolsUdplistener_OBSOLETE)s.Host["u"]).port);
+        }
+
+        [Fact]
+        public void ItemPickerKeepsAPickedItemPastTheFirst256InACopy()
+        {
+            var s = new Script("d = ToolsHeteroDispatch", "d.D = " + string.Join("; ", Enumerable.Range(0, 300)), "d.P = 0", "solve",
+                "p = SelectionKmp", "p.D = d.0", "solve");
+            var pivot = s.Host["p"].Attributes.Pivot;
+            s.Then($"mouse p down {pivot.X + 14} {pivot.Y + (28 - (300 * 28 + 10)) / 2 + 20 + 299 * 28}");
+            Assert.Equal(new[] { "{0} 299" }, s.Out("p", "0"));
+            s.Then("copy p q", "q.D = d.0", "solve");
+            Assert.Equal(new[] { "{0} 299" }, s.Out("q", "0"));
         }
     }
 }

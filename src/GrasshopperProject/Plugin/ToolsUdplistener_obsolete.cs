@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using Grasshopper;
 using Grasshopper.GUI;
 using Grasshopper.Kernel;
@@ -103,8 +104,8 @@ namespace Heteroptera
 
         private void Keydown(GH_MenuTextBox sender, KeyEventArgs e)
         {
-            if (e.KeyCode != Keys.Enter) return;
-            port = Convert.ToInt32(sender.Text);
+            if (e.KeyCode != Keys.Enter || !int.TryParse(sender.Text, out var p)) return;
+            port = p;
             ExpireSolution(true);
         }
 
@@ -142,47 +143,54 @@ namespace Heteroptera
             if (!_processing)
             {
                 _processing = true;
-                lock (_buffer)
+                try
                 {
-                    StartListener();
-                    var message = _theMessage.Split(';');
-                    if (message[0].Length > 0)
+                    lock (_buffer)
                     {
-                        var gravity = new Vector3d(-Dob(message[0]), -Dob(message[1]), Dob(message[2]));
-                        //camera plane
-                        var x = (Math.PI/2.0) - Dob(message[3]);
-                        var y = -Dob(message[4]);
-                        var camx = new Vector3d(Math.Cos(x)*Math.Cos(y),Math.Sin(x)*Math.Cos(y),Math.Sin(y));
-                        var camy = new Vector3d(Math.Cos(x), Math.Sin(x), 0);
-                        var theta = Dob(message[5]);
-                        var camyR=Vector3d.CrossProduct(camx,Vector3d.ZAxis);
-                        camyR.Rotate(theta,camx);
-                        var camPlane=new Plane(Point3d.Origin,camyR,camx);
-                        da.SetData(0, gravity);
-                        da.SetData(1, camy);
-                        da.SetData(2, camPlane);
-                        
-                        var light = Convert.ToDouble(message[6]);
-
-                        light = Math.Pow(light, 0.3)/20.0;
-                        da.SetData(3, light);
-                        var n = 7;
-                        var pts = new List<Point3d>();
-                        while (n < 35 && message[n] == "true")
+                        StartListener();
+                        var message = _theMessage.Split(';');
+                        if (message[0].Length > 0)
                         {
-                            pts.Add(new Point3d(Dob(message[n + 1]), 1 - Dob(message[n + 2]), 0));
-                            n += 3;
+                            var gravity = new Vector3d(-Dob(message[0]), -Dob(message[1]), Dob(message[2]));
+                            //camera plane
+                            var x = (Math.PI/2.0) - Dob(message[3]);
+                            var y = -Dob(message[4]);
+                            var camx = new Vector3d(Math.Cos(x)*Math.Cos(y),Math.Sin(x)*Math.Cos(y),Math.Sin(y));
+                            var camy = new Vector3d(Math.Cos(x), Math.Sin(x), 0);
+                            var theta = Dob(message[5]);
+                            var camyR=Vector3d.CrossProduct(camx,Vector3d.ZAxis);
+                            camyR.Rotate(theta,camx);
+                            var camPlane=new Plane(Point3d.Origin,camyR,camx);
+                            da.SetData(0, gravity);
+                            da.SetData(1, camy);
+                            da.SetData(2, camPlane);
+                        
+                            var light = Dob(message[6]);
+
+                            light = Math.Pow(light, 0.3)/20.0;
+                            da.SetData(3, light);
+                            var n = 7;
+                            var pts = new List<Point3d>();
+                            while (n < 35 && message[n] == "true")
+                            {
+                                pts.Add(new Point3d(Dob(message[n + 1]), 1 - Dob(message[n + 2]), 0));
+                                n += 3;
+                            }
+                            da.SetDataList(4, pts);
                         }
-                        da.SetDataList(4, pts);
+                        else
+                        {
+                            da.SetData(0, null);
+                            da.SetData(1, null);
+                            da.SetData(2, null);
+                            da.SetData(3, null);
+                            da.SetDataList(4, null);
+                        }
                     }
-                    else
-                    {
-                        da.SetData(0, null);
-                        da.SetData(1, null);
-                        da.SetData(2, null);
-                        da.SetData(3, null);
-                        da.SetDataList(4, null);
-                    }
+                }
+                catch (Exception ex)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Exception: " + ex.Message);
                 }
                 _processing = false;
             }
@@ -198,7 +206,7 @@ namespace Heteroptera
 
         private double Dob(string s)
         {
-            return Convert.ToDouble(s);
+            return Convert.ToDouble(s, CultureInfo.InvariantCulture);
         }
 
         private void DestroySocket()

@@ -132,7 +132,7 @@ namespace Heteroptera
                     foreach (var branch in geometryTree.Branches)
                     {
                         var gIdTree = new List<Guid>();
-                        ids.Add(gIdTree); branchcount++;
+                        ids.Add(gIdTree); branchcount++; num = 0;
 
                         var layernames = new List<string>(); layernames = stringize_list((branchcount < layerbranchcount) ? layerNamesTree.Branches[branchcount] : layerNamesTree.Branches.Last());
                         var lnCount = layernames.Count; var LastIn = layernames.Last();
@@ -196,7 +196,7 @@ namespace Heteroptera
             int gindex = 0; var doc = Rhino.RhinoDoc.ActiveDoc;
             var T = g.GetType().ToString();
             var rT = T.Split('_')[1];
-            while ((gindex < 8) && (rT != baketype[gindex])) gindex++;
+            while ((gindex < 9) && (rT != baketype[gindex])) gindex++;
             if (gindex == 0) (g as GH_Point).BakeGeometry(doc, attrib, ref gId);
             else if (gindex == 1) (g as GH_Line).BakeGeometry(doc, attrib, ref gId);
             else if (gindex == 2) (g as GH_Rectangle).BakeGeometry(doc, attrib, ref gId);

@@ -28,7 +28,7 @@ namespace Heteroptera
 
         void SolutionEnd(object sender, GH_SolutionEventArgs e)
         {
-            e.Document.SolutionEnd -= SolutionEnd;
+            e.Document.SolutionStart -= SolutionEnd;
             if (!NormalActiviate) return;
             var doc = RhinoDoc.ActiveDoc;
             var ety = doc.BeginUndoRecord("Heteroptera " + NickName);

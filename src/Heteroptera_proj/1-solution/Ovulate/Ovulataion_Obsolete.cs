@@ -203,6 +203,7 @@ namespace Heteroptera
                     groupBra.Add(idList);
 
                     idx++;
+                    j = 0;
 
                     var curL = stringize_list((idx < bc) ? bakeLayerName.Branches[idx] : bakeLayerName.Branches.Last());
                     int curL_count = curL.Count;
@@ -220,7 +221,10 @@ namespace Heteroptera
                         ObjectAttributes baklay = new ObjectAttributes();
                         int layidx = 0;
                         if (!string.IsNullOrEmpty(layername) && Layer.IsValidName(layername))
+                        {
                             layidx = Tools_QuickBake.GetLayerindex(layername, doc);
+                            baklay.LayerIndex = layidx;
+                        }
 
                         Guid item_guid = Baker(item_b, baklay, Transform.Translation(_v));
                         idList.Add(item_guid); //list of guid per branch
@@ -301,7 +305,7 @@ namespace Heteroptera
 
             string x = g.GetType().ToString();
             string y = x.Split('_')[1];
-            while (n < 8 && y != geom[n])
+            while (n < 9 && y != geom[n])
                 n++;
 
             if (n == 0)

@@ -196,6 +196,7 @@ namespace Heteroptera {
                     var id0 = new System.Collections.Generic.List<Guid>();
                     idlist.Add(id0);
                     j++;
+                    m = 0;
                     // examining Layer names and filling null ones by the last layer
 
                     var SL = new List<string>();
@@ -215,9 +216,9 @@ namespace Heteroptera {
                                 laynum = table.Add(layer);
                             }
 
-                            if (!ldictinv.ContainsKey(laynum)) ldictinv.Add(laynum, lay);
                             attrib.LayerIndex = laynum;
                         }
+                        if (!ldictinv.ContainsKey(laynum)) ldictinv.Add(laynum, lay);
 
                         var bakedId = Baker(o, attrib, Rhino.Geometry.Transform.Translation(_v));
                         id0.Add(bakedId);
