@@ -56,9 +56,9 @@ namespace Heteroptera
     /// <summary>
     /// A key and an item
     /// </summary>
-    public class ag<TKey, TItem>
+    public class KeyedItem<TKey, TItem>
     {
-        public ag(TKey key, TItem item)
+        public KeyedItem(TKey key, TItem item)
         {
             Key = key;
             Item = item;
@@ -71,15 +71,15 @@ namespace Heteroptera
     /// <summary>
     /// A value and its number
     /// </summary>
-    public class af<T1, T2>
+    public class NumberedValue<T1, T2>
     {
-        public af(T1 v, T2 n)
+        public NumberedValue(T1 value, T2 number)
         {
-            this.v = v;
-            this.n = n;
+            Value = value;
+            Number = number;
         }
 
-        public readonly T1 v;
-        public readonly T2 n;
+        public readonly T1 Value;
+        public readonly T2 Number;
     }
 }

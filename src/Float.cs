@@ -89,8 +89,8 @@ namespace Heteroptera {
             da.GetDataList(2, strengths);
             while (strengths.Count < jellum.Count)
                 strengths.Add(strengths.Last());
-            var sList = jellum.Select((p, i) => new z<Point3d, int>(p, i)).Select(x =>
-                new KeyValuePair<Point3d, double>(x.p, strengths[x.i]));
+            var sList = jellum.Select((p, i) => new IndexedValue<Point3d, int>(p, i)).Select(x =>
+                new KeyValuePair<Point3d, double>(x.Value, strengths[x.Index]));
             var result = new Vector3d(0, 0, 0);
             foreach (var x in sList) {
                 var diff = particle - x.Key;

@@ -15,7 +15,7 @@ using Point3d = Rhino.Geometry.Point3d;
 
 namespace Heteroptera
 {
-    public class InterTopology : GH_Component
+    public class InterTopology_OBSOLETE : GH_Component
     {
         public static double Pi = Math.PI;
         private readonly List<string> bb = new List<string>() { "BT", "Center", "Top" };
@@ -36,7 +36,7 @@ namespace Heteroptera
         public double Size;
         public List<int[]> Straits;
 
-        public InterTopology()
+        public InterTopology_OBSOLETE()
             : base("Inter Topology", "InterTopology", "Topology of connected nodes of different branches",
                   Resources.HeteroTitle, Resources.NetSub)
         {

@@ -899,7 +899,7 @@ namespace Heteroptera
 		public static List<TCon> P2C(IEnumerable<IEnumerable<Int32>> p)
 		{
 			IEnumerable<Int32> iis = Enumerable.Range(0, p.Count());
-			var where = p.Zip(iis, (a, b) => new af<IEnumerable<Int32>, int>(a, b)).ToDictionary(i => i.n, i => i.v);
+			var where = p.Zip(iis, (a, b) => new NumberedValue<IEnumerable<Int32>, int>(a, b)).ToDictionary(i => i.Number, i => i.Value);
 			return P2C(where);
 		}
 

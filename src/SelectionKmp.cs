@@ -104,7 +104,7 @@ namespace Heteroptera
 				case 2:
 					var keypair = CheckedBank.FirstOrDefault(i1 => i1.Value.Count > 0);
 					if (keypair.Value == null) break;
-					var pack = new ag<int, int>(keypair.Key, keypair.Value.First());
+					var pack = new KeyedItem<int, int>(keypair.Key, keypair.Value.First());
 					foreach (var list in CheckedBank.Values) list.Clear();
 					CheckedBank[pack.Key].Add(pack.Item);
 					break;
