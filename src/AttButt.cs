@@ -23,7 +23,7 @@ namespace Heteroptera
         /// <summary>
         /// apdation of width
         /// </summary>
-        private readonly float wof;
+        private readonly float widthOffset;
         private bool _activate;
         private RectangleF bound_base;
         private RectangleF bound_this;
@@ -32,13 +32,13 @@ namespace Heteroptera
         /// </summary>
         public Rectangle ButtonBounds;
         
-        public string Namec;
+        public string ButtonName;
         public bool Reset;
         /// <summary>
         /// height of button
         /// </summary>
-        private readonly int loffset = 5;
-        private readonly int wwww = 22;
+        private readonly int buttonGap = 5;
+        private readonly int buttonHeight = 22;
         private bool _unactivate;
 
         /// <summary>
@@ -46,13 +46,13 @@ namespace Heteroptera
         /// </summary>
         public AttButt(GH_Component owner, string name, float ww) : base(owner)
                                                                        {
-                                                                           Namec = name;
+                                                                           ButtonName = name;
                                                                            owner.Description += "\nand aslo it's able to use double click on component in order to call Reset ";
-                                                                           wof = ww;
+                                                                           widthOffset = ww;
                                                                        }
         public AttButt(GH_Component owner, string name) : base(owner)
                                                                {
-                                                                   Namec = name;
+                                                                   ButtonName = name;
                                                                    owner.Description += "\nand aslo it's able to use double click on component in order to call Reset ";
                                                                }
         /// <summary>
@@ -90,14 +90,14 @@ namespace Heteroptera
         protected override void Layout()
         {
             base.Layout();
-            var tot = wwww + loffset;
+            var tot = buttonHeight + buttonGap;
             bound_base = Bounds;
-            bound_base.Width += wof;
+            bound_base.Width += widthOffset;
             bound_this = bound_base;
             bound_this.Height += tot;
             bound_this.Y -= tot;
             ButtonBounds = Rectangle.Round(bound_this);
-            ButtonBounds.Height = wwww;
+            ButtonBounds.Height = buttonHeight;
             ButtonBounds.Y = (int)bound_base.Top-tot;
             Bounds = bound_this;
         }
@@ -112,10 +112,10 @@ namespace Heteroptera
             Bounds = bound_this;
             if (channel != GH_CanvasChannel.Objects)
                 return;
-            GH_Capsule gH_Capsule = GH_Capsule.CreateTextCapsule(ButtonBounds, ButtonBounds, GH_Palette.Black, Namec, 3, Activate ? 0 : 3);            
-            gH_Capsule.Render(graphics, Selected, Owner.Locked, false);
-            gH_Capsule.Dispose();
-            AttMethods.Addresetdisplay(this, channel, graphics, Reset);
+            GH_Capsule capsule = GH_Capsule.CreateTextCapsule(ButtonBounds, ButtonBounds, GH_Palette.Black, ButtonName, 3, Activate ? 0 : 3);            
+            capsule.Render(graphics, Selected, Owner.Locked, false);
+            capsule.Dispose();
+            AttMethods.AddResetDisplay(this, channel, graphics, Reset);
         }
         /// <summary>
         /// button allows user to enable / disable the user input function

@@ -11,12 +11,12 @@ namespace Heteroptera
     class AttCounter : AttReset
     {
 
-        RectangleF _boxi;
+        RectangleF _box;
         public readonly float[] Cr= { 5, 20, 23 };
         private Font _font = new Font(FontFamily.GenericMonospace, 4);
-        public string Folen = "000";
+        public string Label = "000";
         private float _radius;
-        private float _rati;
+        private float _ratio;
 
         public AttCounter(IGH_Component component) : base(component)
         {
@@ -24,39 +24,39 @@ namespace Heteroptera
         protected override void Layout()
         {
             base.Layout();
-            var ss = Owner.NickName.Split(',');
-            for (var i = 0; i < ss.Length && i < Cr.Length; i++)
+            var parts = Owner.NickName.Split(',');
+            for (var i = 0; i < parts.Length && i < Cr.Length; i++)
             {
-                int ia;
-                if (int.TryParse(ss[i], out ia))
-                    Cr[i] = ia;
+                int value;
+                if (int.TryParse(parts[i], out value))
+                    Cr[i] = value;
             }
             var owner = Owner as AnimTapBuffer;
             var hold = owner.NumberHolder;
             if(hold>0)hold--;
-            Folen = hold.ToString("000");
-            _radius = Cr[2]*((Folen.Length-3)*0.2f+1);
-            _boxi = new RectangleF(
+            Label = hold.ToString("000");
+            _radius = Cr[2]*((Label.Length-3)*0.2f+1);
+            _box = new RectangleF(
                 PointF.Add(Pivot, new SizeF(Cr[0], Cr[1])),
                 new SizeF(_radius, _radius));
-            _rati = Cr[2] / 25;
+            _ratio = Cr[2] / 25;
         }
 
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
         {
             base.Render(canvas, graphics, channel);
             if (channel != GH_CanvasChannel.Objects) return;
-            Pen pen = new Pen(Color.DimGray, 1.2f*_rati);
-            graphics.FillEllipse(Brushes.LightGray,_boxi);
-            graphics.DrawEllipse(pen, _boxi);
+            Pen pen = new Pen(Color.DimGray, 1.2f*_ratio);
+            graphics.FillEllipse(Brushes.LightGray,_box);
+            graphics.DrawEllipse(pen, _box);
 
 
-            var font = new Font(GH_FontServer.FamilyStandard, 8*_rati, FontStyle.Regular);
-            var sf = graphics.MeasureString(Folen, font);
-            var pd = _boxi.Location;
-            pd.X += (_boxi.Width - sf.Width) / 2;
-            pd.Y += (_boxi.Height - sf.Height) / 2;
-            graphics.DrawString(Folen, font, Brushes.Black, pd);
+            var font = new Font(GH_FontServer.FamilyStandard, 8*_ratio, FontStyle.Regular);
+            var sf = graphics.MeasureString(Label, font);
+            var pd = _box.Location;
+            pd.X += (_box.Width - sf.Width) / 2;
+            pd.Y += (_box.Height - sf.Height) / 2;
+            graphics.DrawString(Label, font, Brushes.Black, pd);
             font.Dispose();
             pen.Dispose();
         }

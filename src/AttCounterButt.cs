@@ -15,15 +15,15 @@ internal class AttCounterButt : AttButt
         protected override void Layout()
         {
             base.Layout();
-            var bd = this.Bounds;
-            bd.Inflate(80,0);
-            Bounds = bd;
+            var bounds = Bounds;
+            bounds.Inflate(80,0);
+            Bounds = bounds;
 
-            var sss = Owner.NickName.Split(',');
-            if (sss.Length > 1)
+            var parts = Owner.NickName.Split(',');
+            if (parts.Length > 1)
             {
                 int x, y;
-                if (int.TryParse(sss[0], out x) && int.TryParse(sss[1], out y))
+                if (int.TryParse(parts[0], out x) && int.TryParse(parts[1], out y))
                     _size = new Size(x, y);
             }
         }
@@ -31,10 +31,10 @@ internal class AttCounterButt : AttButt
         {
             base.Render(canvas, graphics, channel);
             if (channel != GH_CanvasChannel.Objects) return;
-            var cx =
+            var count =
                           ((ICounter) Owner).Count;
   
-            graphics.DrawString(cx.ToString("00"), _font, Brushes.Black, PointF.Add(Pivot, _size));
+            graphics.DrawString(count.ToString("00"), _font, Brushes.Black, PointF.Add(Pivot, _size));
         }
     }
 

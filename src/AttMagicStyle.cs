@@ -10,7 +10,7 @@ namespace Heteroptera
 {
     internal class AttMagicStyleAttribute : GH_ComponentAttributes
     {
-        private bool _ew;
+        private bool _styled;
 
         private int _fillet = 10;
 
@@ -25,50 +25,50 @@ namespace Heteroptera
         protected override void Layout()
         {
             base.Layout();
-            int dpath = 20;
-            var pos = new Size(15, 10);
-            string[] name = Owner.NickName.Split(',');
-            switch (name.Length)
+            int gripSpacing = 20;
+            var gripSize = new Size(15, 10);
+            string[] parts = Owner.NickName.Split(',');
+            switch (parts.Length)
             {
                 case 6:
-                    float.TryParse(name[5], out _thickness);
+                    float.TryParse(parts[5], out _thickness);
                     goto case 5;
                 case 5:
-                    int.TryParse(name[4], out _offset);
+                    int.TryParse(parts[4], out _offset);
                     goto case 4;
                 case 4:
-                    if (File.Exists(name[3])) _imagefile = name[3];
-                    else int.TryParse(name[3], out _fillet);
+                    if (File.Exists(parts[3])) _imagefile = parts[3];
+                    else int.TryParse(parts[3], out _fillet);
                     goto case 3;
                 case 3:
-                    int nn1;
-                    if (int.TryParse(name[2], out nn1)) dpath = nn1;
+                    int value;
+                    if (int.TryParse(parts[2], out value)) gripSpacing = value;
                     goto case 2;
                 case 2:
-                    _ew = true;
-                    int ss;
-                    if (int.TryParse(name[0], out nn1) && int.TryParse(name[1], out ss))
+                    _styled = true;
+                    int height;
+                    if (int.TryParse(parts[0], out value) && int.TryParse(parts[1], out height))
                     {
-                        var pivot = new PointF(Pivot.X - nn1/2, Pivot.Y - ss/4);
-                        Bounds = new RectangleF(pivot, new SizeF(nn1, ss));
-                        float ni = Bounds.Top;
-                        float no = Bounds.Top;
+                        var pivot = new PointF(Pivot.X - value/2, Pivot.Y - height/4);
+                        Bounds = new RectangleF(pivot, new SizeF(value, height));
+                        float inputY = Bounds.Top;
+                        float outputY = Bounds.Top;
                         foreach (
-                            IGH_Param attrs in Owner.Params)
-                            if (attrs.Attributes.HasInputGrip)
+                            IGH_Param param in Owner.Params)
+                            if (param.Attributes.HasInputGrip)
                             {
-                                ni += dpath;
-                                attrs.Attributes.Pivot = new PointF(Bounds.Left, ni);
-                                attrs.Attributes.Bounds =
-                                    new RectangleF(attrs.Attributes.Pivot, pos);
+                                inputY += gripSpacing;
+                                param.Attributes.Pivot = new PointF(Bounds.Left, inputY);
+                                param.Attributes.Bounds =
+                                    new RectangleF(param.Attributes.Pivot, gripSize);
                             }
-                            else if (attrs.Attributes.HasOutputGrip)
+                            else if (param.Attributes.HasOutputGrip)
                             {
-                                no += dpath;
-                                attrs.Attributes.Pivot = new PointF(Bounds.Right, no);
-                                var dd = attrs.Attributes.Pivot;
-                                dd.X -= pos.Width;
-                                attrs.Attributes.Bounds = new RectangleF(dd, pos);
+                                outputY += gripSpacing;
+                                param.Attributes.Pivot = new PointF(Bounds.Right, outputY);
+                                var gripPivot = param.Attributes.Pivot;
+                                gripPivot.X -= gripSize.Width;
+                                param.Attributes.Bounds = new RectangleF(gripPivot, gripSize);
                             }
                     }
                     break;
@@ -78,19 +78,19 @@ namespace Heteroptera
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
         {
             base.Render(canvas, graphics, channel);
-            if (!_ew) return;
+            if (!_styled) return;
             if (channel == GH_CanvasChannel.Objects)
             {
-                var bb = Bounds;
+                var box = Bounds;
                 if (_imagefile != "")
                 {
-                    Image theImage = Image.FromFile(_imagefile);
-                    bb.Inflate(-_offset, -_offset);
-                    float asp = theImage.Height/(float) theImage.Width;
-                    float desheight = bb.Width*asp;
-                    if (desheight < bb.Height) bb.Inflate(0, (desheight - bb.Height)/2);
-                    else bb.Inflate((bb.Height/asp - bb.Width)/2, 0);
-                    graphics.DrawImage(theImage, bb);
+                    Image image = Image.FromFile(_imagefile);
+                    box.Inflate(-_offset, -_offset);
+                    float aspect = image.Height/(float) image.Width;
+                    float desiredHeight = box.Width*aspect;
+                    if (desiredHeight < box.Height) box.Inflate(0, (desiredHeight - box.Height)/2);
+                    else box.Inflate((box.Height/aspect - box.Width)/2, 0);
+                    graphics.DrawImage(image, box);
                 }
             }
             if (channel == GH_CanvasChannel.Overlay)
@@ -108,24 +108,24 @@ namespace Heteroptera
         public static GraphicsPath RoundedRect(Rectangle bounds, int radius)
         {
             int diameter = radius*2;
-            var vecv = new Size(diameter, diameter);
-            var arc = new Rectangle(bounds.Location, vecv);
-            var rpth = new GraphicsPath();
+            var size = new Size(diameter, diameter);
+            var arc = new Rectangle(bounds.Location, size);
+            var path = new GraphicsPath();
             if (radius == 0)
             {
-                rpth.AddRectangle(bounds);
-                return rpth;
+                path.AddRectangle(bounds);
+                return path;
             }
 
-            rpth.AddArc(arc, 180, 90);
+            path.AddArc(arc, 180, 90);
             arc.X = bounds.Right - diameter;
-            rpth.AddArc(arc, 270, 90);
+            path.AddArc(arc, 270, 90);
             arc.Y = bounds.Bottom - diameter;
-            rpth.AddArc(arc, 0, 90);
+            path.AddArc(arc, 0, 90);
             arc.X = bounds.Left;
-            rpth.AddArc(arc, 90, 90);
-            rpth.CloseFigure();
-            return rpth;
+            path.AddArc(arc, 90, 90);
+            path.CloseFigure();
+            return path;
         }
     }
 }

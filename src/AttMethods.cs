@@ -7,7 +7,7 @@ namespace Heteroptera
     internal class AttMethods
     {
         public static readonly Font FontRs = new Font(FontFamily.GenericMonospace, 4);
-        public static void Addresetdisplay(GH_ComponentAttributes att, GH_CanvasChannel channel, Graphics graphics, bool reset)
+        public static void AddResetDisplay(GH_ComponentAttributes att, GH_CanvasChannel channel, Graphics graphics, bool reset)
         {
             if (channel != GH_CanvasChannel.Wires) return;
             PointF pivot = att.Pivot;

@@ -15,9 +15,9 @@ namespace Heteroptera
         {
             base.Render(canvas, graphics, channel);
             if (channel != GH_CanvasChannel.Objects) return;
-            var q = Pivot;
-            q.Y += 12f;
-            graphics.DrawString("RF", AttMethods.FontRs, Brushes.DimGray, q);
+            var position = Pivot;
+            position.Y += 12f;
+            graphics.DrawString("RF", AttMethods.FontRs, Brushes.DimGray, position);
         }
 
         public override GH_ObjectResponse RespondToMouseDoubleClick(GH_Canvas sender, GH_CanvasMouseEvent e)

@@ -18,8 +18,8 @@ namespace Heteroptera
             string res = string.Join("\n",
                 Owner.Params.Output.Where(i =>
                 {
-                    var sb = i.VolatileData;
-                    return !sb.IsEmpty && sb.AllData(false).FirstOrDefault() != null;
+                    var data = i.VolatileData;
+                    return !data.IsEmpty && data.AllData(false).FirstOrDefault() != null;
                 })
                     .Select(i => i.Name + ": " + i.VolatileData.AllData(false).First()));
             graphics.DrawString(res, new Font(FontFamily.GenericMonospace, 7), Brushes.Maroon, new PointF(Bounds.X, Bounds.Y + Bounds.Height + 10));

@@ -16,7 +16,7 @@ namespace Heteroptera
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
         {
             base.Render(canvas, graphics, channel);
-            AttMethods.Addresetdisplay(this, channel, graphics, Reset);
+            AttMethods.AddResetDisplay(this, channel, graphics, Reset);
         }
 
         public override GH_ObjectResponse RespondToMouseDoubleClick(GH_Canvas sender, GH_CanvasMouseEvent e)

@@ -4,7 +4,7 @@ namespace Heteroptera
 {
     public abstract class ButtComponent : GH_Component
     {
-        public static readonly GH_Exposure[] KXP =
+        public static readonly GH_Exposure[] Exposures =
             {
                 GH_Exposure.primary,
                 GH_Exposure.secondary,
@@ -12,25 +12,25 @@ namespace Heteroptera
                 GH_Exposure.quarternary, GH_Exposure.quinary, GH_Exposure.senary, GH_Exposure.septenary
             };
 
-        private GH_Exposure cExposure;
+        private GH_Exposure _exposure;
 
         protected ButtComponent(string name, string nickname, string description,
             string subCategory, string buttonName, int exposure)
             : base(name, nickname, description, "Heteroptera", subCategory)
         {
-            cExposure = KXP[exposure];
+            _exposure = Exposures[exposure];
 
             if (buttonName == "")
                 return;
             var att = (AttButt)m_attributes;
-            att.Namec = buttonName;
+            att.ButtonName = buttonName;
         }
 
         public override GH_Exposure Exposure
         {
             get
             {
-                return cExposure;
+                return _exposure;
             }
         }
 
