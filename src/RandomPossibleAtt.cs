@@ -56,70 +56,70 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var n = 0;
-            var f = 0.0;
-            var k = 0.0;
+            var seed = 0;
+            var randomness = 0.0;
+            var possibility = 0.0;
 
-            var ps = new List<Point3d>();
-            var ad = new List<IGH_Goo>();
+            var points = new List<Point3d>();
+            var attractors = new List<IGH_Goo>();
 
-            da.GetDataList(0, ps);
-            da.GetDataList(1, ad);
+            da.GetDataList(0, points);
+            da.GetDataList(1, attractors);
 
-            var dsa = da.GetData(4, ref n);
+            var hasSeed = da.GetData(4, ref seed);
 
-            if (dsa)
-                _rnd = new Random(n);
+            if (hasSeed)
+                _rnd = new Random(seed);
 
-            da.GetData(3, ref k);
-            da.GetData(2, ref f);
-
-
-
-            var pc = ad.OfType<GH_Curve>().ToList().Select(s => s.Value).ToList();
-            var qt = ad.OfType<GH_Point>().ToList().Select(s => s.Value).ToList();
-
-            var t = new List<double>();
+            da.GetData(3, ref possibility);
+            da.GetData(2, ref randomness);
 
 
-            foreach (var sp in ps)
+
+            var curves = attractors.OfType<GH_Curve>().ToList().Select(s => s.Value).ToList();
+            var attractorPoints = attractors.OfType<GH_Point>().ToList().Select(s => s.Value).ToList();
+
+            var measures = new List<double>();
+
+
+            foreach (var sp in points)
             {
-                var pt = qt.Select(p => p.DistanceTo(sp)).ToList();
+                var distances = attractorPoints.Select(p => p.DistanceTo(sp)).ToList();
 
-                foreach (var p in pc)
+                foreach (var curve in curves)
                 {
-                    double tp;
-                    p.ClosestPoint(sp, out tp);
-                    pt.Add(sp.DistanceTo(p.PointAt(tp)));
+                    double t;
+                    curve.ClosestPoint(sp, out t);
+                    distances.Add(sp.DistanceTo(curve.PointAt(t)));
                 }
 
-                double mv = 1;
-                var a = pt.Count;
+                double product = 1;
+                var count = distances.Count;
 
-                foreach (var pl in pt)
-                    mv *= pl;
+                foreach (var distance in distances)
+                    product *= distance;
 
-                t.Add(Math.Pow(mv, 1.0/a/100));
+                measures.Add(Math.Pow(product, 1.0/count/100));
             }
 
-            var I = new Interval(t.Max(), t.Min());
+            var domain = new Interval(measures.Max(), measures.Min());
 
-            var gp = t.Select(cx => I.NormalizedParameterAt(cx)).ToList();
+            var normalized = measures.Select(c => domain.NormalizedParameterAt(c)).ToList();
 
-            var possibility = gp.Select(rr => Poss(rr, f, k)).ToList();
+            var possible = normalized.Select(value => IsPossible(value, randomness, possibility)).ToList();
 
-            var rp = ps.Where((q,i)=>possibility[i]).ToList();
+            var possiblePoints = points.Where((point, i)=>possible[i]).ToList();
 
-            da.SetDataList(0, rp);
-            da.SetDataList(1, possibility);
+            da.SetDataList(0, possiblePoints);
+            da.SetDataList(1, possible);
         }
 
-        private bool Poss(double a, double r, double p)
+        private bool IsPossible(double value, double randomness, double possibility)
         {
-            var rt = _rnd.NextDouble() * 2 - 1;
-            a = a + r * rt;
+            var deviation = _rnd.NextDouble() * 2 - 1;
+            value = value + randomness * deviation;
 
-            return a > (1 - p);
+            return value > (1 - possibility);
         }
 
     }

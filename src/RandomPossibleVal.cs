@@ -37,7 +37,7 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess da)
         {
             var seedInt = 0;
-            double rndness = 0, poss = 0;
+            double randomness = 0, possibility = 0;
 
             var geometries = new List<IGH_Goo>();
             var values = new List<double>();
@@ -46,27 +46,27 @@ namespace Heteroptera
             da.GetDataList(1, values);
 
             if (da.GetData(4, ref seedInt)) _rnd = new System.Random(seedInt);
-            da.GetData(3, ref poss);
-            da.GetData(2, ref rndness);
+            da.GetData(3, ref possibility);
+            da.GetData(2, ref randomness);
 
             var max = values.Max();
 
-            var possibility =
-                values.Select(rr => Poss(rr, rndness, poss, max)).ToList();
+            var possible =
+                values.Select(value => IsPossible(value, randomness, possibility, max)).ToList();
 
-            var geos =
-                geometries.Where((n, i) => i < possibility.Count && possibility[i]).ToList();
+            var possibleItems =
+                geometries.Where((item, i) => i < possible.Count && possible[i]).ToList();
 
-            da.SetDataList(0, geos);
-            da.SetDataList(1, possibility);
+            da.SetDataList(0, possibleItems);
+            da.SetDataList(1, possible);
         }
 
-        private bool Poss(double a, double r, double p, double max)
+        private bool IsPossible(double value, double randomness, double possibility, double max)
         {
-            var rnd = (_rnd.NextDouble() * max * 2) - max;
+            var deviation = (_rnd.NextDouble() * max * 2) - max;
 
-            a += r * rnd;
-            return a > (max - p);
+            value += randomness * deviation;
+            return value > (max - possibility);
         }
     }
 }
