@@ -12,7 +12,7 @@ namespace Heteroptera
 	public class RandomDirection:GH_Component
 	{
 		private System.Random _rnd = new System.Random();
-		private readonly double _pix =  Math.PI*2;
+		private readonly double _twoPi =  Math.PI*2;
 
         public RandomDirection():base(	"Random Direction", "RND Direction",
 		                            "Create random unit vectors" + Heteroptera.Properties.Resources.s_refresh +" ",
@@ -35,10 +35,10 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
 		{
 			Menu_AppendSeparator(menu);
-			Menu_AppendItem(menu,"Planar",Lingoba,true,GetValue("isflat",false)).ToolTipText = "Generate items in Phi Plane";
+			Menu_AppendItem(menu,"Planar",Menu_PlanarClicked,true,GetValue("isflat",false)).ToolTipText = "Generate items in Phi Plane";
 		}
 
-		public void Lingoba(object sender, EventArgs e)
+		public void Menu_PlanarClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             SetValue("isflat",!GetValue("isflat",false));
@@ -67,7 +67,7 @@ namespace Heteroptera
             double a;
             var b = 0.0;
 			for (var i = 0;i<n;i ++) {
-				a = Rnd(_pix) ;
+				a = Rnd(_twoPi) ;
 			if (GetValue("isflat",false))  b = 0;
 				else   b = Math.Asin(Rnd(1))*(Rnd(2)<1?1:-1);
 				vects.Add(Pointer(a,b));

@@ -27,10 +27,10 @@ namespace Heteroptera
         {
             Menu_AppendSeparator(menu);
 
-            Menu_AppendItem(menu, "Planar", Lingoba, true, GetValue("isflat", false)).ToolTipText = "Generate items in Phi Plane";
+            Menu_AppendItem(menu, "Planar", Menu_PlanarClicked, true, GetValue("isflat", false)).ToolTipText = "Generate items in Phi Plane";
         }
 
-        public void Lingoba(object sender, EventArgs e)
+        public void Menu_PlanarClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             SetValue("isflat", !GetValue("isflat", false));
@@ -54,23 +54,23 @@ namespace Heteroptera
             var n = 0;
             da.GetData(0, ref n);
 
-            var r = default(Interval);
-            da.GetData(1, ref r);
+            var length = default(Interval);
+            da.GetData(1, ref length);
 
             Message = GetValue("isflat", false) ? "Planar" : "Three-Dimensional";
 
-            var g = new List<Vector3d>();
+            var vectors = new List<Vector3d>();
 
-            double pi, psi, tt = 0;
+            double phi, psi, planarPsi = 0;
 
             for (var i = 0; i < n; i++)
             {
-                pi = Rnd(2 * Math.PI);
-                psi = GetValue("isflat", false) ? tt : Math.Asin(Rnd(1)) * ((Rnd(2) < 1) ? 1 : -1);
-                g.Add(Pointer(pi, psi) * r.ParameterAt(Rnd(1)));
+                phi = Rnd(2 * Math.PI);
+                psi = GetValue("isflat", false) ? planarPsi : Math.Asin(Rnd(1)) * ((Rnd(2) < 1) ? 1 : -1);
+                vectors.Add(Pointer(phi, psi) * length.ParameterAt(Rnd(1)));
             }
 
-            da.SetDataList(0, g);
+            da.SetDataList(0, vectors);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Heteroptera
 {
     public class Random_Plane : GH_Component
     {
-        private readonly double _pix = Math.PI * 2;
+        private readonly double _twoPi = Math.PI * 2;
         private readonly System.Random _rnd = new System.Random();
 
         public Random_Plane() : base("Random Plane", "RandomPlane", "Create a random plane on a point", P.HeteroTitle, P.RandomSub) { }
@@ -18,7 +18,7 @@ namespace Heteroptera
         {
             get
             {
-                var a = Rnd(_pix);
+                var a = Rnd(_twoPi);
                 var b = Math.Asin(Rnd(1)) * ((Rnd(2) < 1) ? 1 : -1);
                 return Pointer(a, b);
             }
@@ -40,11 +40,11 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            var p = default(Point3d);
+            var origin = default(Point3d);
 
-            DA.GetData(0, ref p);
+            DA.GetData(0, ref origin);
 
-            DA.SetData(0, new Plane(p, RandVec, RandVec));
+            DA.SetData(0, new Plane(origin, RandVec, RandVec));
         }
 
         private Vector3d Pointer(double a, double b)

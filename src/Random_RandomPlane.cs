@@ -9,7 +9,7 @@ namespace Heteroptera
 {
     public class Random_RandomPlane : GH_Component
     {
-        private readonly double _pix = Math.PI * 2;
+        private readonly double _twoPi = Math.PI * 2;
         private readonly Random _rnd = new Random();
 
         public Random_RandomPlane()
@@ -24,7 +24,7 @@ namespace Heteroptera
         {
             get
             {
-                var a = Rnd(_pix);
+                var a = Rnd(_twoPi);
                 var b = Math.Asin(Rnd(1)) * (Rnd(2) < 1 ? 1 : -1);
                 return Pointer(a, b);
             }
@@ -46,9 +46,9 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            var and = new Point3d();
-            DA.GetData(0, ref and);
-            DA.SetData(0, new Plane(and, RandVec, RandVec));
+            var origin = new Point3d();
+            DA.GetData(0, ref origin);
+            DA.SetData(0, new Plane(origin, RandVec, RandVec));
         }
 
         private Vector3d Pointer(double a, double b)
