@@ -12,13 +12,12 @@ namespace Heteroptera
     {
         const string _randomModeS = "rMode";
 
-        Func<double> RR;
+        Func<double> NextRandom;
 
-        string[] modetect = { "No", "St", "Si", "Ga" };
+        string[] modePrefixes = { "No", "St", "Si", "Ga" };
 
         string[] messages = { "Normal", "Standard", "Sinusoidal", "Gaussian" };
 
-        double PI = Math.PI;
         public Randomx() : base("Random", "RND", "Generates random numbers \n" + P.s_refresh + "\nRandom numbers " + "are generated in a range of [0 to 1] in case of using 'Normal Mode' otherwise the range would be [-1 to 1] in " + "'Standard' or 'Gaussian' modes.") { }
 
         protected override Bitmap Icon => P.c_H_Random;
@@ -31,21 +30,21 @@ namespace Heteroptera
 
             var mode = GetValue(_randomModeS, 0);
 
-            Menu_AppendItem(menu, "Normal     [ 0 to 1]", Bipolariom, true, mode == 0).ToolTipText = "Random numbers would be generated in range of 0 to 1";
+            Menu_AppendItem(menu, "Normal     [ 0 to 1]", Menu_ModeClicked, true, mode == 0).ToolTipText = "Random numbers would be generated in range of 0 to 1";
 
-            Menu_AppendItem(menu, "Standard   [-1 to 1]", Bipolariom, true, mode == 1).ToolTipText = "Random numbers would be generated in range of -1 to 1";
+            Menu_AppendItem(menu, "Standard   [-1 to 1]", Menu_ModeClicked, true, mode == 1).ToolTipText = "Random numbers would be generated in range of -1 to 1";
 
-            Menu_AppendItem(menu, "Sinusoidal [-1 to 1]", Bipolariom, true, mode == 2).ToolTipText = "Random numbers would be prone ro be generated " + "in range of -1 to 1 with higher probability near zero number with cylindrical distribution";
+            Menu_AppendItem(menu, "Sinusoidal [-1 to 1]", Menu_ModeClicked, true, mode == 2).ToolTipText = "Random numbers would be prone ro be generated " + "in range of -1 to 1 with higher probability near zero number with cylindrical distribution";
 
-            Menu_AppendItem(menu, "Gaussian   [-1 to 1]", Bipolariom, true, mode == 3).ToolTipText = "Random numbers would be prone ro be generated almost in range of -1 to 1 " + "with higher probability near zero number with Gaussian distribution";
+            Menu_AppendItem(menu, "Gaussian   [-1 to 1]", Menu_ModeClicked, true, mode == 3).ToolTipText = "Random numbers would be prone ro be generated almost in range of -1 to 1 " + "with higher probability near zero number with Gaussian distribution";
 
             Menu_AppendSeparator(menu);
         }
 
-        public void Bipolariom(object sender, EventArgs e)
+        public void Menu_ModeClicked(object sender, EventArgs e)
         {
             RecordUndoEvent(_randomModeS);
-            SetValue(_randomModeS, modetect.ToList().IndexOf(sender.ToString().Substring(0, 2)));
+            SetValue(_randomModeS, modePrefixes.ToList().IndexOf(sender.ToString().Substring(0, 2)));
             ExpireSolution(true);
         }
 
@@ -69,28 +68,28 @@ namespace Heteroptera
             var u1 = _rnd.NextDouble();
             var u2 = _rnd.NextDouble();
 
-            var sep = Math.Sqrt(-2.0 * Math.Log(u1));
-            var form = 2 * Math.PI * u2;
+            var radius = Math.Sqrt(-2.0 * Math.Log(u1));
+            var angle = 2 * Math.PI * u2;
 
-            return (sep * Math.Cos(form)) / 3.0;
+            return (radius * Math.Cos(angle)) / 3.0;
         }
 
         protected override void BeforeSolveInstance()
         {
             var mode = GetValue(_randomModeS, 0);
 
-            RR = mode switch
+            NextRandom = mode switch
             {
                 0 => _rnd.NextDouble,
                 1 => () => ((_rnd.NextDouble() * 2) - 1),
-                2 => () => Math.Asin((_rnd.NextDouble() * 2) - 1) / PI * 2,
+                2 => () => Math.Asin((_rnd.NextDouble() * 2) - 1) / Math.PI * 2,
                 _ => RandomGauss,
             };
 
-            var pp = Attributes.Pivot;
+            var pivot = Attributes.Pivot;
 
             // ReSharper disable once PossibleLossOfFraction
-            var seed = (int)(pp.X * 1000 + pp.Y) + _rnd.Next(656468491);
+            var seed = (int)(pivot.X * 1000 + pivot.Y) + _rnd.Next(656468491);
 
             _rnd = new System.Random(seed);
             Message = messages[mode];
@@ -106,7 +105,7 @@ namespace Heteroptera
                 _rnd = new System.Random();
             }
 
-            da.SetDataList(0, Enumerable.Range(0, n).Select(i => RR()));
+            da.SetDataList(0, Enumerable.Range(0, n).Select(i => NextRandom()));
         }
     }
 }

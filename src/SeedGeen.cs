@@ -36,21 +36,21 @@ namespace Heteroptera
 
             da.GetData(0, ref n);
 
-            var pp = Attributes.Pivot;
+            var pivot = Attributes.Pivot;
 
             // ReSharper disable once PossibleLossOfFraction
-            var seed = (int)(pp.X * 1000 + pp.Y) + _rnd.Next(10000);
+            var seed = (int)(pivot.X * 1000 + pivot.Y) + _rnd.Next(10000);
 
             _rnd = new System.Random(seed);
             da.GetData(0, ref n);
 
-            var se = new System.Collections.Generic.List<int>();
+            var seeds = new System.Collections.Generic.List<int>();
             for (var i = 0; i < n; i++)
-                se.Add(Rndi());
-            da.SetDataList(0, se);
+                seeds.Add(NextSeed());
+            da.SetDataList(0, seeds);
         }
 
-        private int Rndi()
+        private int NextSeed()
         {
             return _rnd.Next();
         }
