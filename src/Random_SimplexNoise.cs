@@ -8,7 +8,7 @@ namespace Heteroptera
 {
     public class Random_SimplexNoise : Random_Component
     {
-        private SimplexNoise q;
+        private SimplexNoise _noise;
 
         public Random_SimplexNoise() : base("Simplex Noise", "SimplexNoise", "Generates a Simplex-Noise number set") { }
 
@@ -30,12 +30,12 @@ namespace Heteroptera
         protected override void BeforeSolveInstance()
         {
             base.BeforeSolveInstance();
-            q = new SimplexNoise(Seed);
+            _noise = new SimplexNoise(Seed);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            var y = 0.0;
+            var coordinate = 0.0;
             var scale = 1.0;
 
             DA.GetData(4, ref scale);
@@ -46,16 +46,16 @@ namespace Heteroptera
 
             // ReSharper disable once ForCanBeConvertedToForeach
             for (var i = 0; i < 4; i++)
-                if (DA.GetData(i, ref y)) x.Add(y / scale);
+                if (DA.GetData(i, ref coordinate)) x.Add(coordinate / scale);
 
             var value =
                 x.Count switch
                 {
-                    1 => q.Evaluate(x[0], 0),
-                    2 => q.Evaluate(x[0], x[1]),
-                    3 => q.Evaluate(x[0], x[1], x[2]),
-                    4 => q.Evaluate(x[0], x[1], x[2], x[3]),
-                    _ => q.Evaluate(0, 0),
+                    1 => _noise.Evaluate(x[0], 0),
+                    2 => _noise.Evaluate(x[0], x[1]),
+                    3 => _noise.Evaluate(x[0], x[1], x[2]),
+                    4 => _noise.Evaluate(x[0], x[1], x[2], x[3]),
+                    _ => _noise.Evaluate(0, 0),
                 };
 
             DA.SetData(0, value);

@@ -45,17 +45,17 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             double t = 0;
-            double s = 1;
-            DA.GetData(2, ref s);
-            if (s < 0.001) return;
-            Noise.Scale = s;
-            var ptz = new List<Point3d>();
-            DA.GetDataList(0, ptz);
-            var doing = DA.GetData(1, ref t)
-                ? ptz.Select(i => Noise.Evaluate(i, t))
-                : ptz.Select(i => Noise.Evaluate(i));
-            DA.SetDataList(0, doing);
-            DA.SetDataList(1, doing.Select(i => new VectorX(i).TensColor()));
+            double scale = 1;
+            DA.GetData(2, ref scale);
+            if (scale < 0.001) return;
+            Noise.Scale = scale;
+            var points = new List<Point3d>();
+            DA.GetDataList(0, points);
+            var vectors = DA.GetData(1, ref t)
+                ? points.Select(p => Noise.Evaluate(p, t))
+                : points.Select(p => Noise.Evaluate(p));
+            DA.SetDataList(0, vectors);
+            DA.SetDataList(1, vectors.Select(v => new VectorX(v).TensColor()));
         }
 
         protected override Bitmap Icon => Resources.r_SimplexVector;
