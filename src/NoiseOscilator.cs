@@ -14,8 +14,8 @@ namespace Heteroptera
         private List<List<double>> _lifes;
         private List<List<double>> _noiseNodes;
         private List<double> _noises;
-        private List<double> _sts;
-        private readonly int[] _spds = { -1, 96, 32, 8 };
+        private List<double> _states;
+        private readonly int[] _delays = { -1, 96, 32, 8 };
 
         public NoiseOscilator()
             : base("Noise Oscillator", "Noise",
@@ -42,11 +42,10 @@ namespace Heteroptera
         {
             base.AppendAdditionalMenuItems(menu);
             Menu_AppendSeparator(menu);
-            var items = new ToolStripMenuItem[4];
-            items[0] = Menu_AppendItem(menu, "Self-Engine off", Menu_Clicked, true, GetValue("referenceAll", 2) == 0);
-            items[1] = Menu_AppendItem(menu, "Slow (96ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 1);
-            items[2] = Menu_AppendItem(menu, "Edge (32ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 2);
-            items[3] = Menu_AppendItem(menu, "Fast (8ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 3);
+            Menu_AppendItem(menu, "Self-Engine off", Menu_Clicked, true, GetValue("referenceAll", 2) == 0);
+            Menu_AppendItem(menu, "Slow (96ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 1);
+            Menu_AppendItem(menu, "Edge (32ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 2);
+            Menu_AppendItem(menu, "Fast (8ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 3);
             Menu_AppendSeparator(menu);
         }
 
@@ -86,37 +85,36 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var referenceMode = _spds[GetValue("referenceAll", 2)];
+            var delay = _delays[GetValue("referenceAll", 2)];
             var doLoop = GetValue("referenceAll", 2) > 0;
 
             var steps = 20;
-            double liklihood = 0;
+            double likelihood = 0;
             var num = 0;
-            da.GetData(0, ref liklihood);
+            da.GetData(0, ref likelihood);
             da.GetData(1, ref steps);
             da.GetData(2, ref num);
 
-            var facer = (0.3);
-            var numof = num;
+            var peak = 0.3;
 
             steps = steps < 1 ? 1 : steps;
 
-            var fs = (1.0 / steps);
+            var step = 1.0 / steps;
 
-            var rndf = new Random(_seeder.Next());
-            var rndl = new Random(_seeder.Next() + 1);
+            var nodeRandom = new Random(_seeder.Next());
+            var lifeRandom = new Random(_seeder.Next() + 1);
 
             //some sort of temporary initialization
             try
             {
-                var tmep1 = _noiseNodes.Count;
+                var nodeCount = _noiseNodes.Count;
             }
             catch
             {
                 _noiseNodes = new List<List<double>>();
-                rndf = new Random(_seeder.Next() + 43);
+                nodeRandom = new Random(_seeder.Next() + 43);
                 _lifes = new List<List<double>>();
-                _sts = new List<double>();
+                _states = new List<double>();
                 _noises = new List<double>();
                 _seeder = new Random();
 
@@ -124,71 +122,71 @@ namespace Heteroptera
 
             var len = _noises.Count;
 
-            if (len < numof)
-                for (var r = len; r < numof; r++)
+            if (len < num)
+                for (var r = len; r < num; r++)
                 {
-                    _sts.Add(0);
+                    _states.Add(0);
                     _lifes.Add(new List<double> {0});
-                    _noiseNodes.Add(new List<double> {rndf.NextDouble()});
+                    _noiseNodes.Add(new List<double> {nodeRandom.NextDouble()});
                     _noises.Add(0);
                 }
-            else if (len > numof)
+            else if (len > num)
             {
-                _noises.RemoveRange(numof, len - numof);
-                _lifes.RemoveRange(numof, len - numof);
-                _sts.RemoveRange(numof, len - numof);
-                _noiseNodes.RemoveRange(numof, len - numof);
+                _noises.RemoveRange(num, len - num);
+                _lifes.RemoveRange(num, len - num);
+                _states.RemoveRange(num, len - num);
+                _noiseNodes.RemoveRange(num, len - num);
             }
 
-            rndf = new Random(_seeder.Next());
-            for (var noNum = 0; noNum < numof; noNum++)
+            nodeRandom = new Random(_seeder.Next());
+            for (var oscillator = 0; oscillator < num; oscillator++)
             {
 
 
-                if (noNum == 0 | _seeder.NextDouble() < liklihood)
+                if (oscillator == 0 | _seeder.NextDouble() < likelihood)
                 {
-                    rndl.Next();
-                    rndl.Next();
-                    rndf.Next();
+                    lifeRandom.Next();
+                    lifeRandom.Next();
+                    nodeRandom.Next();
                 }
 
                 //creating lifeSpan list
-                var spNum = _lifes[noNum].Count;
+                var lifeCount = _lifes[oscillator].Count;
 
-                if (spNum < 2 || rndl.NextDouble() < liklihood)
+                if (lifeCount < 2 || lifeRandom.NextDouble() < likelihood)
                 {
-                    _noiseNodes[noNum].Add(rndf.NextDouble());
-                    _lifes[noNum].Add(0.0);
-                    spNum++;
+                    _noiseNodes[oscillator].Add(nodeRandom.NextDouble());
+                    _lifes[oscillator].Add(0.0);
+                    lifeCount++;
                 }
 
 
-                for (var i = 0; i < spNum; i++)
+                for (var i = 0; i < lifeCount; i++)
                 {
-                    _lifes[noNum][i] += fs;
-                    if (_lifes[noNum][i] > 1)
+                    _lifes[oscillator][i] += step;
+                    if (_lifes[oscillator][i] > 1)
                     {
-                        _noiseNodes[noNum].RemoveAt(i);
-                        _lifes[noNum].RemoveAt(i);
-                        spNum--;
+                        _noiseNodes[oscillator].RemoveAt(i);
+                        _lifes[oscillator].RemoveAt(i);
+                        lifeCount--;
                     }
                 }
 
 
-                var d = 0.0;
+                var motion = 0.0;
 
-                for (var i = 0; i < spNum; i++)
-                    d += (_noiseNodes[noNum][i] - _sts[noNum])*Dig(_lifes[noNum][i], facer);
+                for (var i = 0; i < lifeCount; i++)
+                    motion += (_noiseNodes[oscillator][i] - _states[oscillator])*Envelope(_lifes[oscillator][i], peak);
 
-                _sts[noNum] += d*fs;
-                _noises[noNum] = ((_sts[noNum] - 0.5)*4);
+                _states[oscillator] += motion*step;
+                _noises[oscillator] = ((_states[oscillator] - 0.5)*4);
             }
 
             da.SetDataList(0, _noises);
 
             if (!doLoop) return;
             var doc = OnPingDocument();
-            doc?.ScheduleSolution(referenceMode, ScheduleCallback);
+            doc?.ScheduleSolution(delay, ScheduleCallback);
         }
 
         private void ScheduleCallback(GH_Document document)
@@ -196,9 +194,9 @@ namespace Heteroptera
             ExpireSolution(false);
         }
 
-        private double Dig(double x, double s)
+        private double Envelope(double life, double peak)
         {
-            return x < s ? (x / s) : ((s - 1) * (x - 1));
+            return life < peak ? (life / peak) : ((peak - 1) * (life - 1));
         }
     }
 }

@@ -18,11 +18,11 @@ namespace Heteroptera
 
         List<Vector3d> _wanders;
 
-        readonly double _pix = Math.PI * 2;
+        readonly double _twoPi = Math.PI * 2;
 
         private System.Random _seeder = new System.Random();
 
-        readonly int[] _spds = { -1, 96, 32, 8 };
+        readonly int[] _delays = { -1, 96, 32, 8 };
 
         bool isplanar = false;
 
@@ -39,18 +39,18 @@ namespace Heteroptera
         {
             base.AppendAdditionalMenuItems(menu);
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "2D Vetors", Clicx, true, isplanar).ToolTipText = "Flatten Vector";
+            Menu_AppendItem(menu, "2D Vetors", Menu_PlanarClicked, true, isplanar).ToolTipText = "Flatten Vector";
             Menu_AppendSeparator(menu);
 
-            var off = Menu_AppendItem(menu, "Self-Engine off", Menu_Clicked, true, GetValue("referenceAll", 2) == 0);
-            var slow = Menu_AppendItem(menu, "Slow (96ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 1);
-            var mid = Menu_AppendItem(menu, "Edge (32ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 2);
-            var high = Menu_AppendItem(menu, "Fast (8ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 3);
+            Menu_AppendItem(menu, "Self-Engine off", Menu_Clicked, true, GetValue("referenceAll", 2) == 0);
+            Menu_AppendItem(menu, "Slow (96ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 1);
+            Menu_AppendItem(menu, "Edge (32ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 2);
+            Menu_AppendItem(menu, "Fast (8ms)", Menu_Clicked, true, GetValue("referenceAll", 2) == 3);
 
             Menu_AppendSeparator(menu);
         }
 
-        public void Clicx(object sender, EventArgs e)
+        public void Menu_PlanarClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("isflat");
             isplanar = !GetValue("isflat", false);
@@ -115,31 +115,30 @@ namespace Heteroptera
 
             da.GetData(2, ref n);
 
-            var rfMode = GetValue("referenceAll", 2);
-            var spd = _spds[rfMode];
+            var engineMode = GetValue("referenceAll", 2);
+            var delay = _delays[engineMode];
 
-            var refMode = rfMode > 0;
+            var selfEngine = engineMode > 0;
 
-            var stp = 1;
+            var steps = 1;
 
-            double ov = 0;
+            double likelihood = 0;
 
-            da.GetData(0, ref ov);
-            da.GetData(1, ref stp);
-            stp = stp < 1 ? 1 : stp;
-            var step = 1.0 / stp;
+            da.GetData(0, ref likelihood);
+            da.GetData(1, ref steps);
+            steps = steps < 1 ? 1 : steps;
+            var step = 1.0 / steps;
 
-            const double w_d_b_m = 0.3;
+            const double peak = 0.3;
 
             var sd = new System.Random(_seeder.Next());
             var sdB = new System.Random(_seeder.Next() + 1);
 
-            try { var getcount = _noiseVectors.Count; }
+            try { var count = _noiseVectors.Count; }
             catch
             {
                 _noiseVectors = new List<List<Vector3d>>();
 
-                _seeder = new System.Random();
                 _seeder = new System.Random();
 
                 _wanders = new List<Vector3d>();
@@ -149,46 +148,46 @@ namespace Heteroptera
                 sd = new System.Random();
             }
 
-            var rfCount = _wanders.Count;
+            var wanderCount = _wanders.Count;
 
-            if (rfCount < n)
+            if (wanderCount < n)
             {
-                for (var i = rfCount; i < n; i++)
+                for (var i = wanderCount; i < n; i++)
                 {
-                    _wanders.Add(Pointer(sd.NextDouble() * _pix, sd.NextDouble() * _pix));
+                    _wanders.Add(Pointer(sd.NextDouble() * _twoPi, sd.NextDouble() * _twoPi));
                     _lifes.Add(  new List<double>());
                     _lifes[i].Add(0);
                     _noiseVectors.Add(new List<Vector3d>());
-                    _noiseVectors[i].Add(Pointer(sd.NextDouble() * _pix, sd.NextDouble() * _pix));
+                    _noiseVectors[i].Add(Pointer(sd.NextDouble() * _twoPi, sd.NextDouble() * _twoPi));
                 }
             }
-            else if (rfCount > n)
+            else if (wanderCount > n)
             {
-                _lifes.RemoveRange(n, rfCount - n);
-                _wanders.RemoveRange(n, rfCount - n);
-                _noiseVectors.RemoveRange(n, rfCount - n);
+                _lifes.RemoveRange(n, wanderCount - n);
+                _wanders.RemoveRange(n, wanderCount - n);
+                _noiseVectors.RemoveRange(n, wanderCount - n);
             }
 
             sd = new System.Random(_seeder.Next());
 
             for (var j = 0; j < n; j++)
             {
-                if (j == 0 | _seeder.NextDouble() < ov)
+                if (j == 0 | _seeder.NextDouble() < likelihood)
                 {
                     sdB.Next();
                     sdB.Next();
                     sd.Next();
                 }
-                var lGv = _lifes[j].Count;
+                var lifeCount = _lifes[j].Count;
 
-                if (lGv < 2 || _seeder.NextDouble() < ov)
+                if (lifeCount < 2 || _seeder.NextDouble() < likelihood)
                 {
-                    _noiseVectors[j].Add(Pointer(sd.NextDouble() * _pix, sd.NextDouble() * _pix));
+                    _noiseVectors[j].Add(Pointer(sd.NextDouble() * _twoPi, sd.NextDouble() * _twoPi));
                     _lifes[j].Add(0);
-                    lGv++;
+                    lifeCount++;
                 }
 
-                for (var t = 0; t < lGv; t++)
+                for (var t = 0; t < lifeCount; t++)
                 {
                     _lifes[j][t] += step;
 
@@ -196,21 +195,21 @@ namespace Heteroptera
 
                     _noiseVectors[j].RemoveAt(t);
                     _lifes[j].RemoveAt(t);
-                    lGv--;
+                    lifeCount--;
                 }
 
                 var motionVector = new Vector3d(0, 0, 0);
 
-                for (var i = 0; i < lGv; i++)
-                    motionVector += (_noiseVectors[j][i] - _wanders[j]) * Dig(_lifes[j][i], w_d_b_m);
+                for (var i = 0; i < lifeCount; i++)
+                    motionVector += (_noiseVectors[j][i] - _wanders[j]) * Envelope(_lifes[j][i], peak);
                 _wanders[j] += motionVector * step;
             }
 
             da.SetDataList(0, _wanders);
 
-            if (!refMode) return;
+            if (!selfEngine) return;
 
-            var doc = OnPingDocument(); doc?.ScheduleSolution(spd, ScheduleCallback);
+            var doc = OnPingDocument(); doc?.ScheduleSolution(delay, ScheduleCallback);
         }
 
         private void ScheduleCallback(GH_Document document)
@@ -223,9 +222,9 @@ namespace Heteroptera
             return new Vector3d(Math.Cos(a), Math.Sin(a), GetValue("isflat", false) ? 0 : Math.Sin(b));
         }
 
-        private double Dig(double x, double s)
+        private double Envelope(double life, double peak)
         {
-            return x < s ? x / s : (x - 1) / (s - 1);
+            return life < peak ? life / peak : (life - 1) / (peak - 1);
         }
     }
 }
