@@ -55,10 +55,10 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            var it0 = Menu_AppendItem(menu, "Planar", Lingoba, true,GetValue("isflat",false));
-            it0.ToolTipText = "Generate items on Phi Plane";
+            var planar = Menu_AppendItem(menu, "Planar", Menu_PlanarClicked, true,GetValue("isflat",false));
+            planar.ToolTipText = "Generate items on Phi Plane";
         }
-        public void Lingoba(Object sender, EventArgs e)
+        public void Menu_PlanarClicked(Object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             SetValue("isflat", !GetValue("isflat", false));
@@ -93,53 +93,53 @@ namespace Heteroptera
                 _seed = ((int) pivot.X * 1000 + (int) pivot.Y) + _rnd.Next(10000);
                 _rnd = new Random(_seed);
             }
-            var pl = new Plane();
+            var emitter = new Plane();
             var num = 0;
-            var bound = new Interval();
-            var tend = 0.0;
+            var radius = new Interval();
+            var tendency = 0.0;
 
 
-            da.GetData(0, ref pl);
-            da.GetData(1, ref bound);
+            da.GetData(0, ref emitter);
+            da.GetData(1, ref radius);
             da.GetData(2, ref num);
-            var st = da.GetData(3, ref tend);
+            da.GetData(3, ref tendency);
 
-            var sod = da.GetData(4, ref _seed);
-            _rnd = sod ? new Random(_seed) : new Random(_rnd.Next());
+            var hasSeed = da.GetData(4, ref _seed);
+            _rnd = hasSeed ? new Random(_seed) : new Random(_rnd.Next());
 
             Message = GetValue("isflat", false) ? "Planar" : "Three-Dimensional";
 
 
             var flat = GetValue("isflat", false);
-            var rpo = new List<Point3d>();
-            if (tend == 0.5)
+            var points = new List<Point3d>();
+            if (tendency == 0.5)
             {
                 for (var i = 0; i < num; i++)
-                    rpo.Add(Pointer(Rand * Circangle, flat ? 0 : Math.Asin(Rand) * (Rand < 0.5 ? 1 : -1),bound.ParameterAt(Rand), pl));
+                    points.Add(Pointer(Rand * Circangle, flat ? 0 : Math.Asin(Rand) * (Rand < 0.5 ? 1 : -1),radius.ParameterAt(Rand), emitter));
 
             }
             else
             {
-                var vc = Vector3d.XAxis;
-                vc.Rotate(tend * Math.PI / 2, Vector3d.ZAxis);
-                var ac = new Arc(Point3d.Origin, vc, new Point3d(1, 1, 0));
-                var cc = new Circle2(new Node2(ac.Center.X, ac.Center.Y), ac.Radius);
+                var tangent = Vector3d.XAxis;
+                tangent.Rotate(tendency * Math.PI / 2, Vector3d.ZAxis);
+                var arc = new Arc(Point3d.Origin, tangent, new Point3d(1, 1, 0));
+                var circle = new Circle2(new Node2(arc.Center.X, arc.Center.Y), arc.Radius);
                 for (var i = 0; i < num; i++)
                 {
-                    var rq = Pointer(Rand*Circangle, flat ? 0 : Math.Asin(Rand)*(Rand < 0.5 ? 1 : -1), bound.ParameterAt(Tol(cc, Rand, tend < 0.5)), pl);
-                    rpo.Add(rq);
+                    var point = Pointer(Rand*Circangle, flat ? 0 : Math.Asin(Rand)*(Rand < 0.5 ? 1 : -1), radius.ParameterAt(TendencyParameter(circle, Rand, tendency < 0.5)), emitter);
+                    points.Add(point);
                 }
             }
 
-            da.SetDataList(0, rpo);
+            da.SetDataList(0, points);
         }
 
-        private static double Tol(Circle2 cc, double rr, bool sw)
+        private static double TendencyParameter(Circle2 circle, double x, bool lower)
         {
-            var ll = new Line2(rr, 0, rr, 1);
-            double x0 = 0, y0 = 0, x1 = 0, y1 = 0;
-            cc.Intersect(ll, ref x0, ref y0, ref x1, ref y1);
-            return sw ? x0 : y0;
+            var line = new Line2(x, 0, x, 1);
+            double t0 = 0, t1 = 0, a0 = 0, a1 = 0;
+            circle.Intersect(line, ref t0, ref t1, ref a0, ref a1);
+            return lower ? t0 : t1;
 
         }
 

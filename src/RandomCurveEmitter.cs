@@ -31,11 +31,11 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "OnFrame", Clicx, true, GetValue("onframe", false)).ToolTipText = "Generated points on the curve frames";
-            Menu_AppendItem(menu, "Perpendicular", Clicx, true, GetValue("perp", false)).ToolTipText = "Perpendicular Derive form  the curve";
+            Menu_AppendItem(menu, "OnFrame", Menu_OptionClicked, true, GetValue("onframe", false)).ToolTipText = "Generated points on the curve frames";
+            Menu_AppendItem(menu, "Perpendicular", Menu_OptionClicked, true, GetValue("perp", false)).ToolTipText = "Perpendicular Derive form  the curve";
         }
 
-        public void Clicx(object sender, EventArgs e)
+        public void Menu_OptionClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             if (sender.ToString() == "OnFrame") SetValue("onframe",!GetValue("onframe", false));
@@ -67,34 +67,32 @@ namespace Heteroptera
 		    }
 			
 			var pts = new List<Point3d>();
-			Curve cr = null;
+			Curve curve = null;
 			var num = 0;
 			Interval rad = new Interval();
-			da.GetData(0, ref cr);
+			da.GetData(0, ref curve);
 			da.GetData(1,ref rad);
 			da.GetData(2, ref num);
-			var chek = 	da.GetData(3,ref _seed);
-			_rnd = chek ? new Random(_seed) : new Random(_rnd.Next());
+			var hasSeed = 	da.GetData(3,ref _seed);
+			_rnd = hasSeed ? new Random(_seed) : new Random(_rnd.Next());
 
             Message = (GetValue("perp",false) ? "Perp-" : "") + (GetValue("onframe", false) ? "OnFrame" : "Spatial");
-			
-			var pi2 = Math.PI  ;
 			
 			for (var i = 0 ; i < num ;i++ ){
 
 			    var theta = GetValue("onframe", false) ? 0 : Math.Asin(_rnd.NextDouble()) *  (_rnd.NextDouble() < 0.5? 1 : -1);
 			    var r = rad.ParameterAt(_rnd.NextDouble());
-                var phi = _rnd.NextDouble();
+                var position = _rnd.NextDouble();
 			    double param=0;
-			    cr.NormalizedLengthParameter(phi, out param);
+			    curve.NormalizedLengthParameter(position, out param);
 			    Plane frame;
-			    cr.FrameAt(param, out frame);
+			    curve.FrameAt(param, out frame);
 			    
-                double rDir= _rnd.NextDouble()<0.5? 0 : pi2;
-                var phi3 = (GetValue("perp", false) ? pi2/2 : _rnd.NextDouble() * pi2) +rDir;
+                double side= _rnd.NextDouble()<0.5? 0 : Math.PI;
+                var phi = (GetValue("perp", false) ? Math.PI/2 : _rnd.NextDouble() * Math.PI) +side;
 
-                var v = Polar(phi3,theta, r, frame);
-			    pts.Add(v);
+                var point = Polar(phi,theta, r, frame);
+			    pts.Add(point);
 			}
 			da.SetDataList(0, pts);
 		}

@@ -70,41 +70,41 @@ namespace Heteroptera
             var n = 0;
             var z = 0.0;
 
-            var op = new List<Point3d>();
-            var cp = new List<string>();
-            var zip = new List<double>();
+            var points = new List<Point3d>();
+            var normalized = new List<string>();
+            var distances = new List<double>();
 
-            var s = da.GetData(3, ref seed);
+            var hasSeed = da.GetData(3, ref seed);
 
-            if (s)
+            if (hasSeed)
                 _rnd = new Random(seed);
 
 
             da.GetData(0, ref rect);
             da.GetData(1, ref n);
-            var t =da.GetData(2, ref z);
+            var hasOffset =da.GetData(2, ref z);
 
-            var rs = rect.Plane;
-            var xtp = rect.X;
-            var ytp = rect.Y;
+            var plane = rect.Plane;
+            var xDomain = rect.X;
+            var yDomain = rect.Y;
 
             for (var i = 0; i < n; i++)
             {
                 var xt = _rnd.NextDouble();
                 var yt = _rnd.NextDouble();
-                var zt = t?(_rnd.NextDouble() - 0.50) * z:0.0;
+                var zt = hasOffset?(_rnd.NextDouble() - 0.50) * z:0.0;
 
-                if (t) zip.Add(zt);
-                cp.Add(new Point2d(xt, yt).ToString());
-                xt = xtp.ParameterAt(xt);
-                yt = ytp.ParameterAt(yt);
-                op.Add(rs.PointAt(xt, yt, zt));
+                if (hasOffset) distances.Add(zt);
+                normalized.Add(new Point2d(xt, yt).ToString());
+                xt = xDomain.ParameterAt(xt);
+                yt = yDomain.ParameterAt(yt);
+                points.Add(plane.PointAt(xt, yt, zt));
 
             }
 
-            da.SetDataList(0, op);
-            da.SetDataList(1, cp);
-            da.SetDataList(2, zip);
+            da.SetDataList(0, points);
+            da.SetDataList(1, normalized);
+            da.SetDataList(2, distances);
 
         }
     }

@@ -70,9 +70,9 @@ namespace Heteroptera
         {
             var pivot = Attributes.Pivot;
 
-            var n = -1;
-            da.GetData(3, ref n);
-            if (n == -1) n = ((int)pivot.X * 1000 + (int)pivot.Y) + _rnd.Next(6564600);
+            var seed = -1;
+            da.GetData(3, ref seed);
+            if (seed == -1) seed = ((int)pivot.X * 1000 + (int)pivot.Y) + _rnd.Next(6564600);
 
             var num = 0;
             da.GetData(0, ref num);
@@ -81,10 +81,10 @@ namespace Heteroptera
             da.GetData(1, ref mu);
             da.GetData(2, ref sigma);
 
-            _rnd = new Random(n);
+            _rnd = new Random(seed);
             _hasDeviate = false;
 
-            var rec = new List<double>();
+            var values = new List<double>();
 
             if (num < 0)// extra run sequence
             {
@@ -93,9 +93,9 @@ namespace Heteroptera
             }
 
             for (var i = 0; i < num; i++)
-                rec.Add(NextGaussian(mu, sigma));
+                values.Add(NextGaussian(mu, sigma));
 
-            da.SetDataList(0, rec);
+            da.SetDataList(0, values);
         }
 
         protected override Bitmap Icon
