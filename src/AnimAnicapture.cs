@@ -19,11 +19,11 @@ namespace Heteroptera
 {
     public class AnimAnicapture : GH_Component
     {
-        private int _resetcap;
+        private int _counter;
         private List<Guid> _guids = new List<Guid>();
         readonly RhinoDoc _doc = RhinoDoc.ActiveDoc;
-        private readonly ImageFormat[] _format = { ImageFormat.Png, ImageFormat.Jpeg, ImageFormat.Tiff, ImageFormat.Gif, ImageFormat.Bmp };
-        private readonly string[] _tps = { ".png", ".jpg", ".tif", ".gif", ".bmp" };
+        private readonly ImageFormat[] _formats = { ImageFormat.Png, ImageFormat.Jpeg, ImageFormat.Tiff, ImageFormat.Gif, ImageFormat.Bmp };
+        private readonly string[] _extensions = { ".png", ".jpg", ".tif", ".gif", ".bmp" };
         public AnimAnicapture()
             : base("Capture Baked", "Baking-capture", "Bake objects and capture auto-naming shots from them, it's useful for creating animation, using viewport's graphical-style",
                 Properties.Resources.HeteroTitle, Properties.Resources.ToolSub)
@@ -71,28 +71,28 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var d = new List<GH_ObjectWrapper>();
-            var c = new List<Color>();
-            var hascolor = da.GetDataList(1, c);
-            bool swi = false;
+            var geometry = new List<GH_ObjectWrapper>();
+            var colors = new List<Color>();
+            var hasColor = da.GetDataList(1, colors);
+            bool activate = false;
             var path = "";
-            var ex = false;
+            var reset = false;
             var filename = "";
 
-            var fe = 0;
-            da.GetDataList(0, d);
-            da.GetData(2, ref swi);
+            var ext = 0;
+            da.GetDataList(0, geometry);
+            da.GetData(2, ref activate);
             da.GetData(3, ref path);
             da.GetData(4, ref filename);
-            da.GetData(5, ref fe);
+            da.GetData(5, ref ext);
 
-            da.GetData(8, ref ex);
+            da.GetData(8, ref reset);
             var att = m_attributes as AttReset;
             if (att != null)
             {
-                if (ex || att.Reset)
+                if (reset || att.Reset)
                 {
-                    _resetcap = 0;
+                    _counter = 0;
                     return;
                 }
             }
@@ -101,61 +101,61 @@ namespace Heteroptera
 
             
 
-            if (swi == false)
+            if (activate == false)
             {
-                Delon();
+                DeleteBaked();
                 return;
             }
 
             if (System.IO.Directory.Exists(path) == false)
                 System.IO.Directory.CreateDirectory(path);
 
-            var filename2 = filename + _resetcap.ToString("000") + _tps[fe];
+            var shotName = filename + _counter.ToString("000") + _extensions[ext];
     
 
-            da.SetData(0, filename2);
+            da.SetData(0, shotName);
 
-            filename2 = path + @"/" + filename2;
-            ++_resetcap;
+            shotName = path + @"/" + shotName;
+            ++_counter;
 
             var view = RhinoDoc.ActiveDoc.Views.ActiveView;
             var size = view.ActiveViewport.Size;
             var bitmapwidth = size.Width;
             var bitmapheight = size.Height;
-            var portspect = view.ActiveViewport.ScreenPortAspect;
-            var xb = da.GetData(6, ref bitmapwidth);
-            var yb = da.GetData(7, ref bitmapheight);
+            var aspect = view.ActiveViewport.ScreenPortAspect;
+            var hasWidth = da.GetData(6, ref bitmapwidth);
+            var hasHeight = da.GetData(7, ref bitmapheight);
 
 
-            if (xb)
+            if (hasWidth)
             {
                 size.Width = bitmapwidth;
-                size.Height = yb ? bitmapheight : (int)(bitmapwidth / portspect);
+                size.Height = hasHeight ? bitmapheight : (int)(bitmapwidth / aspect);
 
             }
-            else if (yb)
+            else if (hasHeight)
             {
 
-                size = new Size((int)(bitmapheight * portspect), bitmapheight);
+                size = new Size((int)(bitmapheight * aspect), bitmapheight);
             }
 
             var bitmap = view.CaptureToBitmap(size, false, false, false);
-            bitmap.Save(filename2, _format[fe]);
+            bitmap.Save(shotName, _formats[ext]);
             bitmap.Dispose();
-            Delon();
-            for (int i = 0; i < d.Count; i++)
+            DeleteBaked();
+            for (int i = 0; i < geometry.Count; i++)
             {
-                var g = d[i];
-                var attri = new ObjectAttributes();
-                if (hascolor)
+                var goo = geometry[i];
+                var attributes = new ObjectAttributes();
+                if (hasColor)
                 {
-                    var index = c.Count - 1;
+                    var index = colors.Count - 1;
                     index = i < index ? i : index;
-                    attri.ObjectColor = c[index];
-                    attri.ColorSource = ObjectColorSource.ColorFromObject;
+                    attributes.ObjectColor = colors[index];
+                    attributes.ColorSource = ObjectColorSource.ColorFromObject;
                 }
                 var guid = new Guid();
-                g.BakeGeometry(_doc, attri, out guid);
+                goo.BakeGeometry(_doc, attributes, out guid);
                 if (guid.ToString().Length > 0)
                 {
 
@@ -169,7 +169,7 @@ namespace Heteroptera
 
         }
 
-        private void Delon()
+        private void DeleteBaked()
         {
             _guids.ForEach(g => {
 

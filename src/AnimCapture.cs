@@ -11,7 +11,7 @@ namespace Heteroptera
     public class AnimCapture : GH_Component
     {
         private bool _activate;
-        private bool _rs;
+        private bool _reset;
         private int _type;
 
         public AnimCapture()
@@ -44,10 +44,10 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "CounterOff", Lingoba, true, GetValue("CounterOff", false)).ToolTipText = "Set auto naming off";
+            Menu_AppendItem(menu, "CounterOff", Menu_CounterOffClicked, true, GetValue("CounterOff", false)).ToolTipText = "Set auto naming off";
         }
 
-        public void Lingoba(Object sender, EventArgs e)
+        public void Menu_CounterOffClicked(Object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             SetValue("CounterOff", !GetValue("CounterOff", false));
@@ -92,47 +92,47 @@ namespace Heteroptera
             da.GetData(1, ref _path);
             da.GetData(2, ref _filename);
             da.GetData(3, ref _type);
-            da.GetData(6, ref _rs);
+            da.GetData(6, ref _reset);
 
-            if (_rs) { Counter = 0; return; }
+            if (_reset) { Counter = 0; return; }
                 
             if (_activate)
             {
                 RhinoView view = RhinoDoc.ActiveDoc.Views.ActiveView;
                 var size = view.ActiveViewport.Size;
-                int sx = size.Width;
-                int sy = size.Height;
-                double e = view.ActiveViewport.ScreenPortAspect;
-                var m = da.GetData(4, ref sx);
-                var l = da.GetData(5, ref sy);
+                int width = size.Width;
+                int height = size.Height;
+                double aspect = view.ActiveViewport.ScreenPortAspect;
+                var hasWidth = da.GetData(4, ref width);
+                var hasHeight = da.GetData(5, ref height);
 
 
-                if (m)
+                if (hasWidth)
                 {
-                    size.Width = sx;
-                    size.Height = l ? sy : (int)(sx / e);
+                    size.Width = width;
+                    size.Height = hasHeight ? height : (int)(width / aspect);
                 }
-                else if (l) size = new Size((int)(sy * e), sy);
-                Capt(view, size);
+                else if (hasHeight) size = new Size((int)(height * aspect), height);
+                CaptureView(view, size);
             }
             da.SetData(0, _namebuf);
         }
 
-        private void Capt(RhinoView view, Size size)
+        private void CaptureView(RhinoView view, Size size)
         {
             if (!System.IO.Directory.Exists(_path)) { System.IO.Directory.CreateDirectory(_path); AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Creates " + _path); }
-            _filename = _filename + (GetValue("CounterOff", false) ? "" : Counter.ToString("000")) + _tps[_type];
+            _filename = _filename + (GetValue("CounterOff", false) ? "" : Counter.ToString("000")) + _extensions[_type];
             _namebuf = _filename + "\n";
-            string fn = System.IO.Path.Combine(_path, _filename);
+            string filePath = System.IO.Path.Combine(_path, _filename);
             if (_type == 6)
             {
-                XmlDocument x = ViewCapture.CaptureToSvg(new ViewCaptureSettings(view, size, 72));
-                _namebuf = _namebuf + x.InnerText + "\n";
+                XmlDocument svg = ViewCapture.CaptureToSvg(new ViewCaptureSettings(view, size, 72));
+                _namebuf = _namebuf + svg.InnerText + "\n";
                 _namebuf += "\n" + "-----------------------------------------------------------------------------" + "\n" + "\n";
-                _namebuf += x.InnerXml;
+                _namebuf += svg.InnerXml;
                 try
                 {
-                    x.Save(fn);
+                    svg.Save(filePath);
                 }
                 catch (Exception ex)
                 {
@@ -144,15 +144,15 @@ namespace Heteroptera
             {
                 Bitmap image = _type == 1 ? new ViewCapture { TransparentBackground = true, Width = size.Width, Height = size.Height }.CaptureToBitmap(view) : view.CaptureToBitmap(size, false, false, false);
 
-                image.Save(fn, _format[_type]);
+                image.Save(filePath, _formats[_type]);
                 _namebuf += image.ToString();
                 image.Dispose();
             }
 
             Counter += 1;
         }
-        private readonly ImageFormat[] _format = { ImageFormat.Png, ImageFormat.Png, ImageFormat.Jpeg,ImageFormat.Tiff, ImageFormat.Gif, ImageFormat.Bmp };
-        private readonly string[] _tps = { ".png", ".png", ".jpg", ".tif", ".gif", ".bmp", ".svg" };
+        private readonly ImageFormat[] _formats = { ImageFormat.Png, ImageFormat.Png, ImageFormat.Jpeg,ImageFormat.Tiff, ImageFormat.Gif, ImageFormat.Bmp };
+        private readonly string[] _extensions = { ".png", ".png", ".jpg", ".tif", ".gif", ".bmp", ".svg" };
         private string _filename = "";
         private string _namebuf = "";
         private string _path = "";

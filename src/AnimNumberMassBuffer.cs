@@ -66,22 +66,19 @@ namespace Heteroptera
                 bLen = 0;
             }
 
-            List<double> bufR = _bufs;
             if (bLen < nLen)
             {
                 for (int i = bLen; i < nLen; i++)
-                    bufR.Add(0);
+                    _bufs.Add(0);
             }
             else if (bLen > nLen)
-                bufR.RemoveRange(nLen, bLen - nLen);
+                _bufs.RemoveRange(nLen, bLen - nLen);
 
             for (int i = 0; i < nLen; i++)
             {
-                double adding = numbers[i];
-                bufR[i] += adding;
+                _bufs[i] += numbers[i];
             }
-            _bufs = bufR;
-            DA.SetDataList(0, bufR);
+            DA.SetDataList(0, _bufs);
             return;
         }
     }

@@ -10,8 +10,8 @@ namespace Heteroptera
 {
     public class AnimOilCan : GH_Component
     {
-        int _cpon = -1;
-        readonly string[] _sstl = { "Loop", "Ping-Pong", "Dead-end", "Repeat" };
+        int _position = -1;
+        readonly string[] _modeNames = { "Loop", "Ping-Pong", "Dead-end", "Repeat" };
         public AnimOilCan() : base("Oil.Can", "Can", "Create a List-Tap, each time you call the component it will drop next item of the list "+Properties.Resources.s_refresh+ "\nYou can Right click on \"Drop Mode\"(M) and choose desired Mode among four possible options", Properties.Resources.HeteroTitle, Properties.Resources.AnimSub)
         { Message = "Put something in D"; }
 
@@ -46,40 +46,40 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             List<object> list = new List<object>();
-            bool r = false;
-            int m = 0;
-            bool d = true;
+            bool reset = false;
+            int mode = 0;
+            bool drop = true;
             DA.GetDataList(0, list);
-            DA.GetData(1, ref r);
-            DA.GetData(2, ref d);
-            DA.GetData(3, ref m);
-            m %= 4;
+            DA.GetData(1, ref reset);
+            DA.GetData(2, ref drop);
+            DA.GetData(3, ref mode);
+            mode %= 4;
 
-            if (r)
-                _cpon = -1;
-            else if (d || _cpon >= 0)
+            if (reset)
+                _position = -1;
+            else if (drop || _position >= 0)
             {
-                if (d) _cpon++;
-                if (m > 3 || m < 0) m = 0;
-                switch (m)
+                if (drop) _position++;
+                if (mode > 3 || mode < 0) mode = 0;
+                switch (mode)
                 {
                     case 0:
-                        if (_cpon >= list.Count) _cpon = 0;
-                        DA.SetData(0, list[_cpon]);
+                        if (_position >= list.Count) _position = 0;
+                        DA.SetData(0, list[_position]);
                         break;
                     case 1:
-                        if (_cpon >= 2 * list.Count - 2) _cpon = 0;
-                        DA.SetData(0, _cpon < list.Count ? list[_cpon] : list[2 * list.Count - _cpon - 2]);
+                        if (_position >= 2 * list.Count - 2) _position = 0;
+                        DA.SetData(0, _position < list.Count ? list[_position] : list[2 * list.Count - _position - 2]);
                         break;
                     case 2:
-                        if (_cpon < list.Count) DA.SetData(0, list[_cpon]);
+                        if (_position < list.Count) DA.SetData(0, list[_position]);
                         break;
                     case 3:
-                        DA.SetData(0, _cpon < list.Count ? list[_cpon] : list[list.Count - 1]);
+                        DA.SetData(0, _position < list.Count ? list[_position] : list[list.Count - 1]);
                         break;
                 }
             }
-            Message = _sstl[m];
+            Message = _modeNames[mode];
         }
     }
 }

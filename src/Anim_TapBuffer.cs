@@ -37,8 +37,8 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             bool resetHere = false;
-            bool incre = true;
-            int perm = 0;
+            bool incremental = true;
+            int valve = 0;
             DA.GetData(0, ref resetHere);
             if (resetHere || ((AttCounter)m_attributes).Reset)
             {
@@ -46,27 +46,27 @@ namespace Heteroptera
             }
             else
             {
-                DA.GetData(1, ref incre);
-                DA.GetData(2, ref perm);
-                bool sw = false;
-                DA.GetData(4, ref sw);
+                DA.GetData(1, ref incremental);
+                DA.GetData(2, ref valve);
+                bool hold = false;
+                DA.GetData(4, ref hold);
 
                 int capacity = 0;
-                bool count = DA.GetData(3, ref capacity);
+                bool hasCounterOff = DA.GetData(3, ref capacity);
                 capacity++;
-                bool begicon = (!count || (NumberHolder != capacity && (!incre ^ NumberHolder < capacity)));
-                bool start = perm > 4 & begicon;
-                if (begicon || sw) DA.SetData(0, NumberHolder);
-                if (begicon) if (perm > -1)
+                bool countable = (!hasCounterOff || (NumberHolder != capacity && (!incremental ^ NumberHolder < capacity)));
+                bool schedule = valve > 4 & countable;
+                if (countable || hold) DA.SetData(0, NumberHolder);
+                if (countable) if (valve > -1)
                     {
-                        if (incre) NumberHolder++; else NumberHolder--;
+                        if (incremental) NumberHolder++; else NumberHolder--;
                         if (NumberHolder < 0) NumberHolder = 0;
                     }
-                if (!start) return;
+                if (!schedule) return;
                 GH_Document doc = OnPingDocument();
 
                 if (doc != null)
-                    doc.ScheduleSolution(perm, ScheduleCallback);
+                    doc.ScheduleSolution(valve, ScheduleCallback);
             }
         }
         private void ScheduleCallback(GH_Document document)

@@ -8,8 +8,8 @@ namespace Heteroptera
 {
     public class AnimTimeShifter : GH_Component
     {
-        int _n;
-        readonly List<GH_Structure<IGH_Goo>> _c = new List<GH_Structure<IGH_Goo>>();
+        int _capacity;
+        readonly List<GH_Structure<IGH_Goo>> _history = new List<GH_Structure<IGH_Goo>>();
         public AnimTimeShifter() : base("TimeShifter", "TimeShift", "shift a list of changing data to n step before in its history", Properties.Resources.HeteroTitle, Properties.Resources.AnimSub)
         { }
 
@@ -30,12 +30,12 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            if (_c.Count == _n && _n > 0) DA.SetDataTree(0, _c[0]);
+            if (_history.Count == _capacity && _capacity > 0) DA.SetDataTree(0, _history[0]);
             GH_Structure<IGH_Goo> data;
             if (!DA.GetDataTree(0, out data)) return;
-            DA.GetData(1, ref _n);
-            _c.Add(data.Duplicate());
-            while (_c.Count > _n) _c.RemoveAt(0);
+            DA.GetData(1, ref _capacity);
+            _history.Add(data.Duplicate());
+            while (_history.Count > _capacity) _history.RemoveAt(0);
         }
     }
 }

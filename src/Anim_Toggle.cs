@@ -6,7 +6,7 @@ namespace Heteroptera
 {
     public class Anim_Toggle : GH_Component
     {
-        bool istoggle, last, smart, sw;
+        bool toggled, last, smart, switchOn;
         public Anim_Toggle() : base("Event Switch", "EventToggle", "Boolean toggle responding to the first True value after a False. It can prevent downstream kicks by the menu option.", Properties.Resources.HeteroTitle, Properties.Resources.AnimSub) { }
         public override GH_Exposure Exposure { get { return GH_Exposure.secondary; } }
         protected override System.Drawing.Bitmap Icon
@@ -30,9 +30,9 @@ namespace Heteroptera
         protected override void AppendAdditionalComponentMenuItems(System.Windows.Forms.ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Smart Switch", Lingoba, true, GetValue("smart", true)).ToolTipText = "Prevent downstream expiration by consecutive data on Switch parameter";
+            Menu_AppendItem(menu, "Smart Switch", Menu_SmartSwitchClicked, true, GetValue("smart", true)).ToolTipText = "Prevent downstream expiration by consecutive data on Switch parameter";
         }
-        public void Lingoba(Object sender, EventArgs e)
+        public void Menu_SmartSwitchClicked(Object sender, EventArgs e)
         {
             RecordUndoEvent("menu_changed");
             SetValue("smart", !GetValue("smart", true));
@@ -42,18 +42,18 @@ namespace Heteroptera
         {
             smart = GetValue("smart", true);
             Message = smart ? "Smart Switch" : "Streaming Switch";
-            bool a = false;
-            DA.GetData(0, ref a);
-            istoggle = !last & a;
-            last = a;
-            if (istoggle) sw = !sw;
-            DA.SetData(0, sw);
+            bool value = false;
+            DA.GetData(0, ref value);
+            toggled = !last & value;
+            last = value;
+            if (toggled) switchOn = !switchOn;
+            DA.SetData(0, switchOn);
         }
         protected override void AfterSolveInstance()
         {
-            if (!smart || istoggle)
-                foreach (IGH_Param rec in Params.Output[0].Recipients)
-                    rec.ExpireSolution(true);
+            if (!smart || toggled)
+                foreach (IGH_Param recipient in Params.Output[0].Recipients)
+                    recipient.ExpireSolution(true);
         }
         protected override void ExpireDownStreamObjects()
         { }

@@ -16,7 +16,7 @@ namespace Heteroptera
 {
     public class AnimTrailer : GH_Component
     {
-        List<Point3d> _b;
+        List<Point3d> _previous;
         public AnimTrailer() : base("Agent Trailer", "Trailer", "Generate a set of lines from each point of current list to their peers from previous list of points", Properties.Resources.HeteroTitle, Properties.Resources.AnimSub)
         { }
         protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.Trailer; } }
@@ -36,15 +36,15 @@ namespace Heteroptera
         {
             List<Point3d> pts = new List<Point3d>();
             DA.GetDataList(0, pts);
-            if (_b != null)
+            if (_previous != null)
             {
-                int len = Math.Min(pts.Count, _b.Count);
-                List<Line> lns = new List<Line>();
-                for (int i = 0; i < len; i++)
-                    lns.Add(new Line(_b[i], pts[i]));
-                DA.SetDataList(0, lns);
+                int count = Math.Min(pts.Count, _previous.Count);
+                List<Line> lines = new List<Line>();
+                for (int i = 0; i < count; i++)
+                    lines.Add(new Line(_previous[i], pts[i]));
+                DA.SetDataList(0, lines);
             }
-            _b = pts;
+            _previous = pts;
         }
     }
 }

@@ -66,22 +66,19 @@ namespace Heteroptera
                 bLen = 0;
             }
 
-            List<Vector3d> bufR = _buffV;
             if (bLen < nLen)
             {
                 for (int i = bLen; i < nLen; i++)
-                    bufR.Add(Vector3d.Zero);
+                    _buffV.Add(Vector3d.Zero);
             }
             else if (bLen > nLen)
-                bufR.RemoveRange(nLen, bLen - nLen);
+                _buffV.RemoveRange(nLen, bLen - nLen);
 
             for (int i = 0; i < nLen; i++)
             {
-                Vector3d adding = vecs[i];
-                bufR[i] += adding;
+                _buffV[i] += vecs[i];
             }
-            _buffV = bufR;
-            DA.SetDataList(0, bufR);
+            DA.SetDataList(0, _buffV);
             return;
         }
     }

@@ -7,9 +7,9 @@ namespace Heteroptera
 {
     public class GlitchReduction : GH_Component
     {
-        int _c = 10;
-        readonly List<int> _err = new List<int>();
-        readonly List<Queue<double>> _set = new List<Queue<double>>();
+        int _range = 10;
+        readonly List<int> _glitches = new List<int>();
+        readonly List<Queue<double>> _streams = new List<Queue<double>>();
         public GlitchReduction() : base("GlitchReduction", "GlitchReduction", "De-Glitching/Smoothing streaming numbers (replacing irrelevant number with the previous relevant one)", Properties.Resources.HeteroTitle, Properties.Resources.AnimSub)
         { }
         protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.Deglitch; } }
@@ -32,55 +32,55 @@ namespace Heteroptera
         {
             List<double> smoothList = new List<double>();
             List<double> deglitched = new List<double>();
-            double tol = 10;
-            List<double> num = new List<double>();
-            DA.GetDataList(0, num);
-            DA.GetData(1, ref _c);
-            DA.GetData(2, ref tol);
-            int offSetSet = _set.Count - num.Count;
-            if (offSetSet > 0) //Trim the stored streams if they exceed current input range
+            double tolerance = 10;
+            List<double> numbers = new List<double>();
+            DA.GetDataList(0, numbers);
+            DA.GetData(1, ref _range);
+            DA.GetData(2, ref tolerance);
+            int excess = _streams.Count - numbers.Count;
+            if (excess > 0) //Trim the stored streams if they exceed current input range
             {
-                _set.RemoveRange(num.Count, offSetSet);
-                _err.RemoveRange(num.Count, offSetSet);
+                _streams.RemoveRange(numbers.Count, excess);
+                _glitches.RemoveRange(numbers.Count, excess);
             }
-            if (num.Count > 0)
+            if (numbers.Count > 0)
             {
-                int corrSetCount = _set.Count;
-                while (_set.Count < num.Count)
+                int nextIndex = _streams.Count;
+                while (_streams.Count < numbers.Count)
                 {
-                    _set.Add(new Queue<double>(new[] { num[corrSetCount++] }));
-                    _err.Add(0);
+                    _streams.Add(new Queue<double>(new[] { numbers[nextIndex++] }));
+                    _glitches.Add(0);
                 }
-                for (int i = 0; i < num.Count; i++)
+                for (int i = 0; i < numbers.Count; i++)
                 {
-                    double corr = num[i];
-                    if (_set[i].Count != _c)
+                    double current = numbers[i];
+                    if (_streams[i].Count != _range)
                     {
-                        while (_set[i].Count > _c) _set[i].Dequeue();
-                        while (_set[i].Count < _c) _set[i].Enqueue(corr);
+                        while (_streams[i].Count > _range) _streams[i].Dequeue();
+                        while (_streams[i].Count < _range) _streams[i].Enqueue(current);
                     }
-                    double smooth = _set[i].Sum() / _c;
-                    double delta = Math.Abs(corr - smooth);
-                    if (delta > tol)
+                    double smooth = _streams[i].Sum() / _range;
+                    double delta = Math.Abs(current - smooth);
+                    if (delta > tolerance)
                     {
-                        if (_err[i] > _c) //reset the filter
+                        if (_glitches[i] > _range) //reset the filter
                         {
-                            _set[i].Clear();
-                            while (_set[i].Count < _c) _set[i].Enqueue(corr);
+                            _streams[i].Clear();
+                            while (_streams[i].Count < _range) _streams[i].Enqueue(current);
                         }
                         else
                         {
-                            _err[i]++;
-                            corr = _set[i].ElementAt(_c - 2); //One less than _c, since fist _c is Half empty
+                            _glitches[i]++;
+                            current = _streams[i].ElementAt(_range - 2); //One less than _range, since fist _range is Half empty
                         }
                     }
                     else
-                        _err[i] = 0;
+                        _glitches[i] = 0;
 
-                    _set[i].Dequeue();
-                    _set[i].Enqueue(corr);
+                    _streams[i].Dequeue();
+                    _streams[i].Enqueue(current);
                     smoothList.Add(smooth);
-                    deglitched.Add(corr);
+                    deglitched.Add(current);
                 }
                 DA.SetDataList(0, smoothList);
                 DA.SetDataList(1, deglitched);
