@@ -31,10 +31,10 @@ namespace Heteroptera
         }
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
         {
-            var Input = BranchAllocator.Neopar(index);
-            Params.RegisterOutputParam(BranchAllocator.Neopar(index), index);
+            var input = BranchAllocator.DataParameter(index);
+            Params.RegisterOutputParam(BranchAllocator.DataParameter(index), index);
             OnPingDocument()?.ScheduleSolution(1, d => ExpireSolution(false));
-            return Input;
+            return input;
         }
         public bool DestroyParameter(GH_ParameterSide side, int index)
         {
@@ -47,9 +47,9 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu)
         {
             GH_DocumentObject.Menu_AppendSeparator(menu);
-            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Lingoba, true, GetValue("addbranch", false)).ToolTipText = "Add sub branches to current branches, if not Data will be restructured";
+            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Menu_PreserveStructureClicked, true, GetValue("addbranch", false)).ToolTipText = "Add sub branches to current branches, if not Data will be restructured";
         }
-        public void Lingoba(object sender, System.EventArgs e)
+        public void Menu_PreserveStructureClicked(object sender, System.EventArgs e)
         {
 
             RecordUndoEvent("Enabled Changed");
@@ -68,80 +68,79 @@ namespace Heteroptera
         }
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var pcount = Params.Input.Count - 1;
-            var Dattree = new GH_Structure<IGH_Goo>[pcount];
-            for (var i = 0; i < pcount; i++) da.GetDataTree(i + 1, out Dattree[i]);
-            var tag = new GH_Structure<GH_String>();
-            var Tagtree = new GH_Structure<GH_String>();
-            da.GetDataTree(0, out Tagtree);
+            var dataCount = Params.Input.Count - 1;
+            var dataTrees = new GH_Structure<IGH_Goo>[dataCount];
+            for (var i = 0; i < dataCount; i++) da.GetDataTree(i + 1, out dataTrees[i]);
+            var branchNames = new GH_Structure<GH_String>();
+            var tagTree = new GH_Structure<GH_String>();
+            da.GetDataTree(0, out tagTree);
             var addbranch = GetValue("addbranch", false);
 
 
-            List<string> T = new List<string>();
-            Tagtree.FlattenData().ForEach(s => T.Add(s.Value));
+            List<string> tags = new List<string>();
+            tagTree.FlattenData().ForEach(s => tags.Add(s.Value));
 
             Message = addbranch ? "SubBranching" : "ReStructuring";
 
-            for (var i = 0; i < pcount; i++) da.GetDataTree(i + 1, out Dattree[i]);
+            for (var i = 0; i < dataCount; i++) da.GetDataTree(i + 1, out dataTrees[i]);
 
             var same = false;
-            try { same = Dattree.Select(i => i.DataCount).Distinct().Single() == Tagtree.DataCount; }
+            try { same = dataTrees.Select(i => i.DataCount).Distinct().Single() == tagTree.DataCount; }
             catch (Exception) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Use the same number of data !!"); return; }
 
             if (same)
             {
-                var dic = new Dictionary<string, int>();
-                var Tagnames = T.Distinct().ToList();
-                Tagnames.Sort();
-                foreach (var Name in Tagnames) dic.Add(Name, dic.Count);
+                var tagIndex = new Dictionary<string, int>();
+                var tagNames = tags.Distinct().ToList();
+                tagNames.Sort();
+                foreach (var name in tagNames) tagIndex.Add(name, tagIndex.Count);
 
-                for (var pi = 0; pi < pcount; pi++)
+                for (var t = 0; t < dataCount; t++)
                 {
-                    var Newtree = new GH_Structure<IGH_Goo>();
-                    var h = 0;
+                    var newTree = new GH_Structure<IGH_Goo>();
+                    var next = 0;
                     if (addbranch)
                     {
-                        for (var i = 0; i < Dattree[pi].Branches.Count; i++)
+                        for (var i = 0; i < dataTrees[t].Branches.Count; i++)
                         {
-                            var br = Dattree[pi].Branches[i];
-                            var p = Dattree[pi].Paths[i];
-                            var c = br.Count - 1;
+                            var br = dataTrees[t].Branches[i];
+                            var p = dataTrees[t].Paths[i];
                             foreach (var item in br)
                             {
-                                var e = new int[] { dic[T[h]] };
-                                var ind = p.Indices.Concat(e).ToArray();
-                                var Np = new GH_Path(ind);
+                                var e = new int[] { tagIndex[tags[next]] };
+                                var indices = p.Indices.Concat(e).ToArray();
+                                var path = new GH_Path(indices);
 
-                                Newtree.Append(item, Np);
-                                if (!tag.PathExists(Np)) tag.Append(new GH_String(T[h]), Np);
-                                h++;
+                                newTree.Append(item, path);
+                                if (!branchNames.PathExists(path)) branchNames.Append(new GH_String(tags[next]), path);
+                                next++;
                             }
                         }
                     }
 
                     else
                     {
-                        var c = Dattree[pi].FlattenData();
-                        var clen = c.Count - 1;
+                        var items = dataTrees[t].FlattenData();
+                        var lastItem = items.Count - 1;
 
-                        var tagl = T.Count - 1;
-                        if (tagl > clen) T.RemoveRange(clen, tagl - clen); var r = tagl - clen;
+                        var lastTag = tags.Count - 1;
+                        if (lastTag > lastItem) tags.RemoveRange(lastItem, lastTag - lastItem);
 
-                        foreach (var Np in T.Select(ts => new GH_Path(dic[ts])))
+                        foreach (var path in tags.Select(ts => new GH_Path(tagIndex[ts])))
                         {
-                            Newtree.Append(c[h], Np);
-                            if (!tag.PathExists(Np)) tag.Append(new GH_String(T[h]), Np);
-                            h++;
+                            newTree.Append(items[next], path);
+                            if (!branchNames.PathExists(path)) branchNames.Append(new GH_String(tags[next]), path);
+                            next++;
                         }
 
                     }
-                    da.SetDataTree(pi + 1, Newtree);
+                    da.SetDataTree(t + 1, newTree);
                 }
-                da.SetDataTree(0, tag);
+                da.SetDataTree(0, branchNames);
             }
             else
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Couldn't match data with the places because the number of data items and the number of places are different"); ;
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Couldn't match data with the places because the number of data items and the number of places are different");
             }
 
         }

@@ -19,9 +19,9 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu)
         {
             GH_DocumentObject.Menu_AppendSeparator(menu);
-            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Lingoba, true, GetValue("addbranch", false)).ToolTipText = "Add sub branches to current branches, if not Data will be restructured";
+            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Menu_PreserveStructureClicked, true, GetValue("addbranch", false)).ToolTipText = "Add sub branches to current branches, if not Data will be restructured";
         }
-        public void Lingoba(object sender, System.EventArgs e)
+        public void Menu_PreserveStructureClicked(object sender, System.EventArgs e)
         {
 
             RecordUndoEvent("Enabled Changed");
@@ -44,73 +44,72 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess da)
         {
 
-            var Newtree = new GH_Structure<IGH_Goo>();
-            var tag = new GH_Structure<GH_String>();
-            var Dattree = new GH_Structure<IGH_Goo>();
-            var Tagtree = new GH_Structure<GH_String>();
+            var newTree = new GH_Structure<IGH_Goo>();
+            var branchNames = new GH_Structure<GH_String>();
+            var dataTree = new GH_Structure<IGH_Goo>();
+            var tagTree = new GH_Structure<GH_String>();
 
-            da.GetDataTree(0, out Dattree);
-            da.GetDataTree(1, out Tagtree);
+            da.GetDataTree(0, out dataTree);
+            da.GetDataTree(1, out tagTree);
             var addbranch = GetValue("addbranch", false);
 
-            List<string> T = new List<string>();
-            Tagtree.FlattenData().ForEach(s => T.Add(s.Value));
-            var h = 0;
+            List<string> tags = new List<string>();
+            tagTree.FlattenData().ForEach(s => tags.Add(s.Value));
+            var next = 0;
 
             Message = addbranch ? "SubBranching" : "ReStructuring";
-            if (Dattree.DataCount == Tagtree.DataCount)
+            if (dataTree.DataCount == tagTree.DataCount)
             {
 
-                var Tagnum = new Dictionary<string, int>();
-                var Tagnames = T.Distinct().ToList();
-                Tagnames.Sort();
-                foreach (var Name in Tagnames) Tagnum.Add(Name, Tagnum.Count);
+                var tagIndex = new Dictionary<string, int>();
+                var tagNames = tags.Distinct().ToList();
+                tagNames.Sort();
+                foreach (var name in tagNames) tagIndex.Add(name, tagIndex.Count);
 
                 if (addbranch)
                 {
-                    for (var i = 0; i < Dattree.Branches.Count; i++)
+                    for (var i = 0; i < dataTree.Branches.Count; i++)
                     {
-                        var br = Dattree.Branches[i];
-                        var p = Dattree.Paths[i];
-                        int c = br.Count - 1;
+                        var br = dataTree.Branches[i];
+                        var p = dataTree.Paths[i];
                         foreach (var item in br)
                         {
-                            var e = new int[] { Tagnum[T[h]] };
-                            int[] ind = p.Indices.Concat(e).ToArray();
-                            var Np = new GH_Path(ind);
+                            var e = new int[] { tagIndex[tags[next]] };
+                            int[] indices = p.Indices.Concat(e).ToArray();
+                            var path = new GH_Path(indices);
 
-                            Newtree.Append(item, Np);
-                            if (!tag.PathExists(Np)) tag.Append(new GH_String(T[h]), Np);
-                            h ++;
+                            newTree.Append(item, path);
+                            if (!branchNames.PathExists(path)) branchNames.Append(new GH_String(tags[next]), path);
+                            next ++;
                         }
                     }
                 }
 
                 else
                 {
-                    var c = Dattree.FlattenData();
-                    var clen = c.Count - 1;
+                    var items = dataTree.FlattenData();
+                    var lastItem = items.Count - 1;
 
-                    var tagl = T.Count - 1;
-                    if (tagl > clen) T.RemoveRange(clen, tagl - clen); var r = tagl - clen;
+                    var lastTag = tags.Count - 1;
+                    if (lastTag > lastItem) tags.RemoveRange(lastItem, lastTag - lastItem);
 
-                    foreach (var item in T)
+                    foreach (var item in tags)
                     {
-                        var Np = new GH_Path(Tagnum[item]);
-                        Newtree.Append(c[h], Np);
-                        if (!tag.PathExists(Np)) tag.Append(new GH_String(T[h]), Np);
-                        h++;
+                        var path = new GH_Path(tagIndex[item]);
+                        newTree.Append(items[next], path);
+                        if (!branchNames.PathExists(path)) branchNames.Append(new GH_String(tags[next]), path);
+                        next++;
                     }
 
                 }
 
-                da.SetDataTree(0, Newtree);
-                da.SetDataTree(1, tag);
+                da.SetDataTree(0, newTree);
+                da.SetDataTree(1, branchNames);
 
             }
             else
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Couldn't match data with the places because the number of data items and the number of places are different"); ;
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Couldn't match data with the places because the number of data items and the number of places are different");
             }
 
         }

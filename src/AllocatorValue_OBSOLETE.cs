@@ -20,11 +20,11 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu)
         {
             GH_DocumentObject.Menu_AppendSeparator(menu);
-            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Lingoba, true, GetValue("addbranch", false)).ToolTipText = "Add sub branches to current branches, if not Data will be restructured";
-            GH_DocumentObject.Menu_AppendItem(menu, "Branch Evaluation", Lingoba, GetValue("addbranch", false), GetValue("bybranch", true)).ToolTipText = "Values will be subdivided within their own branches separately";
+            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Menu_Clicked, true, GetValue("addbranch", false)).ToolTipText = "Add sub branches to current branches, if not Data will be restructured";
+            GH_DocumentObject.Menu_AppendItem(menu, "Branch Evaluation", Menu_Clicked, GetValue("addbranch", false), GetValue("bybranch", true)).ToolTipText = "Values will be subdivided within their own branches separately";
 
         }
-        public void Lingoba(object sender, System.EventArgs e)
+        public void Menu_Clicked(object sender, System.EventArgs e)
         {
 
             RecordUndoEvent("Enabled Changed");
@@ -52,8 +52,8 @@ namespace Heteroptera
             var doms = new Interval[n];
             for (var i = 0; i < n; i++)
             {
-                var dom1 = range * i + a;
-                doms[i] = new Interval(dom1, dom1 + range);
+                var start = range * i + a;
+                doms[i] = new Interval(start, start + range);
             }
             doms[n - 1].T1 = b;
             return doms.ToList();
@@ -66,41 +66,41 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess da)
         {
 
-            var o = new GH_Structure<IGH_Goo>();
-            var a = new GH_Structure<IGH_Goo>();
-            var valt = new GH_Structure<GH_Number>();
+            var newTree = new GH_Structure<IGH_Goo>();
+            var data = new GH_Structure<IGH_Goo>();
+            var valueTree = new GH_Structure<GH_Number>();
 
-            da.GetDataTree(0, out a);
-            da.GetDataTree(1, out valt);
+            da.GetDataTree(0, out data);
+            da.GetDataTree(1, out valueTree);
             var count = 4;
             da.GetData(2, ref count);
             var addbranch = GetValue("addbranch", false);
 
-            Message = addbranch ? "SubBranching\n" + (GetValue("bybranch", true) ? "Separately" : "Overall") : "ReStructuring"; ;
+            Message = addbranch ? "SubBranching\n" + (GetValue("bybranch", true) ? "Separately" : "Overall") : "ReStructuring";
 
-            if (a.DataCount != valt.DataCount)
+            if (data.DataCount != valueTree.DataCount)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Couldn't match data with the places because the number of data items and the number of places are different"); ;
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Couldn't match data with the places because the number of data items and the number of places are different");
                 return;
             }
-            var d = valt.FlattenData().Select(i => i.Value).ToList();
+            var values = valueTree.FlattenData().Select(i => i.Value).ToList();
 
-            var g = a.FlattenData();
-            var doms = Subdiv(count, d.Min(), d.Max());
-            if (!addbranch) for (var i = 0; i < g.Count; i++) o.Append(g[i], new GH_Path(DomFind(doms, d[i])));
+            var items = data.FlattenData();
+            var doms = Subdiv(count, values.Min(), values.Max());
+            if (!addbranch) for (var i = 0; i < items.Count; i++) newTree.Append(items[i], new GH_Path(DomFind(doms, values[i])));
             else  //branching
             {
                 var bybranch = GetValue("bybranch", true);
-                for (var i = 0; i < a.Branches.Count; i++)
+                for (var i = 0; i < data.Branches.Count; i++)
                 {
-                    g = a.Branches[i];
-                    d = valt.Branches[i].Select(v =>v.Value).ToList();
-                    if (bybranch) doms = Subdiv(count, d.Min(), d.Max());
-                    for (var j = 0; j < g.Count; j++) o.Append(g[j], a.Paths[i].AppendElement(DomFind(doms, d[j])));
+                    items = data.Branches[i];
+                    values = valueTree.Branches[i].Select(v =>v.Value).ToList();
+                    if (bybranch) doms = Subdiv(count, values.Min(), values.Max());
+                    for (var j = 0; j < items.Count; j++) newTree.Append(items[j], data.Paths[i].AppendElement(DomFind(doms, values[j])));
                 }
 
             }
-            da.SetDataTree(0, o);
+            da.SetDataTree(0, newTree);
             da.SetDataList(1, doms);
         }
 

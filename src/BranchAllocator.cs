@@ -41,8 +41,8 @@ namespace Heteroptera
         public bool CanInsertParameter(GH_ParameterSide side, int index)
         {
             if (side != GH_ParameterSide.Input) return false;
-            var TotalIn = Params.Input.Count;
-            return index == TotalIn && TotalIn<13;
+            var inputCount = Params.Input.Count;
+            return index == inputCount && inputCount<13;
         }
         
         public bool CanRemoveParameter(GH_ParameterSide side, int index)
@@ -52,8 +52,8 @@ namespace Heteroptera
         
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
         {
-           var par = Neopar(index);
-           Params.RegisterOutputParam(Neopar(index), index);
+           var par = DataParameter(index);
+           Params.RegisterOutputParam(DataParameter(index), index);
            OnPingDocument()?.ScheduleSolution(1, d => ExpireSolution(false));
            return par;
         } 
@@ -69,9 +69,9 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             GH_DocumentObject.Menu_AppendSeparator(menu);
-            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Lingoba, true, GetValue("addbranch", false)).ToolTipText= "Add sub branches to current branches, if not Data will be restructured"; ;
+            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Menu_PreserveStructureClicked, true, GetValue("addbranch", false)).ToolTipText= "Add sub branches to current branches, if not Data will be restructured";
         }
-        public void Lingoba(object sender, EventArgs e)
+        public void Menu_PreserveStructureClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             SetValue("addbranch", !GetValue("addbranch", false));
@@ -86,18 +86,18 @@ namespace Heteroptera
         }
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var L = Params.Input.Count - 1;
+            var dataCount = Params.Input.Count - 1;
 
-            var ind = new GH_Structure<GH_Integer>();
-            da.GetDataTree(0, out ind);
+            var indexTree = new GH_Structure<GH_Integer>();
+            da.GetDataTree(0, out indexTree);
             var addBr = GetValue("addbranch", false);
             
-            var data= new GH_Structure<IGH_Goo>[L];
-            for (int i =0;i<L;i++)
+            var data= new GH_Structure<IGH_Goo>[dataCount];
+            for (int i =0;i<dataCount;i++)
                 da.GetDataTree(i + 1, out data[i]);
             
 
-            var index = ind.FlattenData().Select(i => i.Value ).ToList();
+            var index = indexTree.FlattenData().Select(i => i.Value ).ToList();
             if (addBr) 
                 Message = "SubBranching";
             else 
@@ -106,7 +106,7 @@ namespace Heteroptera
             bool match = false;
             try
             {
-                match = data.Select(i => i.DataCount).Distinct().Single() == ind.DataCount;
+                match = data.Select(i => i.DataCount).Distinct().Single() == indexTree.DataCount;
             }
             catch (Exception)
             {
@@ -117,33 +117,33 @@ namespace Heteroptera
             if (match == false)
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Couldn't match data with the places because the number of data items and the number of places are different");
             
-            for (int i = 0; i < L; i++)
+            for (int i = 0; i < dataCount; i++)
             {
-                var outT = new GH_Structure<IGH_Goo>();
+                var newTree = new GH_Structure<IGH_Goo>();
                 int next = 0;
                 if (addBr)
                     for (int j = 0; j < data[i].Branches.Count; j++)
                     {
-                        var numPars = data[i].Branches[j];
-                        foreach (var item in numPars)
+                        var branch = data[i].Branches[j];
+                        foreach (var item in branch)
                         {
                             var path = data[i].get_Path(j).AppendElement(index[next]);
 
-                            outT.Append(item, path);
+                            newTree.Append(item, path);
                             next += 1;
                         }
                     }
                 else
                 {
-                    var vs = data[i].FlattenData();
-                    var end = vs.Count - 1;
-                    var end2 = index.Count - 1;
-                    if (end2 > end)
-                        index.RemoveRange(end + 1, end2 - end);
+                    var items = data[i].FlattenData();
+                    var lastItem = items.Count - 1;
+                    var lastIndex = index.Count - 1;
+                    if (lastIndex > lastItem)
+                        index.RemoveRange(lastItem + 1, lastIndex - lastItem);
                     foreach (var j in index)
-                        outT.Append(vs[next++], new GH_Path(j));
+                        newTree.Append(items[next++], new GH_Path(j));
                 }
-                da.SetDataTree(i, outT);
+                da.SetDataTree(i, newTree);
             }
         }
         protected override void BeforeSolveInstance()
@@ -156,7 +156,7 @@ namespace Heteroptera
             }
             base.BeforeSolveInstance();
         }
-        public static Param_GenericObject Neopar(int index)
+        public static Param_GenericObject DataParameter(int index)
         {
             var par = new Param_GenericObject();
             par.Name = "Data";

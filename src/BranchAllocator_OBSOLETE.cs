@@ -42,9 +42,9 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             GH_DocumentObject.Menu_AppendSeparator(menu);
-            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Lingoba, true, GetValue("addbranch", false)).ToolTipText = "Add sub branches to current branches, if not Data will be restructured"; ;
+            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Menu_PreserveStructureClicked, true, GetValue("addbranch", false)).ToolTipText = "Add sub branches to current branches, if not Data will be restructured";
         }
-        public void Lingoba(object sender, EventArgs e)
+        public void Menu_PreserveStructureClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             SetValue("addbranch", !GetValue("addbranch", false));
@@ -62,47 +62,47 @@ namespace Heteroptera
         }
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var outT = new GH_Structure<IGH_Goo>();
+            var newTree = new GH_Structure<IGH_Goo>();
             GH_Structure<IGH_Goo> data = new GH_Structure<IGH_Goo>();
-            var ind = new GH_Structure<GH_Integer>();
+            var indexTree = new GH_Structure<GH_Integer>();
             da.GetDataTree(0, out data);
-            da.GetDataTree(1, out ind);
+            da.GetDataTree(1, out indexTree);
             var addBr = GetValue("addbranch", false);
             
             var index = new List<int>();
-            ind.FlattenData().ForEach(s => index.Add(s.Value));
+            indexTree.FlattenData().ForEach(s => index.Add(s.Value));
             int next = 0;
             if (addBr) 
                 Message = "SubBranching";
             else 
                 Message = "ReStructuring";
 
-            if (data.DataCount == ind.DataCount)
+            if (data.DataCount == indexTree.DataCount)
             {
                 if (addBr)
                     for (int i = 0; i < data.Branches.Count; i++)
                     {
-                        var numPars = data.Branches[i];
-                        foreach(var item in numPars)
+                        var branch = data.Branches[i];
+                        foreach(var item in branch)
                         {
                             var path = data.get_Path(i).AppendElement(index[next]);
                             
-                            outT.Append(item, path);
+                            newTree.Append(item, path);
                             next += 1;
                         }
                     }
                 else
                 {                   
-                    var vs = data.FlattenData();
-                    var end = vs.Count - 1;
-                    var end2 = index.Count - 1;
-                    if (end2 > end)
-                        index.RemoveRange(end, end2 - end);
+                    var items = data.FlattenData();
+                    var lastItem = items.Count - 1;
+                    var lastIndex = index.Count - 1;
+                    if (lastIndex > lastItem)
+                        index.RemoveRange(lastItem, lastIndex - lastItem);
                     foreach(var i in index)
-                        outT.Append(vs[next++], new GH_Path(i));
+                        newTree.Append(items[next++], new GH_Path(i));
 
                 }
-                da.SetDataTree(0, outT);
+                da.SetDataTree(0, newTree);
             }
             else
             {

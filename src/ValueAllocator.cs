@@ -36,8 +36,8 @@ namespace Heteroptera
         public bool CanInsertParameter(GH_ParameterSide side, int index)
         {
             if (side != GH_ParameterSide.Input) return false;
-            var TotalIn = Params.Input.Count;
-            return index == TotalIn && TotalIn<13;
+            var inputCount = Params.Input.Count;
+            return index == inputCount && inputCount<13;
         }
         
         public bool CanRemoveParameter(GH_ParameterSide side, int index)
@@ -47,8 +47,8 @@ namespace Heteroptera
         
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
         {
-           var par = BranchAllocator.Neopar(index - 1);
-           Params.RegisterOutputParam(BranchAllocator.Neopar(index - 1), index);
+           var par = BranchAllocator.DataParameter(index - 1);
+           Params.RegisterOutputParam(BranchAllocator.DataParameter(index - 1), index);
            OnPingDocument()?.ScheduleSolution(1, d => ExpireSolution(false));
            return par;
         } 
@@ -64,10 +64,10 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             GH_DocumentObject.Menu_AppendSeparator(menu);
-            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Lingoba, true, GetValue("addbranch", false)).ToolTipText = "Add sub branches to current branches, if not Data will be restructured"; ;
-            GH_DocumentObject.Menu_AppendItem(menu, "Branch Evaluation", Lingoba, GetValue("addbranch", false), GetValue("bybranch", true)).ToolTipText = "Values will be subdivided within their own branches separately"; ;
+            GH_DocumentObject.Menu_AppendItem(menu, "Preserve Structure", Menu_Clicked, true, GetValue("addbranch", false)).ToolTipText = "Add sub branches to current branches, if not Data will be restructured";
+            GH_DocumentObject.Menu_AppendItem(menu, "Branch Evaluation", Menu_Clicked, GetValue("addbranch", false), GetValue("bybranch", true)).ToolTipText = "Values will be subdivided within their own branches separately";
         }
-        void Lingoba(object sender, EventArgs e)
+        void Menu_Clicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             if(sender.ToString()=="Preserve Structure")
@@ -90,14 +90,14 @@ namespace Heteroptera
         static List<Interval> Subdiv(int n, double a, double b)
         {
             var factor = (b - a) / n;
-            var x = new Interval[n];
+            var intervals = new Interval[n];
             for (var i = 0; i < n; i++)
             {
                 var start = factor * i+a;
-                x[i] = new Interval(start, start + factor);
+                intervals[i] = new Interval(start, start + factor);
             }
-            x[n - 1].T1 = b;
-            return x.ToList();
+            intervals[n - 1].T1 = b;
+            return intervals.ToList();
         }
         static int DomFind(List<Interval> doms, double c)
         {
@@ -106,9 +106,9 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var L = Params.Input.Count-2;
-            var data= new GH_Structure<IGH_Goo>[L];
-            var outD = new DataTree<int>();
+            var dataCount = Params.Input.Count-2;
+            var data= new GH_Structure<IGH_Goo>[dataCount];
+            var indexTree = new DataTree<int>();
             GH_Structure<GH_Number>values;
             da.GetDataTree(1, out values);
             int n = 4;
@@ -119,7 +119,7 @@ namespace Heteroptera
             if (addBr)Message = "SubBranching\n" + (evalBr?"Separately":"Overall");
             else Message = "ReStructuring";
 
-            for (int i =0;i<L;i++)
+            for (int i =0;i<dataCount;i++)
                 da.GetDataTree(i+2, out data[i]);
 
             bool match = false;
@@ -143,7 +143,7 @@ namespace Heteroptera
             
             var indices= vals.Select(i => DomFind(doms, i)).ToArray();
             
-            var OutI = new DataTree<Interval>();
+            var intervalTree = new DataTree<Interval>();
             if(addBr)
                 for(int i=0;i<values.Branches.Count;i++)
                 {
@@ -152,46 +152,46 @@ namespace Heteroptera
                     if(evalBr)
                     {
                         doms = Subdiv(n,vals.Min(),vals.Max());
-                        indices = vals.Select(mi => DomFind(doms, mi)).ToArray();
+                        indices = vals.Select(v => DomFind(doms, v)).ToArray();
                     }
                     
-                    OutI.AddRange(doms,current);
-                    outD.AddRange(vals.Select(mi => DomFind(doms, mi)), current);
+                    intervalTree.AddRange(doms,current);
+                    indexTree.AddRange(vals.Select(v => DomFind(doms, v)), current);
                 }
             else
             {
-                OutI.AddRange(doms);
-                outD.AddRange(indices);
+                intervalTree.AddRange(doms);
+                indexTree.AddRange(indices);
             }
 
-            for (int i = 0; i < L; i++)
+            for (int i = 0; i < dataCount; i++)
             {
-                var temp = new GH_Structure<IGH_Goo>();
-                int q = 0;
+                var newTree = new GH_Structure<IGH_Goo>();
+                int offset = 0;
                 if (addBr)
                     for (int j = 0; j < values.Branches.Count; j++)
                     {
-                        var currentdat = data[i].Branches[j];
+                        var branch = data[i].Branches[j];
                         if (evalBr)
                         {
-                            indices = outD.Branches[j].ToArray();
-                            q = 0;
+                            indices = indexTree.Branches[j].ToArray();
+                            offset = 0;
                         }
                         var path = data[i].get_Path(j);
-                        for (var k = 0; k < currentdat.Count; k++)
-                            temp.Append(currentdat[k], path.AppendElement(indices[q + k]));
-                        q += currentdat.Count;
+                        for (var k = 0; k < branch.Count; k++)
+                            newTree.Append(branch[k], path.AppendElement(indices[offset + k]));
+                        offset += branch.Count;
                     }
                 else
                 {
-                    var co = data[i].FlattenData();
+                    var items = data[i].FlattenData();
                     for (int j = 0; j < indices.Length; j++)
-                        temp.Append(co[j], new GH_Path(indices[j]));
+                        newTree.Append(items[j], new GH_Path(indices[j]));
                 }
-                da.SetDataTree(i + 2, temp);
+                da.SetDataTree(i + 2, newTree);
             }
-            da.SetDataTree(1, outD);
-            da.SetDataTree(0, OutI);
+            da.SetDataTree(1, indexTree);
+            da.SetDataTree(0, intervalTree);
         }
         protected override void BeforeSolveInstance()
         {
@@ -202,14 +202,6 @@ namespace Heteroptera
                 VariableParameterMaintenance();
             }
             base.BeforeSolveInstance();
-        }
-        int md(double i)
-        {
-            return DomFind(doms,i);
-        }
-        int me(double i)
-        {
-            return DomFind(doms, i);
         }
     }
 }
