@@ -16,12 +16,11 @@ namespace Heteroptera
 	public  class  BiasedDistribution: GH_Component
 	{
        private System.Random _rnd = new System.Random() ;
-		private double rand => _rnd.NextDouble();
-		int colseed;
-		Random rndcol;
-		private int bran => rndcol.Next(255);
-		private DataTree<Point3d>_r;
-		List<Point3d> ambientpoints;
+		int _colorSeed;
+		Random _colorRandom;
+		private int ColorChannel => _colorRandom.Next(255);
+		private DataTree<Point3d>_biasedPoints;
+		List<Point3d> _ambientPoints;
 		public BiasedDistribution()
 			:base("Biased Distributer" ,
 			      "Distributer", "Distributing a set of input points to different branches of a Point-Tree as an output, based on some attractor. This way, the points tend to belong to the branch related to the nearest attractor. "+
@@ -29,7 +28,7 @@ namespace Heteroptera
 			      Heteroptera.Properties.Resources.HeteroTitle,
 			      Heteroptera.Properties.Resources.RandomSub)
 		{
-			colseed = new Random().Next();
+			_colorSeed = new Random().Next();
 		}
 
 		public override GH_Exposure Exposure { get { return GH_Exposure.quarternary;}}
@@ -66,10 +65,10 @@ namespace Heteroptera
 		}
 		protected override void BeforeSolveInstance()
 		{
-			_r = new DataTree<Point3d>();
-			ambientpoints= new List<Point3d>();
+			_biasedPoints = new DataTree<Point3d>();
+			_ambientPoints= new List<Point3d>();
 			
-			if (((AttReset)m_attributes).Reset) colseed++;
+			if (((AttReset)m_attributes).Reset) _colorSeed++;
 		}
 		protected override void SolveInstance(IGH_DataAccess da)
 		{
@@ -89,41 +88,41 @@ namespace Heteroptera
 			var result = new DataTree<Point3d>() ;
 			var indexes = new List<int>() ;
 			
-			var ss = sources.Paths;
-			var iens = ss.Count -1;
+			var paths = sources.Paths;
+			var lastSource = paths.Count -1;
 			var ambients = new List<Point3d>();
 			
-			var ambientQuiure =Math.Pow(ambientInf, 2);
+			var ambientChance =Math.Pow(ambientInf, 2);
 
 			foreach (var pt  in list) 	{
 				var  probs = Evaluate(pt,sources,bias).ToList();
-				probs.Add(ambientQuiure);
+				probs.Add(ambientChance);
 				var index = BiasedIndex(probs);
-				if (  index > iens )	{
+				if (  index > lastSource )	{
 					ambients.Add(pt);
 					index = -1;
-				}else result.Add(pt,ss[index]);
+				}else result.Add(pt,paths[index]);
 				indexes.Add(index);
 			}
 			
 			da.SetDataTree(0,result);
 			da.SetDataList(1,ambients);
 			da.SetDataList(2,indexes);
-			ambientpoints.AddRange( ambients  );
-			_r.MergeTree(result);
+			_ambientPoints.AddRange( ambients  );
+			_biasedPoints.MergeTree(result);
 		}
 
 		public int BiasedIndex(IEnumerable<double> chances)
 		{
 			var sum = 0.0;
 			var cum = chances.Select(i => sum +=  i).ToList();
-			var sss = _rnd.NextDouble() * cum.Last();
-			return  cum.FindIndex(i => sss <= i);
+			var pick = _rnd.NextDouble() * cum.Last();
+			return  cum.FindIndex(i => pick <= i);
 		}
 
-		private static List<double> Evaluate(Point3d pt,GH_Structure<GH_Point> j, double bias)
+		private static List<double> Evaluate(Point3d pt,GH_Structure<GH_Point> sources, double bias)
 		{
-				var mins = j.Branches.Select(jj => jj.Select(i=>i.Value.DistanceTo(pt)).Min()).ToList();
+				var mins = sources.Branches.Select(source => source.Select(i=>i.Value.DistanceTo(pt)).Min()).ToList();
 			
 			var sum = mins.Sum();
 			return  mins.Select(i=>Math.Pow(1-(i/sum),bias)).ToList();
@@ -132,13 +131,13 @@ namespace Heteroptera
 		 public override void DrawViewportWires(IGH_PreviewArgs args)
 		 {
 			 if (Locked) return;
-			 rndcol = new Random(colseed);
-			 foreach (var path in _r.Branches) 	{
-				 var c = Color.FromArgb(bran, bran, bran);
-				args.Display.DrawPoints(path, PointStyle.RoundControlPoint, 3, c);
+			 _colorRandom = new Random(_colorSeed);
+			 foreach (var branch in _biasedPoints.Branches) 	{
+				 var c = Color.FromArgb(ColorChannel, ColorChannel, ColorChannel);
+				args.Display.DrawPoints(branch, PointStyle.RoundControlPoint, 3, c);
 				 
 			 }
-			args.Display.DrawPoints(ambientpoints, PointStyle.RoundControlPoint, 2, Color.DimGray);
+			args.Display.DrawPoints(_ambientPoints, PointStyle.RoundControlPoint, 2, Color.DimGray);
 		 }
 		
 	}

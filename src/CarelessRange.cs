@@ -50,21 +50,21 @@ namespace Heteroptera
 			if (errancy > 1 ) errancy=1;
 			
 			var	range  = new Interval(1 - errancy,1);
-			var indexes = new List<double>();
+			var numbers = new List<double>();
 			var intervals = new List<Interval>();
-			indexes.Add(0);
+			numbers.Add(0);
 			for (var i = 0 ; i < steps ;i++ ) 	{
-				indexes.Add( indexes[i] +  range.ParameterAt(rnd.NextDouble())); 
+				numbers.Add( numbers[i] +  range.ParameterAt(rnd.NextDouble())); 
 			}
 			
-			var total = indexes[steps]; 
+			var total = numbers[steps]; 
 			for (int j = 0; j <= steps; j++) 	{
-				indexes[j] = domain.ParameterAt(indexes[j]/total);
+				numbers[j] = domain.ParameterAt(numbers[j]/total);
 				
-				if ( j > 0 ) intervals.Add(new Interval(indexes[j-1],indexes[j]));
+				if ( j > 0 ) intervals.Add(new Interval(numbers[j-1],numbers[j]));
 			}
 			
-			da.SetDataList(0,indexes);
+			da.SetDataList(0,numbers);
 			da.SetDataList(1,intervals);
 		}
 	}

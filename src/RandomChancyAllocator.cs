@@ -39,12 +39,12 @@ namespace Heteroptera
 		{
 
 			var outgoing = new GH_Structure<IGH_Goo>();
-            var lista = new List<IGH_Goo>();
+            var items = new List<IGH_Goo>();
             var chances = new List<double>();
           
             int seed=0;
             
-            da.GetDataList(0, lista);
+            da.GetDataList(0, items);
             da.GetDataList(1, chances);
             da.GetData(2,ref seed);
            
@@ -53,9 +53,9 @@ namespace Heteroptera
 	        GH_Path  path;
 
             var doms = Heterotools.Sumerdoms(chances);
-            foreach (var data in lista) {
-	          var chance	= Heterotools.Domfinder(doms , rnd.NextDouble());
-	            path = new GH_Path(chance);
+            foreach (var data in items) {
+	          var branch	= Heterotools.Domfinder(doms , rnd.NextDouble());
+	            path = new GH_Path(branch);
 		        outgoing.EnsurePath(path);
                 outgoing.Append(data, path);
             }

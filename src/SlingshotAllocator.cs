@@ -47,14 +47,14 @@ namespace Heteroptera
 
 		private	void Menu_Clicked(object sender, EventArgs e) 
 		{
-			var towhat =1;
+			var mode =1;
 			switch ( sender.ToString()) {
-				case "Arbitrary Distribution": towhat = 0;break ;
+				case "Arbitrary Distribution": mode = 0;break ;
 				case "Homogenous Distribution":break;
-				case "Equal Distribution": towhat = 2;break;
+				case "Equal Distribution": mode = 2;break;
 			}
 			RecordUndoEvent("reference mode");
-			SetValue("referenceAll",towhat);
+			SetValue("referenceAll",mode);
 			ExpireSolution(true);
 		}
 		
@@ -73,31 +73,31 @@ namespace Heteroptera
             da.GetDataList(0, incoming);
             da.GetData(1, ref n);
             var seed = 0;
-            var chek = da.GetData(2, ref seed);
-            if (chek)  _rnd = new System.Random(seed) ;
+            var hasSeed = da.GetData(2, ref seed);
+            if (hasSeed)  _rnd = new System.Random(seed) ;
 
             GH_Path path;
             var mode = GetValue("referenceAll",1);
-            string[] mods = new string[]{"Arbitrary","Homogeneous","Equal Size"};
-            Message = mods[GetValue("referenceAll",1)];
+            string[] modeNames = new string[]{"Arbitrary","Homogeneous","Equal Size"};
+            Message = modeNames[GetValue("referenceAll",1)];
 
             if (mode == 0 )	{
 	            foreach (var data in  incoming ) 	{
-		            var chance = Math.Floor(_rnd.NextDouble() * Convert.ToDouble(n));
+		            var chance = Math.Floor(_rnd.NextDouble() * n);
 		            path = new GH_Path((int)chance);
 		            outgoing.EnsurePath(path);
 		            outgoing.Append(data, path);
 	            }
             }else{
-            var outct = new List<IGH_Goo>(incoming.OrderBy(s=>_rnd.Next()));
-		            var lis = incoming.Count/n;
-		            if (mode > 1 ) outct = outct.GetRange(0,lis*n);
-		            var sums =0;
-			            foreach (var data in outct ) 	{
-				            path = new GH_Path(sums);
+            var shuffled = new List<IGH_Goo>(incoming.OrderBy(s=>_rnd.Next()));
+		            var branchSize = incoming.Count/n;
+		            if (mode > 1 ) shuffled = shuffled.GetRange(0,branchSize*n);
+		            var branch =0;
+			            foreach (var data in shuffled ) 	{
+				            path = new GH_Path(branch);
 				            outgoing.EnsurePath(path);
 				            outgoing.Append(data, path);
-				            sums = ( sums +1)%n;
+				            branch = ( branch +1)%n;
 			            }
 		            }
 			da.SetDataTree(0, outgoing);

@@ -17,16 +17,16 @@ namespace Heteroptera
 		protected override Bitmap Icon { get { return Resources.Dispatch; } }
 		public override Guid ComponentGuid {get { return new Guid("{eff025df-741d-4c6d-aa47-9e13f8113092}"); }}
 
-		public bool CanInsertParameter(GH_ParameterSide side, int indexCaninsert) {
+		public bool CanInsertParameter(GH_ParameterSide side, int index) {
 			if (side != GH_ParameterSide.Output) return false;
 			int n_params = Params.Output.Count;
-			return (indexCaninsert >= n_params) && (n_params <= 25);
+			return (index >= n_params) && (n_params <= 25);
 		}
-		public bool CanRemoveParameter(GH_ParameterSide side, int indexCanremove) {
-			return side == GH_ParameterSide.Output && indexCanremove > 2 && indexCanremove == Params.Output.Count - 1;
+		public bool CanRemoveParameter(GH_ParameterSide side, int index) {
+			return side == GH_ParameterSide.Output && index > 2 && index == Params.Output.Count - 1;
 		}
 
-	    public IGH_Param CreateParameter(GH_ParameterSide side, int indexCr) {
+	    public IGH_Param CreateParameter(GH_ParameterSide side, int index) {
 			var param = new Param_GenericObject { NickName = Params.Output.Count.ToString() };
 			OnPingDocument()?.ScheduleSolution(1, d => ExpireSolution(false));
 			return param;
@@ -42,7 +42,7 @@ namespace Heteroptera
 			}
 		}
 
-		public bool DestroyParameter(GH_ParameterSide side, int indexDestroyd) { return true; }
+		public bool DestroyParameter(GH_ParameterSide side, int index) { return true; }
 
 		public override void AppendAdditionalMenuItems(ToolStripDropDown menu) {
 			Menu_AppendSeparator(menu);
