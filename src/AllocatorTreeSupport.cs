@@ -103,12 +103,12 @@ namespace Heteroptera
                     {
                         for (var i = 0; i < dataTrees[t].Branches.Count; i++)
                         {
-                            var br = dataTrees[t].Branches[i];
-                            var p = dataTrees[t].Paths[i];
-                            foreach (var item in br)
+                            var branch = dataTrees[t].Branches[i];
+                            var branchPath = dataTrees[t].Paths[i];
+                            foreach (var item in branch)
                             {
-                                var e = new int[] { tagIndex[tags[next]] };
-                                var indices = p.Indices.Concat(e).ToArray();
+                                var tagElement = new int[] { tagIndex[tags[next]] };
+                                var indices = branchPath.Indices.Concat(tagElement).ToArray();
                                 var path = new GH_Path(indices);
 
                                 newTree.Append(item, path);
@@ -126,7 +126,7 @@ namespace Heteroptera
                         var lastTag = tags.Count - 1;
                         if (lastTag > lastItem) tags.RemoveRange(lastItem, lastTag - lastItem);
 
-                        foreach (var path in tags.Select(ts => new GH_Path(tagIndex[ts])))
+                        foreach (var path in tags.Select(tag => new GH_Path(tagIndex[tag])))
                         {
                             newTree.Append(items[next], path);
                             if (!branchNames.PathExists(path)) branchNames.Append(new GH_String(tags[next]), path);

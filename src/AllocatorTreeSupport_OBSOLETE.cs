@@ -70,12 +70,12 @@ namespace Heteroptera
                 {
                     for (var i = 0; i < dataTree.Branches.Count; i++)
                     {
-                        var br = dataTree.Branches[i];
-                        var p = dataTree.Paths[i];
-                        foreach (var item in br)
+                        var branch = dataTree.Branches[i];
+                        var branchPath = dataTree.Paths[i];
+                        foreach (var item in branch)
                         {
-                            var e = new int[] { tagIndex[tags[next]] };
-                            int[] indices = p.Indices.Concat(e).ToArray();
+                            var tagElement = new int[] { tagIndex[tags[next]] };
+                            int[] indices = branchPath.Indices.Concat(tagElement).ToArray();
                             var path = new GH_Path(indices);
 
                             newTree.Append(item, path);
