@@ -75,101 +75,101 @@ protected override Bitmap Icon
       {
          pManager.Register_DoubleParam("Number", "N", "Output Numbers", GH_ParamAccess.list);
       }
-      private readonly List<Line> _baba = new List<Line>();
+      private readonly List<Line> _dashes = new List<Line>();
       private readonly List<Rectangle3d> _frames = new List<Rectangle3d>();
       private GH_UndoRecord _rec=new GH_UndoRecord();
       protected override void BeforeSolveInstance()
       {
          Curvestack.Clear();
-         _baba.Clear();
+         _dashes.Clear();
          _frames.Clear();
       }
 
      protected override void SolveInstance(IGH_DataAccess da)
       {
          GH_Curve gcur =new GH_Curve();
-         Rectangle3d rac = new Rectangle3d();
+         Rectangle3d boundary = new Rectangle3d();
          List<double> numbers = new List<double>();
          Interval inr = new Interval(), outr = new Interval();
          da.GetData(0, ref gcur);
-         Curve cw = gcur.Value;
-         if (!da.GetData(1, ref rac))
+         Curve curve = gcur.Value;
+         if (!da.GetData(1, ref boundary))
          {
-            var orec = cw.GetBoundingBox(true);
-            var v = new Vector3d(orec.Corner(true, true, true));
+            var bbox = curve.GetBoundingBox(true);
+            var v = new Vector3d(bbox.Corner(true, true, true));
             var plane=Plane.WorldXY;
             plane.Translate(v);
-            rac = new Rectangle3d(plane,orec.Corner(true, true, true),orec.Corner(false,false,true));
+            boundary = new Rectangle3d(plane,bbox.Corner(true, true, true),bbox.Corner(false,false,true));
 
          }
-       _frames.Add(rac);
+       _frames.Add(boundary);
          da.GetDataList(2, numbers);
-         var rar = new Interval(numbers.Min(), numbers.Max());
-             if (!GetValue("bobo",false)) rar =new Interval(0, 1);
+         var listDomain = new Interval(numbers.Min(), numbers.Max());
+             if (!GetValue("bobo",false)) listDomain =new Interval(0, 1);
 
-         if (!da.GetData(3, ref inr)) inr = rar;
-         if (!da.GetData(4, ref outr)) outr = rar;
+         if (!da.GetData(3, ref inr)) inr = listDomain;
+         if (!da.GetData(4, ref outr)) outr = listDomain;
             
-         if (inr.IsSingleton) inr = rar;
-         if (outr.IsSingleton) outr = rar;
-         var cnr = rac.Plane.Origin;
-         double mix = cnr.X;
-         double max = rac.X.Length+ mix;
-         double miy = cnr.Y;
-         double may = rac.Y.Length+ miy;
-         var pr = new Interval(mix,max);
-          var pr2 = new Interval(miy, may);
+         if (inr.IsSingleton) inr = listDomain;
+         if (outr.IsSingleton) outr = listDomain;
+         var corner = boundary.Plane.Origin;
+         double mix = corner.X;
+         double max = boundary.X.Length+ mix;
+         double miy = corner.Y;
+         double may = boundary.Y.Length+ miy;
+         var xDomain = new Interval(mix,max);
+          var yDomain = new Interval(miy, may);
 
-         var oo = new List<double>();
+         var mapped = new List<double>();
          Message = GetValue("bobo", false)?"Autofit":"Normalize"; 
-           var drw = new List<Line>();
+           var dashes = new List<Line>();
         
-       Curvestack.Add(Topoly(cw, pr, pr2));
+       Curvestack.Add(Topoly(curve, xDomain, yDomain));
         foreach (var iv in numbers)
            {
 
             var numbern = inr.NormalizedParameterAt(iv);
         
-          var  numbery=  Secter(cw, numbern,pr,pr2);
-              var fix = new Point3d(pr.ParameterAt(numbern), pr2.ParameterAt(numbery),0);
-            var  dash = new Point3d(fix.X, miy, 0);
+          var  numbery=  NormalizedHeightAt(curve, numbern,xDomain,yDomain);
+              var top = new Point3d(xDomain.ParameterAt(numbern), yDomain.ParameterAt(numbery),0);
+            var  foot = new Point3d(top.X, miy, 0);
 
-            oo.Add(outr.ParameterAt(numbery));
+            mapped.Add(outr.ParameterAt(numbery));
 
-            drw.Add(new Line(fix, dash));
+            dashes.Add(new Line(top, foot));
          }
-         da.SetDataList(0, oo);
-         _baba.AddRange(drw);
+         da.SetDataList(0, mapped);
+         _dashes.AddRange(dashes);
       }
 
-      public List<Point2d> Topoly(Curve cw,Interval xd,Interval yd)
+      public List<Point2d> Topoly(Curve curve,Interval xd,Interval yd)
       {
-        var ff = new List<Point2d>();
-            var t00 = xd.Length / 50;
-            var pol = cw.ToPolyline(0, 0, 0.2, 0,0,0,t00 ,0, true)as PolylineCurve;
+        var points = new List<Point2d>();
+            var minEdge = xd.Length / 50;
+            var pol = curve.ToPolyline(0, 0, 0.2, 0,0,0,minEdge ,0, true)as PolylineCurve;
             Polyline polyline;
          pol.TryGetPolyline(out polyline);
-         ff.AddRange(polyline.Where(i=>xd.IncludesParameter(i.X)).Select(i=>new Point2d(xd.NormalizedParameterAt(i.X),yd.NormalizedParameterAt(Limit(i.Y,yd)))));
+         points.AddRange(polyline.Where(i=>xd.IncludesParameter(i.X)).Select(i=>new Point2d(xd.NormalizedParameterAt(i.X),yd.NormalizedParameterAt(Limit(i.Y,yd)))));
         
          ////////end points 
-         var p1 = Plane.WorldYZ;
-          var sek = false;
+         var cutPlane = Plane.WorldYZ;
+          var atEnd = false;
           foreach (var  border in new[]{ xd.T0,xd.T1})
           {
-             p1.OriginX = border;
-             var bod = Intersection.CurvePlane(cw, p1, t00/100);
-             if (bod.Count>0)
+             cutPlane.OriginX = border;
+             var hits = Intersection.CurvePlane(curve, cutPlane, minEdge/100);
+             if (hits.Count>0)
              {
-                var st = bod[0].PointA;
-                ff.Add(new Point2d(xd.NormalizedParameterAt(st.X),yd.NormalizedParameterAt(Limit(st.Y,yd))));
+                var hit = hits[0].PointA;
+                points.Add(new Point2d(xd.NormalizedParameterAt(hit.X),yd.NormalizedParameterAt(Limit(hit.Y,yd))));
              }
              else
              {
-                ff.Add(new Point2d(xd.NormalizedParameterAt(border),yd.NormalizedParameterAt(Limit(sek?polyline.Max(i=>i.Y):polyline.Min(i=>i.Y),yd))));
+                points.Add(new Point2d(xd.NormalizedParameterAt(border),yd.NormalizedParameterAt(Limit(atEnd?polyline.Max(i=>i.Y):polyline.Min(i=>i.Y),yd))));
              }
-             sek = true;
+             atEnd = true;
           }
-        return ff.OrderBy(i=>i.X).ToList();
+        return points.OrderBy(i=>i.X).ToList();
       }
 
       private double Limit(double a,Interval d)
@@ -178,32 +178,32 @@ protected override Bitmap Icon
          else if (a < d.T0) a = d.T0;
          return a;
       }
-      public double Secter(Curve cw,double x ,Interval xd,Interval yd)
+      public double NormalizedHeightAt(Curve curve,double x ,Interval xd,Interval yd)
       {
-        var pl2 = Plane.WorldYZ;
+        var cutPlane = Plane.WorldYZ;
          var border = xd.ParameterAt(x);
-         pl2.OriginX = border;
-         double sek;
+         cutPlane.OriginX = border;
+         double height;
          try
          {
-            var bod = Rhino.Geometry.Intersect.Intersection.CurvePlane(cw, pl2, 0.01);
-            sek = yd.NormalizedParameterAt(bod[0].PointA.Y);
+            var hits = Rhino.Geometry.Intersect.Intersection.CurvePlane(curve, cutPlane, 0.01);
+            height = yd.NormalizedParameterAt(hits[0].PointA.Y);
          }
          catch (Exception e)
          {
-            sek = x;
+            height = x;
          }
-         if (sek<0) sek=0; else if (sek > 1) sek = 1;
-         return sek;
+         if (height<0) height=0; else if (height > 1) height = 1;
+         return height;
       }
       public override void DrawViewportWires(IGH_PreviewArgs args)
       {
          if (Locked) return;
         
-        foreach (var t in _frames)args.Display.DrawPolygon(t.ToPolyline().Skip(0), Color.Brown,false);
+        foreach (var t in _frames)args.Display.DrawPolygon(t.ToPolyline(), Color.Brown,false);
         
-        if (_baba.Count>0&& (_baba.Count<100))
-           args.Display.DrawLines(_baba, Color.Wheat);
+        if (_dashes.Count>0&& (_dashes.Count<100))
+           args.Display.DrawLines(_dashes, Color.Wheat);
       }
 
      public override void CreateAttributes()
