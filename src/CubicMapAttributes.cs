@@ -30,69 +30,69 @@ namespace Heteroptera
             if (channel != GH_CanvasChannel.Wires)
                 return;
 
-            CubicMapper cubi = Owner as CubicMapper;
-            if (cubi == null) return;
+            CubicMapper mapper = Owner as CubicMapper;
+            if (mapper == null) return;
 
           int cx = (int) (Bounds.X + 0.5*Bounds.Width);
           int cy = (int)(Bounds.Y  - 60);
 
-            Rectangle areac = new Rectangle(cx - GridSize, cy - GridSize, 100, 100);
-            graphics.FillRectangle(Brushes.Gray, areac);
-            GH_GraphicsUtil.Grid(graphics, areac, 10);
-            float cxx = (float)areac.Left;
-            float cyy = (float)areac.Bottom;
-            float dmz = 100;
-            foreach (double boost in cubi.Factors)
+            Rectangle area = new Rectangle(cx - GridSize, cy - GridSize, 100, 100);
+            graphics.FillRectangle(Brushes.Gray, area);
+            GH_GraphicsUtil.Grid(graphics, area, 10);
+            float left = area.Left;
+            float bottom = area.Bottom;
+            float side = 100;
+            foreach (double factor in mapper.Factors)
             {
                 GraphicsPath graphicsPath = new GraphicsPath();
                 graphicsPath.StartFigure();
                
-                if (cubi.Bipolarity == false)
+                if (mapper.Bipolarity == false)
                 {
-                   Arc arco  = CubicMapper.CreateArc(2 * boost - 1 );
-                   arco.Transform(Transform.Mirror(Plane.WorldZX));
-                arco.Transform(Transform.Scale(Point3d.Origin, dmz));
-                   arco.Transform(Transform.Translation(areac.Left,areac.Bottom,0));
-                     GH_GraphicsUtil.AppendArc(arco.StartPoint, arco.EndPoint, arco.TangentAt(arco.StartAngle), graphicsPath);
+                   Arc arc  = CubicMapper.CreateArc(2 * factor - 1 );
+                   arc.Transform(Transform.Mirror(Plane.WorldZX));
+                arc.Transform(Transform.Scale(Point3d.Origin, side));
+                   arc.Transform(Transform.Translation(area.Left,area.Bottom,0));
+                     GH_GraphicsUtil.AppendArc(arc.StartPoint, arc.EndPoint, arc.TangentAt(arc.StartAngle), graphicsPath);
                                                               graphics.DrawPath(arcPen, graphicsPath);
-                    graphicsPath.AddLine(cxx + dmz, cyy - dmz, cxx + dmz, cyy);
+                    graphicsPath.AddLine(left + side, bottom - side, left + side, bottom);
                     graphics.FillPath(arcBrush, graphicsPath);
                 }
-                else if (cubi.Bipolarity == true)
+                else if (mapper.Bipolarity == true)
                 {
-                   var graphicsPath2 = new GraphicsPath();
-                   graphicsPath2.StartFigure();
+                   var fillPath = new GraphicsPath();
+                   fillPath.StartFigure();
 
-                   var polypoints = new List<PointF>();
-                   var polypoints2 = new List<PointF>();
+                   var curvePoints = new List<PointF>();
+                   var fillPoints = new List<PointF>();
 
-                   float dmz25 = 0.22f;
-                   float part = 0.12f;
-                   float boost_half = (float)boost * dmz25;
-                   float dif25 = (boost_half + part)*dmz;
+                   float factorScale = 0.22f;
+                   float margin = 0.12f;
+                   float scaledFactor = (float)factor * factorScale;
+                   float run = (scaledFactor + margin)*side;
                    
-                   float difs = ((dmz25 - boost_half + part) * dmz);
-                   float funnyplace = cyy - part / 4 - dif25;
-                   polypoints2.Add(new PointF(cxx, funnyplace));
-                   polypoints2.Add(new PointF(cxx + dmz / 2, cyy - difs - part / 4));
-                   polypoints2.Add(new PointF(cxx + dmz, funnyplace));
-                  polypoints.Add( new PointF(cxx, cyy));
-                polypoints.Add(new PointF(cxx + dif25, cyy- difs));
-                  polypoints.Add(new PointF(+cxx + dmz - dif25, cyy-dmz + difs));
-                  polypoints.Add(new PointF(cxx + dmz, cyy - dmz));
-                  graphicsPath.AddCurve(polypoints.ToArray(), 0.5f);
-                    graphicsPath2.AddLine(cxx, cyy,
-                        cxx, funnyplace);
-                    graphicsPath2.AddCurve(polypoints2.ToArray(), 0.65f);
-                    graphicsPath2.AddLine(cxx + dmz, funnyplace,
-                        cxx + dmz, cyy);
-                    graphics.FillPath(arcBrush, graphicsPath2);
-                    graphicsPath2.Dispose();
+                   float rise = ((factorScale - scaledFactor + margin) * side);
+                   float fillEdgeY = bottom - margin / 4 - run;
+                   fillPoints.Add(new PointF(left, fillEdgeY));
+                   fillPoints.Add(new PointF(left + side / 2, bottom - rise - margin / 4));
+                   fillPoints.Add(new PointF(left + side, fillEdgeY));
+                  curvePoints.Add( new PointF(left, bottom));
+                curvePoints.Add(new PointF(left + run, bottom- rise));
+                  curvePoints.Add(new PointF(left + side - run, bottom-side + rise));
+                  curvePoints.Add(new PointF(left + side, bottom - side));
+                  graphicsPath.AddCurve(curvePoints.ToArray(), 0.5f);
+                    fillPath.AddLine(left, bottom,
+                        left, fillEdgeY);
+                    fillPath.AddCurve(fillPoints.ToArray(), 0.65f);
+                    fillPath.AddLine(left + side, fillEdgeY,
+                        left + side, bottom);
+                    graphics.FillPath(arcBrush, fillPath);
+                    fillPath.Dispose();
                     graphics.DrawPath(arcPen, graphicsPath);
                 }
                 graphicsPath.Dispose();
             }
-            graphics.DrawRectangle(arcPen, areac);
+            graphics.DrawRectangle(arcPen, area);
         }
     }
 }

@@ -43,30 +43,30 @@ namespace Heteroptera
             int cx = (int)(Bounds.X + 0.5 * Bounds.Width);
             int cy = (int)(Bounds.Y - 60);
 
-            var rec = new Rectangle(cx - GridSize, cy - GridSize, 100, 100);
-            graphics.FillRectangle(Brushes.Brown, rec);
+            var area = new Rectangle(cx - GridSize, cy - GridSize, 100, 100);
+            graphics.FillRectangle(Brushes.Brown, area);
 
-            GH_GraphicsUtil.Grid(graphics, rec, 10);
-            var p = new Pen(Color.NavajoWhite, 2);
-            rec.Inflate(0,-3);
-            var sk = Math.Min(mapper.Curvestack.Count, 9);
-            for (var km = sk; km > 0; km--)
+            GH_GraphicsUtil.Grid(graphics, area, 10);
+            var pen = new Pen(Color.NavajoWhite, 2);
+            area.Inflate(0,-3);
+            var count = Math.Min(mapper.Curvestack.Count, 9);
+            for (var shade = count; shade > 0; shade--)
             {
-                var call = mapper.Curvestack[sk-km];
-                p.Color = _cols[km-1];
+                var graph = mapper.Curvestack[count-shade];
+                pen.Color = _cols[shade-1];
                 var path = new GraphicsPath();
-                if (call.Count <= 0) continue;
-                var cw = call.Select(i => new PointF((float)(rec.Left + i.X * rec.Width),
-                                        (float)(rec.Bottom - i.Y * rec.Height))).ToArray();
-                path.AddLines(cw);
-                graphics.DrawPath(p,path);
+                if (graph.Count <= 0) continue;
+                var canvasPoints = graph.Select(i => new PointF((float)(area.Left + i.X * area.Width),
+                                        (float)(area.Bottom - i.Y * area.Height))).ToArray();
+                path.AddLines(canvasPoints);
+                graphics.DrawPath(pen,path);
                 path.Dispose();
             }
 
-            p = new Pen(Color.Maroon, 3);
-            rec.Inflate(0, 3);
-            graphics.DrawRectangle(p, rec);
-            p.Dispose();
+            pen = new Pen(Color.Maroon, 3);
+            area.Inflate(0, 3);
+            graphics.DrawRectangle(pen, area);
+            pen.Dispose();
         }
     }
 }
