@@ -39,10 +39,10 @@ protected override Bitmap Icon
 
       protected override void SolveInstance(IGH_DataAccess da)
       {
-         var co = new List<double>();
-         da.GetDataList(0, co);
-         da.SetData(0, co.Min());
-         da.SetData(1, co.Max());
+         var numbers = new List<double>();
+         da.GetDataList(0, numbers);
+         da.SetData(0, numbers.Min());
+         da.SetData(1, numbers.Max());
       }
    }
 }

@@ -33,10 +33,10 @@ protected override Bitmap Icon
       public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
       {
          Menu_AppendSeparator(menu);
-         Menu_AppendItem(menu, "Tree Normalizer", Bipolariom, true, GetValue("istree", true)).ToolTipText = "Normalize numbers within all values in the tree";
+         Menu_AppendItem(menu, "Tree Normalizer", ToggleTreeMode, true, GetValue("istree", true)).ToolTipText = "Normalize numbers within all values in the tree";
       }
 
-      public void Bipolariom(object sender, EventArgs e)
+      public void ToggleTreeMode(object sender, EventArgs e)
       {
          RecordUndoEvent("Tree/List");
          SetValue("istree", !GetValue("istree", true));
@@ -54,22 +54,22 @@ protected override Bitmap Icon
 
       protected override void SolveInstance(IGH_DataAccess da)
       {
-         GH_Structure<GH_Number>  rod;
-         da.GetDataTree(0, out rod);var cod = rod.Duplicate();
-         var b = GetValue("istree", true);
-         Message = b ? "Tree" : "List";
-         var pth = cod.FlattenData().Select(c => c.Value).ToList();
-         var mi = pth.Min();
-         var ma = pth.Max();
-         for (var i = 0; i < cod.Branches.Count; i++)
+         GH_Structure<GH_Number>  tree;
+         da.GetDataTree(0, out tree);var result = tree.Duplicate();
+         var wholeTree = GetValue("istree", true);
+         Message = wholeTree ? "Tree" : "List";
+         var all = result.FlattenData().Select(c => c.Value).ToList();
+         var min = all.Min();
+         var max = all.Max();
+         for (var i = 0; i < result.Branches.Count; i++)
          {
-            var branch = cod.Branches[i];
-            var cd = branch.Select(c => c.Value).ToList();
-            var ff = b?Heterotools.Normalize(cd, mi, ma):Heterotools.Normalize(cd);
+            var branch = result.Branches[i];
+            var values = branch.Select(c => c.Value).ToList();
+            var normalized = wholeTree?Heterotools.Normalize(values, min, max):Heterotools.Normalize(values);
             branch.Clear();
-            branch.AddRange(ff.Select(c=>new GH_Number(c)));
+            branch.AddRange(normalized.Select(c=>new GH_Number(c)));
          }
-         da.SetDataTree(0, cod);
+         da.SetDataTree(0, result);
       }
    }
 }

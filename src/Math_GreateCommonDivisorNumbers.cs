@@ -40,15 +40,15 @@ namespace Heteroptera
             da.GetDataList(0, values);
             if (values.Count > 1)
             {
-                int num = values[0];
-                int res = num;
+                int lcm = values[0];
+                int gcd = lcm;
                 for (int i = 1; i < values.Count; i++)
                 {
-                    num = GetLcm(num, values[i]);
-                    res = GetGcd(res, values[i]);
+                    lcm = GetLcm(lcm, values[i]);
+                    gcd = GetGcd(gcd, values[i]);
                 }
-                da.SetData(1, num);
-                da.SetData(0, res);
+                da.SetData(1, lcm);
+                da.SetData(0, gcd);
             }
         }
 

@@ -35,12 +35,12 @@ protected override Bitmap Icon
          pManager.AddNumberParameter("Number", "N", "Number",GH_ParamAccess.item);
          pManager.AddIntervalParameter("Domain", "D", "Domain", GH_ParamAccess.item, new Interval(0, 1));
          pManager.AddIntegerParameter("Limitation Mode", "M", "Define how to limit the number:\n  0:Wrap\n  1:Ping-pong\n  2.Sinusoidal\n  3.Bound\n  4.Survive\n"+Properties.Resources.ParamOption, GH_ParamAccess.item, 3);
-        var cool = pManager[2] as Param_Integer;
-        cool.AddNamedValue("Wrap", 0);
-        cool.AddNamedValue("Ping-pong", 1);
-        cool.AddNamedValue("Sinusoidal", 2);
-        cool.AddNamedValue("Bound", 3);
-        cool.AddNamedValue("Survive", 4);
+        var modeParam = pManager[2] as Param_Integer;
+        modeParam.AddNamedValue("Wrap", 0);
+        modeParam.AddNamedValue("Ping-pong", 1);
+        modeParam.AddNamedValue("Sinusoidal", 2);
+        modeParam.AddNamedValue("Bound", 3);
+        modeParam.AddNamedValue("Survive", 4);
       }
 
       protected override void RegisterOutputParams(GH_OutputParamManager pManager)
@@ -50,51 +50,50 @@ protected override Bitmap Icon
 
       protected override void SolveInstance(IGH_DataAccess da)
       {
-         var m = 0;
-         Interval d = new Interval();
+         var mode = 0;
+         Interval domain = new Interval();
          var num = 0d;
 
          da.GetData(0, ref num);
-         da.GetData(1, ref d);
-         da.GetData(2, ref m);
-         var sek = 0d;
-         m %= 5;
-         if (m < 0) m += 5;
-        var mode = new[] {"Wrap", "Ping-pong", "Sinusoidal", "Bound","Survive"};
-        Message =  mode[m];
-        d.MakeIncreasing();
-         var c = num - d.T0;
-         var domain = d.Length;
-         if (m == 2)
+         da.GetData(1, ref domain);
+         da.GetData(2, ref mode);
+         var result = 0d;
+         mode %= 5;
+         if (mode < 0) mode += 5;
+        var modeNames = new[] {"Wrap", "Ping-pong", "Sinusoidal", "Bound","Survive"};
+        Message =  modeNames[mode];
+        domain.MakeIncreasing();
+         var offset = num - domain.T0;
+         var length = domain.Length;
+         if (mode == 2)
          {
-            var pi = Math.PI;
-            sek = domain * ((Math.Sin(-c * pi / domain) + 1) / 2) + d.T0;
-            da.SetData(0, sek);
+            result = length * ((Math.Sin(-offset * Math.PI / length) + 1) / 2) + domain.T0;
+            da.SetData(0, result);
          }
-         else if (d.IncludesParameter(num))
+         else if (domain.IncludesParameter(num))
          {
-            sek = num;
-            da.SetData(0, sek);
+            result = num;
+            da.SetData(0, result);
          }
         
-         else if (m != 4) 
+         else if (mode != 4) 
          {
-            switch (m)
+            switch (mode)
             {
                case 0:
-                  while (c < 0) c += domain;
-                  sek = (c % domain) + d.T0;
+                  while (offset < 0) offset += length;
+                  result = (offset % length) + domain.T0;
                   break;
                case 1:
-                  while (c < 0) c += 2 * domain;
-                  var cek = c % (2 * domain);
-                  sek = cek > domain ? d.T1 - cek + domain : cek + d.T0;
+                  while (offset < 0) offset += 2 * length;
+                  var phase = offset % (2 * length);
+                  result = phase > length ? domain.T1 - phase + length : phase + domain.T0;
                   break;
                case 3:
-                  sek = num < d.T0 ? d.T0 : d.T1;
+                  result = num < domain.T0 ? domain.T0 : domain.T1;
                   break;
             }
-            da.SetData(0, sek);
+            da.SetData(0, result);
          }
       }
    }
