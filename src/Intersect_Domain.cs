@@ -35,26 +35,25 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            List<Interval> inList = new List<Interval>();
-            Interval val1 = new Interval();
-            da.GetDataList(0, inList);
-            val1 = inList[0];
-            foreach (Interval listint in inList)
+            List<Interval> domains = new List<Interval>();
+            Interval common = new Interval();
+            da.GetDataList(0, domains);
+            common = domains[0];
+            foreach (Interval domain in domains)
             {
-                val1 = Inter(val1, listint);
-                if (val1.IsSingleton || val1.IsDecreasing)
+                common = Intersect(common, domain);
+                if (common.IsSingleton || common.IsDecreasing)
                 {
-                    val1 = Interval.Unset;
+                    common = Interval.Unset;
                     break;
                 }
             }
-            da.SetData(0, val1);
+            da.SetData(0, common);
         }
 
-        private Interval Inter(Interval ap, Interval bp)
+        private Interval Intersect(Interval a, Interval b)
         {
-            Interval val = new Interval(Math.Max(ap.Min, bp.Min), Math.Min(ap.Max, bp.Max));
-            return val;
+            return new Interval(Math.Max(a.Min, b.Min), Math.Min(a.Max, b.Max));
         }
     }
 }

@@ -48,9 +48,9 @@ namespace Heteroptera
             da.GetData(0, ref interv);
             da.GetData(1, ref subt);
             da.GetData(2, ref add);
-            Interval UpInterv = (interv.IsIncreasing) ? new Interval(interv.T0 - subt, interv.T1 + add) :
+            Interval expanded = (interv.IsIncreasing) ? new Interval(interv.T0 - subt, interv.T1 + add) :
                                                       new Interval(interv.T0 + subt, interv.T1 - add);
-            da.SetData(0, UpInterv);
+            da.SetData(0, expanded);
         }
     }
 }

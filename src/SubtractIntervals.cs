@@ -35,62 +35,62 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var I1 = new List<Interval>();
-            da.GetDataList(0, I1);
+            var domains = new List<Interval>();
+            da.GetDataList(0, domains);
 
-            I1 = Intermege(I1);
+            domains = Merge(domains);
 
-            var I2 = new List<Interval>();
-            da.GetDataList(1, I2);
+            var voids = new List<Interval>();
+            da.GetDataList(1, voids);
 
-            I2 = Intermege(I2);
+            voids = Merge(voids);
 
-            foreach (var I in I2)
+            foreach (var hole in voids)
             {
-                for (int i = 0; i < I1.Count; i++)
+                for (int i = 0; i < domains.Count; i++)
                 {
-                    while (i < I1.Count && I.IncludesInterval(I1[i])) I1.RemoveAt(i);
-                    if (i >= I1.Count) break;
+                    while (i < domains.Count && hole.IncludesInterval(domains[i])) domains.RemoveAt(i);
+                    if (i >= domains.Count) break;
 
-                    if (I1[i].IncludesParameter(I.T0, true))
+                    if (domains[i].IncludesParameter(hole.T0, true))
                     {
-                        if (I1[i].IncludesParameter(I.T1, true))
+                        if (domains[i].IncludesParameter(hole.T1, true))
                         {
-                            var J = new Interval(I.T1, I1[i].T1);
-                            if (I1.Count > i + 1)
-                                I1.Insert(i + 1, J);
+                            var rest = new Interval(hole.T1, domains[i].T1);
+                            if (domains.Count > i + 1)
+                                domains.Insert(i + 1, rest);
                             else
-                                I1.Add(J);
+                                domains.Add(rest);
                         }
 
-                        I1[i] = new Interval(I1[i].T0, I.T0);
+                        domains[i] = new Interval(domains[i].T0, hole.T0);
                     }
-                    else if (I1[i].IncludesParameter(I.T1, true))
+                    else if (domains[i].IncludesParameter(hole.T1, true))
                     {
-                        I1[i] = new Interval(I.T1, I1[i].T1);
+                        domains[i] = new Interval(hole.T1, domains[i].T1);
                         break;
                     }
                 }
 
             }
 
-            da.SetDataList(0, I1);
+            da.SetDataList(0, domains);
         }
 
 
-        public List<Interval> Intermege(List<Interval> I)
+        public List<Interval> Merge(List<Interval> domains)
         {
-            var R = new List<Interval>();
-            if (I.Count == 0) return R;
+            var merged = new List<Interval>();
+            if (domains.Count == 0) return merged;
 
-            I.Sort((t, n) => t.Min.CompareTo(n.Min));
+            domains.Sort((t, n) => t.Min.CompareTo(n.Min));
 
-            var first = I[0];
+            var first = domains[0];
             first.MakeIncreasing();
 
-            for (int i = 0; i < I.Count - 1; i++)
+            for (int i = 0; i < domains.Count - 1; i++)
             {
-                var second = I[i + 1];
+                var second = domains[i + 1];
                 second.MakeIncreasing();
 
                 if (!first.IncludesParameter(second.T1))
@@ -98,14 +98,14 @@ namespace Heteroptera
                         first.Grow(second.T1);
                     else
                     {
-                        R.Add(first);
+                        merged.Add(first);
                         first = second;
                     }
             }
 
-            R.Add(first);
+            merged.Add(first);
 
-            return R;
+            return merged;
 
         }
 

@@ -38,14 +38,14 @@ namespace Heteroptera
             da.GetData(0, ref d);
             da.GetData(1, ref n);
 
-            Interval re;
+            Interval extended;
             if (d.IsIncreasing)
-                re = new Interval(d.T0 - n, d.T1 + n);
+                extended = new Interval(d.T0 - n, d.T1 + n);
             else
-                re = new Interval(d.T0 + n, d.T1 - n);
+                extended = new Interval(d.T0 + n, d.T1 - n);
 
 
-            da.SetData(0, re);
+            da.SetData(0, extended);
 
 
 

@@ -34,26 +34,26 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var I = new List<Interval>();
-            da.GetDataList(0, I);
+            var domains = new List<Interval>();
+            da.GetDataList(0, domains);
 
-            da.SetDataList(0, Intermege(I));
+            da.SetDataList(0, Merge(domains));
 
         }
 
-        public List<Interval> Intermege(List<Interval> I)
+        public List<Interval> Merge(List<Interval> domains)
         {
-            var R = new List<Interval>();
-            if (I.Count == 0) return R;
+            var merged = new List<Interval>();
+            if (domains.Count == 0) return merged;
 
-            I.Sort((t, n) => t.Min.CompareTo(n.Min));
+            domains.Sort((t, n) => t.Min.CompareTo(n.Min));
 
-            var first = I[0];
+            var first = domains[0];
             first.MakeIncreasing();
 
-            for (int i = 0; i < I.Count - 1; i++)
+            for (int i = 0; i < domains.Count - 1; i++)
             {
-                var second = I[i + 1];
+                var second = domains[i + 1];
                 second.MakeIncreasing();
 
                 if (!first.IncludesParameter(second.T1, false))
@@ -61,14 +61,14 @@ namespace Heteroptera
                         first.Grow(second.T1);
                     else
                     {
-                        R.Add(first);
+                        merged.Add(first);
                         first = second;
                     }
             }
 
-            R.Add(first);
+            merged.Add(first);
 
-            return R;
+            return merged;
 
         }
 
