@@ -30,7 +30,7 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            object outList = null;
+            object average = null;
             List<IGH_Goo> input = new List<IGH_Goo>();
             DA.GetDataList(0, input);
             List<double> weight = new List<double>();
@@ -50,74 +50,74 @@ namespace Heteroptera
 
             try
             {
-                switch ((string)input[0].TypeName)
+                switch (input[0].TypeName)
                 {
 
                     case "Boolean":
-                        outList = wAverage.Call(input.Cast<IGH_QuickCast>().Select(k => k.QC_Num()));
+                        average = wAverage.Call(input.Cast<IGH_QuickCast>().Select(k => k.QC_Num()));
                         break;
                     case "Integer":
-                        outList = wAverage.Call(input.Cast<IGH_QuickCast>().Select(k => k.QC_Num()));
+                        average = wAverage.Call(input.Cast<IGH_QuickCast>().Select(k => k.QC_Num()));
                         break;
                     case "Number":
-                        outList = wAverage.Call(input.Cast<IGH_QuickCast>().Select(k => k.QC_Num()));
+                        average = wAverage.Call(input.Cast<IGH_QuickCast>().Select(k => k.QC_Num()));
                         break;
                     case "Colour":
-                        outList = wAverage.Call(input.Cast<IGH_QuickCast>().Select(i => i.QC_Col()));
+                        average = wAverage.Call(input.Cast<IGH_QuickCast>().Select(i => i.QC_Col()));
                         break;
                     case "Point":
-                        outList = wAverage.Call(input.Cast<IGH_QuickCast>().Select(i => i.QC_Pt()));
+                        average = wAverage.Call(input.Cast<IGH_QuickCast>().Select(i => i.QC_Pt()));
                         break;
                     case "Vector":
-                        outList = wAverage.Call(input.Cast<IGH_QuickCast>().Select(i => i.QC_Vec()));
+                        average = wAverage.Call(input.Cast<IGH_QuickCast>().Select(i => i.QC_Vec()));
                         break;
                     case "Complex":
-                        outList = wAverage.Call(input.Cast<IGH_QuickCast>().Select(i => i.QC_Complex()));
+                        average = wAverage.Call(input.Cast<IGH_QuickCast>().Select(i => i.QC_Complex()));
                         break;
                     case "Domain":
-                        outList = wAverage.Call(input.Cast<IGH_QuickCast>().Select(i => i.QC_Interval()));
+                        average = wAverage.Call(input.Cast<IGH_QuickCast>().Select(i => i.QC_Interval()));
                         break;
                     case "Line":
-                        outList = wAverage.Call(input.OfType<GH_Line>().Select(k => k.Value));
+                        average = wAverage.Call(input.OfType<GH_Line>().Select(k => k.Value));
                         break;
                     case "Rectangle":
-                        outList = wAverage.Call(input.OfType<GH_Rectangle>().Select(i => i.Value));
+                        average = wAverage.Call(input.OfType<GH_Rectangle>().Select(i => i.Value));
                         break;
                     case "Domain²":
-                        outList = wAverage.Call(input.OfType<GH_Interval2D>().Select(i => i.Value));
+                        average = wAverage.Call(input.OfType<GH_Interval2D>().Select(i => i.Value));
                         break;
                     case "Arc":
-                        outList = wAverage.Call(input.OfType<GH_Arc>().Select(i => i.Value));
+                        average = wAverage.Call(input.OfType<GH_Arc>().Select(i => i.Value));
                         break;
                     case "Circle":
-                        outList = wAverage.Call(input.OfType<GH_Circle>().Select(i => i.Value));
+                        average = wAverage.Call(input.OfType<GH_Circle>().Select(i => i.Value));
                         break;
                     case "Plane":
-                        outList = wAverage.Call(input.OfType<GH_Plane>().Select(i => i.Value));
+                        average = wAverage.Call(input.OfType<GH_Plane>().Select(i => i.Value));
                         break;
                     case "Box":
-                        outList = wAverage.Call(input.OfType<GH_Box>().Select(i => i.Value));
+                        average = wAverage.Call(input.OfType<GH_Box>().Select(i => i.Value));
                         break;
                     case "Twisted Box":
-                        outList = wAverage.Call(input.OfType<GH_TwistedBox>().Select(i => i.Value));
+                        average = wAverage.Call(input.OfType<GH_TwistedBox>().Select(i => i.Value));
                         break;
                     case "Transform":
-                        outList = wAverage.Call(input.OfType<GH_Transform>().Select(i => i.Value));
+                        average = wAverage.Call(input.OfType<GH_Transform>().Select(i => i.Value));
                         break;
                     case "Curve":
-                        outList = wAverage.Call(input.OfType<GH_Curve>().Select(i => i.Value.ToNurbsCurve()));
+                        average = wAverage.Call(input.OfType<GH_Curve>().Select(i => i.Value.ToNurbsCurve()));
                         break;
                     case "Mesh":
-                        outList = wAverage.Call(input.OfType<GH_Mesh>().Select(i => i.Value));
+                        average = wAverage.Call(input.OfType<GH_Mesh>().Select(i => i.Value));
                         break;
                     case "Surface":
-                        outList = wAverage.Call(input.OfType<GH_Surface>().Select(i => i.Value.Surfaces[0].ToNurbsSurface()));
+                        average = wAverage.Call(input.OfType<GH_Surface>().Select(i => i.Value.Surfaces[0].ToNurbsSurface()));
                         break;
                     default:
-                        outList = null;
+                        average = null;
                         break;
                 }
-                if (outList == null)
+                if (average == null)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Averaging requires lists of identical data types");
                     return;
@@ -130,7 +130,7 @@ namespace Heteroptera
             }
 
             Message = input[0].TypeName;
-            DA.SetData(0, outList);
+            DA.SetData(0, average);
         }
 
         protected override Bitmap Icon => Properties.Resources.m_AverageWeighrwd;

@@ -2,17 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using Gd = System.Collections;
 using Drawing = System.Drawing;
-using Render = Grasshopper.Kernel;
+using Kernel = Grasshopper.Kernel;
 using Windows = System.Windows.Forms;
 
 namespace Heteroptera {
     public class Math_InterpolatePlus : Grasshopper.Kernel.GH_Component {
         string methodname;
-        Hetropolate.Method Imethod;
+        Hetropolate.Method method;
 
-        readonly string[] _modstrs = { "Nearest Neighbour", "Linear Change", "Cubic Smooth", "Cosine Smooth",
+        readonly string[] _modeNames = { "Nearest Neighbour", "Linear Change", "Cubic Smooth", "Cosine Smooth",
             "Catmull Rom"
         };
 
@@ -27,7 +26,7 @@ namespace Heteroptera {
                 Heteroptera.Properties.Resources.HeteroTitle,
                 Heteroptera.Properties.Resources.MathSub) { }
 
-        public override Render.GH_Exposure Exposure => HExposure.FND_Morph;
+        public override Kernel.GH_Exposure Exposure => HExposure.FND_Morph;
 
         public int MODE {
             get { return GetValue("MODE", 2); }
@@ -39,48 +38,47 @@ namespace Heteroptera {
         }
 
         void Menu_Clicked(object sender, EventArgs e) {
-            MODE = _modstrs.ToList().FindIndex(s => s == sender.ToString());
+            MODE = _modeNames.ToList().FindIndex(s => s == sender.ToString());
         }
 
         public override void AppendAdditionalMenuItems(Windows.ToolStripDropDown menu) {
             base.AppendAdditionalMenuItems(menu);
 
-            Render.GH_DocumentObject.Menu_AppendSeparator(menu);
+            Kernel.GH_DocumentObject.Menu_AppendSeparator(menu);
 
-            var items = new Windows.ToolStripMenuItem[_modstrs.Length];
-            var q = MODE;
-            for (var r = 0; r < _modstrs.Length; r++) {
-                items[r] = Render.GH_DocumentObject.Menu_AppendItem(menu, _modstrs[r], Menu_Clicked, true, q == r);
+            var items = new Windows.ToolStripMenuItem[_modeNames.Length];
+            var mode = MODE;
+            for (var i = 0; i < _modeNames.Length; i++) {
+                items[i] = Kernel.GH_DocumentObject.Menu_AppendItem(menu, _modeNames[i], Menu_Clicked, true, mode == i);
             }
         }
         protected override void RegisterInputParams(GH_InputParamManager pManager) {
             pManager.AddGenericParameter("Data", "D", "Data to interpolate (almost everything).\n" +
             " Number, Point, Vector, Color, Plane, Circle ,Rectangle, Interval, 2D Interval,\n" +
-           " Complex Number, Curve,  Mesh, Surface", Render.GH_ParamAccess.list);
-            pManager.AddNumberParameter("Parameter", "t", "Collection of weights for each value", Render.GH_ParamAccess.item);
+           " Complex Number, Curve,  Mesh, Surface", Kernel.GH_ParamAccess.list);
+            pManager.AddNumberParameter("Parameter", "t", "Collection of weights for each value", Kernel.GH_ParamAccess.item);
         }
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager) {
-            pManager.AddGenericParameter("Arithmetic mean", "AM", "Arithmetic mean (hprage) of all input values", Render.GH_ParamAccess.item);
+            pManager.AddGenericParameter("Arithmetic mean", "AM", "Arithmetic mean (hprage) of all input values", Kernel.GH_ParamAccess.item);
         }
 
         protected override void BeforeSolveInstance() {
-            var k = MODE;
-            var o = ((k == 0) ? Hetropolate.Method.Nearest :
-                    (k == 1) ? Hetropolate.Method.Linear :
-                    (k == 2) ? Hetropolate.Method.Cubic :
-                    (k == 3) ? Hetropolate.Method.Cosine : Hetropolate.Method.Catmull);
+            var mode = MODE;
+            method = ((mode == 0) ? Hetropolate.Method.Nearest :
+                    (mode == 1) ? Hetropolate.Method.Linear :
+                    (mode == 2) ? Hetropolate.Method.Cubic :
+                    (mode == 3) ? Hetropolate.Method.Cosine : Hetropolate.Method.Catmull);
 
-            Imethod = o;
 
-            methodname = _modstrs[k];
+            methodname = _modeNames[mode];
 
         }
 
-        protected override void SolveInstance(Render.IGH_DataAccess DA) {
-            object o = null;
+        protected override void SolveInstance(Kernel.IGH_DataAccess DA) {
+            object result = null;
 
-            List<Render.Types.IGH_Goo> dataList = new List<Render.Types.IGH_Goo>();
+            List<Kernel.Types.IGH_Goo> dataList = new List<Kernel.Types.IGH_Goo>();
             DA.GetDataList(0, dataList);
 
             double t = 0;
@@ -90,74 +88,74 @@ namespace Heteroptera {
 
             t = t * (dataList.Count - 1);
 
-            var BL = new Hetropolate(Imethod, t);
+            var interpolator = new Hetropolate(method, t);
 
             switch (dataList[0].TypeName) {
                 case "Boolean":
-                    o = BL.Call(dataList.Cast<Render.Types.IGH_QuickCast>().Select(k => k.QC_Num()));
+                    result = interpolator.Call(dataList.Cast<Kernel.Types.IGH_QuickCast>().Select(k => k.QC_Num()));
                     break;
                 case "Integer":
-                    o = BL.Call(dataList.Cast<Render.Types.IGH_QuickCast>().Select(k => k.QC_Num()));
+                    result = interpolator.Call(dataList.Cast<Kernel.Types.IGH_QuickCast>().Select(k => k.QC_Num()));
                     break;
                 case "Number":
-                    o = BL.Call(dataList.Cast<Render.Types.IGH_QuickCast>().Select(k => k.QC_Num()));
+                    result = interpolator.Call(dataList.Cast<Kernel.Types.IGH_QuickCast>().Select(k => k.QC_Num()));
                     break;
                 case "Colour":
-                    o = BL.Call(dataList.Cast<Render.Types.IGH_QuickCast>().Select(i => i.QC_Col()));
+                    result = interpolator.Call(dataList.Cast<Kernel.Types.IGH_QuickCast>().Select(i => i.QC_Col()));
                     break;
                 case "Point":
-                    o = BL.Call(dataList.Cast<Render.Types.IGH_QuickCast>().Select(i => i.QC_Pt()));
+                    result = interpolator.Call(dataList.Cast<Kernel.Types.IGH_QuickCast>().Select(i => i.QC_Pt()));
                     break;
                 case "Vector":
-                    o = BL.Call(new RadioVectorList(
-                                dataList.Cast<Render.Types.IGH_QuickCast>().Select(i => i.QC_Vec())));
+                    result = interpolator.Call(new RadioVectorList(
+                                dataList.Cast<Kernel.Types.IGH_QuickCast>().Select(i => i.QC_Vec())));
                     break;
                 case "Complex":
-                    o = BL.Call(dataList.Cast<Render.Types.IGH_QuickCast>().Select(i => i.QC_Complex()));
+                    result = interpolator.Call(dataList.Cast<Kernel.Types.IGH_QuickCast>().Select(i => i.QC_Complex()));
                     break;
                 case "Domain":
-                    o = BL.Call(dataList.Cast<Render.Types.IGH_QuickCast>().Select(i => i.QC_Interval()));
+                    result = interpolator.Call(dataList.Cast<Kernel.Types.IGH_QuickCast>().Select(i => i.QC_Interval()));
                     break;
                 case "Line":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Line>().Select(k => k.Value));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Line>().Select(k => k.Value));
                     break;
                 case "Rectangle":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Rectangle>().Select(i => i.Value));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Rectangle>().Select(i => i.Value));
                     break;
                 case "Domain²":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Interval2D>().Select(i => i.Value));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Interval2D>().Select(i => i.Value));
                     break;
                 case "Arc":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Arc>().Select(i => i.Value));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Arc>().Select(i => i.Value));
                     break;
                 case "Circle":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Circle>().Select(i => i.Value));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Circle>().Select(i => i.Value));
                     break;
                 case "Plane":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Plane>().Select(i => i.Value));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Plane>().Select(i => i.Value));
                     break;
                 case "Box":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Box>().Select(i => i.Value));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Box>().Select(i => i.Value));
                     break;
                 case "Twisted Box":
-                    o = BL.Call(dataList.OfType<SquishyXMorphs.GH_TwistedBox>().Select(i => i.Value));
+                    result = interpolator.Call(dataList.OfType<SquishyXMorphs.GH_TwistedBox>().Select(i => i.Value));
                     break;
                 case "Transform":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Transform>().Select(i => i.Value));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Transform>().Select(i => i.Value));
                     break;
                 case "Curve":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Curve>().Select(i => i.Value.ToNurbsCurve()));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Curve>().Select(i => i.Value.ToNurbsCurve()));
                     break;
                 case "Mesh":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Mesh>().Select(i => i.Value));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Mesh>().Select(i => i.Value));
                     break;
                 case "Surface":
-                    o = BL.Call(dataList.OfType<Render.Types.GH_Surface>().Select(i => i.Value.Surfaces[0].ToNurbsSurface()));
+                    result = interpolator.Call(dataList.OfType<Kernel.Types.GH_Surface>().Select(i => i.Value.Surfaces[0].ToNurbsSurface()));
                     break;
             }
 
-            if (o == null) {
-                AddRuntimeMessage(Render.GH_RuntimeMessageLevel.Error, "Averaging requires lists of identical data types");
+            if (result == null) {
+                AddRuntimeMessage(Kernel.GH_RuntimeMessageLevel.Error, "Averaging requires lists of identical data types");
                 return;
             }
 
@@ -165,7 +163,7 @@ namespace Heteroptera {
                       "\n" 
                       + dataList[0].TypeName;
 
-            DA.SetData(0, o);
+            DA.SetData(0, result);
         }
         protected override Drawing.Bitmap Icon => Heteroptera.Properties.Resources.m_interpolate;
         public override Guid ComponentGuid => new Guid("a86dc076-80b5-4617-ae2b-39a2389583d0");

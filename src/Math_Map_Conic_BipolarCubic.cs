@@ -42,11 +42,11 @@ namespace Heteroptera
 
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
-            Menu_AppendSeparator((ToolStrip)menu);
-            ToolStripMenuItem toolStripMenuItem = Menu_AppendItem((ToolStrip)menu, "Symmetrical", new EventHandler(this.Bipolariom), true, this.GetValue("bipolarity", false));
+            Menu_AppendSeparator(menu);
+            ToolStripMenuItem toolStripMenuItem = Menu_AppendItem(menu, "Symmetrical", new EventHandler(this.ToggleBipolarity), true, this.GetValue("bipolarity", false));
             toolStripMenuItem.ToolTipText = "Symmetrical Decay";
         }
-        public void Bipolariom(object sender, EventArgs e)
+        public void ToggleBipolarity(object sender, EventArgs e)
         {
             this.RecordUndoEvent("bipolarity");
             this.SetValue("bipolarity", !this.GetValue("bipolarity", false));
@@ -106,7 +106,7 @@ namespace Heteroptera
             //get the contol arc
             Factors.Add(fact);
             Point3dList arrpt = new Point3dList(3);
-            List<bool> bools = new List<bool>();
+            List<bool> aboveMid = new List<bool>();
             arrpt.Add(0, 0, 0);
             arrpt.Add(1 - fact,fact, 0);
             arrpt.Add(1, 1, 0);
@@ -130,10 +130,10 @@ namespace Heteroptera
             foreach (double valInlist in vals)
             {
                 Bipolarity = GetValue("bipolarity", false);
-                double temp = (Bipolarity == true) ? Math.Abs(valInlist - domMid) * 2 / domLength :
+                double normalized = (Bipolarity == true) ? Math.Abs(valInlist - domMid) * 2 / domLength :
                                                      interv.NormalizedParameterAt(valInlist); // Normalizing
-                bools.Add(valInlist > domMid);
-                normalts.Add(temp);
+                aboveMid.Add(valInlist > domMid);
+                normalts.Add(normalized);
             }
 
             int cntr = -1;
@@ -147,7 +147,7 @@ namespace Heteroptera
                 //The y Value on the control arc
                 double yCrvVal = 0;
                 yCrvVal = results[0].PointA.Y;
-                if (GetValue("bipolarity", false)) yCrvVal = 0.5 + ((bools[cntr]) ? 1 : -1) * yCrvVal / 2;
+                if (GetValue("bipolarity", false)) yCrvVal = 0.5 + ((aboveMid[cntr]) ? 1 : -1) * yCrvVal / 2;
 
                 //The valid Y value
                 double correctdT = interv.ParameterAt(yCrvVal);
