@@ -78,12 +78,12 @@ namespace Heteroptera
         internal static NurbsCurve Createpolarcurve(double factor)
         {
 
-            var arrpt = new Point3dList(3);
-            arrpt.Add(0, 0, 0);
-            arrpt.Add(1 - factor, factor, 0);
-            arrpt.Add(factor, 1 - factor, 0);
-            arrpt.Add(1, 1, 0);
-            return NurbsCurve.Create(false, 3, arrpt);
+            var controlPoints = new Point3dList(3);
+            controlPoints.Add(0, 0, 0);
+            controlPoints.Add(1 - factor, factor, 0);
+            controlPoints.Add(factor, 1 - factor, 0);
+            controlPoints.Add(1, 1, 0);
+            return NurbsCurve.Create(false, 3, controlPoints);
         }
 
         protected override void BeforeSolveInstance()
@@ -105,12 +105,12 @@ namespace Heteroptera
 
             //get the contol arc
             Factors.Add(fact);
-            Point3dList arrpt = new Point3dList(3);
+            Point3dList controlPoints = new Point3dList(3);
             List<bool> aboveMid = new List<bool>();
-            arrpt.Add(0, 0, 0);
-            arrpt.Add(1 - fact,fact, 0);
-            arrpt.Add(1, 1, 0);
-            NurbsCurve arc = NurbsCurve.Create(false, 2, arrpt);
+            controlPoints.Add(0, 0, 0);
+            controlPoints.Add(1 - fact,fact, 0);
+            controlPoints.Add(1, 1, 0);
+            NurbsCurve arc = NurbsCurve.Create(false, 2, controlPoints);
 
             //Determine the domain parameters
             double int_min = vals.Min();
@@ -145,8 +145,7 @@ namespace Heteroptera
                 CurveIntersections results = Intersection.CurvePlane(arc, plX, 0.01);
 
                 //The y Value on the control arc
-                double yCrvVal = 0;
-                yCrvVal = results[0].PointA.Y;
+                double yCrvVal = results[0].PointA.Y;
                 if (GetValue("bipolarity", false)) yCrvVal = 0.5 + ((aboveMid[cntr]) ? 1 : -1) * yCrvVal / 2;
 
                 //The valid Y value
