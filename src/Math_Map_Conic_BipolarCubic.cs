@@ -42,11 +42,11 @@ namespace Heteroptera
 
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
-            Menu_AppendSeparator((ToolStrip)menu);
-            ToolStripMenuItem toolStripMenuItem = Menu_AppendItem((ToolStrip)menu, "Symmetrical", new EventHandler(this.Bipolariom), true, this.GetValue("bipolarity", false));
+            Menu_AppendSeparator(menu);
+            ToolStripMenuItem toolStripMenuItem = Menu_AppendItem(menu, "Symmetrical", new EventHandler(this.ToggleBipolarity), true, this.GetValue("bipolarity", false));
             toolStripMenuItem.ToolTipText = "Symmetrical Decay";
         }
-        public void Bipolariom(object sender, EventArgs e)
+        public void ToggleBipolarity(object sender, EventArgs e)
         {
             this.RecordUndoEvent("bipolarity");
             this.SetValue("bipolarity", !this.GetValue("bipolarity", false));
@@ -78,12 +78,12 @@ namespace Heteroptera
         internal static NurbsCurve Createpolarcurve(double factor)
         {
 
-            var arrpt = new Point3dList(3);
-            arrpt.Add(0, 0, 0);
-            arrpt.Add(1 - factor, factor, 0);
-            arrpt.Add(factor, 1 - factor, 0);
-            arrpt.Add(1, 1, 0);
-            return NurbsCurve.Create(false, 3, arrpt);
+            var controlPoints = new Point3dList(3);
+            controlPoints.Add(0, 0, 0);
+            controlPoints.Add(1 - factor, factor, 0);
+            controlPoints.Add(factor, 1 - factor, 0);
+            controlPoints.Add(1, 1, 0);
+            return NurbsCurve.Create(false, 3, controlPoints);
         }
 
         protected override void BeforeSolveInstance()
@@ -105,12 +105,12 @@ namespace Heteroptera
 
             //get the contol arc
             Factors.Add(fact);
-            Point3dList arrpt = new Point3dList(3);
-            List<bool> bools = new List<bool>();
-            arrpt.Add(0, 0, 0);
-            arrpt.Add(1 - fact,fact, 0);
-            arrpt.Add(1, 1, 0);
-            NurbsCurve arc = NurbsCurve.Create(false, 2, arrpt);
+            Point3dList controlPoints = new Point3dList(3);
+            List<bool> aboveMid = new List<bool>();
+            controlPoints.Add(0, 0, 0);
+            controlPoints.Add(1 - fact,fact, 0);
+            controlPoints.Add(1, 1, 0);
+            NurbsCurve arc = NurbsCurve.Create(false, 2, controlPoints);
 
             //Determine the domain parameters
             double int_min = vals.Min();
@@ -130,10 +130,10 @@ namespace Heteroptera
             foreach (double valInlist in vals)
             {
                 Bipolarity = GetValue("bipolarity", false);
-                double temp = (Bipolarity == true) ? Math.Abs(valInlist - domMid) * 2 / domLength :
+                double normalized = (Bipolarity == true) ? Math.Abs(valInlist - domMid) * 2 / domLength :
                                                      interv.NormalizedParameterAt(valInlist); // Normalizing
-                bools.Add(valInlist > domMid);
-                normalts.Add(temp);
+                aboveMid.Add(valInlist > domMid);
+                normalts.Add(normalized);
             }
 
             int cntr = -1;
@@ -145,9 +145,8 @@ namespace Heteroptera
                 CurveIntersections results = Intersection.CurvePlane(arc, plX, 0.01);
 
                 //The y Value on the control arc
-                double yCrvVal = 0;
-                yCrvVal = results[0].PointA.Y;
-                if (GetValue("bipolarity", false)) yCrvVal = 0.5 + ((bools[cntr]) ? 1 : -1) * yCrvVal / 2;
+                double yCrvVal = results[0].PointA.Y;
+                if (GetValue("bipolarity", false)) yCrvVal = 0.5 + ((aboveMid[cntr]) ? 1 : -1) * yCrvVal / 2;
 
                 //The valid Y value
                 double correctdT = interv.ParameterAt(yCrvVal);
