@@ -22,7 +22,7 @@ namespace Heteroptera
         private const float Deltax = 50;
         public const float ResetSize = 20;
         private const int Deltay = 30;
-        private readonly Brush ppp = new SolidBrush(Color.FromArgb(180, Color.Gainsboro));
+        private readonly Brush _gripBrush = new SolidBrush(Color.FromArgb(180, Color.Gainsboro));
         private readonly StringFormat right = new StringFormat { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Center };
         private readonly StringFormat left = new StringFormat { Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Center };
         protected readonly float Mingrip;
@@ -38,7 +38,7 @@ namespace Heteroptera
         private List<string> _taglist = new List<string>();
         private StringFormat stf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
         // ReSharper disable once InconsistentNaming
-        private RectangleF _hidenbound;
+        private RectangleF _hiddenBound;
         public AttInterTopology(InterTopologyComponent owner) : base(owner)
                                                                 {
                                                                     Mingrip = 10;
@@ -46,58 +46,58 @@ namespace Heteroptera
                                                                 }
         protected override void Layout()
         {
-            var nodes = _comp.NodeCounts.ToList();
-            var mx = nodes.Count;
-            var w = (mx > 1 ? mx - 1 : 0) * Deltax + (mx> 0 ? Deltay : 0) + 80;
-            var h = mx == 0 ? 140 : Math.Max(140, nodes.Max()*Deltay);
+            var counts = _comp.NodeCounts.ToList();
+            var levelCount = counts.Count;
+            var w = (levelCount > 1 ? levelCount - 1 : 0) * Deltax + (levelCount> 0 ? Deltay : 0) + 80;
+            var h = levelCount == 0 ? 140 : Math.Max(140, counts.Max()*Deltay);
 
 
-            var o = new RectangleF(Pivot.X, Pivot.Y - h / 2, w, h);
+            var frame = new RectangleF(Pivot.X, Pivot.Y - h / 2, w, h);
             _linear = _comp.Linear;
             Bounds = new RectangleF(Pivot.X, Pivot.Y - h / 2, w, h);
-            var mu = Bounds.Top + Bounds.Height/2 - 40;
+            var y = Bounds.Top + Bounds.Height/2 - 40;
             // Layout input grips.
-            Size face = new Size(12, 16);
-            Size sinn = new Size(3, face.Height / 2);
-            Size sout = new Size(face.Width-2, face.Height / 2);
+            Size gripSize = new Size(12, 16);
+            Size inputOffset = new Size(3, gripSize.Height / 2);
+            Size outputOffset = new Size(gripSize.Width-2, gripSize.Height / 2);
             foreach (IGH_Param param in Owner.Params.Input)
                            {
-                               param.Attributes.Pivot = Point.Round(new PointF(Bounds.Left, mu));
-                               param.Attributes.Bounds = Rectangle.Round(new RectangleF(param.Attributes.Pivot-sinn,face));
-                mu += ResetSize;
+                               param.Attributes.Pivot = Point.Round(new PointF(Bounds.Left, y));
+                               param.Attributes.Bounds = Rectangle.Round(new RectangleF(param.Attributes.Pivot-inputOffset,gripSize));
+                y += ResetSize;
                            }
-            mu = Bounds.Top + Bounds.Height / 2 - 40;
+            y = Bounds.Top + Bounds.Height / 2 - 40;
             // Layout output grips.
             foreach (IGH_Param param in Owner.Params.Output)
                            {
-                               param.Attributes.Pivot = Point.Round(new PointF(o.Right, mu));
-                               param.Attributes.Bounds = Rectangle.Round(new RectangleF(param.Attributes.Pivot-sout, face));
-                mu += ResetSize;
+                               param.Attributes.Pivot = Point.Round(new PointF(frame.Right, y));
+                               param.Attributes.Bounds = Rectangle.Round(new RectangleF(param.Attributes.Pivot-outputOffset, gripSize));
+                y += ResetSize;
                            }
 
             _nodes = new List<PointF>();
             _nodrects = new List<Rectangle>();
             _taglist.Clear();
-            for (var j = 0; j < nodes.Count; j++)
+            for (var j = 0; j < counts.Count; j++)
                            {
-                               var i = nodes[j];
-                               var baseY = Bounds.Height / 2 - Deltay * (i-1) / 2;
+                               var count = counts[j];
+                               var baseY = Bounds.Height / 2 - Deltay * (count-1) / 2;
 
-                for (var k = 0; k < i; k++)
+                for (var k = 0; k < count; k++)
                                {
-                                   var tpoint = PointF.Add(Bounds.Location, new SizeF(j * Deltax + 60, baseY + k * Deltay));
-                    _nodes.Add(tpoint);
-                    _nodrects.Add(Rectangle.Round(new RectangleF(tpoint.X - 15, tpoint.Y - 15, 30, 30)));
+                                   var node = PointF.Add(Bounds.Location, new SizeF(j * Deltax + 60, baseY + k * Deltay));
+                    _nodes.Add(node);
+                    _nodrects.Add(Rectangle.Round(new RectangleF(node.X - 15, node.Y - 15, 30, 30)));
                     _taglist.Add(k.ToString("00"));
                                }
                            }
 
             if (_comp.tags.Count>0)
                 _taglist = _comp.tags.SelectMany(i => i).ToList();
-            o.Inflate(0, 15);
-            o.Y += 4;
+            frame.Inflate(0, 15);
+            frame.Y += 4;
 
-            Bounds = o;
+            Bounds = frame;
             _resetbound = 
                 Rectangle.Round(
                 new RectangleF(
@@ -107,8 +107,8 @@ namespace Heteroptera
                     ResetSize));
 
             if(!(Owner.Locked || Owner.Hidden))return;
-            _hidenbound = Bounds;
-            _hidenbound.Inflate(15,15);
+            _hiddenBound = Bounds;
+            _hiddenBound.Inflate(15,15);
         }
 
         private GraphicsPath PickleLeft(RectangleF r)
@@ -151,39 +151,38 @@ namespace Heteroptera
                 base.Render(canvas, graphics, channel);
                 return;
             }
-            var gH_Capsule = GH_Capsule.CreateCapsule(Rectangle.Round(Bounds), GH_Palette.Black, 5, 3);
-            foreach (IGH_Param param in Owner.Params.Input) gH_Capsule.AddInputGrip(param.Attributes.Pivot);
-            foreach (IGH_Param param in Owner.Params.Output) gH_Capsule.AddOutputGrip(param.Attributes.Pivot);
-            gH_Capsule.Render(graphics, back);
-            gH_Capsule.Dispose();
+            var capsule = GH_Capsule.CreateCapsule(Rectangle.Round(Bounds), GH_Palette.Black, 5, 3);
+            foreach (IGH_Param param in Owner.Params.Input) capsule.AddInputGrip(param.Attributes.Pivot);
+            foreach (IGH_Param param in Owner.Params.Output) capsule.AddOutputGrip(param.Attributes.Pivot);
+            capsule.Render(graphics, back);
+            capsule.Dispose();
 
             if (canvas.Viewport.Zoom < .4) return;
 
-            var sz = graphics.MeasureString("00", GH_FontServer.ConsoleSmall);
-            var vv = -10;
+            var inset = -10;
             foreach (var hycon in _comp.Hcons)
             {
                 var f = _nodes[hycon.Tc.A];
                 var t = _nodes[hycon.Tc.B];
 
-                var mn = (f.X + t.X) / 2;
+                var midX = (f.X + t.X) / 2;
                 if (hycon.SameLevel)
                 {
                     var d = t.Y - f.Y;
-                    var rs = new RectangleF(f.X - d / 2, f.Y, d, d);
-                    graphics.DrawArc(_wirepen, rs, -90, 180);
+                    var arcRect = new RectangleF(f.X - d / 2, f.Y, d, d);
+                    graphics.DrawArc(_wirepen, arcRect, -90, 180);
                 }
                 else
                 {
                     if (_linear)
                         graphics.DrawLine(_wirepen, f, t);
-                    else graphics.DrawBezier(_wirepen, f, new PointF(mn, f.Y), new PointF(mn, t.Y), t);
+                    else graphics.DrawBezier(_wirepen, f, new PointF(midX, f.Y), new PointF(midX, t.Y), t);
                 }
             }
             for (var i = 0; i < _nodrects.Count; i++)
             {
                 var r = _nodrects[i];
-                r.Inflate(vv,vv);
+                r.Inflate(inset,inset);
                 graphics.FillEllipse(Brushes.Gainsboro, r);
                 graphics.DrawEllipse(Pens.Black, r);
                 r.Inflate(r.Width*2, 0);
@@ -195,30 +194,30 @@ namespace Heteroptera
             graphics.FillEllipse(Backbrush,_resetbound);
             graphics.DrawEllipse(Pens.DarkRed, _resetbound);
             if (Owner.Hidden || Owner.Locked)
-                canvas.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(30,0,0,0)), _hidenbound);
+                canvas.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(30,0,0,0)), _hiddenBound);
             if (Owner.Locked)
                 graphics.DrawLine(new Pen(Color.DarkRed, 2),
                     Bounds.Location,
                     new PointF(Bounds.X + Bounds.Width, Bounds.Y + Bounds.Height));
             foreach (var parameter in Owner.Params)
             {
-                var flag = parameter.Attributes.HasInputGrip;
+                var isInput = parameter.Attributes.HasInputGrip;
                 RectangleF rx = parameter.Attributes.Bounds;
-                rx.X += 4 * (flag ? 1 : -1); 
-                graphics.FillPath(ppp, parameter.Kind == GH_ParamKind.input ? PickleLeft(rx) : PickleRight(rx));
-                graphics.DrawString(parameter.NickName, GH_FontServer.Standard, Brushes.Black, rx, flag ? left : right);
+                rx.X += 4 * (isInput ? 1 : -1); 
+                graphics.FillPath(_gripBrush, parameter.Kind == GH_ParamKind.input ? PickleLeft(rx) : PickleRight(rx));
+                graphics.DrawString(parameter.NickName, GH_FontServer.Standard, Brushes.Black, rx, isInput ? left : right);
             }
 
             graphics.DrawString("RS", GH_FontServer.Small, Brushes.Brown, _resetbound, 
                 new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center });
 
             if (!_waiting) return;
-            vv--;
+            inset--;
 
-            var cc = _nodrects[clickindex];
-            cc.Inflate(vv, vv);
-            graphics.FillEllipse(Brushes.Crimson, cc);
-            graphics.DrawEllipse(new Pen(Color.Black, 2), cc);
+            var clicked = _nodrects[clickindex];
+            clicked.Inflate(inset, inset);
+            graphics.FillEllipse(Brushes.Crimson, clicked);
+            graphics.DrawEllipse(new Pen(Color.Black, 2), clicked);
         }
         public override GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e)
         {

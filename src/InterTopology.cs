@@ -15,13 +15,13 @@ namespace Heteroptera
 {
     public class InterTopologyComponent : GH_Component
     {
-        DataTree<Point3d> _p;
+        DataTree<Point3d> _points;
         public bool _Reset;
         public List<netCore.TCon> Cons = new List<netCore.TCon>();
         public List<HyperCon> Hcons;
         public bool Linear;
         public List<int> NodeCounts = new List<int>();
-        public static double Pi = 3.141592653589793;
+        public static double Pi = Math.PI;
         int StructureHash = 0;
         public netCore.TCon tcon;
         public List<InterNode> Internodes;
@@ -92,7 +92,7 @@ namespace Heteroptera
         {
             m_attributes = new AttInterTopology(this);
         }
-        List<string> bb = new List<string>() { "BT", "Center", "Top" };
+        List<string> modes = new List<string>() { "BT", "Center", "Top" };
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddIntegerParameter("Number", "N", "Node-Branch capacities as a list of integer numbers", GH_ParamAccess.list);
@@ -114,27 +114,27 @@ namespace Heteroptera
             pManager.AddCurveParameter("Curves", "C", "Remap connections within the rectangle frame ", GH_ParamAccess.list);
         }
 
-        List<int> statistics(IEnumerable<GH_Path> paths)
+        List<int> CountPerLevel(IEnumerable<GH_Path> paths)
        => paths.GroupBy(i => i.Indices[i.Indices.Length - 2]).ToDictionary(i => i.Key, i => i.Count()).Values.ToList();
         protected override void BeforeSolveInstance() => Linear = GetValue("linear", false);
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             GH_Structure<HyperindexGoo> PIT;
             DA.GetDataTree(2, out PIT);
-            GH_Structure<GH_Point> TT;
-            DA.GetDataTree(1, out TT);
+            GH_Structure<GH_Point> pointTree;
+            DA.GetDataTree(1, out pointTree);
 
-            List<int> NumT = new List<int>();
-            bool TTnotThere = TT.Any();
-            if (TTnotThere) NumT = TT.Branches.Select(i => i.Count).ToList();
+            List<int> pointCounts = new List<int>();
+            bool hasPoints = pointTree.Any();
+            if (hasPoints) pointCounts = pointTree.Branches.Select(i => i.Count).ToList();
 
-            GH_Structure<GH_String> GTT; DA.GetDataTree(4, out GTT); if (GTT.Count() > 0) tags = GTT.Branches.Select(b => b.Select(i => i.Value).ToList()).ToList(); else tags.Clear();
+            GH_Structure<GH_String> tagTree; DA.GetDataTree(4, out tagTree); if (tagTree.Count() > 0) tags = tagTree.Branches.Select(b => b.Select(i => i.Value).ToList()).ToList(); else tags.Clear();
 
 
             if (PIT.Any())
             {
-                NodeCounts = statistics(PIT.Paths);
-                if (TTnotThere && !NodeCounts.SequenceEqual(NumT))
+                NodeCounts = CountPerLevel(PIT.Paths);
+                if (hasPoints && !NodeCounts.SequenceEqual(pointCounts))
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The Number of BackNodes doesn't match the structure !!");
                     return;
@@ -147,8 +147,8 @@ namespace Heteroptera
             }
             else
             {
-                List<int> nn = new List<int>();
-                NodeCounts = TTnotThere ? NumT : tags.Any() ? tags.Select(i => i.Count).ToList() : DA.GetDataList(0, nn) ? nn : new List<int>();
+                List<int> numbers = new List<int>();
+                NodeCounts = hasPoints ? pointCounts : tags.Any() ? tags.Select(i => i.Count).ToList() : DA.GetDataList(0, numbers) ? numbers : new List<int>();
             }
 
 
@@ -164,7 +164,7 @@ namespace Heteroptera
                 StructureHash = NodeCounts.GetHashCode();
             }
 
-            var c = NodeCounts.Count;
+            var levelCount = NodeCounts.Count;
 
             if ((object) tcon != null)
             {
@@ -179,8 +179,8 @@ namespace Heteroptera
                 tcon = null;
             }
 
-            _p = new DataTree<Point3d>();
-            foreach (var path in TT.Paths) _p.AddRange(TT.EnsurePath(path).Select(i => i.Value), path);
+            _points = new DataTree<Point3d>();
+            foreach (var path in pointTree.Paths) _points.AddRange(pointTree.EnsurePath(path).Select(i => i.Value), path);
             if ((Reset || GetValue("live", false)) && PIT.Any())
             {
                 Hcons.Clear();
@@ -188,73 +188,73 @@ namespace Heteroptera
                 Reset = false;
             }
 
-            if (_p.DataCount > 1 && Hcons.Count > 0) DA.SetDataList("Lines", Hcons.Select(Liner));
+            if (_points.DataCount > 1 && Hcons.Count > 0) DA.SetDataList("Lines", Hcons.Select(Liner));
             DA.SetDataList("Rep", Hcons.Select(i =>
             $"A:{i.A.Level};{i.A.Index}  " +
             $"B:{i.B.Level};{i.B.Index}"));                     //Report
 
-            netCore ReadingCon = new netCore(Internodes, Hcons);
-            AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, ReadingCon.Count.ToString());
-            DA.SetDataTree(1, ReadingCon.GetPIT());
-            DA.SetDataTree(2, ReadingCon.GetCIT());
+            netCore core = new netCore(Internodes, Hcons);
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, core.Count.ToString());
+            DA.SetDataTree(1, core.GetPIT());
+            DA.SetDataTree(2, core.GetCIT());
 
-            Rectangle3d FR = default(Rectangle3d);
-            if (!DA.GetData(3, ref FR) || c == 0) return;
+            Rectangle3d frame = default(Rectangle3d);
+            if (!DA.GetData(3, ref frame) || levelCount == 0) return;
 
-            FR.RecenterPlane(Point3d.Origin);
-            double gapX = c < 3 ? FR.Width : FR.Width / (c - 1);
+            frame.RecenterPlane(Point3d.Origin);
+            double gapX = levelCount < 3 ? frame.Width : frame.Width / (levelCount - 1);
 
-            DataTree<Point3d> DP = new DataTree<Point3d>();   //Remap
+            DataTree<Point3d> remapped = new DataTree<Point3d>();   //Remap
 
-            double gapY = NodeCounts.Max() > 1 ? FR.Height / (NodeCounts.Max() - 1) : 0;
-            var mod = GetValue("MODE", "Center");
-            bool UD = GetValue("UD", false);
-            for (int i = 0; i < c; i++)
+            double gapY = NodeCounts.Max() > 1 ? frame.Height / (NodeCounts.Max() - 1) : 0;
+            var mode = GetValue("MODE", "Center");
+            bool upsideDown = GetValue("UD", false);
+            for (int i = 0; i < levelCount; i++)
             {
 
-                var bl = new List<Point3d>();
-                var kk = NodeCounts[i];
-                var dX = i * gapX + FR.X.T0;
-                double dYS = 0;
-                var LL = (kk - 1) * gapY;
+                var column = new List<Point3d>();
+                var count = NodeCounts[i];
+                var x = i * gapX + frame.X.T0;
+                double startY = 0;
+                var span = (count - 1) * gapY;
 
-                switch (mod)
+                switch (mode)
                 {
                     case "Stretch":
-                        if (kk == 1) { bl.Add(new Point3d(dX, FR.Center.Y, 0)); break; }
-                        gapY = FR.Height / (kk - 1);
-                        dYS = FR.Y.T0;
-                        for (int z = 0; z < kk; z++) bl.Add(new Point3d(dX, dYS + z * gapY, 0));
+                        if (count == 1) { column.Add(new Point3d(x, frame.Center.Y, 0)); break; }
+                        gapY = frame.Height / (count - 1);
+                        startY = frame.Y.T0;
+                        for (int z = 0; z < count; z++) column.Add(new Point3d(x, startY + z * gapY, 0));
                         break;
                     case "Top":
-                        dYS = FR.Y.T1 - LL;
-                        for (int j = 0; j < kk; j++) bl.Add(new Point3d(dX, dYS + gapY * j, 0));
+                        startY = frame.Y.T1 - span;
+                        for (int j = 0; j < count; j++) column.Add(new Point3d(x, startY + gapY * j, 0));
                         break;
                     case "Center":
-                        dYS = (FR.Y.T0) + (FR.Height - LL) / 2;
-                        for (int j = 0; j < kk; j++) bl.Add(new Point3d(dX, dYS + gapY * j, 0));
+                        startY = (frame.Y.T0) + (frame.Height - span) / 2;
+                        for (int j = 0; j < count; j++) column.Add(new Point3d(x, startY + gapY * j, 0));
                         break;
                     case "BT":
-                        dYS = FR.Y.T0;
-                        for (int j = 0; j < kk; j++) bl.Add(new Point3d(dX, dYS + gapY * j, 0));
+                        startY = frame.Y.T0;
+                        for (int j = 0; j < count; j++) column.Add(new Point3d(x, startY + gapY * j, 0));
                         break;
                     case "do":
-                        for (int j = 0; j < kk; j++) bl.Add(new Point3d(dX, dYS + gapY * j, 0));
+                        for (int j = 0; j < count; j++) column.Add(new Point3d(x, startY + gapY * j, 0));
                         break;
                 }
-                if (UD) bl.Reverse();
-                DP.AddRange(bl.ToList(), new GH_Path(i));
+                if (upsideDown) column.Reverse();
+                remapped.AddRange(column.ToList(), new GH_Path(i));
             }
-            DA.SetDataTree(4, DP);
+            DA.SetDataTree(4, remapped);
 
-            bool arcB = GetValue("Arcobreanch", true);
-            List<Curve> chains = new List<Curve>();
-            foreach (var C in Hcons)
+            bool arcWithin = GetValue("Arcobreanch", true);
+            List<Curve> curves = new List<Curve>();
+            foreach (var con in Hcons)
             {
-                var g = new Line(DP.Branches[C.A.Level][C.A.Index], DP.Branches[C.B.Level][C.B.Index]);
-                if (C.SameLevel) chains.Add(arcB ? Arcer(g).ToNurbsCurve() : g.ToNurbsCurve()); else chains.Add(Linear ? g.ToNurbsCurve() : Bezier(g));
+                var line = new Line(remapped.Branches[con.A.Level][con.A.Index], remapped.Branches[con.B.Level][con.B.Index]);
+                if (con.SameLevel) curves.Add(arcWithin ? Arcer(line).ToNurbsCurve() : line.ToNurbsCurve()); else curves.Add(Linear ? line.ToNurbsCurve() : Bezier(line));
             }
-            DA.SetDataList(5, chains);
+            DA.SetDataList(5, curves);
         }
         InterNode Retrieve(InterNode a) => Internodes[Internodes.IndexOf(a)];
         Arc Arcer(Line line)
@@ -272,28 +272,28 @@ namespace Heteroptera
         }
         static Curve Bezier(Line l)
         {
-            var pne = new List<Point3d>() { l.From, l.To }; pne.Sort();
-            Vector3d d = Vector3d.XAxis * (pne[1].X - pne[0].X) / 2;
-            Point3d P0 = pne[0], P3 = pne[1];
-            pne = new List<Point3d>() { P0, P0 + d, P3 - d, P3 };
-            return NurbsCurve.Create(false, 3, pne);
+            var ends = new List<Point3d>() { l.From, l.To }; ends.Sort();
+            Vector3d d = Vector3d.XAxis * (ends[1].X - ends[0].X) / 2;
+            Point3d P0 = ends[0], P3 = ends[1];
+            ends = new List<Point3d>() { P0, P0 + d, P3 - d, P3 };
+            return NurbsCurve.Create(false, 3, ends);
         }
-        Line Liner(HyperCon c) => new Line(_p.Branches[c.A.Level][c.A.Index], _p.Branches[c.B.Level][c.B.Index]);
+        Line Liner(HyperCon c) => new Line(_points.Branches[c.A.Level][c.A.Index], _points.Branches[c.B.Level][c.B.Index]);
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            var ik = 0;
+            var index = 0;
             writer.SetInt32("C.Count", Hcons.Count);
-            foreach (HyperCon c in Hcons) { writer.SetInt32("HCON", ik++, c.A.Level); writer.SetInt32("HCON", ik++, c.A.Index); writer.SetInt32("HCON", ik++, c.B.Level); writer.SetInt32("HCON", ik++, c.B.Index); }
+            foreach (HyperCon c in Hcons) { writer.SetInt32("HCON", index++, c.A.Level); writer.SetInt32("HCON", index++, c.A.Index); writer.SetInt32("HCON", index++, c.B.Level); writer.SetInt32("HCON", index++, c.B.Index); }
             return base.Write(writer);
 
         }
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            var c = reader.GetInt32("C.Count"); Hcons.Clear();
-            for (int i = 0; i < c; i++)
+            var count = reader.GetInt32("C.Count"); Hcons.Clear();
+            for (int i = 0; i < count; i++)
             {
-                var p = i * 4;
-                Hcons.Add(new HyperCon(new InterNode(reader.GetInt32("HCON", p++), reader.GetInt32("HCON", p++)), new InterNode(reader.GetInt32("HCON", p++), reader.GetInt32("HCON", p++)), null));
+                var index = i * 4;
+                Hcons.Add(new HyperCon(new InterNode(reader.GetInt32("HCON", index++), reader.GetInt32("HCON", index++)), new InterNode(reader.GetInt32("HCON", index++), reader.GetInt32("HCON", index++)), null));
             }
             return base.Read(reader);
         }
