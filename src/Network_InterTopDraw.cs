@@ -66,65 +66,63 @@ namespace Heteroptera
             DA.GetDataList(0, curves);
             var paths = from i in pit.Paths select i.CullElement(); //Collapse path
             //Count the numbers of indexes in each path
-            var dpaths = paths.Distinct(new pcp()); //distinct
+            var distinctPaths = paths.Distinct(new PathComparer()); //distinct
             bool reverse = true;
             DA.GetData(2, ref reverse);
-            int rev = reverse ? 1 : -1;
-            List<int> cnt = dpaths.Select(i => paths.Count(j => j == i)).ToList();
+            int sign = reverse ? 1 : -1;
+            List<int> counts = distinctPaths.Select(i => paths.Count(j => j == i)).ToList();
 
-            if (cnt.Count != curves.Count)
+            if (counts.Count != curves.Count)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error,"The number of curves and the branches in topology must be the same");
                 return;
             }
 
-            DataTree<Point3d> spt = new DataTree<Point3d>();
-            DataTree<Vector3d> spv = new DataTree<Vector3d>();
-            List<Point3d> sp = new List<Point3d>();
-            List<Vector3d> sv = new List<Vector3d>();
-            List<Point3d> ep = new List<Point3d>();
-            List<Vector3d> ev = new List<Vector3d>();
+            DataTree<Point3d> points = new DataTree<Point3d>();
+            DataTree<Vector3d> vectors = new DataTree<Vector3d>();
+            List<Point3d> starts = new List<Point3d>();
+            List<Vector3d> startVectors = new List<Vector3d>();
+            List<Point3d> ends = new List<Point3d>();
+            List<Vector3d> endVectors = new List<Vector3d>();
 
             List<HyperCon> hypercons = HyperCon.RetriveHyperCons(pit, out List<InterNode> nodes);
-            GH_Path p = DA.ParameterTargetPath(0).AppendElement(DA.Iteration);
+            GH_Path basePath = DA.ParameterTargetPath(0).AppendElement(DA.Iteration);
 
             for (int k = 0; k < curves.Count; k++)
             {
-                GH_Path q = p.AppendElement(k);
-                List<Vector3d> vv;
-                List<Point3d> pp = div(curves[k], cnt[k], out vv);
-                spt.AddRange(pp, q);
-                spv.AddRange(vv, q);
+                GH_Path path = basePath.AppendElement(k);
+                List<Vector3d> pointVectors;
+                List<Point3d> divided = Divide(curves[k], counts[k], out pointVectors);
+                points.AddRange(divided, path);
+                vectors.AddRange(pointVectors, path);
             }
 
             foreach (var con in hypercons)
             {
-                sp.Add(spt.Branches[con.A.Level][con.A.Index]);
-                ep.Add(spt.Branches[con.B.Level][con.B.Index]);
-                sv.Add(spv.Branches[con.A.Level][con.A.Index]);
-                ev.Add(-spv.Branches[con.B.Level][con.B.Index] * rev);
+                starts.Add(points.Branches[con.A.Level][con.A.Index]);
+                ends.Add(points.Branches[con.B.Level][con.B.Index]);
+                startVectors.Add(vectors.Branches[con.A.Level][con.A.Index]);
+                endVectors.Add(-vectors.Branches[con.B.Level][con.B.Index] * sign);
             }
 
-            DA.SetDataTree(0, spt);
-            DA.SetDataList(1, sp);
-            DA.SetDataList(2, sv);
-            DA.SetDataList(3, ep);
-            DA.SetDataList(4, ev);
+            DA.SetDataTree(0, points);
+            DA.SetDataList(1, starts);
+            DA.SetDataList(2, startVectors);
+            DA.SetDataList(3, ends);
+            DA.SetDataList(4, endVectors);
 
             var cit = new netCore(pit);
-            var r = cit.GetCIT();
-            DA.SetDataTree(5, r);
+            DA.SetDataTree(5, cit.GetCIT());
         }
 
-        private List<Point3d> div(Curve c, int n, out List<Vector3d> vv)
+        private List<Point3d> Divide(Curve c, int n, out List<Vector3d> vectors)
         {
             double[] t = n > 1 ? c.DivideByCount(n - 1, true) : new[] { c.Domain.Mid };
-            vv = t.Select(i => pez(c, i)).ToList();
-            var p = t.Select(c.PointAt).ToList();
-            return p;
+            vectors = t.Select(i => FrameYAxis(c, i)).ToList();
+            return t.Select(c.PointAt).ToList();
         }
 
-        private Vector3d pez(Curve c, double k)
+        private Vector3d FrameYAxis(Curve c, double k)
         {
             Plane pl;
             c.FrameAt(k, out pl);
@@ -132,7 +130,7 @@ namespace Heteroptera
         }
 
         // custom comparer for paths
-        internal class pcp : IEqualityComparer<GH_Path>
+        internal class PathComparer : IEqualityComparer<GH_Path>
         {
             public bool Equals(GH_Path x, GH_Path y)
             {
