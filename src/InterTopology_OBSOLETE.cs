@@ -18,7 +18,7 @@ namespace Heteroptera
     public class InterTopology_OBSOLETE : GH_Component
     {
         public static double Pi = Math.PI;
-        private readonly List<string> bb = new List<string>() { "BT", "Center", "Top" };
+        private readonly List<string> modes = new List<string>() { "BT", "Center", "Top" };
         public List<netCore.TCon> cons = new List<netCore.TCon>();
         public List<netCore.TCon> Cons = new List<netCore.TCon>();
         public List<netCore.HyperCon> Hcons = new List<netCore.HyperCon>();
@@ -61,8 +61,8 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            var spring=  Menu_AppendItem(menu, "Live", Menu_Clicked, true, GetValue("live", false));
-            spring.ToolTipText="Auto-responsible to PIT change";
+            var liveItem=  Menu_AppendItem(menu, "Live", Menu_Clicked, true, GetValue("live", false));
+            liveItem.ToolTipText="Auto-responsible to PIT change";
             Menu_AppendSeparator(menu);
             Menu_AppendItem(menu, "Top", Menu_mod, true, GetValue("mod", "Center") == "Top");
             Menu_AppendItem(menu, "Center", Menu_mod, true, GetValue("mod", "Center") == "Center");
@@ -130,19 +130,19 @@ namespace Heteroptera
 
         public List<netCore.InterNode> Retrive()
         {
-            int n=0, pass1=0;
+            int n=0, level=0;
             var set = new List<netCore.InterNode>();
             var counts = NodeCounts.ToArray();
-            while (pass1 < counts.Length)
+            while (level < counts.Length)
             {
-                if (counts[pass1] > n)
+                if (counts[level] > n)
                 {
-                    set.Add(new netCore.InterNode(pass1, n++));
+                    set.Add(new netCore.InterNode(level, n++));
                 }
                 else
                 {
                     n = 0;
-                    pass1++;
+                    level++;
                 }
             }
             return set;
@@ -150,10 +150,10 @@ namespace Heteroptera
 
         public netCore.InterNode Retrive(int n)
         {
-            var cnts = NodeCounts.ToArray();
-            var l = 0;
-            while (cnts[l] < n + 1) n -= cnts[l++];
-            return new netCore.InterNode(l, n);
+            var counts = NodeCounts.ToArray();
+            var level = 0;
+            while (counts[level] < n + 1) n -= counts[level++];
+            return new netCore.InterNode(level, n);
         }
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
@@ -209,11 +209,11 @@ namespace Heteroptera
             var ns = new List<int>();
             var pts = new GH_Structure<GH_Point>();
             DA.GetDataTree(1, out pts);
-            var ccntsls = pts.Branches.Select(i => i.Count).ToList();
+            var pointCounts = pts.Branches.Select(i => i.Count).ToList();
             NodeCounts = DA.GetDataList(0, ns) && ns.Sum() > 0
                                 ? ns.ToList()
-                                : ccntsls.Sum() > 0
-                                      ? ccntsls
+                                : pointCounts.Sum() > 0
+                                      ? pointCounts
                                       : new List<int>();
             var cnt = NodeCounts.Count;
             _paths = pts.IsEmpty
@@ -250,9 +250,9 @@ namespace Heteroptera
             DA.SetDataList("Rep",
                            Hcons.Select(i => string.Format("A:{0};{1}  ", i.A.Level, i.A.Index) +
                                              $"B:{i.B.Level};{i.B.Index}"));
-            var pigoo = new netCore(Hcons, NodeCounts.ToArray());
-            DA.SetDataTree(1, pigoo.PIT);
-            DA.SetDataTree(2, pigoo.CIT);
+            var core = new netCore(Hcons, NodeCounts.ToArray());
+            DA.SetDataTree(1, core.PIT);
+            DA.SetDataTree(2, core.CIT);
             var rec = new Rectangle3d();
             if (!DA.GetData(3, ref rec) || cnt == 0) return;
             rec.RecenterPlane(Point3d.Origin);
@@ -350,30 +350,30 @@ namespace Heteroptera
 
         public override bool Write(GH_IWriter writer)
         {
-            int z = 0;
+            int index = 0;
             writer.SetInt32("C.Count", Hcons.Count);
             foreach (var con in Hcons)
             {
-                writer.SetInt32("HCON", z++, con.A.Level);
-                writer.SetInt32("HCON", z++, con.A.Index);
-                writer.SetInt32("HCON", z++, con.B.Level);
-                writer.SetInt32("HCON", z++, con.B.Index);
+                writer.SetInt32("HCON", index++, con.A.Level);
+                writer.SetInt32("HCON", index++, con.A.Index);
+                writer.SetInt32("HCON", index++, con.B.Level);
+                writer.SetInt32("HCON", index++, con.B.Index);
             }
             return base.Write(writer);
         }
 
         public override bool Read(GH_IReader reader)
         {
-            var r = reader.GetInt32("C.Count");
+            var count = reader.GetInt32("C.Count");
             Hcons.Clear();
-            for (var i = 0; i < r; i++)
+            for (var i = 0; i < count; i++)
             {
-                var k = i * 4;
+                var index = i * 4;
                 Hcons.Add(new netCore.HyperCon(
-                              reader.GetInt32("HCON", k++),
-                              reader.GetInt32("HCON", k++),
-                              reader.GetInt32("HCON", k++),
-                              reader.GetInt32("HCON", k)));
+                              reader.GetInt32("HCON", index++),
+                              reader.GetInt32("HCON", index++),
+                              reader.GetInt32("HCON", index++),
+                              reader.GetInt32("HCON", index)));
             }
 
             return base.Read(reader);
