@@ -14,14 +14,14 @@ namespace Heteroptera
     {
         public static readonly SizeF size = new SizeF(40, 14);
         public static readonly float textLineGap = 20;
-        private const float O = 10f;
+        private const float NodeSize = 10f;
         private readonly Topologymap comp;
         protected readonly float Mingrip;
         private readonly Pen _pen = new Pen(Brushes.Black, 2);
         private readonly StringFormat stringFormatIn = new StringFormat() { Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Center };
         private readonly StringFormat stringFormatOut = new StringFormat() { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Center };
 
-        private int _nn;
+        private int _nodeCount;
         private List<PointF> _nodes;
         private List<RectangleF> _nodrects;
         // off set 
@@ -34,53 +34,53 @@ namespace Heteroptera
         {
             ShowIcon = true;
             FillBack = true;
-            Mingrip = O;
+            Mingrip = NodeSize;
             comp = Owner as Topologymap;
         }
 
 
         protected override void Layout()
         {
-            _nn = comp.Nn;
+            _nodeCount = comp.NodeCount;
 
-            float dia = (float)comp.Forsize;
+            float dia = (float)comp.DiagramSize;
             Bounds = new RectangleF(Pivot.X - dia / 2, Pivot.Y - dia / 2, dia, dia);
 
-            float ya = Bounds.Top + Bounds.Height / 2;
-            float iya = ya - Owner.Params.Input.Count * size.Height / 2;
-            float oya = ya - Owner.Params.Output.Count * size.Height / 2;
+            float middleY = Bounds.Top + Bounds.Height / 2;
+            float inputY = middleY - Owner.Params.Input.Count * size.Height / 2;
+            float outputY = middleY - Owner.Params.Output.Count * size.Height / 2;
             foreach (var ipara in Owner.Params.Input)
             {
-                ipara.Attributes.Pivot = new PointF(Bounds.Left - 7 * 10, iya);
+                ipara.Attributes.Pivot = new PointF(Bounds.Left - 7 * 10, inputY);
                 ipara.Attributes.Bounds = new RectangleF(ipara.Attributes.Pivot, size);
-                iya += textLineGap;
+                inputY += textLineGap;
             }
 
 
-            double ll;
-            float cx;
-            if (_nn < 2) return;
-            ll = (2 * Math.PI) / _nn;
-            cx = Bounds.Width / 2;
+            double angleStep;
+            float radius;
+            if (_nodeCount < 2) return;
+            angleStep = (2 * Math.PI) / _nodeCount;
+            radius = Bounds.Width / 2;
             _nodrects = new List<RectangleF>();
             _nodes = new List<PointF>();
             _offsets = new List<SizeF>();
-            for (var ni = 0; ni < _nn; ni++)
+            for (var i = 0; i < _nodeCount; i++)
             {
-                var x = (float)Math.Cos(ni * ll);
-                var y = (float)(-Math.Sin(ni * ll));
+                var x = (float)Math.Cos(i * angleStep);
+                var y = (float)(-Math.Sin(i * angleStep));
                 _offsets.Add(new SizeF(x, y));
-                PointF np = PointF.Add(Pivot, new SizeF(x * cx, y * cx));
-                _nodes.Add(np);
-                _nodrects.Add(new RectangleF(np.X - 5, np.Y - 5, O, O));
+                PointF node = PointF.Add(Pivot, new SizeF(x * radius, y * radius));
+                _nodes.Add(node);
+                _nodrects.Add(new RectangleF(node.X - 5, node.Y - 5, NodeSize, NodeSize));
             }
-            if (!comp.EO) return;
+            if (!comp.EnableOutputs) return;
             foreach (var opara in Owner.Params.Output)
             {
 
-                opara.Attributes.Pivot = new PointF(Bounds.Right + 20, oya);
+                opara.Attributes.Pivot = new PointF(Bounds.Right + 20, outputY);
                 opara.Attributes.Bounds = new RectangleF(opara.Attributes.Pivot, size);
-                oya += textLineGap;
+                outputY += textLineGap;
 
 
             }
@@ -101,7 +101,7 @@ namespace Heteroptera
 
             graphics.DrawEllipse(_pen, Bounds);
 
-            if (_nn >= 2)
+            if (_nodeCount >= 2)
             {
                 if (Owner.Hidden)
                 {
@@ -119,16 +119,16 @@ namespace Heteroptera
 
                 int idx = 0;
 
-                foreach (var gel in comp.Garclist)
+                foreach (var arc in comp.CanvasArcs)
                 {
-                    var rt = gel.Rect;
-                    rt.Offset(Pivot);
-                    graphics.DrawArc(Pens.DarkSlateGray, rt, gel.Start, gel.Sweep);
+                    var arcRect = arc.Rect;
+                    arcRect.Offset(Pivot);
+                    graphics.DrawArc(Pens.DarkSlateGray, arcRect, arc.Start, arc.Sweep);
 
                 }
 
 
-                foreach (var connection in comp.Straits)
+                foreach (var connection in comp.Straights)
                     graphics.DrawLine(Pens.DarkSlateGray, _nodes[connection.A], _nodes[connection.B]);
 
 
@@ -145,7 +145,7 @@ namespace Heteroptera
 
                     }
 
-                    if (!comp.EO) return;
+                    if (!comp.EnableOutputs) return;
                     foreach (var opara in Owner.Params.Output)
                     {
                         RectangleF rec = opara.Attributes.Bounds;
@@ -162,21 +162,21 @@ namespace Heteroptera
                 }
 
 
-                for (var srni = 0; srni < _nodrects.Count; srni++)
+                for (var i = 0; i < _nodrects.Count; i++)
                 {
-                    RectangleF rect = _nodrects[srni];
+                    RectangleF rect = _nodrects[i];
 
                     graphics.FillEllipse(Brushes.Gainsboro, rect);
 
                     graphics.DrawEllipse(Pens.Black, rect);
-                    SizeF os = _offsets[srni];
+                    SizeF offset = _offsets[i];
 
-                    os = new SizeF(os.Width * (O + charactersize.Width) / 2 - charactersize.Width / 2,
-                        os.Height * (O + charactersize.Width) / 2 - charactersize.Height / 2);
+                    offset = new SizeF(offset.Width * (NodeSize + charactersize.Width) / 2 - charactersize.Width / 2,
+                        offset.Height * (NodeSize + charactersize.Width) / 2 - charactersize.Height / 2);
 
-                    PointF opt = PointF.Add(_nodes[srni], os);
+                    PointF textPoint = PointF.Add(_nodes[i], offset);
 
-                    graphics.DrawString((idx++).ToString("00"), GH_FontServer.ConsoleSmall, Brushes.DimGray, opt);
+                    graphics.DrawString((idx++).ToString("00"), GH_FontServer.ConsoleSmall, Brushes.DimGray, textPoint);
 
                 }
             }
@@ -197,7 +197,7 @@ namespace Heteroptera
 
             }
 
-            if (!comp.EO) return;
+            if (!comp.EnableOutputs) return;
             foreach (var opara in Owner.Params.Output)
             {
                 RectangleF rec = opara.Attributes.Bounds;

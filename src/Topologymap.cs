@@ -15,26 +15,26 @@ namespace Heteroptera
 {
     public class Topologymap : GH_Component
     {
-        List<Plane> plnas = new List<Plane>();
-        Dictionary<netCore.TCon, Arc> _arcdic;
-        Circle _c;
+        List<Plane> planes = new List<Plane>();
+        Dictionary<netCore.TCon, Arc> _arcs;
+        Circle _circle;
 
-        List<Curve> _Curvelist;
-        bool _eo;
+        List<Curve> _curves;
+        bool _enableOut;
         bool _hascircle;
         bool _hastag;
 
-        List<Plane> _locs;
+        List<Plane> _tagPlanes;
         List<Point3d> _nodes;
         List<string> _tags;
 
-        public List<Garc> Garclist;
-        List<netCore.TCon> allcons;
-        public double Forsize;
+        public List<CanvasArc> CanvasArcs;
+        List<netCore.TCon> connections;
+        public double DiagramSize;
 
-        public int Nn;
+        public int NodeCount;
         public double Size;
-        public List<netCore.TCon> Straits;
+        public List<netCore.TCon> Straights;
         public static double Pi = Math.PI;
         public Topologymap() : base("Topology Graph Display", "TopoDisp",
             "Display a network connection topology", Properties.Resources.HeteroTitle, Properties.Resources.NetSub)
@@ -43,14 +43,14 @@ namespace Heteroptera
 
         protected override Bitmap Icon => Properties.Resources.topodisp;
 
-        public bool EO
+        public bool EnableOutputs
         {
-            get => _eo;
+            get => _enableOut;
             set
             {
                 RecordUndoEvent("Enable Out");
-                _eo = value;
-                SetValue("EnableOut", _eo);
+                _enableOut = value;
+                SetValue("EnableOut", _enableOut);
                 ExpireSolution(true);
             }
         }
@@ -59,7 +59,7 @@ namespace Heteroptera
 
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
-            Menu_AppendItem(menu, "Enable Outputs", enableout, true, EO);
+            Menu_AppendItem(menu, "Enable Outputs", ToggleEnableOut, true, EnableOutputs);
             Menu_AppendItem(menu, "Bake only Items", BakeTexts);
         }
 
@@ -68,9 +68,9 @@ namespace Heteroptera
             TextBaker();
         }
 
-        void enableout(object sender, EventArgs e)
+        void ToggleEnableOut(object sender, EventArgs e)
         {
-            EO = !EO;
+            EnableOutputs = !EnableOutputs;
         }
 
         public override void CreateAttributes()
@@ -82,11 +82,11 @@ namespace Heteroptera
         {
             pManager.AddIntegerParameter("P.Topo", "", "Point Topology", GH_ParamAccess.tree);
             pManager.AddCircleParameter("Circle", "", "Circle to map into ", GH_ParamAccess.item);
-            var k = pManager.AddNumberParameter("T.Size", "", "Text Size", GH_ParamAccess.item);
-            var ø = pManager.AddTextParameter("TagList", "", "Optional Text list", GH_ParamAccess.list);
+            var sizeIndex = pManager.AddNumberParameter("T.Size", "", "Text Size", GH_ParamAccess.item);
+            var tagIndex = pManager.AddTextParameter("TagList", "", "Optional Text list", GH_ParamAccess.list);
             pManager[1].Optional = true;
-            pManager[k].Optional = true;
-            pManager[ø].Optional = true;
+            pManager[sizeIndex].Optional = true;
+            pManager[tagIndex].Optional = true;
         }
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
@@ -98,125 +98,123 @@ namespace Heteroptera
 
         protected override void BeforeSolveInstance()
         {
-            _eo = GetValue("EnableOut", false);
-            _arcdic = new Dictionary<netCore.TCon, Arc>();
+            _enableOut = GetValue("EnableOut", false);
+            _arcs = new Dictionary<netCore.TCon, Arc>();
 
             _nodes = new List<Point3d>();
-            _locs = new List<Plane>();
+            _tagPlanes = new List<Plane>();
             _tags = new List<string>();
-            Forsize = 100.0;
-            Garclist = new List<Garc>();
-            Straits = new List<netCore.TCon>();
-            plnas = new List<Plane>();
+            DiagramSize = 100.0;
+            CanvasArcs = new List<CanvasArc>();
+            Straights = new List<netCore.TCon>();
+            planes = new List<Plane>();
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_Structure<GH_Integer> tr;
-            DA.GetDataTree(0, out tr);
-            var vvh = tr.P2P();
-            Nn = vvh.Count;
-            plnas = new List<Plane>();
-            _locs = new List<Plane>();
+            GH_Structure<GH_Integer> ptopo;
+            DA.GetDataTree(0, out ptopo);
+            var topology = ptopo.P2P();
+            NodeCount = topology.Count;
+            planes = new List<Plane>();
+            _tagPlanes = new List<Plane>();
             _tags = new List<string>();
 
-            _c = new Circle(Plane.WorldXY, 5);
-            _hascircle = DA.GetData(1, ref _c);
+            _circle = new Circle(Plane.WorldXY, 5);
+            _hascircle = DA.GetData(1, ref _circle);
             var tsize = 1.0;
             DA.GetData(2, ref tsize);
             _hastag = DA.GetDataList(3, _tags);
-            _tags = _tags.Take(Nn).ToList();
-            Size = _c.Diameter / Nn * tsize;
-            var nzen = 2 * Math.PI;
-            var neach = nzen / Nn;
+            _tags = _tags.Take(NodeCount).ToList();
+            Size = _circle.Diameter / NodeCount * tsize;
+            var fullTurn = 2 * Math.PI;
+            var step = fullTurn / NodeCount;
 
-            for (var ion = 0; ion < Nn; ion++)
+            for (var i = 0; i < NodeCount; i++)
             {
-                var cang = ion * neach;
-                var cpln = Plane.WorldXY;
-                cpln.Rotate(cang, cpln.Normal);
-                cpln.Translate(cpln.XAxis * _c.Radius);
-                cpln.Origin += _c.Center;
-                plnas.Add(cpln);
-                var tag = _tags.Count > ion ? _tags[ion] : ion.ToString();
-                var bbb = new Rhino.Display.Text3d(tag, Plane.WorldXY, Size).BoundingBox;
-                var xl = bbb.Diagonal.X;
-                var yl = bbb.Diagonal.Y / 2;
+                var angle = i * step;
+                var plane = Plane.WorldXY;
+                plane.Rotate(angle, plane.Normal);
+                plane.Translate(plane.XAxis * _circle.Radius);
+                plane.Origin += _circle.Center;
+                planes.Add(plane);
+                var tag = _tags.Count > i ? _tags[i] : i.ToString();
+                var box = new Rhino.Display.Text3d(tag, Plane.WorldXY, Size).BoundingBox;
+                var width = box.Diagonal.X;
+                var halfHeight = box.Diagonal.Y / 2;
                 Vector3d vec;
-                if (cpln.XAxis.X > 0)
-                    vec = cpln.XAxis * Size * 2 - cpln.YAxis * yl;
+                if (plane.XAxis.X > 0)
+                    vec = plane.XAxis * Size * 2 - plane.YAxis * halfHeight;
                 else
                 {
-                    cpln.Rotate(Math.PI, cpln.Normal);
-                    vec = -cpln.YAxis * yl - cpln.XAxis * (Size * 2 + xl);
+                    plane.Rotate(Math.PI, plane.Normal);
+                    vec = -plane.YAxis * halfHeight - plane.XAxis * (Size * 2 + width);
                 }
-                cpln.Translate(vec);
-                _locs.Add(cpln);
+                plane.Translate(vec);
+                _tagPlanes.Add(plane);
             }
 
-            _nodes = plnas.Select(i => i.Origin).ToList();
-            allcons = vvh.P2C();
-            _arcdic = allcons.ToDictionary(i => i, i => Arcer(plnas[i.A], plnas[i.B]));
-            _Curvelist = _arcdic.Select(Arc2Cruve).ToList();
-            Forsize = 40.0f * (float)Math.Sqrt(Nn);
-            foreach (var ccs in _arcdic.Keys)
+            _nodes = planes.Select(i => i.Origin).ToList();
+            connections = topology.P2C();
+            _arcs = connections.ToDictionary(i => i, i => Arcer(planes[i.A], planes[i.B]));
+            _curves = _arcs.Select(ArcToCurve).ToList();
+            DiagramSize = 40.0f * (float)Math.Sqrt(NodeCount);
+            foreach (var con in _arcs.Keys)
             {
-                var cva = _arcdic[ccs];
-                var ggg = new Garc(cva, _c, Forsize);
-                if (ggg.Sweep > 10) Garclist.Add(ggg);
-                else Straits.Add(ccs);
+                var arc = _arcs[con];
+                var canvasArc = new CanvasArc(arc, _circle, DiagramSize);
+                if (canvasArc.Sweep > 10) CanvasArcs.Add(canvasArc);
+                else Straights.Add(con);
             }
 
-            DA.SetDataList(0, plnas);
-            DA.SetDataList(1, _Curvelist);
-            if (DA.Iteration == 0) DA.SetDataTree(2, allcons.Treemaker());
+            DA.SetDataList(0, planes);
+            DA.SetDataList(1, _curves);
+            if (DA.Iteration == 0) DA.SetDataTree(2, connections.Treemaker());
         }
 
-        static double Bang(Arc arc)
+        static double StartAngle(Arc arc)
         {
             var sv = arc.StartPoint - arc.Center;
             var ev = arc.EndPoint - arc.Center;
             var s = Deg(Math.Atan2(sv.Y, sv.X));
             var e = Deg(Math.Atan2(ev.Y, ev.X));
-            var d1 = Math.Abs(s - e) > 180;
-            return Dfill(!d1 ^ s > e ? e : s);
+            var wraps = Math.Abs(s - e) > 180;
+            return PositiveDegrees(!wraps ^ s > e ? e : s);
         }
 
-        static double Dfill(double d)
+        static double PositiveDegrees(double d)
         {
             return d < 0 ? 360 + d : d;
         }
 
-        static readonly double Dd = 180 / Math.PI;
+        static readonly double DegreesPerRadian = 180 / Math.PI;
 
         private static double Deg(double r)
         {
-            return Math.Round(r * Dd * 10.0) / 10.0;
+            return Math.Round(r * DegreesPerRadian * 10.0) / 10.0;
         }
 
-        public static int Layerindex(string lana, RhinoDoc dd)
+        public static int Layerindex(string layerName, RhinoDoc doc)
         {
-            var index = dd.Layers.FindName(lana)?.Index ?? -1;
+            var index = doc.Layers.FindName(layerName)?.Index ?? -1;
             if (index >= 0) return index;
-            var clay = new Layer {Name = lana};
-            index = dd.Layers.Add(clay);
-            return index;
+            var layer = new Layer {Name = layerName};
+            return doc.Layers.Add(layer);
         }
 
-        Curve Arc2Cruve(KeyValuePair<netCore.TCon, Arc> a)
+        Curve ArcToCurve(KeyValuePair<netCore.TCon, Arc> a)
         {
             return a.Value.IsValid
                 ? a.Value.ToNurbsCurve()
-                : new Line(plnas[a.Key.A].Origin, plnas[a.Key.B].Origin).ToNurbsCurve();
+                : new Line(planes[a.Key.A].Origin, planes[a.Key.B].Origin).ToNurbsCurve();
         }
 
-        public static int Layerindex(string lana, Color color, RhinoDoc dd)
+        public static int Layerindex(string layerName, Color color, RhinoDoc doc)
         {
-            var index = dd.Layers.FindName(lana)?.Index ?? -1;
+            var index = doc.Layers.FindName(layerName)?.Index ?? -1;
             if (index >= 0) return index;
-            var clay = new Layer {Name = lana, Color = color};
-            index = dd.Layers.Add(clay);
-            return index;
+            var layer = new Layer {Name = layerName, Color = color};
+            return doc.Layers.Add(layer);
         }
 
         public override void BakeGeometry(RhinoDoc doc, List<Guid> objIds)
@@ -228,7 +226,7 @@ namespace Heteroptera
                 LayerIndex = Layerindex("T-Connections", Color.DarkSlateGray, doc)
             };
 
-            foreach (var item in _Curvelist)
+            foreach (var item in _curves)
             {
                 var guid = Guid.Empty;
                 new GH_Curve(item).BakeGeometry(doc, lattr, ref guid);
@@ -238,7 +236,7 @@ namespace Heteroptera
             var circle = Guid.Empty;
             lattr.ColorSource = ObjectColorSource.ColorFromObject;
             lattr.ObjectColor = Color.CornflowerBlue;
-            new GH_Circle(_c).BakeGeometry(doc, lattr, ref circle);
+            new GH_Circle(_circle).BakeGeometry(doc, lattr, ref circle);
             objIds.Add(circle);
 
             var dotatt = new ObjectAttributes
@@ -261,22 +259,22 @@ namespace Heteroptera
             };
 
             objIds.AddRange(from t in _tags.Select((t, i) => new {t, i})
-                let tag = new Rhino.Display.Text3d(t.t, _locs[t.i], Size)
+                let tag = new Rhino.Display.Text3d(t.t, _tagPlanes[t.i], Size)
                 select doc.Objects.AddText(tag, textatt));
         }
 
         void TextBaker()
         {
-            var dd = RhinoDoc.ActiveDoc;
+            var doc = RhinoDoc.ActiveDoc;
             var textatt = new ObjectAttributes
             {
-                LayerIndex = Layerindex("T-Tag", Color.DarkSlateGray, dd)
+                LayerIndex = Layerindex("T-Tag", Color.DarkSlateGray, doc)
             };
 
             for (var t = 0; t < _tags.Count; t++)
             {
-                var tag = new Rhino.Display.Text3d(_tags[t], _locs[t], Size);
-                dd.Objects.AddText(tag, textatt);
+                var tag = new Rhino.Display.Text3d(_tags[t], _tagPlanes[t], Size);
+                doc.Objects.AddText(tag, textatt);
             }
 
             textatt.Dispose();
@@ -288,14 +286,14 @@ namespace Heteroptera
             if (!_hascircle) return;
 
             args.Display.DisplayPipelineAttributes.CurveThickness = 4;
-            foreach (var item in _Curvelist) args.Display.DrawCurve(item, Color.DarkSlateGray);
+            foreach (var item in _curves) args.Display.DrawCurve(item, Color.DarkSlateGray);
 
             for (var i = 0; i < _nodes.Count; i++)
                 args.Display.DrawDot(_nodes[i], i.ToString(), Color.Goldenrod, Color.Black);
 
             if (!_hastag) return;
             for (var i = 0; i < _tags.Count; i++)
-                args.Display.Draw3dText(_tags[i], Color.DarkSlateGray, _locs[i], Size, "Arial");
+                args.Display.Draw3dText(_tags[i], Color.DarkSlateGray, _tagPlanes[i], Size, "Arial");
         }
 
         Arc Arcer(Plane a, Plane b)
@@ -303,7 +301,7 @@ namespace Heteroptera
             return new Arc(a.Origin, -a.XAxis, b.Origin);
         }
 
-        public struct Garc
+        public struct CanvasArc
         {
             public float Start;
             public float Sweep;
@@ -316,20 +314,19 @@ namespace Heteroptera
                 return t;
             }
 
-            public Garc(Arc a, Circle c, double size)
+            public CanvasArc(Arc a, Circle c, double size)
             {
-                this = new Garc();
-                Start = -(float) Bang(a);
+                Start = -(float) StartAngle(a);
                 Sweep = (float) a.AngleDegrees;
 
-                var xxf = Transform.Scale(Point3d.Origin, 1 / c.Radius * size / 2)
+                var xform = Transform.Scale(Point3d.Origin, 1 / c.Radius * size / 2)
                           * Transform.Translation(-(Vector3d) c.Center);
 
-                a.Transform(xxf);
+                a.Transform(xform);
 
-                var bx = new Circle(a).BoundingBox;
+                var box = new Circle(a).BoundingBox;
 
-                Rect = new RectangleF((float) bx.Min.X, -(float) bx.Max.Y, (float) bx.Diagonal.X, (float) bx.Diagonal.Y);
+                Rect = new RectangleF((float) box.Min.X, -(float) box.Max.Y, (float) box.Diagonal.X, (float) box.Diagonal.Y);
             }
         }
     }

@@ -13,7 +13,7 @@ namespace Heteroptera {
     class AttTopoCapsule : GH_ComponentAttributes {
 
         readonly Pen _pen = new Pen(Brushes.Black, 2);
-		const float O = 10;
+		const float NodeSize = 10;
         readonly Topologymap _comp;
         protected readonly float Mingrip;
         public bool ShowIcon;
@@ -23,20 +23,20 @@ namespace Heteroptera {
             : base(owner) {
             ShowIcon = true;
             FillBack = true;
-            Mingrip = O;
+            Mingrip = NodeSize;
             _comp = Owner as Topologymap;
         }
 
         List<SizeF> _offsets;
-        int _nn;
+        int _nodeCount;
         List<PointF> _nodes;
         List<RectangleF> _nodrects;
 
         protected override void Layout() {
 
-            _nn = _comp.Nn;
-            var s = (float)_comp.Forsize;
-            Bounds = new RectangleF(Pivot.X - s / 2, Pivot.Y - s / 2, s, s);
+            _nodeCount = _comp.NodeCount;
+            var diameter = (float)_comp.DiagramSize;
+            Bounds = new RectangleF(Pivot.X - diameter / 2, Pivot.Y - diameter / 2, diameter, diameter);
             var top = Bounds.Top + Bounds.Height / 2 - 40;
 
             // distribute input params
@@ -52,24 +52,24 @@ namespace Heteroptera {
 
 
 
-            if (_nn < 2) return;
+            if (_nodeCount < 2) return;
             // build polygon with nn number of nodes
-            var s2 = 2 * Math.PI / _nn;
+            var angleStep = 2 * Math.PI / _nodeCount;
 
             // orbit radius
-            var r = Bounds.Width / 2;
+            var radius = Bounds.Width / 2;
 
             _nodrects = new List<RectangleF>();
             _nodes = new List<PointF>();
             _offsets = new List<SizeF>();
 
-            for (var i = 0; i < _nn; i++) {
-                var a = (float)Math.Cos(i * s2);
-                var b = (float)-Math.Sin(i * s2);
+            for (var i = 0; i < _nodeCount; i++) {
+                var a = (float)Math.Cos(i * angleStep);
+                var b = (float)-Math.Sin(i * angleStep);
                 _offsets.Add(new SizeF(a, b));
-                var n = PointF.Add(Pivot, new SizeF(a * r, b * r));
-                _nodes.Add(n);
-                _nodrects.Add(new RectangleF(n.X - 5, n.Y - 5, O, O));
+                var node = PointF.Add(Pivot, new SizeF(a * radius, b * radius));
+                _nodes.Add(node);
+                _nodrects.Add(new RectangleF(node.X - 5, node.Y - 5, NodeSize, NodeSize));
             }
 
 
@@ -81,10 +81,10 @@ namespace Heteroptera {
                 return;
             }
 
-            var sizef = graphics.MeasureString("00", GH_FontServer.ConsoleSmall);
+            var textSize = graphics.MeasureString("00", GH_FontServer.ConsoleSmall);
 
             graphics.DrawEllipse(_pen, Bounds);
-            if (_nn >= 2)
+            if (_nodeCount >= 2)
             {
                 // Draw preview focus
                 if (Owner.Hidden) {
@@ -98,24 +98,24 @@ namespace Heteroptera {
 
                 var k = 0;
 
-                foreach (var a in _comp.Garclist) {
+                foreach (var a in _comp.CanvasArcs) {
                     var r = a.Rect;
                     r.Offset(Pivot);
                     graphics.DrawArc(Pens.DarkSlateGray, r, a.Start, a.Sweep);
                 }
 
-                foreach (var p in _comp.Straits) {
+                foreach (var p in _comp.Straights) {
                     graphics.DrawLine(Pens.DarkSlateGray, _nodes[p.A], _nodes[p.B]);
                 }
 
 
                 for (var i = 0; i < _nodrects.Count; i++) {
-                    var e = _nodrects[i];
-                    graphics.FillEllipse(Brushes.Gainsboro, e);
-                    graphics.DrawEllipse(Pens.Black, e);
+                    var rect = _nodrects[i];
+                    graphics.FillEllipse(Brushes.Gainsboro, rect);
+                    graphics.DrawEllipse(Pens.Black, rect);
                     var off = _offsets[i];
 
-                    off = new SizeF(off.Width * (O + sizef.Width) / 2 - sizef.Width / 2, off.Height * (O + sizef.Width) / 2 - sizef.Height / 2);
+                    off = new SizeF(off.Width * (NodeSize + textSize.Width) / 2 - textSize.Width / 2, off.Height * (NodeSize + textSize.Width) / 2 - textSize.Height / 2);
 
                     var p = PointF.Add(_nodes[i], off);
 
@@ -132,7 +132,7 @@ namespace Heteroptera {
                 r.Width = r.Height;
                 graphics.FillEllipse(Brushes.White, r);
                 graphics.DrawEllipse(_pen, r);
-                r.Offset(O, -3);
+                r.Offset(NodeSize, -3);
                 graphics.DrawString(par.Name, GH_FontServer.Standard, Brushes.Black, r.Location);
             }
         }
