@@ -13,16 +13,16 @@ namespace Heteroptera
 {
     internal class AttTopoedit : GH_ComponentAttributes
     {
-        private int _cindex;
+        private int _clickIndex;
         private RectangleF _circlebound;
-        private int _nn;
+        private int _nodeCount;
         private List<PointF> _nodes;
         private List<RectangleF> _nodrects;
-        private float _o;
+        private float _nodeSize;
         private List<SizeF> _offsets;
         private RectangleF _resetbound;
         private bool _waiting;
-        private const float W = 6;
+        private const float NodeRadius = 6;
         private readonly TopologyEdit _comp;
         protected readonly float Mingrip;
         private readonly Pen _pen = new Pen(Brushes.Black, 2);
@@ -44,33 +44,32 @@ namespace Heteroptera
             // TkComp.CreateAttributes()によって呼ばれるのではOutputの設定できてない
             // したがって、自分でCompのパラメーター.・Output＝...
             // するのが必要
-            _nn = _comp.Nn;
-            float dia = _comp.Forsize + 40;
+            _nodeCount = _comp.NodeCount;
+            float dia = _comp.DiagramSize + 40;
             Bounds = new RectangleF(Pivot.X - dia / 2, Pivot.Y - dia / 2, dia, dia);
             _circlebound = Bounds;
             _circlebound.Inflate(-20, -20);
 
 
-            float ya = Bounds.Top + Bounds.Height / 2 - 40;
+            float gripY = Bounds.Top + Bounds.Height / 2 - 40;
             var gap = 20;
 
-            Size sight = new Size(6 * 10, 8);
-            GH_Canvas icanvas = Instances.ActiveCanvas;
+            Size gripSize = new Size(6 * 10, 8);
             foreach (var ipara in Owner.Params.Input)
             {
                 
-                ipara.Attributes.Pivot = new PointF(Bounds.Left -10*5, ya);
-                ipara.Attributes.Bounds = new RectangleF(ipara.Attributes.Pivot, sight);
-                ya += gap;
+                ipara.Attributes.Pivot = new PointF(Bounds.Left -10*5, gripY);
+                ipara.Attributes.Bounds = new RectangleF(ipara.Attributes.Pivot, gripSize);
+                gripY += gap;
             }
 
-            ya = Bounds.Top + Bounds.Height / 2 - 40;
+            gripY = Bounds.Top + Bounds.Height / 2 - 40;
             foreach (var opara in Owner.Params.Output)
             {
 
-                opara.Attributes.Pivot = new PointF(Bounds.Right, ya);
-                opara.Attributes.Bounds = new RectangleF(opara.Attributes.Pivot, sight);
-                ya += gap;
+                opara.Attributes.Pivot = new PointF(Bounds.Right, gripY);
+                opara.Attributes.Bounds = new RectangleF(opara.Attributes.Pivot, gripSize);
+                gripY += gap;
             }
 
 
@@ -78,28 +77,26 @@ namespace Heteroptera
 
 
 
-            double ll;
-            float cx;
-            float cy;
-            if (_nn < 2) return;
-            ll = (2 * Math.PI) / _nn;
-            cx = _circlebound.Width / 2;
+            double angleStep;
+            float radius;
+            if (_nodeCount < 2) return;
+            angleStep = (2 * Math.PI) / _nodeCount;
+            radius = _circlebound.Width / 2;
             _nodrects = new List<RectangleF>();
             _nodes = new List<PointF>();
             _offsets = new List<SizeF>();
-            _o = 170 / (float)Math.Sqrt(_nn + 8);
-            for (var ni = 0; ni < _nn; ni++)
+            _nodeSize = 170 / (float)Math.Sqrt(_nodeCount + 8);
+            for (var i = 0; i < _nodeCount; i++)
             {
-                var x = (float)Math.Cos(ni * ll);
-                var y = (float)(-Math.Sin(ni * ll));
+                var x = (float)Math.Cos(i * angleStep);
+                var y = (float)(-Math.Sin(i * angleStep));
                 _offsets.Add(new SizeF(x, y));
-                PointF np = PointF.Add(Pivot, new SizeF(x * cx, y * cx));
-                _nodes.Add(np);
-                _nodrects.Add(new RectangleF(np.X - _o / 2, np.Y - _o / 2, _o, _o));
+                PointF node = PointF.Add(Pivot, new SizeF(x * radius, y * radius));
+                _nodes.Add(node);
+                _nodrects.Add(new RectangleF(node.X - _nodeSize / 2, node.Y - _nodeSize / 2, _nodeSize, _nodeSize));
             }
 
-            cy = 20;
-            _resetbound = new RectangleF(Pivot.X - cy / 2, Pivot.Y - cy / 2, cy, cy);
+            _resetbound = new RectangleF(Pivot.X - AttInterTopology.ResetSize / 2, Pivot.Y - AttInterTopology.ResetSize / 2, AttInterTopology.ResetSize, AttInterTopology.ResetSize);
         }
 
 
@@ -162,31 +159,31 @@ namespace Heteroptera
             }
             
             
-            float inf = W - _o / 2;
-            for (var srni = 0; srni < _nodrects.Count; srni++)
+            float inflate = NodeRadius - _nodeSize / 2;
+            for (var i = 0; i < _nodrects.Count; i++)
             {
-                RectangleF rect = _nodrects[srni];
-                rect.Inflate(inf, inf);
-                graphics.FillEllipse((_waiting && _comp.PTopo.Branch(_cindex).Contains(srni))
+                RectangleF rect = _nodrects[i];
+                rect.Inflate(inflate, inflate);
+                graphics.FillEllipse((_waiting && _comp.PTopo.Branch(_clickIndex).Contains(i))
                         ? Brushes.SlateGray
                         : Brushes.Gainsboro,
                     rect);
 
                 graphics.DrawEllipse(Pens.Black, rect);
-                SizeF os = _offsets[srni];
+                SizeF offset = _offsets[i];
 
-                os = new SizeF(os.Width * (W + charactersize.Width / 2) - charactersize.Width / 2,
-                    os.Height * (W + charactersize.Width / 2) - charactersize.Height / 2);
+                offset = new SizeF(offset.Width * (NodeRadius + charactersize.Width / 2) - charactersize.Width / 2,
+                    offset.Height * (NodeRadius + charactersize.Width / 2) - charactersize.Height / 2);
 
-                PointF opt = PointF.Add(_nodes[srni], os);
-                graphics.DrawString((idx++).ToString("00"), GH_FontServer.ConsoleSmall, Brushes.DimGray, opt);
+                PointF textPoint = PointF.Add(_nodes[i], offset);
+                graphics.DrawString((idx++).ToString("00"), GH_FontServer.ConsoleSmall, Brushes.DimGray, textPoint);
             }
 
-            inf -= 1;
+            inflate -= 1;
             if (_waiting)
             {
-                RectangleF rect = _nodrects[_cindex];
-                rect.Inflate(inf, inf);
+                RectangleF rect = _nodrects[_clickIndex];
+                rect.Inflate(inflate, inflate);
                 graphics.FillEllipse(Brushes.Crimson, rect);
                 graphics.DrawEllipse(new Pen(Color.Black, 2), rect);
             }
@@ -236,17 +233,17 @@ namespace Heteroptera
             if (e.Button != MouseButtons.Left)
                 return base.RespondToMouseDown(sender, e);
 
-            int it = _nodrects.FindIndex(i => i.Contains(e.CanvasLocation));
-            if (it < 0)
+            int hit = _nodrects.FindIndex(i => i.Contains(e.CanvasLocation));
+            if (hit < 0)
                 return base.RespondToMouseDown(sender, e);
 
             if (_waiting)
             {
-                _comp.Wait = new TopologyEdit.Con(_cindex, it);
+                _comp.Wait = new TopologyEdit.Con(_clickIndex, hit);
                 _comp.Waiting = true;
             }
 
-            _cindex = it;
+            _clickIndex = hit;
             _waiting = !_waiting;
             _comp.ExpireSolution(true);
 

@@ -13,10 +13,10 @@ namespace Heteroptera
     public class TopologyEdit : GH_Component
     {
         public List<Con> Cons = new List<Con>();
-        public float Forsize;
+        public float DiagramSize;
         public bool Reset;
         public double Size;
-        public List<int[]> Straits;
+        public List<int[]> Straights;
         public Con Wait;
         public bool Waiting;
         public static double Pi = Math.PI;
@@ -25,7 +25,7 @@ namespace Heteroptera
         }
         protected override Bitmap Icon => Properties.Resources.te;
         public override Guid ComponentGuid => new Guid("{e5c0836b-4b6c-4bba-96d7-b116625ce07e}");
-        public int Nn = 8;
+        public int NodeCount = 8;
         public DataTree<int> PTopo = new DataTree<int>();
 
         public override void CreateAttributes() { m_attributes = new AttTopoedit(this); }
@@ -44,8 +44,8 @@ namespace Heteroptera
         }
         protected override void BeforeSolveInstance()
         {
-            Straits = new List<int[]>();
-            Forsize = 100;
+            Straights = new List<int[]>();
+            DiagramSize = 100;
         }
 
         protected override void SolveInstance(IGH_DataAccess da)
@@ -56,54 +56,54 @@ namespace Heteroptera
                 Reset = false;
                 GH_Structure<GH_Integer> ptopo;
                 da.GetDataTree(1, out ptopo);
-                Nn = ptopo.PathCount < 2 ? 8 : ptopo.PathCount;
-                Cons = Coner(ptopo);
+                NodeCount = ptopo.PathCount < 2 ? 8 : ptopo.PathCount;
+                Cons = ConsFromTopology(ptopo);
             }
-            var nn = 0;
-            if (da.GetData(0, ref nn))
-                if (nn > 1)
+            var number = 0;
+            if (da.GetData(0, ref number))
+                if (number > 1)
                 {
-                    Nn = nn;
-                    if (Nn < 2) Nn = 2;
-                    Cons = Cons.Where(i => i.B < Nn).ToList();
+                    NodeCount = number;
+                    if (NodeCount < 2) NodeCount = 2;
+                    Cons = Cons.Where(i => i.B < NodeCount).ToList();
                 }
-            Forsize = 40 * (float)Math.Sqrt(Nn);
+            DiagramSize = 40 * (float)Math.Sqrt(NodeCount);
             if (Waiting)
             {
                 Waiting = false;
                 if (Wait.IsNormal)
                 {
                     RecordUndoEvent("Connection");
-                    var f = Cons.IndexOf(Wait);
-                    if (f < 0) Cons.Add(Wait);
-                    else Cons.RemoveAt(f);
+                    var index = Cons.IndexOf(Wait);
+                    if (index < 0) Cons.Add(Wait);
+                    else Cons.RemoveAt(index);
                 }
             }
 
             Cons = Cons.OrderBy(i => i.A).ThenBy(i => i.B).ToList();
-            PTopo = Pt(Cons, Nn);
+            PTopo = Pt(Cons, NodeCount);
             da.SetDataTree(0, PTopo);
             da.SetDataTree(1, Ct(Cons));
         }
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            var s = 0;
-            writer.SetInt32("NN", Nn);
+            var index = 0;
+            writer.SetInt32("NN", NodeCount);
             writer.SetInt32("Count", Cons.Count);
             foreach (var i in Cons)
             {
-                writer.SetInt32("cons", s++, i.A);
-                writer.SetInt32("cons", s++, i.B);
+                writer.SetInt32("cons", index++, i.A);
+                writer.SetInt32("cons", index++, i.B);
             }
             return base.Write(writer);
         }
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            Nn = reader.GetInt32("NN");
-            var c = reader.GetInt32("Count");
+            NodeCount = reader.GetInt32("NN");
+            var count = reader.GetInt32("Count");
             Cons.Clear();
-            for (var i = 0; i < c; i++)
+            for (var i = 0; i < count; i++)
                 Cons.Add(new Con(reader.GetInt32("cons", i * 2), reader.GetInt32("cons", i * 2 + 1)));
             return base.Read(reader);
         }
@@ -116,42 +116,42 @@ namespace Heteroptera
             return tree;
         }
 
-        private static List<Con> Coner(GH_Structure<GH_Integer> s)
+        private static List<Con> ConsFromTopology(GH_Structure<GH_Integer> s)
         {
-            var r = new List<Con>();
+            var cons = new List<Con>();
             for (var i = 0; i < s.Branches.Count; i++)
             {
-                var ts = s.Branches[i].Select(j => j.Value).Where(j => j > i).ToList();
-                ts.ForEach(j => r.Add(new Con(i, j)));
+                var higher = s.Branches[i].Select(j => j.Value).Where(j => j > i).ToList();
+                higher.ForEach(j => cons.Add(new Con(i, j)));
             }
-            return r;
+            return cons;
         }
 
-        private static DataTree<int> Pt(List<Con> a, int n)
+        private static DataTree<int> Pt(List<Con> cons, int n)
         {
-            var Pt = new DataTree<int>();
-            foreach (var i in a)
+            var tree = new DataTree<int>();
+            foreach (var i in cons)
             {
-                Pt.Add(i.A, new GH_Path(i.B));
-                Pt.Add(i.B, new GH_Path(i.A));
+                tree.Add(i.A, new GH_Path(i.B));
+                tree.Add(i.B, new GH_Path(i.A));
             }
-            foreach (var i in Pt.Branches)
+            foreach (var i in tree.Branches)
                 i.Sort();
             for (var i = 0; i < n; ++i)
-                Pt.EnsurePath(i);
-            return Pt;
+                tree.EnsurePath(i);
+            return tree;
         }
-        private static DataTree<int> Ct(List<Con> a)
+        private static DataTree<int> Ct(List<Con> cons)
         {
-            var t = new DataTree<int>();
-            var k = 0;
-            foreach (var i in a)
+            var tree = new DataTree<int>();
+            var index = 0;
+            foreach (var i in cons)
             {
-                var p = new GH_Path(k++);
-                t.Add(i.A, p);
-                t.Add(i.B, p);
+                var path = new GH_Path(index++);
+                tree.Add(i.A, path);
+                tree.Add(i.B, path);
             }
-            return t;
+            return tree;
         }
         public struct Con
         {
