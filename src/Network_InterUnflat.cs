@@ -13,7 +13,7 @@ namespace Heteroptera
 {
     public class Network_InterUnflat : GH_Component
     {
-        List<netCore> nnn;
+        List<netCore> cores;
         public Network_InterUnflat()
           : base("Unflatten Topology", "Unflatten", "Create Inter-Topology from flat topology by partitioning the nodes", Resources.HeteroTitle, Resources.NetSub)
         {}
@@ -35,26 +35,26 @@ namespace Heteroptera
         {
             if (DA.Iteration == 0)
             {
-                GH_Structure<GH_Integer> PP;
-                DA.GetDataTree<GH_Integer>(0, out PP);
-                nnn = netCore.TreeSlicerToNet(PP);
+                GH_Structure<GH_Integer> ptopo;
+                DA.GetDataTree<GH_Integer>(0, out ptopo);
+                cores = netCore.TreeSlicerToNet(ptopo);
             }
-            netCore nn = nnn[DA.Iteration];
-            nn.NeedingPath = true;
-            if (nn.Ct.Count == 0) return;
+            netCore core = cores[DA.Iteration];
+            core.NeedingPath = true;
+            if (core.Ct.Count == 0) return;
 
-            List<int> Nums = new List<int>();            
-            DA.GetDataList(1, Nums);
+            List<int> partition = new List<int>();            
+            DA.GetDataList(1, partition);
 
-            var NT = new GH_Structure<HyperindexGoo>();
-            var CT = new GH_Structure<HyperindexGoo>();
+            var pit = new GH_Structure<HyperindexGoo>();
+            var cit = new GH_Structure<HyperindexGoo>();
 
-            nn.InitMatrix(Nums);
-            AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, nn.Count.ToString());
-            NT.MergeStructure(nn.GetPIT());
-            CT.MergeStructure(nn.GetCIT());
-            DA.SetDataTree(0, NT);
-            DA.SetDataTree(1, CT);
+            core.InitMatrix(partition);
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, core.Count.ToString());
+            pit.MergeStructure(core.GetPIT());
+            cit.MergeStructure(core.GetCIT());
+            DA.SetDataTree(0, pit);
+            DA.SetDataTree(1, cit);
 
         }
         
