@@ -27,12 +27,12 @@ namespace Heteroptera
         public float Sss = 14f;
 
         private List<netCore.InterNode> Train=new List<netCore.InterNode>();
-        private DataTree<Point3d> _p;
+        private DataTree<Point3d> _points;
         private List<GH_Path> _paths;
         public bool _Reset;
-        public bool Hasnuecon;
+        public bool HasNewCon;
         public bool Linear;
-        public netCore.HyperCon Nuecon;
+        public netCore.HyperCon NewCon;
         public double Size;
         public List<int[]> Straits;
 
@@ -219,18 +219,18 @@ namespace Heteroptera
             _paths = pts.IsEmpty
                          ? Enumerable.Range(0, cnt).Select(i => new GH_Path(i)).ToList()
                          : pts.Paths.ToList();
-            if (Hasnuecon)
+            if (HasNewCon)
             {
-                Hasnuecon = false;
+                HasNewCon = false;
                 RecordUndoEvent("Connection");
-                var at = Hcons.FindIndex(i => i.A == Nuecon.A && i.B == Nuecon.B);
-                if (at < 0) Hcons.Add(Nuecon);
+                var at = Hcons.FindIndex(i => i.A == NewCon.A && i.B == NewCon.B);
+                if (at < 0) Hcons.Add(NewCon);
                 else Hcons.RemoveAt(at);
             }
-            _p = new DataTree<Point3d>();
+            _points = new DataTree<Point3d>();
             foreach (var path in _paths)
             {
-                _p.AddRange(pts.EnsurePath(path).Select(i => i.Value), path);
+                _points.AddRange(pts.EnsurePath(path).Select(i => i.Value), path);
             }
             Hcons.RemoveAll(Excess);
             if (_paths.Count < cnt)
@@ -245,7 +245,7 @@ namespace Heteroptera
                     .ThenBy(i => i.B.Index).ToList();
             cons = Hcons.Select(Coner).ToList();
             PTopo = Pt(cons, NodeCounts.Sum());
-            if (_p.DataCount > 1 && Hcons.Count > 0)
+            if (_points.DataCount > 1 && Hcons.Count > 0)
                 DA.SetDataList("Lines", Hcons.Where(i => Inside(i.A) && Inside(i.B)).Select(Liner));
             DA.SetDataList("Rep",
                            Hcons.Select(i => string.Format("A:{0};{1}  ", i.A.Level, i.A.Index) +
@@ -343,7 +343,7 @@ namespace Heteroptera
 
         private Line Liner(netCore.HyperCon c)
         {
-            return new Line(_p.Branches[c.A.Level][c.A.Index],_p.Branches[c.B.Level][c.B.Index]);
+            return new Line(_points.Branches[c.A.Level][c.A.Index],_points.Branches[c.B.Level][c.B.Index]);
         }
 
         #region IO
@@ -395,7 +395,7 @@ namespace Heteroptera
 
         private bool Inside(netCore.InterNode a)
         {
-            return a.Level < _p.Branches.Count && a.Index < _p.Branches[a.Level].Count;
+            return a.Level < _points.Branches.Count && a.Index < _points.Branches[a.Level].Count;
         }
 
         private netCore.TCon Coner(netCore.HyperCon x)
