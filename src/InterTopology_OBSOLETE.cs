@@ -18,7 +18,7 @@ namespace Heteroptera
     public class InterTopology_OBSOLETE : GH_Component
     {
         public static double Pi = Math.PI;
-        private readonly List<string> bb = new List<string>() { "BT", "Center", "Top" };
+        private readonly List<string> modes = new List<string>() { "BT", "Center", "Top" };
         public List<netCore.TCon> cons = new List<netCore.TCon>();
         public List<netCore.TCon> Cons = new List<netCore.TCon>();
         public List<netCore.HyperCon> Hcons = new List<netCore.HyperCon>();
@@ -27,12 +27,12 @@ namespace Heteroptera
         public float Sss = 14f;
 
         private List<netCore.InterNode> Train=new List<netCore.InterNode>();
-        private DataTree<Point3d> _p;
+        private DataTree<Point3d> _points;
         private List<GH_Path> _paths;
         public bool _Reset;
-        public bool Hasnuecon;
+        public bool HasNewCon;
         public bool Linear;
-        public netCore.HyperCon Nuecon;
+        public netCore.HyperCon NewCon;
         public double Size;
         public List<int[]> Straits;
 
@@ -61,8 +61,8 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            var spring=  Menu_AppendItem(menu, "Live", Menu_Clicked, true, GetValue("live", false));
-            spring.ToolTipText="Auto-responsible to PIT change";
+            var liveItem=  Menu_AppendItem(menu, "Live", Menu_Clicked, true, GetValue("live", false));
+            liveItem.ToolTipText="Auto-responsible to PIT change";
             Menu_AppendSeparator(menu);
             Menu_AppendItem(menu, "Top", Menu_mod, true, GetValue("mod", "Center") == "Top");
             Menu_AppendItem(menu, "Center", Menu_mod, true, GetValue("mod", "Center") == "Center");
@@ -130,19 +130,19 @@ namespace Heteroptera
 
         public List<netCore.InterNode> Retrive()
         {
-            int n=0, pass1=0;
+            int n=0, level=0;
             var set = new List<netCore.InterNode>();
             var counts = NodeCounts.ToArray();
-            while (pass1 < counts.Length)
+            while (level < counts.Length)
             {
-                if (counts[pass1] > n)
+                if (counts[level] > n)
                 {
-                    set.Add(new netCore.InterNode(pass1, n++));
+                    set.Add(new netCore.InterNode(level, n++));
                 }
                 else
                 {
                     n = 0;
-                    pass1++;
+                    level++;
                 }
             }
             return set;
@@ -150,10 +150,10 @@ namespace Heteroptera
 
         public netCore.InterNode Retrive(int n)
         {
-            var cnts = NodeCounts.ToArray();
-            var l = 0;
-            while (cnts[l] < n + 1) n -= cnts[l++];
-            return new netCore.InterNode(l, n);
+            var counts = NodeCounts.ToArray();
+            var level = 0;
+            while (counts[level] < n + 1) n -= counts[level++];
+            return new netCore.InterNode(level, n);
         }
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
@@ -209,28 +209,28 @@ namespace Heteroptera
             var ns = new List<int>();
             var pts = new GH_Structure<GH_Point>();
             DA.GetDataTree(1, out pts);
-            var ccntsls = pts.Branches.Select(i => i.Count).ToList();
+            var pointCounts = pts.Branches.Select(i => i.Count).ToList();
             NodeCounts = DA.GetDataList(0, ns) && ns.Sum() > 0
                                 ? ns.ToList()
-                                : ccntsls.Sum() > 0
-                                      ? ccntsls
+                                : pointCounts.Sum() > 0
+                                      ? pointCounts
                                       : new List<int>();
             var cnt = NodeCounts.Count;
             _paths = pts.IsEmpty
                          ? Enumerable.Range(0, cnt).Select(i => new GH_Path(i)).ToList()
                          : pts.Paths.ToList();
-            if (Hasnuecon)
+            if (HasNewCon)
             {
-                Hasnuecon = false;
+                HasNewCon = false;
                 RecordUndoEvent("Connection");
-                var at = Hcons.FindIndex(i => i.A == Nuecon.A && i.B == Nuecon.B);
-                if (at < 0) Hcons.Add(Nuecon);
+                var at = Hcons.FindIndex(i => i.A == NewCon.A && i.B == NewCon.B);
+                if (at < 0) Hcons.Add(NewCon);
                 else Hcons.RemoveAt(at);
             }
-            _p = new DataTree<Point3d>();
+            _points = new DataTree<Point3d>();
             foreach (var path in _paths)
             {
-                _p.AddRange(pts.EnsurePath(path).Select(i => i.Value), path);
+                _points.AddRange(pts.EnsurePath(path).Select(i => i.Value), path);
             }
             Hcons.RemoveAll(Excess);
             if (_paths.Count < cnt)
@@ -245,14 +245,14 @@ namespace Heteroptera
                     .ThenBy(i => i.B.Index).ToList();
             cons = Hcons.Select(Coner).ToList();
             PTopo = Pt(cons, NodeCounts.Sum());
-            if (_p.DataCount > 1 && Hcons.Count > 0)
+            if (_points.DataCount > 1 && Hcons.Count > 0)
                 DA.SetDataList("Lines", Hcons.Where(i => Inside(i.A) && Inside(i.B)).Select(Liner));
             DA.SetDataList("Rep",
                            Hcons.Select(i => string.Format("A:{0};{1}  ", i.A.Level, i.A.Index) +
                                              $"B:{i.B.Level};{i.B.Index}"));
-            var pigoo = new netCore(Hcons, NodeCounts.ToArray());
-            DA.SetDataTree(1, pigoo.PIT);
-            DA.SetDataTree(2, pigoo.CIT);
+            var core = new netCore(Hcons, NodeCounts.ToArray());
+            DA.SetDataTree(1, core.PIT);
+            DA.SetDataTree(2, core.CIT);
             var rec = new Rectangle3d();
             if (!DA.GetData(3, ref rec) || cnt == 0) return;
             rec.RecenterPlane(Point3d.Origin);
@@ -343,37 +343,37 @@ namespace Heteroptera
 
         private Line Liner(netCore.HyperCon c)
         {
-            return new Line(_p.Branches[c.A.Level][c.A.Index],_p.Branches[c.B.Level][c.B.Index]);
+            return new Line(_points.Branches[c.A.Level][c.A.Index],_points.Branches[c.B.Level][c.B.Index]);
         }
 
         #region IO
 
         public override bool Write(GH_IWriter writer)
         {
-            int z = 0;
+            int index = 0;
             writer.SetInt32("C.Count", Hcons.Count);
             foreach (var con in Hcons)
             {
-                writer.SetInt32("HCON", z++, con.A.Level);
-                writer.SetInt32("HCON", z++, con.A.Index);
-                writer.SetInt32("HCON", z++, con.B.Level);
-                writer.SetInt32("HCON", z++, con.B.Index);
+                writer.SetInt32("HCON", index++, con.A.Level);
+                writer.SetInt32("HCON", index++, con.A.Index);
+                writer.SetInt32("HCON", index++, con.B.Level);
+                writer.SetInt32("HCON", index++, con.B.Index);
             }
             return base.Write(writer);
         }
 
         public override bool Read(GH_IReader reader)
         {
-            var r = reader.GetInt32("C.Count");
+            var count = reader.GetInt32("C.Count");
             Hcons.Clear();
-            for (var i = 0; i < r; i++)
+            for (var i = 0; i < count; i++)
             {
-                var k = i * 4;
+                var index = i * 4;
                 Hcons.Add(new netCore.HyperCon(
-                              reader.GetInt32("HCON", k++),
-                              reader.GetInt32("HCON", k++),
-                              reader.GetInt32("HCON", k++),
-                              reader.GetInt32("HCON", k)));
+                              reader.GetInt32("HCON", index++),
+                              reader.GetInt32("HCON", index++),
+                              reader.GetInt32("HCON", index++),
+                              reader.GetInt32("HCON", index)));
             }
 
             return base.Read(reader);
@@ -395,7 +395,7 @@ namespace Heteroptera
 
         private bool Inside(netCore.InterNode a)
         {
-            return a.Level < _p.Branches.Count && a.Index < _p.Branches[a.Level].Count;
+            return a.Level < _points.Branches.Count && a.Index < _points.Branches[a.Level].Count;
         }
 
         private netCore.TCon Coner(netCore.HyperCon x)
