@@ -25,9 +25,9 @@ namespace Heteroptera
             }
         }
 
-        readonly List<string> _mod = new List<string> { M0, M1, M2,M3,M4,M5 };
+        readonly List<string> _modes = new List<string> { M0, M1, M2,M3,M4,M5 };
         
-        const int Defmod = 2;
+        const int DefaultMode = 2;
 
 
         const string M0 = "Surface D2";
@@ -57,15 +57,15 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu) {
             base.AppendAdditionalMenuItems(menu);
             Menu_AppendSeparator(menu);
-            for (int i = 0; i < _mod.Count; i++) {
-                var item = Menu_AppendItem(menu, _mod[i], Menu_Clicked, true, GetValue("referenceAll", Defmod) == i);
+            for (int i = 0; i < _modes.Count; i++) {
+                Menu_AppendItem(menu, _modes[i], Menu_Clicked, true, GetValue("referenceAll", DefaultMode) == i);
             }
         }
 
 
         private void Menu_Clicked(object sender, EventArgs e) {
             RecordUndoEvent("Outmode");
-            SetValue("referenceAll", _mod.IndexOf(sender.ToString()));
+            SetValue("referenceAll", _modes.IndexOf(sender.ToString()));
             ExpireSolution(true);
         }
 
@@ -96,35 +96,35 @@ namespace Heteroptera
         {
 
 
-            var mode = GetValue("referenceAll", Defmod);
-            Message = _mod[mode];
+            var mode = GetValue("referenceAll", DefaultMode);
+            Message = _modes[mode];
 
-            GH_Structure<GH_Point> pt = new GH_Structure<GH_Point>();
-            da.GetDataTree(0, out pt);
-            pt.Simplify(GH_SimplificationMode.CollapseAllOverlaps);
+            GH_Structure<GH_Point> points = new GH_Structure<GH_Point>();
+            da.GetDataTree(0, out points);
+            points.Simplify(GH_SimplificationMode.CollapseAllOverlaps);
 
-            var countX = mode + 1 ;
+            var degree = mode + 1 ;
                     
 
-            var p1 = from i in pt.Paths
-                    group i by i.CullElement().ToString();
+            var pathGroups = from path in points.Paths
+                    group path by path.CullElement().ToString();
 
 
             GH_Structure<IGH_GeometricGoo> output = new GH_Structure<IGH_GeometricGoo>();
 
-            foreach (var i in p1) {
+            foreach (var pathGroup in pathGroups) {
 
 
-               var list1 = i.Select(i2 => pt.EnsurePath(i2)).ToList();
+               var branches = pathGroup.Select(path => points.EnsurePath(path)).ToList();
 
-               var list2 = list1.Select(i3 => i3.Count).ToList();
+               var counts = branches.Select(branch => branch.Count).ToList();
 
-               var get2 = list2.Min();
+               var columns = counts.Min();
 
-               var list3 = list1.SelectMany((i4) => i4.Take(get2).Select((i5) => i5.Value)).ToList();
+               var gridPoints = branches.SelectMany((branch) => branch.Take(columns).Select((goo) => goo.Value)).ToList();
 
 
-               var countY = list1.Count();
+               var rows = branches.Count();
 
 
                 List<IGH_GeometricGoo> outputG = new List<IGH_GeometricGoo>();
@@ -135,7 +135,7 @@ namespace Heteroptera
 
                 if (mode <2) {
 
-                    outputG.Add(new GH_Surface(NurbsSurface.CreateFromPoints(list3, countY, get2, countX, countX)));
+                    outputG.Add(new GH_Surface(NurbsSurface.CreateFromPoints(gridPoints, rows, columns, degree, degree)));
 
                 } else {
 
@@ -143,9 +143,9 @@ namespace Heteroptera
 
 
 
-                    var msh = Mesh.CreateFromPlane(Plane.WorldXY, new Interval(0, 10), new Interval(2, 7), get2 - 1, countY - 1);
+                    var msh = Mesh.CreateFromPlane(Plane.WorldXY, new Interval(0, 10), new Interval(2, 7), columns - 1, rows - 1);
 
-                    for (int k = 0; k < list3.Count; k++) msh.Vertices.SetVertex(k, list3[k]);
+                    for (int k = 0; k < gridPoints.Count; k++) msh.Vertices.SetVertex(k, gridPoints[k]);
 
 
                     List<GH_Line> lines = new List<GH_Line>();
@@ -166,9 +166,9 @@ namespace Heteroptera
 
                         case 3:
 
-                            var btnEdge = msh.TopologyEdges;
+                            var edges = msh.TopologyEdges;
 
-                            for (int k = 0; k < btnEdge.Count;k ++) lines.Add(new GH_Line(btnEdge.EdgeLine(k)));
+                            for (int k = 0; k < edges.Count;k ++) lines.Add(new GH_Line(edges.EdgeLine(k)));
                             outputG.AddRange(lines);
                             break;
 
@@ -182,11 +182,11 @@ namespace Heteroptera
                             for (int k = 0; k < msh.Faces.Count(); k++) {
 
                                 Point3d[] paneList = new Point3d[5];
-                                for (int g = 0; g < 4; g++) paneList[g] = list3[msh.Faces[k][g]];
+                                for (int g = 0; g < 4; g++) paneList[g] = gridPoints[msh.Faces[k][g]];
                                 paneList[4] = paneList[0];
-                                var framepol3 = new PolylineCurve(paneList);
+                                var frame = new PolylineCurve(paneList);
 
-                                outputG.Add(mode == 4 ? new GH_Curve(framepol3) as IGH_GeometricGoo : new GH_Surface(NurbsSurface.CreateFromCorners(paneList[0], paneList[1], paneList[2], paneList[3])));
+                                outputG.Add(mode == 4 ? new GH_Curve(frame) as IGH_GeometricGoo : new GH_Surface(NurbsSurface.CreateFromCorners(paneList[0], paneList[1], paneList[2], paneList[3])));
 
                             }
                             break;
@@ -195,7 +195,7 @@ namespace Heteroptera
 
 
                 var outpath = new GH_Path(0);
-                if (i.Key != "{}") outpath.FromString(i.Key);
+                if (pathGroup.Key != "{}") outpath.FromString(pathGroup.Key);
 
                output.AppendRange(outputG, outpath);
 

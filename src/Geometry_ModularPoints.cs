@@ -29,13 +29,13 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             GH_DocumentObject.Menu_AppendSeparator(menu);
-            GH_DocumentObject.Menu_AppendItem(menu, "X", Clicx, true, GetValue("fitoX", true)).ToolTipText = "Affect on X direction";
-            GH_DocumentObject.Menu_AppendItem(menu, "Y", Clicx, true, GetValue("fitoY", true)).ToolTipText = "Affect on Y direction";
-            GH_DocumentObject.Menu_AppendItem(menu, "Z", Clicx, true, GetValue("fitoZ", false)).ToolTipText = "Affect on Z direction";
+            GH_DocumentObject.Menu_AppendItem(menu, "X", Menu_Clicked, true, GetValue("fitoX", true)).ToolTipText = "Affect on X direction";
+            GH_DocumentObject.Menu_AppendItem(menu, "Y", Menu_Clicked, true, GetValue("fitoY", true)).ToolTipText = "Affect on Y direction";
+            GH_DocumentObject.Menu_AppendItem(menu, "Z", Menu_Clicked, true, GetValue("fitoZ", false)).ToolTipText = "Affect on Z direction";
         }
 
 
-        public void Clicx(object sender, EventArgs e)
+        public void Menu_Clicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             if (sender.ToString() == "X")
@@ -45,12 +45,12 @@ namespace Heteroptera
             else if (sender.ToString() == "Z")
                 SetValue("fitoZ", !GetValue("fitoZ", false));
 
-            tonj = true;
+            axesChanged = true;
             ExpireSolution(true);
         }
 
 
-        bool tonj = false;
+        bool axesChanged = false;
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddPointParameter("Point", "P", "Point to Digitize", GH_ParamAccess.item);
@@ -64,11 +64,11 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess da)
         {
             //show Tag supposed to be.
-            if (tonj || GetValue("Enabled Changed", true))
+            if (axesChanged || GetValue("Enabled Changed", true))
             {
-                string top = (GetValue("fitoX", true) ? "X" : "") + (GetValue("fitoY", true) ? "Y" : "") + (GetValue("fitoZ", false) ? "Z" : "");
-                this.Message = top;
-                tonj = false;
+                string axes = (GetValue("fitoX", true) ? "X" : "") + (GetValue("fitoY", true) ? "Y" : "") + (GetValue("fitoZ", false) ? "Z" : "");
+                this.Message = axes;
+                axesChanged = false;
             }
 
             Point3d Pt = new Point3d();
@@ -77,9 +77,9 @@ namespace Heteroptera
             da.GetData(1, ref Scope);
             if (Scope > 0)
             {
-                if (GetValue("fitoX", true)) Pt.X = Mo(Pt.X, Scope);
-                if (GetValue("fitoY", true)) Pt.Y = Mo(Pt.Y, Scope);
-                if (GetValue("fitoZ", false)) Pt.Z = Mo(Pt.Z, Scope);
+                if (GetValue("fitoX", true)) Pt.X = Modularize(Pt.X, Scope);
+                if (GetValue("fitoY", true)) Pt.Y = Modularize(Pt.Y, Scope);
+                if (GetValue("fitoZ", false)) Pt.Z = Modularize(Pt.Z, Scope);
             }
             da.SetData(0, Pt);
         }
@@ -87,9 +87,9 @@ namespace Heteroptera
         {
         }
         //The private function that do the Modularing job.
-        private double Mo(double a, double s)
+        private double Modularize(double a, double s)
         {
-            return a = Math.Round(a / s) * s;
+            return Math.Round(a / s) * s;
         }
     }
 }

@@ -22,8 +22,8 @@ namespace Heteroptera
         {
             pManager.AddLineParameter("Line", "L", "Line as axis", GH_ParamAccess.item);
             pManager.AddIntegerParameter("Axis", "A", "The axis as which the Line is suposed to be.", GH_ParamAccess.item, 0);
-            Param_Integer iInt = (pManager[1] as Param_Integer);
-            for (int i = 0; i < 6; i++) iInt.AddNamedValue(Names[i], i);
+            Param_Integer axisParam = (pManager[1] as Param_Integer);
+            for (int i = 0; i < 6; i++) axisParam.AddNamedValue(Names[i], i);
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
@@ -34,15 +34,15 @@ namespace Heteroptera
         {
             Line iLine = new Line();
             DA.GetData(0, ref iLine);
-            int iint = 0;
-            DA.GetData(1, ref iint);
-            if (iint < 0 || iint > 5) return;
-            Message = Names[iint];
+            int axis = 0;
+            DA.GetData(1, ref axis);
+            if (axis < 0 || axis > 5) return;
+            Message = Names[axis];
             Vector3d X = iLine.To - iLine.From;
             Vector3d Y = Vector3d.CrossProduct(Vector3d.ZAxis, X);
             if (Y.IsTiny()) Y.PerpendicularTo(X);
             Plane oPlane = new Plane();
-            switch (iint)
+            switch (axis)
             {
                 case 0: oPlane = new Plane( iLine.From, X, Y); break;
                 case 1: oPlane = new Plane(iLine.From, -Y, X); break;
