@@ -29,10 +29,10 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            var changeMessage = Menu_AppendItem(menu, "Planar", Lingoba, true, GetValue("fito", false));
-            changeMessage.ToolTipText = "Generate items in Phi Plane";
+            var item = Menu_AppendItem(menu, "Planar", Menu_Clicked, true, GetValue("fito", false));
+            item.ToolTipText = "Generate items in Phi Plane";
         }
-        public void Lingoba(Object sender, EventArgs e)
+        public void Menu_Clicked(Object sender, EventArgs e)
         {
             RecordUndoEvent("fito");
             SetValue("fito", !GetValue("fito", false));
@@ -62,25 +62,25 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess da)
         {
             var strengths = new List<double>();
-            var mypoint = new Point3d();
-            var myattractors = new List<Point3d>();
+            var particle = new Point3d();
+            var bulgers = new List<Point3d>();
             Message = GetValue("fito", false) ? "Planar" : "Three-Dimensional";
-            da.GetData(0, ref mypoint);
-            da.GetDataList(1, myattractors);
+            da.GetData(0, ref particle);
+            da.GetDataList(1, bulgers);
             da.GetDataList(2, strengths);
-            while (strengths.Count < myattractors.Count) strengths.Add(strengths.Last());
-            var dd = myattractors.Select((p, i) => new { p, i }).Select(x => new KeyValuePair<Point3d, double>(x.p, strengths[x.i]));
-            var rv = new Vector3d(0, 0, 0);
-            foreach (var a in dd) {
-                var df = mypoint - a.Key;
-                var v = df / Math.Pow(df.Length, 2) * a.Value;
-                rv += v;
+            while (strengths.Count < bulgers.Count) strengths.Add(strengths.Last());
+            var weighted = bulgers.Select((p, i) => new { p, i }).Select(x => new KeyValuePair<Point3d, double>(x.p, strengths[x.i]));
+            var result = new Vector3d(0, 0, 0);
+            foreach (var a in weighted) {
+                var diff = particle - a.Key;
+                var v = diff / Math.Pow(diff.Length, 2) * a.Value;
+                result += v;
             }
 
-            var a2 = rv*20;
-            if (GetValue("fito", false)) a2.Z = 0;
-            da.SetData(0, a2);
-            da.SetData(1, a2 + mypoint);
+            var vector = result*20;
+            if (GetValue("fito", false)) vector.Z = 0;
+            da.SetData(0, vector);
+            da.SetData(1, vector + particle);
         }
     }
 }

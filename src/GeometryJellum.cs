@@ -32,14 +32,14 @@ namespace Heteroptera {
         /// <param name="menu"></param>
         public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu) {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Planar", Lingoba, true, GetValue("fito", false)).ToolTipText =
+            Menu_AppendItem(menu, "Planar", Menu_Clicked, true, GetValue("fito", false)).ToolTipText =
                 "Generate items in XY Plane";
         }
 
         /// <summary>
         ///     Updates Transformation mode
         /// </summary>
-        public void Lingoba(object sender, EventArgs e) {
+        public void Menu_Clicked(object sender, EventArgs e) {
             RecordUndoEvent("fito");
             SetValue("fito", !GetValue("fito", false));
             ExpireSolution(true);
@@ -89,10 +89,10 @@ namespace Heteroptera {
             da.GetDataList(2, strengths);
             while (strengths.Count < jellum.Count)
                 strengths.Add(strengths.Last());
-            var sList = jellum.Select((p, i) => new IndexedValue<Point3d, int>(p, i)).Select(x =>
+            var weighted = jellum.Select((p, i) => new IndexedValue<Point3d, int>(p, i)).Select(x =>
                 new KeyValuePair<Point3d, double>(x.Value, strengths[x.Index]));
             var result = new Vector3d(0, 0, 0);
-            foreach (var x in sList) {
+            foreach (var x in weighted) {
                 var diff = particle - x.Key;
                 var d = diff / (Math.Pow(diff.Length, 2) / x.Value);
                 result = Vector3d.Add(result, d);

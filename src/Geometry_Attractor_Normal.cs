@@ -58,45 +58,45 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            var pp = new List<Point3d>();
-            var at = new List<Point3d>();
-            var cf = 1d;
-            var st = new List<double>();
+            var targets = new List<Point3d>();
+            var attractors = new List<Point3d>();
+            var coefficient = 1d;
+            var strengths = new List<double>();
 
-            DA.GetDataList(0, at);
-            DA.GetDataList(1, pp);
-            DA.GetDataList(2, st);
-            DA.GetData(3, ref cf);
+            DA.GetDataList(0, attractors);
+            DA.GetDataList(1, targets);
+            DA.GetDataList(2, strengths);
+            DA.GetData(3, ref coefficient);
 
-            var strCount = st.Count - 1;
+            var lastStrengthIndex = strengths.Count - 1;
 
-            var count = new List<double>();
+            var values = new List<double>();
 
-            foreach (var p in pp)
+            foreach (var p in targets)
             {
-                var range = at.Select(item => p.DistanceTo(item)).ToList();
+                var distances = attractors.Select(item => p.DistanceTo(item)).ToList();
 
 
                 double power = 1;
                 var i = 0;
-                foreach (var drange in range)
+                foreach (var distance in distances)
                 {
-                    var cstr = Heterotools.Bound(st[i]);
-                    var spow = Math.Pow(cstr, -cf);
-                    if (i < strCount)
+                    var strength = Heterotools.Bound(strengths[i]);
+                    var weight = Math.Pow(strength, -coefficient);
+                    if (i < lastStrengthIndex)
                         i++;
 
 
-                    power *= Math.Pow(spow, 1 / drange); // Harmonize based root values
+                    power *= Math.Pow(weight, 1 / distance); // Harmonize based root values
                 }
 
-                count.Add(power);
+                values.Add(power);
             }
 
-            DA.SetDataList(0, Heterotools.Normalize(count));
+            DA.SetDataList(0, Heterotools.Normalize(values));
             // Recored last values to show in Viewport
-            cols.AddRange(count.Select(i => gradient.ColourAt(1 - i)));
-            points.AddRange(pp);
+            cols.AddRange(values.Select(i => gradient.ColourAt(1 - i)));
+            points.AddRange(targets);
         }
 
         public override void DrawViewportWires(IGH_PreviewArgs args)
@@ -134,11 +134,11 @@ namespace Heteroptera
         {
             Menu_AppendSeparator(menu);
 
-            Menu_AppendItem(menu, "Tree Normalizer", Bipolariom, true, GetValue("istree", true)).ToolTipText = "Normalize numbers within all values in the tree";
+            Menu_AppendItem(menu, "Tree Normalizer", Menu_Clicked, true, GetValue("istree", true)).ToolTipText = "Normalize numbers within all values in the tree";
         }
 
 
-        public void Bipolariom(Object sender, EventArgs e)
+        public void Menu_Clicked(Object sender, EventArgs e)
         {
             RecordUndoEvent("Tree/List");
             SetValue("istree", !GetValue("istree", true));
@@ -203,16 +203,16 @@ namespace Heteroptera
                 dt.AddRange(vals, path);
             }
 
-            var ll = dt.AllData();
-            var minValue = ll.DefaultIfEmpty().Min();
-            var maxValue = ll.DefaultIfEmpty().Max();
+            var allValues = dt.AllData();
+            var minValue = allValues.DefaultIfEmpty().Min();
+            var maxValue = allValues.DefaultIfEmpty().Max();
 
-            foreach (var bd in dt.Branches)
+            foreach (var branch in dt.Branches)
             {
-                var dv = bd.ToList();
-                var ret = normalization ? Heterotools.Normalize(dv, minValue, maxValue) : Heterotools.Normalize(dv);
-                bd.Clear();
-                bd.AddRange(ret.ToList());
+                var branchValues = branch.ToList();
+                var normalized = normalization ? Heterotools.Normalize(branchValues, minValue, maxValue) : Heterotools.Normalize(branchValues);
+                branch.Clear();
+                branch.AddRange(normalized.ToList());
             }
 
 

@@ -38,10 +38,10 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            var changeMessage = Menu_AppendItem(menu, "Tree Normalizer", Bipolariom, true, GetValue("istree", true));
-            changeMessage.ToolTipText = "Normalize numbers within all values in the tree";
+            var item = Menu_AppendItem(menu, "Tree Normalizer", Menu_Clicked, true, GetValue("istree", true));
+            item.ToolTipText = "Normalize numbers within all values in the tree";
         }
-        public void Bipolariom(Object sender, EventArgs e)
+        public void Menu_Clicked(Object sender, EventArgs e)
         {
             RecordUndoEvent("Tree/List");
             SetValue("istree", !GetValue("istree", true));
@@ -90,35 +90,35 @@ namespace Heteroptera
 
             var dt = new DataTree<double>();
             
-            foreach (var bpt in tree.Paths) {
-                var myp = tree.EnsurePath(bpt).Select(i => i.Value).ToList();
-                var allvalues = new List<double>();
+            foreach (var path in tree.Paths) {
+                var branchPoints = tree.EnsurePath(path).Select(i => i.Value).ToList();
+                var values = new List<double>();
 
-                foreach (var sp in myp) {
-                    var pd = mypoints.Select(jj => jj.DistanceTo(sp)).ToList();
-                    pd.AddRange(mylines.Select(jj => jj.DistanceTo(sp, false)));
-                    pd.AddRange(mybrep.Select(jj => sp.DistanceTo(jj.ClosestPoint(sp))));
-                    pd.AddRange(mymesh.Select(jj => sp.DistanceTo(jj.ClosestPoint(sp))));
+                foreach (var sp in branchPoints) {
+                    var distances = mypoints.Select(jj => jj.DistanceTo(sp)).ToList();
+                    distances.AddRange(mylines.Select(jj => jj.DistanceTo(sp, false)));
+                    distances.AddRange(mybrep.Select(jj => sp.DistanceTo(jj.ClosestPoint(sp))));
+                    distances.AddRange(mymesh.Select(jj => sp.DistanceTo(jj.ClosestPoint(sp))));
                     foreach (var c in mycurves) {
                         double t;
                         c.ClosestPoint(sp, out t);
-                        pd.Add(sp.DistanceTo(c.PointAt(t)));
+                        distances.Add(sp.DistanceTo(c.PointAt(t)));
                     }
-                    allvalues.Add(jellum(pd));
+                    values.Add(jellum(distances));
                 }
-                dt.AddRange(allvalues, bpt);
+                dt.AddRange(values, path);
             }
 
-            var temp = dt.AllData();
-            var mymin = temp.Min();
-            var mymax = temp.Max();
+            var allValues = dt.AllData();
+            var minValue = allValues.Min();
+            var maxValue = allValues.Max();
 
             foreach (var branch in dt.Branches)
             {
-                var val = branch.ToList();
-                var nor = istree ? val.Normalize(mymin, mymax) : val.Normalize();
+                var branchValues = branch.ToList();
+                var normalized = istree ? branchValues.Normalize(minValue, maxValue) : branchValues.Normalize();
                 branch.Clear();
-                branch.AddRange(nor.ToList());
+                branch.AddRange(normalized.ToList());
             }
             _cols.AddRange(dt.AllData().Select(i => _gradient.ColourAt(1 - i)));
             _points.AddRange(tree.FlattenData().Select(i => i.Value));
@@ -133,6 +133,6 @@ namespace Heteroptera
             for (var j = 0; j < _points.Count; j++) args.Display.DrawPoint(_points[j], PointStyle.Simple, 5, _cols[j]);
         }
 
-        Color lq(double i) => _gradient.ColourAt(1 - i);
+        Color ColourAt(double i) => _gradient.ColourAt(1 - i);
     }
 }
