@@ -11,8 +11,8 @@ namespace Heteroptera
 {
     public class GeometryVariableSweep : GH_Component
     {
-        private bool _fito;
-        private bool _isdeg;
+        private bool _roadlike;
+        private bool _useDegrees;
 
         public GeometryVariableSweep()
             : base("Variable Sweep", "VarSweep",
@@ -28,12 +28,12 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Roadlike", Lingobid, true, _fito).ToolTipText =
+            Menu_AppendItem(menu, "Roadlike", Menu_Clicked, true, _roadlike).ToolTipText =
                 ("imposing Roadlike mode");
         }
-        public void Lingobid(object sender, EventArgs e)
+        public void Menu_Clicked(object sender, EventArgs e)
         {
-            _fito = !_fito;
+            _roadlike = !_roadlike;
             RecordUndoEvent("Enabled Changed");
             ExpireSolution(true);
         }
@@ -54,7 +54,7 @@ namespace Heteroptera
         }
         protected override void BeforeSolveInstance()
         {
-            _isdeg = ((Grasshopper.Kernel.Parameters.Param_Number) Params.Input[5]).UseDegrees;
+            _useDegrees = ((Grasshopper.Kernel.Parameters.Param_Number) Params.Input[5]).UseDegrees;
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
@@ -62,105 +62,105 @@ namespace Heteroptera
         }
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var ic = new List<Grasshopper.Kernel.Types.GH_Curve>();
-            double th = 0, dx = 0;
-            var gc = new Grasshopper.Kernel.Types.GH_Curve();
-            var s = new List<double>();
-            var sc = new List<double>();
+            var profiles = new List<Grasshopper.Kernel.Types.GH_Curve>();
+            double y = 0, x = 0;
+            var rail = new Grasshopper.Kernel.Types.GH_Curve();
+            var angles = new List<double>();
+            var scales = new List<double>();
 
-            da.GetData(0, ref gc);
-            da.GetData(1, ref dx);
-            da.GetData(2, ref th);
-            var hasprofile = da.GetDataList(3, ic);
-            da.GetDataList(4, sc);
-            da.GetDataList(5, s);
+            da.GetData(0, ref rail);
+            da.GetData(1, ref x);
+            da.GetData(2, ref y);
+            var hasprofile = da.GetDataList(3, profiles);
+            da.GetDataList(4, scales);
+            da.GetDataList(5, angles);
 
 
-            var c = Max(sc.Count, s.Count, ic.Count); //count of sections 
+            var count = Max(scales.Count, angles.Count, profiles.Count); //count of sections 
 
-            var bicscale = new Interpolator(sc);
-            var bicrotate = new Interpolator(s);
+            var scaleInterpolator = new Interpolator(scales);
+            var angleInterpolator = new Interpolator(angles);
 
-            var r = "Normal";
+            var mode = "Normal";
 
             var newSweep = new SweepOneRail
             {
                 AngleToleranceRadians = RhinoDoc.ActiveDoc.ModelAngleToleranceRadians,
-                ClosedSweep = gc.Value.IsClosed,
+                ClosedSweep = rail.Value.IsClosed,
                 MiterType = 1,
                 SweepTolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance
             };
-            if (_fito)
+            if (_roadlike)
             {
                 newSweep.SetToRoadlikeTop();
-                r = "Roadlike";
+                mode = "Roadlike";
             }
 
-            var dt = c > 1 ? 1 / (c - 1.0) : 0;
-            var dr = gc.Value.Domain.Length * dt;
+            var step = count > 1 ? 1 / (count - 1.0) : 0;
+            var railStep = rail.Value.Domain.Length * step;
 
-            var futuretrims = new List<Curve>();
+            var sections = new List<Curve>();
 
-            double now = gc.Value.Domain.T0;
-            Curve prf ;
+            double t = rail.Value.Domain.T0;
+            Curve rectangle ;
 
            
 
-            prf = new Rectangle3d(Plane.WorldXY, new Interval(-dx/2, dx/2), new Interval(-th/2, th/2)).ToNurbsCurve();
+            rectangle = new Rectangle3d(Plane.WorldXY, new Interval(-x/2, x/2), new Interval(-y/2, y/2)).ToNurbsCurve();
 
             var referencePlane = Plane.WorldXY;
 
             var refplanes = new List<Plane>();
-            for (var j = 0; j < c; j++)
+            for (var j = 0; j < count; j++)
             {
-                var tp = hasprofile ? ic[Math.Min(ic.Count - 1, j)].Value : prf;
+                var profile = hasprofile ? profiles[Math.Min(profiles.Count - 1, j)].Value : rectangle;
 
-                var baseBox = tp.GetBoundingBox(true);
-                var target = baseBox.PointAt(hasprofile ? dx : 0.5, hasprofile ? th : 0.5, 0);
+                var baseBox = profile.GetBoundingBox(true);
+                var target = baseBox.PointAt(hasprofile ? x : 0.5, hasprofile ? y : 0.5, 0);
 
                 referencePlane.Origin = target;
 
-                Plane reff;
+                Plane frame;
 
 
-                var dn = j*dt;
+                var position = j*step;
 
 
-                var ss = bicscale.InterpolateCatmullRom(dn * (sc.Count - 1));
+                var scale = scaleInterpolator.InterpolateCatmullRom(position * (scales.Count - 1));
 
-                var tr = bicrotate.InterpolateCatmullRom(dn*(s.Count -1));
-                if (_isdeg) tr = RhinoMath.ToRadians(tr);
-
-
-
-                var otp = tp.DuplicateCurve();
-
-
-                gc.Value.PerpendicularFrameAt(now, out reff);
-                reff.Rotate(tr, reff.ZAxis);
-
-                refplanes.Add(reff);
-
-                var mp = Transform.PlaneToPlane(referencePlane, reff);
-
-
-                var pln = Transform.Multiply(Transform.Scale(reff.Origin, ss), mp);
-
-                otp.Transform(pln);
+                var angle = angleInterpolator.InterpolateCatmullRom(position*(angles.Count -1));
+                if (_useDegrees) angle = RhinoMath.ToRadians(angle);
 
 
 
-                futuretrims.Add(otp);
+                var section = profile.DuplicateCurve();
 
 
-                now += dr;
+                rail.Value.PerpendicularFrameAt(t, out frame);
+                frame.Rotate(angle, frame.ZAxis);
+
+                refplanes.Add(frame);
+
+                var orient = Transform.PlaneToPlane(referencePlane, frame);
+
+
+                var xform = Transform.Multiply(Transform.Scale(frame.Origin, scale), orient);
+
+                section.Transform(xform);
+
+
+
+                sections.Add(section);
+
+
+                t += railStep;
             }
             
 
-            var other = newSweep.PerformSweep(gc.Value, futuretrims);
+            var breps = newSweep.PerformSweep(rail.Value, sections);
 
-            Message = r;
-            da.SetData(0, other[0]);
+            Message = mode;
+            da.SetData(0, breps[0]);
         }
 
         private int Max(params int[] n)

@@ -8,8 +8,8 @@ namespace Heteroptera
 {
     public class GeometryVariableSweep_OBSOLETE : GH_Component
     {
-        bool _fito = false;
-        bool _isdeg;
+        bool _roadlike = false;
+        bool _useDegrees;
         public GeometryVariableSweep_OBSOLETE()
           : base("Variable Sweep",
                  "VarSweep",
@@ -40,12 +40,12 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Roadlike", Lingobid, true, _fito).ToolTipText = "imposing Roadlike mode";
+            Menu_AppendItem(menu, "Roadlike", Menu_Clicked, true, _roadlike).ToolTipText = "imposing Roadlike mode";
 
         }
-        public void Lingobid(object sender, EventArgs e)
+        public void Menu_Clicked(object sender, EventArgs e)
         {
-            _fito = !_fito;
+            _roadlike = !_roadlike;
             RecordUndoEvent("Enabled Changed");
             ExpireSolution(true);
         }
@@ -71,7 +71,7 @@ namespace Heteroptera
         protected override void BeforeSolveInstance()
         {
 
-            _isdeg = (Params.Input[5] as Grasshopper.Kernel.Parameters.Param_Number).UseDegrees;
+            _useDegrees = (Params.Input[5] as Grasshopper.Kernel.Parameters.Param_Number).UseDegrees;
         }
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
@@ -93,68 +93,66 @@ namespace Heteroptera
             da.GetData(0, ref rail);
             da.GetData(1, ref rail_X);
             da.GetData(2, ref rail_Y);
-            bool haschange = da.GetDataList(3, curves);
+            bool hasProfile = da.GetDataList(3, curves);
             da.GetDataList(4, scales);
             da.GetDataList(5, angles);
 
             var count = Max(angles.Count, scales.Count, curves.Count);
-            var qv = new Rhino.Geometry.Interpolator(scales);
-            var va = new Rhino.Geometry.Interpolator(angles);
-            var mm = "Edge";
+            var scaleInterpolator = new Rhino.Geometry.Interpolator(scales);
+            var angleInterpolator = new Rhino.Geometry.Interpolator(angles);
+            var mode = "Edge";
 
-            var ss = new SweepOneRail();
-            ss.AngleToleranceRadians = Rhino.RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
-            ss.ClosedSweep = rail.Value.IsClosed;
-            ss.MiterType = 1;
-            ss.SweepTolerance = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+            var sweep = new SweepOneRail();
+            sweep.AngleToleranceRadians = Rhino.RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
+            sweep.ClosedSweep = rail.Value.IsClosed;
+            sweep.MiterType = 1;
+            sweep.SweepTolerance = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             
 
-            if (_fito)
+            if (_roadlike)
             {
-                ss.SetToRoadlikeTop () ;
-                 mm= "Roadlike";
+                sweep.SetToRoadlikeTop () ;
+                 mode= "Roadlike";
             }
 
             var step = count > 1 ? 1.0 / (count - 1) : 0;
 
-            double ll = rail.Value.Domain.Length * step;
-            double t00 = rail.Value.Domain.T1;
-            double r = rail.Value.Domain.Length / 50;
-            var management = new List<Curve>();
-            double rs = rail.Value.Domain.T0;
+            double railStep = rail.Value.Domain.Length * step;
+            var sections = new List<Curve>();
+            double t = rail.Value.Domain.T0;
 
-            var basecurve = haschange ? curves[0].Value : new Rectangle3d(Plane.WorldXY, new Interval(-rail_X / 2, rail_X / 2), new Interval(-rail_Y / 2, rail_Y / 2)).ToNurbsCurve() as Curve;
-            Plane dline = Plane.WorldXY;
+            var basecurve = hasProfile ? curves[0].Value : new Rectangle3d(Plane.WorldXY, new Interval(-rail_X / 2, rail_X / 2), new Interval(-rail_Y / 2, rail_Y / 2)).ToNurbsCurve();
+            Plane referencePlane = Plane.WorldXY;
             List<Plane> planes = new List<Plane>();
 
             for (int i = 0; i < count; i++)
             {
-                var scurve = haschange ? curves[System.Math.Min (curves.Count - 1,i)].Value : basecurve;
-                var centerpoint = scurve.GetBoundingBox(true).PointAt(haschange ? rail_X : 0.5, haschange ? rail_Y : 0.5, 0);
-                dline.Origin = centerpoint;
-                Plane xaxiss;
+                var profile = hasProfile ? curves[System.Math.Min (curves.Count - 1,i)].Value : basecurve;
+                var centerpoint = profile.GetBoundingBox(true).PointAt(hasProfile ? rail_X : 0.5, hasProfile ? rail_Y : 0.5, 0);
+                referencePlane.Origin = centerpoint;
+                Plane frame;
 
-                var st = i * step;
-                double scale = qv.InterpolateCatmullRom(st * (scales.Count - 1));
-                double angle = va.InterpolateCatmullRom(st * (angles.Count - 1));
-                if (_isdeg) angle = Rhino.RhinoMath.ToRadians(angle);
-                var crv = scurve.DuplicateCurve();
-                rail.Value.PerpendicularFrameAt(rs, out xaxiss);
-                xaxiss.Rotate(angle, xaxiss.ZAxis);
-                planes.Add(xaxiss);
-                var a = Transform.PlaneToPlane(dline, xaxiss);
-                var s = Transform.Scale(xaxiss.Origin, scale);
+                var position = i * step;
+                double scale = scaleInterpolator.InterpolateCatmullRom(position * (scales.Count - 1));
+                double angle = angleInterpolator.InterpolateCatmullRom(position * (angles.Count - 1));
+                if (_useDegrees) angle = Rhino.RhinoMath.ToRadians(angle);
+                var crv = profile.DuplicateCurve();
+                rail.Value.PerpendicularFrameAt(t, out frame);
+                frame.Rotate(angle, frame.ZAxis);
+                planes.Add(frame);
+                var a = Transform.PlaneToPlane(referencePlane, frame);
+                var s = Transform.Scale(frame.Origin, scale);
                 var d = Transform.Multiply(s, a);
                 crv.Transform(d);
-                management.Add(crv);
+                sections.Add(crv);
 
-                rs += ll;
+                t += railStep;
 
             }
-            var ss2 = ss.PerformSweep(rail.Value, management);
+            var breps = sweep.PerformSweep(rail.Value, sections);
 
-            Message = mm;
-            da.SetData(0, ss2[0]);
+            Message = mode;
+            da.SetData(0, breps[0]);
 
         }
         int Max(params int[] n)

@@ -18,10 +18,10 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Roadlike", Clicx, true, GetValue("fito", false)).ToolTipText = "imposing Roadlike mode";
-            Menu_AppendItem(menu, "Horizontal", Clicx, true, GetValue("hb", false)).ToolTipText = "Horizontal Balancing";
+            Menu_AppendItem(menu, "Roadlike", Menu_Clicked, true, GetValue("fito", false)).ToolTipText = "imposing Roadlike mode";
+            Menu_AppendItem(menu, "Horizontal", Menu_Clicked, true, GetValue("hb", false)).ToolTipText = "Horizontal Balancing";
         }
-        public void Clicx(object sender, EventArgs e)
+        public void Menu_Clicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             if (sender.ToString() == "Roadlike") SetValue("fito", !GetValue("fito", false));
@@ -44,21 +44,21 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            GH_Curve C = new GH_Curve();
+            GH_Curve section = new GH_Curve();
             double y = 0.0;
             double x = 0.0;
-            GH_Curve Raili = new GH_Curve();
-            da.GetData(0, ref Raili);
+            GH_Curve railInput = new GH_Curve();
+            da.GetData(0, ref railInput);
             da.GetData(1, ref x);
             da.GetData(2, ref y);
-            bool custsect = da.GetData(3, ref C);
-            Curve Rail = Raili.Value.DuplicateCurve();
+            bool hasSection = da.GetData(3, ref section);
+            Curve Rail = railInput.Value.DuplicateCurve();
             if (Rail.IsClosed && Rail.IsPolyline()) Rail.ChangeClosedCurveSeam(0.5);
             Brep[] brep = null;
-            Plane ssrc;
+            Plane frame;
             if (!GetValue("hb",false))
             {
-                Rail.PerpendicularFrameAt(Rail.Domain.T0, out ssrc);
+                Rail.PerpendicularFrameAt(Rail.Domain.T0, out frame);
             }
             else
             {
@@ -66,7 +66,7 @@ namespace Heteroptera
                 Vector3d crossr = Vector3d.CrossProduct(tangent, Vector3d.ZAxis);
                 Vector3d crosss = Vector3d.CrossProduct(crossr, tangent);
                 Point3d origin = Rail.PointAtStart;
-                ssrc = new Plane(origin, crossr, crosss);
+                frame = new Plane(origin, crossr, crosss);
             }
             string type1 = "External";
             string type2 = "Edge";
@@ -81,20 +81,20 @@ namespace Heteroptera
                 type2 = "Roadlike";
             }
             Curve Profile;
-            if (custsect)
+            if (hasSection)
             {
                 Plane nplane = Plane.WorldXY;
-                Point3d ray = C.ClippingBox.PointAt(x, y, 0);
-                nplane.Origin = ray;
-                Transform move = Transform.PlaneToPlane(nplane, ssrc);
-                Profile = C.Value.DuplicateCurve();
+                Point3d anchor = section.ClippingBox.PointAt(x, y, 0);
+                nplane.Origin = anchor;
+                Transform move = Transform.PlaneToPlane(nplane, frame);
+                Profile = section.Value.DuplicateCurve();
                 Profile.Transform(move);
             }
             else
             {
                 type1 = "Rectangle";
-                Rectangle3d rs = new Rectangle3d(ssrc, new Interval(-x / 2.0, x / 2.0), new Interval(-y / 2.0, y / 2.0));
-                Profile = rs.ToNurbsCurve();
+                Rectangle3d rectangle = new Rectangle3d(frame, new Interval(-x / 2.0, x / 2.0), new Interval(-y / 2.0, y / 2.0));
+                Profile = rectangle.ToNurbsCurve();
             }
             brep = sweeper.PerformSweep(Rail, Profile);
             GH_Brep cbrep = new GH_Brep(brep[0]);

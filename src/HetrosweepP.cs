@@ -17,10 +17,10 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Roadlike", Clicx, true, GetValue("fito", false)).ToolTipText = "imposing Roadlike mode";
-            Menu_AppendItem(menu, "Horizontal", Clicx, true, GetValue("hb", false)).ToolTipText = "Horizontal Balancing";
+            Menu_AppendItem(menu, "Roadlike", Menu_Clicked, true, GetValue("fito", false)).ToolTipText = "imposing Roadlike mode";
+            Menu_AppendItem(menu, "Horizontal", Menu_Clicked, true, GetValue("hb", false)).ToolTipText = "Horizontal Balancing";
         }
-        public void Clicx(object sender, EventArgs e)
+        public void Menu_Clicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             if (sender.ToString() == "Roadlike") SetValue("fito", !GetValue("fito", false));
@@ -41,19 +41,19 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            GH_Curve C = new GH_Curve();
-            GH_Curve Raili = new GH_Curve();
+            GH_Curve section = new GH_Curve();
+            GH_Curve railInput = new GH_Curve();
             Point3d aPoint = new Point3d();
-            da.GetData(0, ref Raili);
+            da.GetData(0, ref railInput);
             da.GetData(2, ref aPoint);
-            da.GetData(1, ref C);
-            Curve Custom = C.Value.DuplicateCurve();
-            Curve Rail = Raili.Value.DuplicateCurve();
+            da.GetData(1, ref section);
+            Curve Custom = section.Value.DuplicateCurve();
+            Curve Rail = railInput.Value.DuplicateCurve();
             if (Rail.IsClosed && Rail.IsPolyline()) Rail.ChangeClosedCurveSeam(0.5);
-            Plane ssrc;
+            Plane frame;
             if (!GetValue("hb", false))
             {
-                Rail.PerpendicularFrameAt(Rail.Domain.T0, out ssrc);
+                Rail.PerpendicularFrameAt(Rail.Domain.T0, out frame);
             }
             else
             {
@@ -61,7 +61,7 @@ namespace Heteroptera
                 Vector3d crossr = Vector3d.CrossProduct(tangent, Vector3d.ZAxis);
                 Vector3d crosss = Vector3d.CrossProduct(crossr, tangent);
                 Point3d origin = Rail.PointAtStart;
-                ssrc = new Plane(origin, crossr, crosss);
+                frame = new Plane(origin, crossr, crosss);
             }
             string type1 = "External";
             string type2 = "Edge";
@@ -77,7 +77,7 @@ namespace Heteroptera
             }
             Plane nplane = Plane.WorldXY;
             nplane.Origin = aPoint;
-            Transform move = Transform.PlaneToPlane(nplane, ssrc);
+            Transform move = Transform.PlaneToPlane(nplane, frame);
             Custom.Transform(move);
             Brep[] brep = sweeper.PerformSweep(Rail, Custom);
             Message = $"{type1}-{type2}";
