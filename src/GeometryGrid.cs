@@ -23,10 +23,10 @@ namespace Heteroptera
             IsFit = GetValue("FitSize", false);
             Ishex = GetValue("Compact", false);
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Compact", Bipolariom, true, Ishex).ToolTipText = "Use circle-packing (hexagrid) method for generating points ";
-            Menu_AppendItem(menu, "Fit Size", Bipolariom,!Ishex, IsFit).ToolTipText = "Changing the size value insignificantly in order to fit the grid in the rectangle";
+            Menu_AppendItem(menu, "Compact", Menu_Clicked, true, Ishex).ToolTipText = "Use circle-packing (hexagrid) method for generating points ";
+            Menu_AppendItem(menu, "Fit Size", Menu_Clicked,!Ishex, IsFit).ToolTipText = "Changing the size value insignificantly in order to fit the grid in the rectangle";
         }
-        public void Bipolariom(object sender, EventArgs e)
+        public void Menu_Clicked(object sender, EventArgs e)
         {
             RecordUndoEvent("options");
             if (sender.ToString() == "Fit Size") SetValue("FitSize", !IsFit);
@@ -57,15 +57,15 @@ namespace Heteroptera
             da.GetData(0,ref rec);
             da.GetData(1, ref size);
             Plane plane = rec.Plane;
-            GH_Structure<GH_Point> gH_Points = new GH_Structure<GH_Point>();
+            GH_Structure<GH_Point> gridPoints = new GH_Structure<GH_Point>();
             GH_Structure<GH_Number> U = new GH_Structure<GH_Number>();
             GH_Structure<GH_Number> V = new GH_Structure<GH_Number>();
             int count = 0;
             if (Ishex)
             {
                 Message = "Compact Grid";
-                DataTree<Point3d> sd = HexGrider.HexGrid(rec, size,da.ParameterTargetPath(0),out DataTree<double>u,out DataTree<double>v);
-                da.SetDataTree(0,sd);
+                DataTree<Point3d> points = HexGrider.HexGrid(rec, size,da.ParameterTargetPath(0),out DataTree<double>u,out DataTree<double>v);
+                da.SetDataTree(0,points);
                 da.SetDataTree(1, u);
                 da.SetDataTree(2,v);
             }
@@ -93,13 +93,13 @@ namespace Heteroptera
                     {
                         double pox = j * xsize + x;
                         double poy = i * ysize + y;
-                        gH_Points.Append(new GH_Point(plane.PointAt(pox, poy)), path);
+                        gridPoints.Append(new GH_Point(plane.PointAt(pox, poy)), path);
                         U.Append(new GH_Number(rec.X.NormalizedParameterAt(pox)), path);
                         V.Append(new GH_Number(rec.Y.NormalizedParameterAt(poy)), path);
                     }
                     count++;
                 }
-                da.SetDataTree(0, gH_Points);
+                da.SetDataTree(0, gridPoints);
                 da.SetDataTree(1, U);
                 da.SetDataTree(2, V);
             }

@@ -39,15 +39,15 @@ namespace Heteroptera
                 double xshift = Utility.TernaryIf<double>(j%2==0, 0.0, size/2);
                 double ypos = j * ytoy;
 
-                List<Point2d> buff = new List<Point2d>();
+                List<Point2d> row = new List<Point2d>();
 
                 for (int i = 0; i < X; i++)
                 {
                     double xpos = i * size + xshift;
-                    buff.Add(new Point2d(xpos,ypos));
+                    row.Add(new Point2d(xpos,ypos));
                 }
                 
-                points.AddRange(buff, prepath.AppendElement(j));
+                points.AddRange(row, prepath.AppendElement(j));
             }
             return points;
         }
@@ -65,18 +65,18 @@ namespace Heteroptera
             double xmin = r.X.Min + (r.Width - (X -0.5) * s) / 2;
             double ymin = r.Y.Min + (r.Height - (Y - 1) * s * ytoy) / 2;
 
-            DataTree<Point3d> pts_c = new DataTree<Point3d>();
+            DataTree<Point3d> planePoints = new DataTree<Point3d>();
 
             u = new DataTree<double>(); v = new DataTree<double>();
             foreach(GH_Path path in points.Paths)
             {
                 List<Point2d> pts = points.Branch(path);
-                pts_c.AddRange(pts.Select( i => pln.PointAt(i.X + xmin,i.Y + ymin)), path);
+                planePoints.AddRange(pts.Select( i => pln.PointAt(i.X + xmin,i.Y + ymin)), path);
                 u.AddRange(pts.Select(i => i.X/s), path);
                 v.AddRange(pts.Select(i => i.Y / s),path);
             }
 
-            return pts_c;
+            return planePoints;
         }
 
         public static List<Point3d> HexGrid(Rectangle3d r, double s)
@@ -92,9 +92,9 @@ namespace Heteroptera
             double xmin = r.X.Min + (r.Width - (X - 0.5) * s) / 2;
             double ymin = r.Y.Min + (r.Height - (Y - 1) * s * ytoy) / 2;
 
-            List<Point3d> pts_c = (points.Select(i => pln.PointAt(i.X + xmin, i.Y + ymin))).ToList();
+            List<Point3d> planePoints = (points.Select(i => pln.PointAt(i.X + xmin, i.Y + ymin))).ToList();
 
-            return pts_c;
+            return planePoints;
         }
     }
 }

@@ -57,9 +57,9 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess da)
         {
             int n = 9;
-            int r = 5;
+            int rowSize = 5;
             da.GetData(0, ref n);
-            da.GetData(1, ref r);
+            da.GetData(1, ref rowSize);
             List<int> outputCol = new List<int>();
             List<int> outputRow = new List<int>();
             List<Vector3d> vectors = new List<Vector3d>();
@@ -72,7 +72,7 @@ namespace Heteroptera
             {
                 int colPos;
                 int rowPos;
-                vectors.Add(Compiler(i, r, x, y, out colPos, out rowPos));
+                vectors.Add(GridPosition(i, rowSize, x, y, out colPos, out rowPos));
                 outputCol.Add(colPos);
                 outputRow.Add(rowPos);
             }
@@ -81,13 +81,11 @@ namespace Heteroptera
             da.SetDataList(2, vectors);
         }
 
-        private Vector3d Compiler(int n, int r, double x, double y, out int a, out int b)
+        private Vector3d GridPosition(int n, int rowSize, double x, double y, out int column, out int row)
         {
-            int q1 = n % r;
-            int q2 = n / r;
-            a = q1;
-            b = q2;
-            return new Vector3d(x * q1, y * q2, 0);
+            column = n % rowSize;
+            row = n / rowSize;
+            return new Vector3d(x * column, y * row, 0);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Heteroptera
     public class MeshTraveler : GH_Component
     {
         int _counter;
-        List<Point3d> _hp = new List<Point3d>();
+        List<Point3d> _stack = new List<Point3d>();
         public MeshTraveler() : base("Mesh Traveler", "MeshTraveler", "Mass additive Vector buffer, considering a mesh as a constraint", Properties.Resources.HeteroTitle, Properties.Resources.AnimSub)
         { }
         protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.Agent_Surf; } }
@@ -44,39 +44,39 @@ namespace Heteroptera
         {
             List<Point3d> pts = new List<Point3d>();
             List<Vector3d> vcs = new List<Vector3d>();
-            double f = 0;
-            Mesh m = new Mesh();
+            double fetter = 0;
+            Mesh mesh = new Mesh();
             bool reset = true;
-            double r = 0.5;
+            double sensitivity = 0.5;
             DA.GetDataList(0, pts);
             DA.GetDataList(1, vcs);
-            DA.GetData(2, ref f);
-            DA.GetData(3, ref r);
-            DA.GetData(4, ref m);
+            DA.GetData(2, ref fetter);
+            DA.GetData(3, ref sensitivity);
+            DA.GetData(4, ref mesh);
             DA.GetData(5, ref reset);
             if (reset || ((AttReset)m_attributes).Reset)
             {
-                _hp = pts;
+                _stack = pts;
                 _counter = 0;
             }
             else
             {
                 DA.SetData(1, _counter);
-                DA.SetDataList(0, _hp);
-                while (vcs.Count < _hp.Count)
+                DA.SetDataList(0, _stack);
+                while (vcs.Count < _stack.Count)
                     vcs.Add(vcs.Last());
-                for (int i = 0; i < _hp.Count; i++)
+                for (int i = 0; i < _stack.Count; i++)
                 {
-                    Point3d p0 = _hp[i];
+                    Point3d p0 = _stack[i];
                     p0 += vcs[i];
 
-                    Point3d pCp = m.ClosestPoint(p0);
+                    Point3d closest = mesh.ClosestPoint(p0);
 
-                    Vector3d cp = new Vector3d(pCp - p0);
-                    if (cp.Length > 0) cp /= Math.Pow(cp.Length, 1 - r);
-                    cp *= f;
-                    p0 += cp;
-                    _hp[i] = p0;
+                    Vector3d pull = closest - p0;
+                    if (pull.Length > 0) pull /= Math.Pow(pull.Length, 1 - sensitivity);
+                    pull *= fetter;
+                    p0 += pull;
+                    _stack[i] = p0;
                 }
                 _counter++;
             }
