@@ -81,9 +81,9 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess da)
         {
             
-            List<GH_Curve> curves = new List<GH_Curve>();
-            var rail_X = 0.0;
-            var rail_Y = 0.0;
+            List<GH_Curve> profiles = new List<GH_Curve>();
+            var x = 0.0;
+            var y = 0.0;
             GH_Curve rail = new GH_Curve();
             List<double> scales = new List<double>();
             List<double> angles = new List<double>();                                   
@@ -91,13 +91,13 @@ namespace Heteroptera
 
 
             da.GetData(0, ref rail);
-            da.GetData(1, ref rail_X);
-            da.GetData(2, ref rail_Y);
-            bool hasProfile = da.GetDataList(3, curves);
+            da.GetData(1, ref x);
+            da.GetData(2, ref y);
+            bool hasProfile = da.GetDataList(3, profiles);
             da.GetDataList(4, scales);
             da.GetDataList(5, angles);
 
-            var count = Max(angles.Count, scales.Count, curves.Count);
+            var count = Max(angles.Count, scales.Count, profiles.Count);
             var scaleInterpolator = new Rhino.Geometry.Interpolator(scales);
             var angleInterpolator = new Rhino.Geometry.Interpolator(angles);
             var mode = "Edge";
@@ -121,14 +121,14 @@ namespace Heteroptera
             var sections = new List<Curve>();
             double t = rail.Value.Domain.T0;
 
-            var basecurve = hasProfile ? curves[0].Value : new Rectangle3d(Plane.WorldXY, new Interval(-rail_X / 2, rail_X / 2), new Interval(-rail_Y / 2, rail_Y / 2)).ToNurbsCurve();
+            var basecurve = hasProfile ? profiles[0].Value : new Rectangle3d(Plane.WorldXY, new Interval(-x / 2, x / 2), new Interval(-y / 2, y / 2)).ToNurbsCurve();
             Plane referencePlane = Plane.WorldXY;
             List<Plane> planes = new List<Plane>();
 
             for (int i = 0; i < count; i++)
             {
-                var profile = hasProfile ? curves[System.Math.Min (curves.Count - 1,i)].Value : basecurve;
-                var centerpoint = profile.GetBoundingBox(true).PointAt(hasProfile ? rail_X : 0.5, hasProfile ? rail_Y : 0.5, 0);
+                var profile = hasProfile ? profiles[System.Math.Min (profiles.Count - 1,i)].Value : basecurve;
+                var centerpoint = profile.GetBoundingBox(true).PointAt(hasProfile ? x : 0.5, hasProfile ? y : 0.5, 0);
                 referencePlane.Origin = centerpoint;
                 Plane frame;
 
@@ -140,10 +140,10 @@ namespace Heteroptera
                 rail.Value.PerpendicularFrameAt(t, out frame);
                 frame.Rotate(angle, frame.ZAxis);
                 planes.Add(frame);
-                var a = Transform.PlaneToPlane(referencePlane, frame);
-                var s = Transform.Scale(frame.Origin, scale);
-                var d = Transform.Multiply(s, a);
-                crv.Transform(d);
+                var orient = Transform.PlaneToPlane(referencePlane, frame);
+                var scaling = Transform.Scale(frame.Origin, scale);
+                var xform = Transform.Multiply(scaling, orient);
+                crv.Transform(xform);
                 sections.Add(crv);
 
                 t += railStep;

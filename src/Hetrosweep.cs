@@ -68,8 +68,8 @@ namespace Heteroptera
                 Point3d origin = Rail.PointAtStart;
                 frame = new Plane(origin, crossr, crosss);
             }
-            string type1 = "External";
-            string type2 = "Edge";
+            string sectionType = "External";
+            string sweepType = "Edge";
             SweepOneRail sweeper = new SweepOneRail();
             sweeper.AngleToleranceRadians = RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
             sweeper.ClosedSweep = Rail.IsClosed;
@@ -78,7 +78,7 @@ namespace Heteroptera
             if (GetValue("fito", false))
             {
                 sweeper.SetToRoadlikeTop();
-                type2 = "Roadlike";
+                sweepType = "Roadlike";
             }
             Curve Profile;
             if (hasSection)
@@ -92,13 +92,13 @@ namespace Heteroptera
             }
             else
             {
-                type1 = "Rectangle";
+                sectionType = "Rectangle";
                 Rectangle3d rectangle = new Rectangle3d(frame, new Interval(-x / 2.0, x / 2.0), new Interval(-y / 2.0, y / 2.0));
                 Profile = rectangle.ToNurbsCurve();
             }
             brep = sweeper.PerformSweep(Rail, Profile);
             GH_Brep cbrep = new GH_Brep(brep[0]);
-            Message = $"{type1}-{type2}";
+            Message = $"{sectionType}-{sweepType}";
             da.SetData(0,cbrep);
         }
     }

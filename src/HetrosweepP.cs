@@ -63,8 +63,8 @@ namespace Heteroptera
                 Point3d origin = Rail.PointAtStart;
                 frame = new Plane(origin, crossr, crosss);
             }
-            string type1 = "External";
-            string type2 = "Edge";
+            string sectionType = "External";
+            string sweepType = "Edge";
             SweepOneRail sweeper = new SweepOneRail();
             sweeper.AngleToleranceRadians = RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
             sweeper.ClosedSweep = Rail.IsClosed;
@@ -73,14 +73,14 @@ namespace Heteroptera
             if (GetValue("fito", false))
             {
                 sweeper.SetToRoadlikeTop();
-                type2 = "Roadlike";
+                sweepType = "Roadlike";
             }
             Plane nplane = Plane.WorldXY;
             nplane.Origin = aPoint;
             Transform move = Transform.PlaneToPlane(nplane, frame);
             Custom.Transform(move);
             Brep[] brep = sweeper.PerformSweep(Rail, Custom);
-            Message = $"{type1}-{type2}";
+            Message = $"{sectionType}-{sweepType}";
             da.SetDataList(0,brep);
         }
     }
