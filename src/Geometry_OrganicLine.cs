@@ -33,25 +33,25 @@ namespace Heteroptera
 
         static Curve Bezier(Point3d p1, Vector3d v1, Point3d p2, Vector3d v2) => new BezierCurve(new[] { p1, p1 + v1, p2 + v2, p2 }).ToNurbsCurve();
 
-        public static Curve OrganicDraw(Line x, Point3d c)
+        public static Curve OrganicDraw(Line line, Point3d point)
         {
-            var cut = c - x.From;
-            cut.Unitize();
-            if (x.UnitTangent.EpsilonEquals(cut, 0.05)) return x.ToNurbsCurve();
-            var n1 = c - x.From;
-            var n2 = x.To - c;
+            var toPoint = point - line.From;
+            toPoint.Unitize();
+            if (line.UnitTangent.EpsilonEquals(toPoint, 0.05)) return line.ToNurbsCurve();
+            var n1 = point - line.From;
+            var n2 = line.To - point;
             var k = (n1.Length - n2.Length) * Factor;
             n1.Unitize();
             n2.Unitize();
-            return Bezier(x.From, n1*k, x.To, n2*k);
+            return Bezier(line.From, n1*k, line.To, n2*k);
         }
-        public static Curve OrganicDraw(Line x, Vector3d v)
+        public static Curve OrganicDraw(Line line, Vector3d v)
         {
             v.Unitize();
-            if (x.UnitTangent.EpsilonEquals(v, 0.05)) return x.ToNurbsCurve();
-            var pw = x.Direction * v;
-            var n1 = pw * Factor * v;
-            return Bezier(x.From, n1, x.To, -n1);
+            if (line.UnitTangent.EpsilonEquals(v, 0.05)) return line.ToNurbsCurve();
+            var projection = line.Direction * v;
+            var n1 = projection * Factor * v;
+            return Bezier(line.From, n1, line.To, -n1);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
