@@ -29,18 +29,18 @@ namespace Heteroptera
 {
     public partial class Tools_Quickbake : GH_Component
     {
-        private int grix,mod = 0;
+        private int historyGroup,mode = 0;
 
         private List<System.Guid> guids = new List<System.Guid>();
-        private List<int> gseq = new List<int>();
-        readonly List<string> MESS = new List<string> { "No Group", "Temporary Bake", "Group Branch", "Group Each History", "Group All Histories", "Group Each Step" };
+        private List<int> allHistoriesGroup = new List<int>();
+        readonly List<string> Modes = new List<string> { "No Group", "Temporary Bake", "Group Branch", "Group Each History", "Group All Histories", "Group Each Step" };
 
 
         readonly RhinoDoc doc = RhinoDoc.ActiveDoc;
 
 
 
-        private Dictionary<int, int> seq = new Dictionary<int, int>();
+        private Dictionary<int, int> stepGroups = new Dictionary<int, int>();
 
 
         public Tools_Quickbake()
@@ -57,10 +57,10 @@ namespace Heteroptera
 
             Menu_AppendSeparator(menu);
 
-            for (int i = 0; i < MESS.Count; i++)
+            for (int i = 0; i < Modes.Count; i++)
             {
 
-                Menu_AppendItem(menu, MESS[i], Menu_Clicked, true, GetValue("referenceAll", 0) == i);
+                Menu_AppendItem(menu, Modes[i], Menu_Clicked, true, GetValue("referenceAll", 0) == i);
 
             }
 
@@ -71,7 +71,7 @@ namespace Heteroptera
         {
 
             RecordUndoEvent("reference mode");
-            SetValue("referenceAll", MESS.IndexOf(sender.ToString()));
+            SetValue("referenceAll", Modes.IndexOf(sender.ToString()));
             ExpireSolution(true);
         }
 
@@ -98,9 +98,9 @@ namespace Heteroptera
 
         protected override void BeforeSolveInstance()
         {
-            mod = GetValue("referenceAll",0);
+            mode = GetValue("referenceAll",0);
 
-            if (mod == 1)
+            if (mode == 1)
             {
 
                 guids.ForEach(g =>
@@ -115,18 +115,18 @@ namespace Heteroptera
 
 
 
-        public static int layerindex(string lana)
+        public static int layerindex(string layerName)
         {
             var doc = RhinoDoc.ActiveDoc;
-            int ind = doc.Layers.Find(lana, true);
+            int index = doc.Layers.Find(layerName, true);
 
-            if (ind < 0)
+            if (index < 0)
             {
                 var layer = new Layer();
-                layer.Name = lana;
-                ind = doc.Layers.Add(layer);
+                layer.Name = layerName;
+                index = doc.Layers.Add(layer);
             }
-            return ind;
+            return index;
         }
 
 

@@ -12,8 +12,8 @@ namespace Heteroptera
         /// Bakes G with the layer, colour or attributes of L when B is true or the "Bake !" button is pressed,
         /// keeps the ids (deleted by the next solution in "Temporary Bake"), groups them by the menu's mode
         /// and outputs them.
-        /// The groups: grix is the group of the bake in progress ("Group Each History"), gseq the one group
-        /// of all bakes ("Group All Histories"), seq the group of each branch over all bakes ("Group Each Step").
+        /// The groups: historyGroup is the group of the bake in progress ("Group Each History"), allHistoriesGroup the one group
+        /// of all bakes ("Group All Histories"), stepGroups the group of each branch over all bakes ("Group Each Step").
         /// </summary>
         protected override void SolveInstance(IGH_DataAccess DA)
         {
@@ -41,22 +41,22 @@ namespace Heteroptera
                 if (g is IGH_BakeAwareData data && data.BakeGeometry(doc, att, out var id)) ids.Add(id);
             guids.AddRange(ids);
 
-            switch (mod)
+            switch (mode)
             {
                 case 2:
                     doc.Groups.Add(ids);
                     break;
                 case 3:
-                    if (DA.Iteration == 0) grix = doc.Groups.Add(ids);
-                    else doc.Groups.AddToGroup(grix, ids);
+                    if (DA.Iteration == 0) historyGroup = doc.Groups.Add(ids);
+                    else doc.Groups.AddToGroup(historyGroup, ids);
                     break;
                 case 4:
-                    if (gseq.Count == 0) gseq.Add(doc.Groups.Add(ids));
-                    else doc.Groups.AddToGroup(gseq[0], ids);
+                    if (allHistoriesGroup.Count == 0) allHistoriesGroup.Add(doc.Groups.Add(ids));
+                    else doc.Groups.AddToGroup(allHistoriesGroup[0], ids);
                     break;
                 case 5:
-                    if (!seq.ContainsKey(DA.Iteration)) seq.Add(DA.Iteration, doc.Groups.Add(ids));
-                    else doc.Groups.AddToGroup(seq[DA.Iteration], ids);
+                    if (!stepGroups.ContainsKey(DA.Iteration)) stepGroups.Add(DA.Iteration, doc.Groups.Add(ids));
+                    else doc.Groups.AddToGroup(stepGroups[DA.Iteration], ids);
                     break;
             }
             DA.SetDataList(0, ids);
