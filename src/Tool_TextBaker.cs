@@ -84,7 +84,7 @@ namespace Heteroptera
             pManager.AddPlaneParameter("Location", "L", "Location of the Text", GH_ParamAccess.item);
             pManager.AddTextParameter("Text", "T", "Text to bake", GH_ParamAccess.item);
             pManager.AddNumberParameter("Size", "S", "Text Size", GH_ParamAccess.item, 1);
-            pManager.AddParameter(new Att_Par(), "Attribute", "A", QHatch.attdefine, GH_ParamAccess.item);
+            pManager.AddParameter(new Att_Par(), "Attribute", "A", QHatch.AttributeDescription, GH_ParamAccess.item);
             pManager.AddIntegerParameter("Justification", "J", @"Text Justification" + Properties.Resources.ParamOption,
                 GH_ParamAccess.item, 6);
             pManager.AddBooleanParameter("Bake", "B", "Baking the text", GH_ParamAccess.item, false);

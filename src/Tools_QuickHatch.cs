@@ -15,10 +15,10 @@ namespace Heteroptera
     {
         private static RhinoDoc doc;
         private List<string> patternNameBank;
-        private List<List<Hatch>> HatchesBank;
-        public static string attdefine = "Attribute (for create complex attribute use Build_dAttribute of Instance-Manager Plugging. You can also implement:\nLayerName: an string starting with '%' like '%MyLayer'" +
+        private List<List<Hatch>> hatchesBank;
+        public static string AttributeDescription = "Attribute (for create complex attribute use Build_dAttribute of Instance-Manager Plugging. You can also implement:\nLayerName: an string starting with '%' like '%MyLayer'" +
         "\nObjectName: string type\nObjectColor: any color";
-        private List<System.Drawing.Color> cols;
+        private List<System.Drawing.Color> colors;
         public QHatch()
             : base("Quick Hatch", "QHatch", "Creates Hatch", Properties.Resources.HeteroTitle, Properties.Resources.ToolSub)
         { }
@@ -36,7 +36,7 @@ namespace Heteroptera
 
             pManager.AddNumberParameter("Rotation", "R", "Pattern rotation", GH_ParamAccess.item, 0.0);
             pManager.AddNumberParameter("Scale", "S", "Pattern scale", GH_ParamAccess.item, 1.0);
-            pManager.AddParameter(new Att_Par(), "Attribute", "A", attdefine, GH_ParamAccess.item);
+            pManager.AddParameter(new Att_Par(), "Attribute", "A", AttributeDescription, GH_ParamAccess.item);
             pManager.AddBooleanParameter("Bake", "B", "Baking switch", GH_ParamAccess.item, false);
             pManager[4].Optional = true;
         }
@@ -50,53 +50,53 @@ namespace Heteroptera
         protected override void BeforeSolveInstance()
         {
             doc = RhinoDoc.ActiveDoc;
-            HatchesBank = new List<List<Hatch>>();
-            cols = new List<System.Drawing.Color>();
+            hatchesBank = new List<List<Hatch>>();
+            colors = new List<System.Drawing.Color>();
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            bool bakyBaky = false; var curves = new List<Curve>(); DA.GetDataList(0, curves);
+            bool bake = false; var curves = new List<Curve>(); DA.GetDataList(0, curves);
             if (curves.Any(i => !i.IsClosed)) { curves = curves.Where(i => i.IsClosed).ToList(); AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Some Curves are not closed."); }
-            Att_Goo b = null; var att = (DA.GetData(4, ref b)) ? b.Value : null;
-            double scale = 1, rotation = 0; int id = 0;
-            DA.GetData(1, ref id); DA.GetData(3, ref scale); DA.GetData(2, ref rotation);
-            var hatch = Hatch.Create(curves, id, rotation, scale, doc.ModelAbsoluteTolerance).ToList();
+            Att_Goo attributes = null; var att = (DA.GetData(4, ref attributes)) ? attributes.Value : null;
+            double scale = 1, rotation = 0; int pattern = 0;
+            DA.GetData(1, ref pattern); DA.GetData(3, ref scale); DA.GetData(2, ref rotation);
+            var hatches = Hatch.Create(curves, pattern, rotation, scale, doc.ModelAbsoluteTolerance).ToList();
 
-            DA.GetData("Bake", ref bakyBaky);
-            if (!bakyBaky && !((AttButt)m_attributes).Activate)
+            DA.GetData("Bake", ref bake);
+            if (!bake && !((AttButt)m_attributes).Activate)
             {
-                cols.Add((b != null) && (att.ColorSource == ObjectColorSource.ColorFromObject) ? att.ObjectColor : System.Drawing.Color.SteelBlue);
-                HatchesBank.Add(hatch);
+                colors.Add((attributes != null) && (att.ColorSource == ObjectColorSource.ColorFromObject) ? att.ObjectColor : System.Drawing.Color.SteelBlue);
+                hatchesBank.Add(hatches);
             }
             else
-                DA.SetDataList(0, (b != null) ? hatch.Select(i => doc.Objects.AddHatch(i, att)) : hatch.Select(i => doc.Objects.AddHatch(i)));
+                DA.SetDataList(0, (attributes != null) ? hatches.Select(i => doc.Objects.AddHatch(i, att)) : hatches.Select(i => doc.Objects.AddHatch(i)));
         }
 
         public override void DrawViewportMeshes(IGH_PreviewArgs args)
         {
-            var i = cols.GetEnumerator();
-            foreach (var hl in HatchesBank)
+            var color = colors.GetEnumerator();
+            foreach (var hatches in hatchesBank)
             {
-                i.MoveNext();
-                var c = i.Current;
-                var m = new Rhino.Display.DisplayMaterial(c, 0.6);
-                foreach (var h in hl)
+                color.MoveNext();
+                var c = color.Current;
+                var material = new Rhino.Display.DisplayMaterial(c, 0.6);
+                foreach (var h in hatches)
                 {
-                    Curve[] cv; Line[] ls; Brep bk;
-                    h.CreateDisplayGeometry(doc.HatchPatterns[h.PatternIndex], 1, out cv, out ls, out bk);
-                    if (ls.Length != 0) args.Display.DrawLines(ls, c);
-                    if (bk != null) args.Display.DrawBrepShaded(bk, m);
+                    Curve[] curves; Line[] lines; Brep brep;
+                    h.CreateDisplayGeometry(doc.HatchPatterns[h.PatternIndex], 1, out curves, out lines, out brep);
+                    if (lines.Length != 0) args.Display.DrawLines(lines, c);
+                    if (brep != null) args.Display.DrawBrepShaded(brep, material);
                 }
             }
-            i.Dispose();
+            color.Dispose();
         }
 
-        public static int GetLayerindex(string lana)
+        public static int GetLayerindex(string layerName)
         {
             LayerTable layerTable = doc.Layers;
-            Layer layer = layerTable.FindName(lana);
-            return (layer == null) ? layerTable.Add(new Layer { Name = lana }) : layer.Index;
+            Layer layer = layerTable.FindName(layerName);
+            return (layer == null) ? layerTable.Add(new Layer { Name = layerName }) : layer.Index;
         }
 
         protected override System.Drawing.Bitmap Icon => Properties.Resources.Hatch;
