@@ -12,8 +12,8 @@ namespace Heteroptera
     public class ToolsEncryptor : GH_Component
     {
         private const int Keysize = 32;
-        private readonly string[] _tagto = { "Global ", "Local ", "NTS " };
-        private string _lolo = "";
+        private readonly string[] _modeTags = { "Global ", "Local ", "NTS " };
+        private string _tag = "";
         public ToolsEncryptor()
             : base("Encryption/Decryption", "CodeMachine",
                    "Encrypt and Decrypt a string with a password (key string)\nRight click on component's icon to choose either \"Encryption\" or \"Decryption\" options.\nBesides by Right clicking you can choose one of three methods provided as encryption/decryption type ( Global/Local/NTS)",
@@ -39,14 +39,14 @@ namespace Heteroptera
         {
             base.AppendAdditionalMenuItems(menu);
             Menu_AppendSeparator(menu);
-            var Lingo = Menu_AppendItem(menu, "Encryption", Menu_Clicked, true, GetValue("toto", true));
-            var Sorobo = Menu_AppendItem(menu, "Decryption", Menu_Clicked, true, !GetValue("toto", true));
+            Menu_AppendItem(menu, "Encryption", Menu_Clicked, true, GetValue("toto", true));
+            Menu_AppendItem(menu, "Decryption", Menu_Clicked, true, !GetValue("toto", true));
             Menu_AppendSeparator(menu);
-            var Lingo3 = Menu_AppendItem(menu, "Global", Menu_Clicked, true, GetValue("referenceAll", 0) == 0);
-            var Lingo2 = Menu_AppendItem(menu, "Local", Menu_Clicked, true, GetValue("referenceAll", 0) == 1);
-            var Soro2 = Menu_AppendItem(menu, "NTS mode", Menu_Clicked, true, GetValue("referenceAll", 0) == 2);
+            Menu_AppendItem(menu, "Global", Menu_Clicked, true, GetValue("referenceAll", 0) == 0);
+            Menu_AppendItem(menu, "Local", Menu_Clicked, true, GetValue("referenceAll", 0) == 1);
+            Menu_AppendItem(menu, "NTS mode", Menu_Clicked, true, GetValue("referenceAll", 0) == 2);
             Menu_AppendSeparator(menu);
-            var msgonoff = Menu_AppendItem(menu, "Show the tag", Menu_Clicked, true, GetValue("msgshow", false));
+            Menu_AppendItem(menu, "Show the tag", Menu_Clicked, true, GetValue("msgshow", false));
         }
 
         private void Menu_Clicked(Object sender, EventArgs e)
@@ -74,18 +74,18 @@ namespace Heteroptera
                     break;
             }
             ExpireSolution(true);
-            _lolo = _tagto[GetValue("referenceAll", 0)] + (GetValue("toto", true) ? "Encryption" : "Decryption");
-            Message = GetValue("msgshow", false) ? _lolo : string.Empty;
+            _tag = _modeTags[GetValue("referenceAll", 0)] + (GetValue("toto", true) ? "Encryption" : "Decryption");
+            Message = GetValue("msgshow", false) ? _tag : string.Empty;
         }
 
-        public void Lingoba(Object sender, EventArgs e)
+        public void ToggleLocal(Object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             SetValue("local", !GetValue("local", false));
             ExpireSolution(true);
         }
 
-        public void Sorobo(Object sender, EventArgs e)
+        public void ToggleNts(Object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             SetValue("nts", !GetValue("nts", false));
@@ -105,41 +105,41 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            string j = string.Empty;
-            string k = string.Empty;
-            da.GetData(0, ref j);
-            da.GetData(1, ref k);
-            var choice = GetValue("toto", true);
+            string text = string.Empty;
+            string password = string.Empty;
+            da.GetData(0, ref text);
+            da.GetData(1, ref password);
+            var encrypt = GetValue("toto", true);
 
 
-            if (_lolo == "") _lolo = _tagto[GetValue("referenceAll", 0)] + (GetValue("toto", true) ? "Encryption" : "Decryption");
-            Message = GetValue("msgshow", false) ? _lolo : string.Empty;
+            if (_tag == "") _tag = _modeTags[GetValue("referenceAll", 0)] + (GetValue("toto", true) ? "Encryption" : "Decryption");
+            Message = GetValue("msgshow", false) ? _tag : string.Empty;
 
-            if (choice)
+            if (encrypt)
             {
                 if (GetValue("referenceAll", 0) == 1)
                 {
-                    k = Encrypt(_mac, k);
+                    password = Encrypt(_mac, password);
                 }
                 else if (GetValue("referenceAll", 0) == 2)
                 {
-                    j = Encrypt(j, _mac);
+                    text = Encrypt(text, _mac);
                 }
-                da.SetData(0, Encrypt(j, k));
+                da.SetData(0, Encrypt(text, password));
             }
             else
             {
                 if (GetValue("referenceAll", 0) == 1)
                 {
                     String addr = NetworkInterface.GetAllNetworkInterfaces()[0].GetPhysicalAddress().ToString();
-                    k = Encrypt(addr, k);
+                    password = Encrypt(addr, password);
                 }
-                var toro = Decrypt(j, k);
+                var decrypted = Decrypt(text, password);
                 if (GetValue("referenceAll", 0) == 2)
                 {
-                    toro = Decrypt(toro, _mac);
+                    decrypted = Decrypt(decrypted, _mac);
                 }
-                da.SetData(0, toro);
+                da.SetData(0, decrypted);
             }
         }
 
