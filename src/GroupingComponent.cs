@@ -77,22 +77,21 @@ namespace Heteroptera
             da.GetData(2, ref cActive);
             if (!cActive && !ButtonActivate) return;
 
-            var v = new List<Guid>();
-            var n = "";
-            da.GetDataList(0, v);
-            _history = v.ToList();
-            var z = da.GetData(1, ref n);
-            var d = _doc;
-            var o = d.Groups;
+            var ids = new List<Guid>();
+            var name = "";
+            da.GetDataList(0, ids);
+            _history = ids.ToList();
+            var hasName = da.GetData(1, ref name);
+            var groups = _doc.Groups;
 
-            if (z)
+            if (hasName)
             {
-                _index = o.GroupNames(true).Contains(n) ? o.Find(n) : o.Add(n);
-                o.AddToGroup(_index, v);
+                _index = groups.GroupNames(true).Contains(name) ? groups.Find(name) : groups.Add(name);
+                groups.AddToGroup(_index, ids);
             }
             else
             {
-                _index = o.Add(v);
+                _index = groups.Add(ids);
             }
         }
     }
