@@ -16,13 +16,13 @@ namespace Heteroptera
 
         public static readonly Brush Backbrush = new SolidBrush(Color.FromArgb(30, Color.DarkSlateGray));
 
-        private readonly StringFormat _macen = new StringFormat
+        private readonly StringFormat _centered = new StringFormat
         {
             Alignment = StringAlignment.Center,
             LineAlignment = StringAlignment.Center
         };
 
-        private readonly StringFormat _mama = new StringFormat
+        private readonly StringFormat _leftCentered = new StringFormat
         {
             Alignment = StringAlignment.Near,
             LineAlignment = StringAlignment.Center
@@ -30,58 +30,58 @@ namespace Heteroptera
 
         protected readonly float Mingrip = 10f;
 
-        private int _cc;
+        private int _itemCount;
 
         private float _maxw;
 
         private List<PointF> _nodes = new List<PointF>();
 
-        private readonly List<Nodes4This> labels = new List<Nodes4This>();
+        private readonly List<Node> labels = new List<Node>();
 
-        private readonly List<Nodes4This> nodes = new List<Nodes4This>();
+        private readonly List<Node> nodes = new List<Node>();
 
-        private readonly float R = 10f;
+        private readonly float Radius = 10f;
 
         public AttParamSelect(SelectionKmp owner) : base(owner) { }
 
         protected override void Layout()
         {
-            _cc = Owner.Structure.Sum(i => i.Count);
+            _itemCount = Owner.Structure.Sum(i => i.Count);
             nodes.Clear();
             labels.Clear();
-            if (_cc == 0) { Bounds = new RectangleF(Pivot.X, Pivot.Y - 25f, 120f, 30f); return; }
+            if (_itemCount == 0) { Bounds = new RectangleF(Pivot.X, Pivot.Y - 25f, 120f, 30f); return; }
             float top = 14f;
-            int ii = 0;
+            int index = 0;
             var sizes = new List<float>();
-            var h = _cc == 0 ? 30f : Math.Max(40f, Owner.Structure.Max(i => i.Count) * Delta) + 10f;
-            var itop = Pivot.Y + (Delta - h)/2 + 20f;
-            foreach (var ins in Owner.Structure)
+            var height = _itemCount == 0 ? 30f : Math.Max(40f, Owner.Structure.Max(i => i.Count) * Delta) + 10f;
+            var itemTop = Pivot.Y + (Delta - height)/2 + 20f;
+            foreach (var branch in Owner.Structure)
             {
-                int cob = ins.Count;
-                float ds = 0f;
-                float lt = Pivot.X + top;
-                for (int i = 0; i < cob; i++)
+                int count = branch.Count;
+                float width = 0f;
+                float left = Pivot.X + top;
+                for (int i = 0; i < count; i++)
                 {
-                    var n = Owner.Items[ii];
-                    ds = Math.Max(ds, GH_FontServer.MeasureString(n.Name, GH_FontServer.Small).Width);
-                    var loc = new PointF(lt, itop + i*Delta);
-                    var cur = Squar(loc, R);
-                    var mouseArea = cur;
+                    var item = Owner.Items[index];
+                    width = Math.Max(width, GH_FontServer.MeasureString(item.Name, GH_FontServer.Small).Width);
+                    var loc = new PointF(left, itemTop + i*Delta);
+                    var circle = Square(loc, Radius);
+                    var mouseArea = circle;
                     mouseArea.Inflate(5f, 8f);
-                    mouseArea.Width += ds;
-                    nodes.Add(new Nodes4This(loc, n.Name, cur, ii++, n.Selected, mouseArea));
+                    mouseArea.Width += width;
+                    nodes.Add(new Node(loc, item.Name, circle, index++, item.Selected, mouseArea));
                 }
-                labels.Add(new Nodes4This(new PointF(lt - 8f, itop - 20f), ins.Name, ds));
-                sizes.Add(ds + Delta);
-                top += ds + Delta;
+                labels.Add(new Node(new PointF(left - 8f, itemTop - 20f), branch.Name, width));
+                sizes.Add(width + Delta);
+                top += width + Delta;
             }
             _maxw = sizes.Max();
-            var bounds = new RectangleF(Pivot.X, Pivot.Y - h/2 - 25f, sizes.Sum(), h + 50f);
+            var bounds = new RectangleF(Pivot.X, Pivot.Y - height/2 - 25f, sizes.Sum(), height + 50f);
             bounds.Inflate(14f, 0f);
             Bounds = bounds;
         }
 
-        private RectangleF Squar(PointF p, float r) { return new RectangleF(p.X - r/2, p.Y - r/2, r, r); }
+        private RectangleF Square(PointF p, float r) { return new RectangleF(p.X - r/2, p.Y - r/2, r, r); }
 
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
         {
@@ -101,27 +101,27 @@ namespace Heteroptera
                     capsule.Render(graphics, GH_CapsuleRenderEngine.GetImpliedStyle(GH_Palette.Normal, Owner.Attributes.Selected, Owner.Locked, false));
                     if (Owner.Structure.Count == 0)
                     {
-                        graphics.DrawString("Item Selector", GH_FontServer.Standard, Brushes.Black, Bounds, _macen);
+                        graphics.DrawString("Item Selector", GH_FontServer.Standard, Brushes.Black, Bounds, _centered);
                         capsule.Dispose();
                         return;
                     }
                     capsule = GH_Capsule.CreateTextCapsule(top, top, GH_Palette.Normal, Owner.Title, GH_FontServer.Standard, 4, 3);
                     capsule.Render(graphics, Color.DimGray);
                     capsule.Dispose();
-                    var dd = new SizeF(0f, 6f);
-                    foreach (var ins in labels)
+                    var lineStart = new SizeF(0f, 6f);
+                    foreach (var label in labels)
                     {
-                        graphics.DrawString(ins.Text, GH_FontServer.Small, ins.Checked ? Brushes.Black : Brushes.DimGray, ins.Loc, _mama);
-                        var bb = new SizeF(ins.D, dd.Height);
-                        graphics.DrawLine(Pens.DimGray, ins.Loc + dd, ins.Loc + bb);
+                        graphics.DrawString(label.Text, GH_FontServer.Small, label.Checked ? Brushes.Black : Brushes.DimGray, label.Loc, _leftCentered);
+                        var lineEnd = new SizeF(label.Width, lineStart.Height);
+                        graphics.DrawLine(Pens.DimGray, label.Loc + lineStart, label.Loc + lineEnd);
                     }
-                    foreach (var ins in nodes)
+                    foreach (var node in nodes)
                     {
-                        var bounds = ins.Rect;
-                        graphics.DrawString(ins.Text, GH_FontServer.Small, ins.Checked ? Brushes.Black : Brushes.DimGray, TextLoc(ins.Loc), _mama);
+                        var bounds = node.Rect;
+                        graphics.DrawString(node.Text, GH_FontServer.Small, node.Checked ? Brushes.Black : Brushes.DimGray, TextLoc(node.Loc), _leftCentered);
                         graphics.FillEllipse(Brushes.Gainsboro, bounds);
                         graphics.DrawEllipse(Pens.Black, bounds);
-                        if (!ins.Checked)
+                        if (!node.Checked)
                             continue;
                         bounds.Inflate(-2f, -2f);
                         graphics.FillEllipse(Brushes.Black, bounds);
@@ -132,24 +132,24 @@ namespace Heteroptera
 
         private PointF TextLoc(PointF p)
         {
-            p.X += R/2 + 3;
+            p.X += Radius/2 + 3;
             return p;
         }
 
         public override GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e)
         {
             if (e.Button != MouseButtons.Left) return base.RespondToMouseDown(sender, e);
-            int t = nodes.FindIndex(i => i.Area.Contains(e.CanvasLocation));
-            if (t < 0) return base.RespondToMouseDown(sender, e);
-            Owner.Hot = t;
+            int index = nodes.FindIndex(i => i.Area.Contains(e.CanvasLocation));
+            if (index < 0) return base.RespondToMouseDown(sender, e);
+            Owner.Hot = index;
             Owner.ExpireSolution(true);
             return GH_ObjectResponse.Handled;
         }
 
-        private class Nodes4This
+        private class Node
         {
             public readonly bool Checked;
-            public readonly float D;
+            public readonly float Width;
             public readonly PointF Loc;
             public readonly RectangleF Rect;
             public readonly string Text;
@@ -157,7 +157,7 @@ namespace Heteroptera
 
             public RectangleF Area;
 
-            public Nodes4This(PointF loc, string text, RectangleF rect, int index, bool @checked, RectangleF area)
+            public Node(PointF loc, string text, RectangleF rect, int index, bool @checked, RectangleF area)
             {
                 Loc = loc;
                 Text = text;
@@ -167,11 +167,11 @@ namespace Heteroptera
                 Area = area;
             }
 
-            public Nodes4This(PointF loc, string text, float dd)
+            public Node(PointF loc, string text, float width)
             {
                 Loc = loc;
                 Text = text;
-                D = dd;
+                Width = width;
             }
         }
     }

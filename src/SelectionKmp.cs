@@ -23,30 +23,30 @@ namespace Heteroptera
 	public class SelectionKmp : GH_Param<GH_ObjectWrapper>
 	{
 
-		public List<BRnch> Structure { get; private set; } = new List<BRnch>();
+		public List<BranchInfo> Structure { get; private set; } = new List<BranchInfo>();
 
-		public class BRnch
+		public class BranchInfo
 		{
-			public BRnch(string name, int count) { Name = name; Count = count; }
+			public BranchInfo(string name, int count) { Name = name; Count = count; }
 			public int Count;
 			public string Name;
 		}
 
-		const string Ensurepath_s = "EnsurePath";
+		const string EnsurePathKey = "EnsurePath";
 		public GH_Structure<GH_ObjectWrapper> data;
 		public int[] ListSizes;
 		private readonly List<string> _items = new List<string> {"Check-List", "List-Item", "Tree-Item"};
 		private Dictionary<int, List<int>> CheckedBank = new Dictionary<int, List<int>>();
 		public int Hot = -1;
-		public List<ITem> ItemsAddress = new List<ITem>();
-		public List<ITem> Items { get; set;}
+		public List<TreeItem> ItemsAddress = new List<TreeItem>();
+		public List<TreeItem> Items { get; set;}
 		public List<int> Selectednodes = new List<int>();
 		public string Title = "";
 
-		public class ITem
+		public class TreeItem
 		{
-			public ITem(int branch, int item) { Branch = branch; Item = item; }
-			public ITem(int branch, int item, string name) { Branch = branch; Item = item; Name = name; }
+			public TreeItem(int branch, int item) { Branch = branch; Item = item; }
+			public TreeItem(int branch, int item, string name) { Branch = branch; Item = item; Name = name; }
 			public int Branch { get; }
 			public int Item { get; }
 			public bool Selected { get; set; }
@@ -64,22 +64,22 @@ namespace Heteroptera
 
 		public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
 		{
-			var ii = -1;
+			var mode = -1;
 			Menu_AppendSeparator(menu);
-			Menu_AppendItem(menu, _items[++ii], Mod, true, GetValue("MODE", 0) == ii).ToolTipText = "Global Select items within branches";
-			Menu_AppendItem(menu, _items[++ii], Mod, true, GetValue("MODE", 0) == ii).ToolTipText = "Enable to pick one item per each branch";
-			Menu_AppendItem(menu, _items[++ii], Mod, true, GetValue("MODE", 0) == ii).ToolTipText = "Utmost item within the data-tree";
+			Menu_AppendItem(menu, _items[++mode], ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Global Select items within branches";
+			Menu_AppendItem(menu, _items[++mode], ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Enable to pick one item per each branch";
+			Menu_AppendItem(menu, _items[++mode], ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Utmost item within the data-tree";
 			Menu_AppendSeparator(menu);
-			Menu_AppendItem(menu, "Ignore picking order", ordercheckHandler, GetValue("MODE", 0) == 0, GetValue("order", false)).ToolTipText = "Sorted itemes based on input";
+			Menu_AppendItem(menu, "Ignore picking order", OrderHandler, GetValue("MODE", 0) == 0, GetValue("order", false)).ToolTipText = "Sorted itemes based on input";
 			Menu_AppendSeparator(menu);
-			Menu_AppendItem(menu, "Preserve empty-branches", ChangePreserve, true, GetValue(Ensurepath_s, false));
+			Menu_AppendItem(menu, "Preserve empty-branches", ChangePreserve, true, GetValue(EnsurePathKey, false));
 			Menu_AppendSeparator(menu);
 			Menu_AppendItem(menu, "Clear !", ClearHandler, true, false).ToolTipText = "Clear all selected items";
 		}
 
 		private void ChangePreserve(object sender, EventArgs e) {
 			RecordUndoEvent("Mode");
-			SetValue(Ensurepath_s, !GetValue(Ensurepath_s, false));
+			SetValue(EnsurePathKey, !GetValue(EnsurePathKey, false));
 			ExpireSolution(true);
 		}
 
@@ -87,24 +87,24 @@ namespace Heteroptera
 			CheckedBank.Clear(); ExpireSolution(true);
 		}
 
-		private void ordercheckHandler(object sender, EventArgs e) {
+		private void OrderHandler(object sender, EventArgs e) {
 			RecordUndoEvent("Mode");
 			SetValue("order", !GetValue("order", false));
 			ExpireSolution(true);
 		}
 
-		private void Mod(object sender, EventArgs e) {
+		private void ModeClicked(object sender, EventArgs e) {
 			RecordUndoEvent("Mode");
 			var i = _items.IndexOf(sender.ToString());
 			SetValue("MODE", i);
 			switch (i) {
 				case 1:
-					foreach (var list in CheckedBank.Values.Where(i1 => i1.Count > 1)) list.RemoveRange(1, list.Count - 1);
+					foreach (var list in CheckedBank.Values.Where(items => items.Count > 1)) list.RemoveRange(1, list.Count - 1);
 					break;
 				case 2:
-					var keypair = CheckedBank.FirstOrDefault(i1 => i1.Value.Count > 0);
-					if (keypair.Value == null) break;
-					var pack = new KeyedItem<int, int>(keypair.Key, keypair.Value.First());
+					var first = CheckedBank.FirstOrDefault(entry => entry.Value.Count > 0);
+					if (first.Value == null) break;
+					var pack = new KeyedItem<int, int>(first.Key, first.Value.First());
 					foreach (var list in CheckedBank.Values) list.Clear();
 					CheckedBank[pack.Key].Add(pack.Item);
 					break;
@@ -119,79 +119,78 @@ namespace Heteroptera
 			// -~-~-~- Fetch Data -~-~-~-
 			data = m_data.ShallowDuplicate();
 			ListSizes = data.Branches.Select(i => i.Count).ToArray();
-			Items = new List<ITem>();
-			Structure = data.Paths.Zip(data.StructureProxy.Select(i => i.Count),(p, n) => new BRnch(p.ToString(), n)).ToList();
+			Items = new List<TreeItem>();
+			Structure = data.Paths.Zip(data.StructureProxy.Select(i => i.Count),(p, n) => new BranchInfo(p.ToString(), n)).ToList();
 			for (int i = 0; i < data.Branches.Count; i++) {
-				for (int ii = 0; ii < data.Branches[i].Count; ii++)
-					Items.Add(new ITem(i, ii, data.Branches[i][ii].ToString()));
+				for (int j = 0; j < data.Branches[i].Count; j++)
+					Items.Add(new TreeItem(i, j, data.Branches[i][j].ToString()));
 			}
 			if (data.IsEmpty) return;
 
 			// -~-~-~- Checkbank Update -~-~-~-
 			if (Hot >= 0) {
 				RecordUndoEvent("Selective");
-				var kit = Items[Hot];
+				var clicked = Items[Hot];
 				switch (GetValue("MODE", 0)) {
 					case 2: foreach (var list in CheckedBank.Values) list.Clear();
 						break;
-					case 1: if (CheckedBank.ContainsKey(kit.Branch)) CheckedBank[kit.Branch].Clear();
+					case 1: if (CheckedBank.ContainsKey(clicked.Branch)) CheckedBank[clicked.Branch].Clear();
 						break;
 				}
-				if (!CheckedBank.ContainsKey(kit.Branch)) CheckedBank.Add(kit.Branch, new List<int>()); // ensure it's there
-				if (CheckedBank[kit.Branch].Contains(kit.Item)) CheckedBank[kit.Branch].Remove(kit.Item);
-				else if (!Selectednodes.Contains(Hot)) CheckedBank[kit.Branch].Add(kit.Item);
+				if (!CheckedBank.ContainsKey(clicked.Branch)) CheckedBank.Add(clicked.Branch, new List<int>()); // ensure it's there
+				if (CheckedBank[clicked.Branch].Contains(clicked.Item)) CheckedBank[clicked.Branch].Remove(clicked.Item);
+				else if (!Selectednodes.Contains(Hot)) CheckedBank[clicked.Branch].Add(clicked.Item);
 				Hot = -1;
 			}
 
 			// -~-~-~- Pack -~-~-~-
-			var datapack = new GH_Structure<GH_ObjectWrapper>();
-			if (GetValue(Ensurepath_s, false)) foreach (var path in data.Paths) datapack.EnsurePath(path);
+			var picked = new GH_Structure<GH_ObjectWrapper>();
+			if (GetValue(EnsurePathKey, false)) foreach (var path in data.Paths) picked.EnsurePath(path);
 			var order = GetValue("order", false);
 			foreach (var key in CheckedBank.Keys) {
 				var list = CheckedBank[key];
 				if (key >= data.PathCount) { list.Clear(); continue; }
-				var ee = data.Branches[key].Count;
-				list.RemoveAll(i => i >= ee);
+				var count = data.Branches[key].Count;
+				list.RemoveAll(i => i >= count);
 				var path = data.Paths[key];
-				var data_r = data.Branches[key];
+				var branch = data.Branches[key];
 				if (list.Count > 0 && order) list.Sort();
-				if (list.Count > 0) datapack.AppendRange(list.Select(i => data_r[i]), path);
+				if (list.Count > 0) picked.AppendRange(list.Select(i => branch[i]), path);
 			}
 
 			// -~-~-~- Final -~-~-~-
-			Selectednodes = Slecupdate();
-			foreach (var tem in Selectednodes) Items[tem].Selected = true;
+			Selectednodes = SelectedIndices();
+			foreach (var index in Selectednodes) Items[index].Selected = true;
 			Title = _items[GetValue("MODE", 0)];
-			m_data = datapack; //collect & deploy to volatile data
+			m_data = picked; //collect & deploy to volatile data
 		}
 
 		public override void CreateAttributes() { m_attributes = new AttParamSelect(this); }
 
-		private List<int> Slecupdate() {
-			int port = 0; var csln = new List<int>();
+		private List<int> SelectedIndices() {
+			int offset = 0; var selected = new List<int>();
 			for (int i = 0; i < ListSizes.Length; i++) {
-				if (CheckedBank.ContainsKey(i)) csln.AddRange(CheckedBank[i].Select(p => port + p));
-				port += ListSizes[i];
+				if (CheckedBank.ContainsKey(i)) selected.AddRange(CheckedBank[i].Select(p => offset + p));
+				offset += ListSizes[i];
 			}
-			return csln;
+			return selected;
 		}
 
 		public override bool Read(GH_IReader reader) {
 			// treeindices
 			var wide = reader.ItemExists("nodes32");
-			var data = reader.GetByteArray(wide ? "nodes32" : "nodes");
-			var p = 0;
-			Func<int> next = () => wide ? BitConverter.ToInt32(data, (p += 4) - 4) : data[p++];
+			var bytes = reader.GetByteArray(wide ? "nodes32" : "nodes");
+			var position = 0;
+			Func<int> next = () => wide ? BitConverter.ToInt32(bytes, (position += 4) - 4) : bytes[position++];
 			CheckedBank = new Dictionary<int, List<int>>();
-			while (p < data.Length) {
-				var g = next();
-				var nl = new List<int>();
-				var len = next();
-				for (var i = 0; i < len; i++) nl.Add(next());
-				CheckedBank.Add(g, nl);
+			while (position < bytes.Length) {
+				var branch = next();
+				var items = new List<int>();
+				var count = next();
+				for (var i = 0; i < count; i++) items.Add(next());
+				CheckedBank.Add(branch, items);
 			}
-			var flag = base.Read(reader);
-			return flag;
+			return base.Read(reader);
 		}
 
 		public override bool Write(GH_IWriter writer) {
@@ -202,14 +201,13 @@ namespace Heteroptera
 				list.AddRange(kvp.Value);
 			}
 			writer.SetByteArray("nodes32", list.SelectMany(BitConverter.GetBytes).ToArray());
-			var flag = base.Write(writer);
-			return flag;
+			return base.Write(writer);
 		}
 
-		public ITem FindITem(int i, List<BRnch> bank, List<string> Names) {
-			int pp = -1;
-			while (i >= 0) i -= bank[++pp].Count;
-			return new ITem(pp, i + bank[pp].Count);
+		public TreeItem FindTreeItem(int i, List<BranchInfo> bank, List<string> Names) {
+			int branch = -1;
+			while (i >= 0) i -= bank[++branch].Count;
+			return new TreeItem(branch, i + bank[branch].Count);
 		}
 	}
 }
