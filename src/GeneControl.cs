@@ -72,7 +72,7 @@ namespace Heteroptera
         {
             if (!Refresh) return;
             Refresh = false;
-            _k.ForEach(i => i.ExpireSolution(true));
+            _pools.ForEach(i => i.ExpireSolution(true));
         }
 
         protected override void BeforeSolveInstance()
@@ -87,54 +87,54 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            _k = (from i in
-                      Params.Input[0].Sources.Where(i => i.Attributes.IsTopLevel && i.ComponentGuid.Equals(_gnpg))
+            _pools = (from i in
+                      Params.Input[0].Sources.Where(i => i.Attributes.IsTopLevel && i.ComponentGuid.Equals(_genePoolGuid))
                   select (IGH_DocumentObject)i).ToList();
 
-            int a = 1;
-            Interval b = new Interval();
-            var c = 2;
+            int count = 1;
+            Interval domain = new Interval();
+            var decimals = 2;
 
             // ReSharper disable once InvertIf
-            if (da.GetData(1, ref a) && Hist(ref _h[0], a))
+            if (da.GetData(1, ref count) && Changed(ref _lastInputs[0], count))
             {
-                foreach (var i in _k) Grasshopper.Utility.InvokeSetter(i, "Count", a);
+                foreach (var pool in _pools) Grasshopper.Utility.InvokeSetter(pool, "Count", count);
             }
 
             // ReSharper disable once InvertIf
-            if (da.GetData(3, ref c) && Hist(ref _h[3], c))
+            if (da.GetData(3, ref decimals) && Changed(ref _lastInputs[3], decimals))
             {
-                foreach (var i in _k) Grasshopper.Utility.InvokeSetter(i, "Decimals", c);
+                foreach (var pool in _pools) Grasshopper.Utility.InvokeSetter(pool, "Decimals", decimals);
             }
 
             // ReSharper disable once InvertIf
-            if (da.GetData(2, ref b) && (Hist(ref _h[1], (int)(b.Min * 100000)) || Hist(ref _h[2], (int)(b.Max * 100000))))
+            if (da.GetData(2, ref domain) && (Changed(ref _lastInputs[1], (int)(domain.Min * 100000)) || Changed(ref _lastInputs[2], (int)(domain.Max * 100000))))
             {
-                foreach (var i in _k)
+                foreach (var pool in _pools)
                 {
-                    Grasshopper.Utility.InvokeSetter(i, "Minimum", b.Min);
-                    Grasshopper.Utility.InvokeSetter(i, "Maximum", b.Max);
+                    Grasshopper.Utility.InvokeSetter(pool, "Minimum", domain.Min);
+                    Grasshopper.Utility.InvokeSetter(pool, "Maximum", domain.Max);
                 }
             }
             if (!Reset && !GetValue("rand", false)) return;
-            double f = 0;
-            da.GetData(4, ref f);
-            foreach (var i in _k)
-                Grasshopper.Utility.InvokeMethod(i, "Randomize", new object[] { f });
+            double amount = 0;
+            da.GetData(4, ref amount);
+            foreach (var pool in _pools)
+                Grasshopper.Utility.InvokeMethod(pool, "Randomize", new object[] { amount });
         }
 
-        private bool Hist(ref int a, int b)
+        private bool Changed(ref int last, int value)
         {
-            if (a == b) return false;
-            a = b;
+            if (last == value) return false;
+            last = value;
             Refresh = true;
             return true;
         }
 
-        private List<IGH_DocumentObject> _k;
+        private List<IGH_DocumentObject> _pools;
         public bool Refresh;
 
-        private readonly Guid _gnpg = new Guid("21553c44-ea62-475e-a8bb-62b2a3ee5ca5");
-        private readonly int[] _h = new int[4];
+        private readonly Guid _genePoolGuid = new Guid("21553c44-ea62-475e-a8bb-62b2a3ee5ca5");
+        private readonly int[] _lastInputs = new int[4];
     }
 }

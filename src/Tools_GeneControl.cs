@@ -11,9 +11,9 @@ namespace Heteroptera
 {
     public class ToolsGeenepool : GH_Component
     {
-        private readonly Guid _gnpg = new Guid("21553c44-ea62-475e-a8bb-62b2a3ee5ca5");
-        private readonly int[] _h = new int[4];
-        private List<IGH_DocumentObject> _k; public bool Refresh = false;
+        private readonly Guid _genePoolGuid = new Guid("21553c44-ea62-475e-a8bb-62b2a3ee5ca5");
+        private readonly int[] _lastInputs = new int[4];
+        private List<IGH_DocumentObject> _pools; public bool Refresh = false;
 
         public ToolsGeenepool()
             : base("GenePool Controller", "GNC", "Controlling Interval ,Decimal-Number and the number of sliders in a GenePool"
@@ -55,7 +55,7 @@ namespace Heteroptera
         {
             if (!Refresh) return;
             Refresh = false;
-            _k.ForEach(i => i.ExpireSolution(true));
+            _pools.ForEach(i => i.ExpireSolution(true));
         }
 
         protected override void BeforeSolveInstance()
@@ -70,31 +70,31 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            _k = Params.Input[0].Sources.Where(i => (i.Attributes.IsTopLevel && i.ComponentGuid.Equals(_gnpg))).Cast<IGH_DocumentObject>().ToList();
+            _pools = Params.Input[0].Sources.Where(i => (i.Attributes.IsTopLevel && i.ComponentGuid.Equals(_genePoolGuid))).Cast<IGH_DocumentObject>().ToList();
 
-            int n = 1;
-            Rhino.Geometry.Interval dom = new Rhino.Geometry.Interval();
-            int d = 2;
-            if (da.GetData(1, ref n) && Hist(ref _h[0], n)) foreach (var g in _k) Grasshopper.Utility.InvokeSetter(g, "Count", n);
-            if (da.GetData(3, ref d) && Hist(ref _h[3], d)) foreach (var g in _k) Grasshopper.Utility.InvokeSetter(g, "Decimals", d);
-            if (da.GetData(2, ref dom) && (Hist(ref _h[1], (int)(dom.Min * 100000)) || Hist(ref _h[2], (int)(dom.Max * 100000))))
-                foreach (var g in _k)
+            int count = 1;
+            Rhino.Geometry.Interval domain = new Rhino.Geometry.Interval();
+            int decimals = 2;
+            if (da.GetData(1, ref count) && Changed(ref _lastInputs[0], count)) foreach (var pool in _pools) Grasshopper.Utility.InvokeSetter(pool, "Count", count);
+            if (da.GetData(3, ref decimals) && Changed(ref _lastInputs[3], decimals)) foreach (var pool in _pools) Grasshopper.Utility.InvokeSetter(pool, "Decimals", decimals);
+            if (da.GetData(2, ref domain) && (Changed(ref _lastInputs[1], (int)(domain.Min * 100000)) || Changed(ref _lastInputs[2], (int)(domain.Max * 100000))))
+                foreach (var pool in _pools)
                 {
-                    Grasshopper.Utility.InvokeSetter(g, "Minimum", dom.Min);
-                    Grasshopper.Utility.InvokeSetter(g, "Maximum", dom.Max);
+                    Grasshopper.Utility.InvokeSetter(pool, "Minimum", domain.Min);
+                    Grasshopper.Utility.InvokeSetter(pool, "Maximum", domain.Max);
                 }
             if (Reset || GetValue("rand", false))
             {
-                double ran = 0;
-                da.GetData(4, ref ran);
-                foreach (var g in _k) Grasshopper.Utility.InvokeMethod(g, "Randomize", new object[] { ran });
+                double amount = 0;
+                da.GetData(4, ref amount);
+                foreach (var pool in _pools) Grasshopper.Utility.InvokeMethod(pool, "Randomize", new object[] { amount });
             }
         }
 
-        private bool Hist(ref int a, int b)
+        private bool Changed(ref int last, int value)
         {
-            if (a == b) return false;
-            a = b; Refresh = true;
+            if (last == value) return false;
+            last = value; Refresh = true;
             return true;
         }
     }
