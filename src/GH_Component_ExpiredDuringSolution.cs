@@ -5,10 +5,10 @@ namespace Heteroptera
 {
     public abstract class GH_Component_ExpiredDuringSolution : GH_Component
     {
-        protected bool NormalActiviate;
+        protected bool ButtonActivated;
 
         protected GH_Component_ExpiredDuringSolution(string name, string nickname, string description,
-            string heteroTitle, string toolSub) : base(name, nickname, description, heteroTitle, toolSub)
+            string category, string subCategory) : base(name, nickname, description, category, subCategory)
         {
         }
 
@@ -21,20 +21,20 @@ namespace Heteroptera
 
         protected override void AfterSolveInstance()
         {
-            NormalActiviate = ((AttButt) m_attributes).Activate;
-            if (!NormalActiviate) return;
-            OnPingDocument().SolutionStart += SolutionEnd;
+            ButtonActivated = ((AttButt) m_attributes).Activate;
+            if (!ButtonActivated) return;
+            OnPingDocument().SolutionStart += NextSolutionStart;
         }
 
-        void SolutionEnd(object sender, GH_SolutionEventArgs e)
+        void NextSolutionStart(object sender, GH_SolutionEventArgs e)
         {
-            e.Document.SolutionStart -= SolutionEnd;
-            if (!NormalActiviate) return;
+            e.Document.SolutionStart -= NextSolutionStart;
+            if (!ButtonActivated) return;
             var doc = RhinoDoc.ActiveDoc;
-            var ety = doc.BeginUndoRecord("Heteroptera " + NickName);
+            var undoRecord = doc.BeginUndoRecord("Heteroptera " + NickName);
             Task(doc);
-            doc.EndUndoRecord(ety);
-            NormalActiviate = false;
+            doc.EndUndoRecord(undoRecord);
+            ButtonActivated = false;
             e.Document.ScheduleSolution(10);
         }
 

@@ -12,10 +12,10 @@ namespace Heteroptera
 {
     public class ToolsSelect_OBSOLETE : GH_Component
     {
-        private bool _switchbut = false;
+        private bool _hold = false;
         private readonly RhinoDoc _doc = RhinoDoc.ActiveDoc;
-        private List<GeometryBase> _data = new List<GeometryBase>();
-        private List<Guid> _guid = new List<Guid>();
+        private List<GeometryBase> _geometry = new List<GeometryBase>();
+        private List<Guid> _ids = new List<Guid>();
 
         /// <summary> Initializes a new instance of the ToolsSelect_OBSOLETE class.</summary>
         public ToolsSelect_OBSOLETE()  : base("Pick Selection", "Selection", "Pick selected objects in rhino", Properties.Resources.HeteroTitle, Properties.Resources.ToolSub){}
@@ -37,27 +37,27 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             var attbutt = m_attributes as AttButt;
-            if (attbutt.Reset) _switchbut = !_switchbut;
-            Message = _switchbut ? "Hold" : "";
-            if (_switchbut || attbutt.Activate)
+            if (attbutt.Reset) _hold = !_hold;
+            Message = _hold ? "Hold" : "";
+            if (_hold || attbutt.Activate)
             {
-                var l = _doc.Objects.GetSelectedObjects(false, false).ToList();
-                _data = l.Select(s => s.Geometry).ToList();
-                _guid = l.Select(s=>s.Id).ToList();
+                var selected = _doc.Objects.GetSelectedObjects(false, false).ToList();
+                _geometry = selected.Select(s => s.Geometry).ToList();
+                _ids = selected.Select(s=>s.Id).ToList();
             }
-            DA.SetDataList(0, _guid);
-            DA.SetDataList(1, _guid);
-            DA.SetDataList(2, _data);
+            DA.SetDataList(0, _ids);
+            DA.SetDataList(1, _ids);
+            DA.SetDataList(2, _geometry);
         }
     }
     
     
      public class ToolsSelect: GH_Component
     {
-        private bool _switchbut = false;
+        private bool _hold = false;
         private readonly RhinoDoc _doc = RhinoDoc.ActiveDoc;
-        private List<GeometryBase> _data = new List<GeometryBase>();
-        private List<Guid> _guid = new List<Guid>();
+        private List<GeometryBase> _geometry = new List<GeometryBase>();
+        private List<Guid> _ids = new List<Guid>();
 
         /// <summary> Initializes a new instance of the ToolsSelect class.</summary>
         public ToolsSelect()   : base("Pick Selection", "Selection", "Pick selected objects in rhino", Properties.Resources.HeteroTitle, Properties.Resources.ToolSub){}
@@ -77,14 +77,14 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             var attbutt = m_attributes as AttButt;
-            if (attbutt.Reset) _switchbut = !_switchbut;
-            Message = _switchbut ? "Hold" : "";
-            if (_switchbut || attbutt.Activate)
+            if (attbutt.Reset) _hold = !_hold;
+            Message = _hold ? "Hold" : "";
+            if (_hold || attbutt.Activate)
             {
-                var l = _doc.Objects.GetSelectedObjects(false, false).ToList();
-                _guid = l.Select(s=>s.Id).ToList();
+                var selected = _doc.Objects.GetSelectedObjects(false, false).ToList();
+                _ids = selected.Select(s=>s.Id).ToList();
             }
-            DA.SetDataList(0, _guid);
+            DA.SetDataList(0, _ids);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Heteroptera
 {
     public class ToolsTransformation : GH_Component_ExpiredDuringSolution
     {
-        private readonly List<Transform> _xs = new List<Transform>();
+        private readonly List<Transform> _xforms = new List<Transform>();
 
         public List<Guid> _Guid_history = new List<Guid>();
 
@@ -36,7 +36,7 @@ namespace Heteroptera
             else
             {
                 _Guid_history.Clear();
-                _xs.Clear();
+                _xforms.Clear();
             }
 
         }
@@ -48,14 +48,14 @@ namespace Heteroptera
             DA.GetData(0, ref id);
             DA.GetData(1, ref xform);
             _Guid_history.Add(id);
-            _xs.Add(xform);
+            _xforms.Add(xform);
         }
 
         public override void Task(RhinoDoc doc)
         {
             for (int i = 0; i < _Guid_history.Count; i++)
-                doc.Objects.Transform(_Guid_history[i], _xs[i], true);
-            _xs.Clear();
+                doc.Objects.Transform(_Guid_history[i], _xforms[i], true);
+            _xforms.Clear();
             _Guid_history.Clear();
         }
     }
