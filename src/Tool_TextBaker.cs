@@ -20,29 +20,29 @@ namespace Heteroptera
         private List<ObjectAttributes> _atts;
 
         private readonly Font Pfont = new Font("Lucida Sans Typewriter");
-        private readonly string[] _ha = { "Left", "Center", "Right" };
-        private readonly string[] _va = { "Top", "Middle", "Bottom" };
+        private readonly string[] _horizontal = { "Left", "Center", "Right" };
+        private readonly string[] _vertical = { "Top", "Middle", "Bottom" };
 
-        private readonly TextJustification[] _just =
+        private readonly TextJustification[] _justifications =
         {
             TextJustification.TopLeft, TextJustification.TopCenter, TextJustification.TopRight,
             TextJustification.MiddleLeft, TextJustification.MiddleCenter, TextJustification.MiddleRight,
             TextJustification.BottomLeft, TextJustification.BottomCenter, TextJustification.BottomRight
         };
 
-        private List<TextEntity> _textentlist;
+        private List<TextEntity> _textEntities;
         private readonly ObjectAttributes DefAtt = new Att_Goo().Value;
         private int _fontindex;
         private bool _hasAttribute;
         private bool _IsDotText;
         private bool _mask;
-        private List<Transform> _justiforms;
-        private int mod = 5;
+        private List<Transform> _justificationTransforms;
+        private int _justification = 5;
         private List<Color> _overcol;
         public List<int> ModList;
-        private List<Text3d> distexts;
-        private BoundingBox c_clip = BoundingBox.Empty;
-        private Rhino.DocObjects.Font Rfont;
+        private List<Text3d> _displayTexts;
+        private BoundingBox _clippingBox = BoundingBox.Empty;
+        private Rhino.DocObjects.Font _font;
 
         /// <summary> Initializes a new instance of the TextBaker class. </summary>
         public TextBaker() : base("Text Baker", "Textbaker", "Either TextDot or MonoSpace-Text baking with justification, \nYou can Right click on Text Baker icon and choose to bake the string as a \"3D Text\" or as a \"Text Dot\"", Properties.Resources.HeteroTitle, Properties.Resources.ToolSub
@@ -54,27 +54,27 @@ namespace Heteroptera
         protected override void AppendAdditionalComponentMenuItems(System.Windows.Forms.ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            var doTxt = GetValue(Properties.Resources.Dot_Text, false);
-            var itm = Menu_AppendItem(menu, Properties.Resources.Dot_Text, HitMask, Properties.Resources.DOTEXT, true, 
-                doTxt);
-            itm.ToolTipText =
+            var dotText = GetValue(Properties.Resources.Dot_Text, false);
+            var item = Menu_AppendItem(menu, Properties.Resources.Dot_Text, ToggleOption, Properties.Resources.DOTEXT, true, 
+                dotText);
+            item.ToolTipText =
                 @"Insert DotText";
             Menu_AppendSeparator(menu);
-    Menu_AppendItem(menu, Properties.Resources.On_Screen, HitMask, Properties.Resources.film, !doTxt,
+    Menu_AppendItem(menu, Properties.Resources.On_Screen, ToggleOption, Properties.Resources.film, !dotText,
                 GetValue(Properties.Resources.On_Screen, false)).ToolTipText = "On-Screen displaying";
 
-          Menu_AppendItem(menu, Properties.Resources.Enable_Mask, HitMask, !doTxt,
+          Menu_AppendItem(menu, Properties.Resources.Enable_Mask, ToggleOption, !dotText,
                 GetValue(Properties.Resources.Enable_Mask, false)).ToolTipText=
                         "Enables Text background Mask" ;
           
         }
 
-        private void HitMask(object sender, EventArgs e)
+        private void ToggleOption(object sender, EventArgs e)
         {
             RecordUndoEvent("Menu");
-            var mn = sender.ToString();
-            SetValue(mn, !GetValue(mn, false));
-            if (mn == Properties.Resources.Dot_Text) DestroyIconCache();
+            var option = sender.ToString();
+            SetValue(option, !GetValue(option, false));
+            if (option == Properties.Resources.Dot_Text) DestroyIconCache();
             ExpireSolution(true);
         }
 
@@ -89,40 +89,40 @@ namespace Heteroptera
                 GH_ParamAccess.item, 6);
             pManager.AddBooleanParameter("Bake", "B", "Baking the text", GH_ParamAccess.item, false);
             pManager[3].Optional = true;
-            var modname = pManager[4] as Param_Integer;
+            var justificationParam = pManager[4] as Param_Integer;
             
             int i = 0;
-            foreach (var n in _va.SelectMany(v=>_ha.Select(h=>v + " " + h)))
-                modname?.AddNamedValue(n, i++);
+            foreach (var name in _vertical.SelectMany(v=>_horizontal.Select(h=>v + " " + h)))
+                justificationParam?.AddNamedValue(name, i++);
         }
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager) { }
 
         public override bool Read(GH_IReader reader)
         {
-            resetFont();
+            ResetFont();
             return base.Read(reader);
         }
-        private void resetFont() => Rfont = RhinoDoc.ActiveDoc.Fonts[RhinoDoc.ActiveDoc.Fonts.FindOrCreate("Lucida Sans Typewriter", false, false)];
+        private void ResetFont() => _font = RhinoDoc.ActiveDoc.Fonts[RhinoDoc.ActiveDoc.Fonts.FindOrCreate("Lucida Sans Typewriter", false, false)];
 
         public override void AddedToDocument(GH_Document document)
         {
-            resetFont();
-            Rfont = RhinoDoc.ActiveDoc.Fonts[RhinoDoc.ActiveDoc.Fonts.FindOrCreate("Lucida Sans Typewriter", false, false)];
+            ResetFont();
+            _font = RhinoDoc.ActiveDoc.Fonts[RhinoDoc.ActiveDoc.Fonts.FindOrCreate("Lucida Sans Typewriter", false, false)];
         }
 
         protected override void BeforeSolveInstance()
         {
-            _textentlist = new List<TextEntity>();
-            _justiforms = new List<Transform>();
+            _textEntities = new List<TextEntity>();
+            _justificationTransforms = new List<Transform>();
             _overcol = new List<Color>();
             _atts = new List<ObjectAttributes>();
             _mask = GetValue(Properties.Resources.Enable_Mask,false);
             ModList= new List<int>();
             _hasAttribute = false;
             _IsDotText = GetValue(Properties.Resources.Dot_Text,false);
-            c_clip = BoundingBox.Empty;
-            distexts = new List<Text3d>();
+            _clippingBox = BoundingBox.Empty;
+            _displayTexts = new List<Text3d>();
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -133,33 +133,33 @@ namespace Heteroptera
             DA.GetData("Size", ref size);
             DA.GetData("Location", ref plane);
             DA.GetData("Bake", ref _activate);
-            DA.GetData("Justification", ref mod);
-            mod %= 9;
-            Message = _just[mod].ToString();
-            var bluh = DefAtt;
-            _hasAttribute = DA.GetData("Attribute", ref bluh);
+            DA.GetData("Justification", ref _justification);
+            _justification %= 9;
+            Message = _justifications[_justification].ToString();
+            var attributes = DefAtt;
+            _hasAttribute = DA.GetData("Attribute", ref attributes);
             
-            _atts.Add(bluh);
+            _atts.Add(attributes);
 
-            var te = new TextEntity
+            var textEntity = new TextEntity
             {
                 Plane = plane,
                 PlainText = _txt,
-                Justification = _just[mod],
+                Justification = _justifications[_justification],
                 TextHeight = size,
-                Font = Rfont,
+                Font = _font,
                 MaskEnabled = _mask,
                 MaskUsesViewportColor = true,
                 MaskOffset = size/2,
             };
-            _textentlist.Add(te);
-            var t = new Text3d(_txt, Plane.WorldXY, size)
+            _textEntities.Add(textEntity);
+            var text3d = new Text3d(_txt, Plane.WorldXY, size)
             {
-                FontFace = Rfont.FamilyPlusFaceName
+                FontFace = _font.FamilyPlusFaceName
             };
             var baseheight = 0.0;
             var basewidth = 0.0;
-            switch (mod)
+            switch (_justification)
             {
                 case 0:
                 case 1:
@@ -172,35 +172,35 @@ namespace Heteroptera
                     baseheight = -.5 * size;
                     break;
             }
-            switch (mod)
+            switch (_justification)
             {
                 case 1:
                 case 4:
                 case 7:
-                    basewidth = -.5 * t.BoundingBox.Max.X;
+                    basewidth = -.5 * text3d.BoundingBox.Max.X;
                     break;
                 case 2:
                 case 5:
                 case 8:
-                    basewidth = -1.0 * t.BoundingBox.Max.X;
+                    basewidth = -1.0 * text3d.BoundingBox.Max.X;
                     break;
             }
             plane.Origin = plane.PointAt(basewidth, baseheight);
-            t.TextPlane = plane;
-            distexts.Add(t);
-            c_clip.Union(t.BoundingBox);
-            _justiforms.Add(GetJustifrom(te));
+            text3d.TextPlane = plane;
+            _displayTexts.Add(text3d);
+            _clippingBox.Union(text3d.BoundingBox);
+            _justificationTransforms.Add(GetJustificationTransform(textEntity));
         }
 
-        public override BoundingBox ClippingBox => c_clip;
+        public override BoundingBox ClippingBox => _clippingBox;
 
         protected override void AfterSolveInstance()
         {
             if(_activate)
-            Bakerman(RhinoDoc.ActiveDoc);
+            BakeTexts(RhinoDoc.ActiveDoc);
         }
 
-        private Color bk(Color c)
+        private Color ContrastColor(Color c)
         {
             return c.GetBrightness() < 0.5 ? Color.White : Color.Black;
         }
@@ -209,68 +209,67 @@ namespace Heteroptera
         {
             base.DrawViewportWires(args);
             if (Locked) return;
-            if (!_textentlist.Any()) return;
-            var cs = OnPingDocument().PreviewColourSelected;
+            if (!_textEntities.Any()) return;
+            var selectedColor = OnPingDocument().PreviewColourSelected;
             args.Display.DepthMode=DepthMode.AlwaysInFront;
             if (GetValue(Properties.Resources.Dot_Text,false))
             {
-                var pairs = _textentlist.Select((t, i) => new {loc = t.Plane.Origin, color=_atts[i].ObjectColor, text=t.PlainText});
+                var pairs = _textEntities.Select((t, i) => new {loc = t.Plane.Origin, color=_atts[i].ObjectColor, text=t.PlainText});
                 if (Attributes.Selected)
                 {
                     foreach (var p in pairs)
-                    args.Display.DrawDot(p.loc, p.text, cs, System.Drawing.Color.White);
+                    args.Display.DrawDot(p.loc, p.text, selectedColor, System.Drawing.Color.White);
                 }
                 else
                 {
                     foreach (var p in pairs)
-                    args.Display.DrawDot(p.loc, p.text, p.color, bk(p.color));
+                    args.Display.DrawDot(p.loc, p.text, p.color, ContrastColor(p.color));
                 }
             }
             else if (Attributes.Selected)
-                distexts.Select((t, i) => new {t, c = _atts[i].ObjectColor}).ToList()
-                    .ForEach(i => args.Display.Draw3dText(i.t, cs));
+                _displayTexts.Select((t, i) => new {t, c = _atts[i].ObjectColor}).ToList()
+                    .ForEach(i => args.Display.Draw3dText(i.t, selectedColor));
             else if (GetValue(Properties.Resources.On_Screen, false))
-                _textentlist.Select((t, i) => new{text=t.PlainText, loc=t.Plane.Origin, C=_atts[i].ObjectColor}).ToList()
+                _textEntities.Select((t, i) => new{text=t.PlainText, loc=t.Plane.Origin, C=_atts[i].ObjectColor}).ToList()
                     .ForEach(i => args.Display.Draw2dText(i.text, i.C, i.loc,true));
             else
-                distexts.Select((t, i) => new {t, c = _atts[i].ObjectColor}).ToList()
+                _displayTexts.Select((t, i) => new {t, c = _atts[i].ObjectColor}).ToList()
                     .ForEach(i =>args.Display.Draw3dText(i.t, i.c));
             args.Display.DepthMode = DepthMode.Neutral;
         }
 
-        private Transform GetJustifrom(TextEntity a)
+        private Transform GetJustificationTransform(TextEntity text)
         {
-            var bbox = a.GetBoundingBox(a.Plane);
-            var sz = bbox.Diagonal;
-            var index = (int)a.Justification;
+            var bbox = text.GetBoundingBox(text.Plane);
+            var size = bbox.Diagonal;
+            var index = (int)text.Justification;
             var vz = -((index >> 1) & 3) / 2.0;
             var vy = 1.0 - ((index >> 17) & 3) / 2.0;
-            var filterVector = (Vector3d)(a.Plane.PointAt(sz.X * vz, sz.Y * vy));
-            var transNormal = Transform.Translation(filterVector);
-            return transNormal;
+            var filterVector = (Vector3d)(text.Plane.PointAt(size.X * vz, size.Y * vy));
+            return Transform.Translation(filterVector);
         }
 
         public override void BakeGeometry(RhinoDoc doc, ObjectAttributes att, List<Guid> objIds)
         {
             if (_IsDotText)
-                objIds.AddRange(_textentlist.Select((t, i) => RhinoDoc.ActiveDoc.Objects
+                objIds.AddRange(_textEntities.Select((t, i) => RhinoDoc.ActiveDoc.Objects
                     .AddTextDot(t.PlainText, t.Plane.Origin, att)));
             else
             objIds.AddRange(
-                _textentlist.Select(t => RhinoDoc.ActiveDoc.Objects.AddText(t, att)));
+                _textEntities.Select(t => RhinoDoc.ActiveDoc.Objects.AddText(t, att)));
         }
 
         public override void BakeGeometry(RhinoDoc doc, List<Guid> objIds)
         {
-            objIds.AddRange(Bakerman(doc));
+            objIds.AddRange(BakeTexts(doc));
         }
 
-        private List<Guid> Bakerman(RhinoDoc doc)
+        private List<Guid> BakeTexts(RhinoDoc doc)
         {
             var ids = new List<Guid>();
             ids.AddRange(_IsDotText
-                 ? _textentlist.Select((t, i) => RhinoDoc.ActiveDoc.Objects.AddTextDot(t.PlainText, t.Plane.Origin, _atts[i]))
-                 : _textentlist.Select((t, i) => RhinoDoc.ActiveDoc.Objects.AddText(t, _atts[i])));
+                 ? _textEntities.Select((t, i) => RhinoDoc.ActiveDoc.Objects.AddTextDot(t.PlainText, t.Plane.Origin, _atts[i]))
+                 : _textEntities.Select((t, i) => RhinoDoc.ActiveDoc.Objects.AddText(t, _atts[i])));
             return ids;
         }
     }
