@@ -15,7 +15,7 @@ namespace Heteroptera
     public class Tools_Ovulate : GH_Component, ICounter
     {
         Rectangle3d _histoframe;
-        Vector3d _v;
+        Vector3d _position;
         private RhinoDoc doc;
         public Tools_Ovulate()
             : base("Ovulate", "Ovulate", "Bake separate items ordered in a grid ,you can use a button to ovulate new ones (You can also use F5 key or Grasshopper Timer to refresh the component)\nYou can " +
@@ -91,7 +91,7 @@ namespace Heteroptera
         {
             int control = 0;
             Rectangle3d frame = new Rectangle3d();
-            string st = "";
+            string text = "";
             Da.GetData("Control", ref control);
 
             base.Message = (GetValue("grouptest", true) ? "InGroup by " + ((GetValue("GroupByLayer", false)) ? "Layer" : "Branch") : "NoGroup")
@@ -111,105 +111,104 @@ namespace Heteroptera
                 else
                 {
                     int layerbranchcount = layerNamesTree.Branches.Count;
-                    int branchcount = -1; Count++;
-                    Da.GetData("Text", ref st);
+                    int branchIndex = -1; Count++;
+                    Da.GetData("Text", ref text);
 
-                    int stepCount = 8, dl = 0;
-                    dl = Count % stepCount;
+                    int stepCount = 8, column = 0;
+                    column = Count % stepCount;
                     double scale = frame.Y.Length / 65;
 
-                    var transVector = new Point3d((dl * frame.X.Length), (Count - dl) / stepCount * frame.Y.Length, 0);
-                    var textingPoit = transVector + (Vector3d)frame.Corner(0);
-                    _v = new Vector3d(transVector);
+                    var transVector = new Point3d((column * frame.X.Length), (Count - column) / stepCount * frame.Y.Length, 0);
+                    var textPoint = transVector + (Vector3d)frame.Corner(0);
+                    _position = new Vector3d(transVector);
 
-                    var num = 0;
+                    var itemIndex = 0;
                     var ids = new List<List<Guid>>();
-                    var idBank = new Dictionary<int, List<Guid>>();
-                    var layerIndex = new Dictionary<int, int>();
-                    var layerNames = new Dictionary<int, string>();
+                    var idsByLayer = new Dictionary<int, List<Guid>>();
+                    var namesByLayer = new Dictionary<int, string>();
 
-                    List<Guid> allList = new List<Guid>();
+                    List<Guid> allIds = new List<Guid>();
                     foreach (var branch in geometryTree.Branches)
                     {
-                        var gIdTree = new List<Guid>();
-                        ids.Add(gIdTree); branchcount++; num = 0;
+                        var branchIds = new List<Guid>();
+                        ids.Add(branchIds); branchIndex++; itemIndex = 0;
 
-                        var layernames = new List<string>(); layernames = stringize_list((branchcount < layerbranchcount) ? layerNamesTree.Branches[branchcount] : layerNamesTree.Branches.Last());
-                        var lnCount = layernames.Count; var LastIn = layernames.Last();
+                        var branchLayerNames = ToStrings((branchIndex < layerbranchcount) ? layerNamesTree.Branches[branchIndex] : layerNamesTree.Branches.Last());
+                        var lnCount = branchLayerNames.Count; var lastLayerName = branchLayerNames.Last();
 
                         var curBranch = new List<object>(branch);
                         foreach (var geometry in curBranch)
                         {
-                            string layerNow = (num < lnCount) ? layernames[num] : LastIn;
-                            ObjectAttributes atr = new ObjectAttributes();
-                            var layerIndexa = 0;
-                            if (!string.IsNullOrEmpty(layerNow) && Layer.IsValidName(layerNow))
+                            string layerName = (itemIndex < lnCount) ? branchLayerNames[itemIndex] : lastLayerName;
+                            ObjectAttributes attributes = new ObjectAttributes();
+                            var layerIndex = 0;
+                            if (!string.IsNullOrEmpty(layerName) && Layer.IsValidName(layerName))
                             {
-                                layerIndexa = Tools_Quickbake.layerindex(layerNow);
-                                atr.LayerIndex = layerIndexa;
+                                layerIndex = Tools_Quickbake.layerindex(layerName);
+                                attributes.LayerIndex = layerIndex;
                             }
-                            if (!layerNames.ContainsKey(layerIndexa)) layerNames.Add(layerIndexa, layerNow);
+                            if (!namesByLayer.ContainsKey(layerIndex)) namesByLayer.Add(layerIndex, layerName);
 
-                            var gId = Baker(geometry, atr, Transform.Translation(_v));
-                            gIdTree.Add(gId);
-                            if (!idBank.ContainsKey(layerIndexa)) idBank.Add(layerIndexa, new List<Guid>());
-                            idBank[layerIndexa].Add(gId);
+                            var id = Baker(geometry, attributes, Transform.Translation(_position));
+                            branchIds.Add(id);
+                            if (!idsByLayer.ContainsKey(layerIndex)) idsByLayer.Add(layerIndex, new List<Guid>());
+                            idsByLayer[layerIndex].Add(id);
 
-                            allList.AddRange(gIdTree);
-                            num++;
+                            allIds.AddRange(branchIds);
+                            itemIndex++;
                         }
                         if (GetValue("grouptest", true) && (!GetValue("GroupByLayer", false)))
-                            doc.Groups.Add(string.Format("Ovulate {0}-{1}", Count, branchcount), gIdTree);
+                            doc.Groups.Add(string.Format("Ovulate {0}-{1}", Count, branchIndex), branchIds);
                     }
 
                     if (GetValue("grouptest", true) && GetValue("GroupByLayer", false))
-                        foreach (var item in idBank)
-                            doc.Groups.Add(String.Format("Ovulate {0}-{1}", Count, layerNames[item.Key]), item.Value);
+                        foreach (var item in idsByLayer)
+                            doc.Groups.Add(String.Format("Ovulate {0}-{1}", Count, namesByLayer[item.Key]), item.Value);
 
-                    var totext = st.Replace("_step", Count.ToString("000"));
+                    var stepText = text.Replace("_step", Count.ToString("000"));
 
                     scale = System.Math.Abs(scale);
-                    textingPoit += new Vector3d(4 * scale, 1 * scale, 0);
+                    textPoint += new Vector3d(4 * scale, 1 * scale, 0);
 
                     Da.SetData(1, Count);
-                    Da.SetData(0, _v);
-                    _histoframe = frame; _histoframe.Transform(Transform.Translation(_v));
+                    Da.SetData(0, _position);
+                    _histoframe = frame; _histoframe.Transform(Transform.Translation(_position));
                     Da.SetData(2, _histoframe);
 
-                    var plane = Plane.WorldXY; plane.Translate((Vector3d)textingPoit);
+                    var plane = Plane.WorldXY; plane.Translate((Vector3d)textPoint);
 
                     var rect = _histoframe.ToNurbsCurve();
-                    var txt = new TextEntity { Plane = plane, PlainText = totext, Justification = TextJustification.BottomLeft, TextHeight = scale };
+                    var textEntity = new TextEntity { Plane = plane, PlainText = stepText, Justification = TextJustification.BottomLeft, TextHeight = scale };
 
-                    var rectGoo = new GH_Curve(rect); Guid g2 = new Guid();
-                    rectGoo.BakeGeometry(doc, new ObjectAttributes(), ref g2);
-                    allList.Add(g2);
-                    allList.Add(doc.Objects.AddText(txt));
-                    if (GetValue("GroupAll", false)) Rhino.RhinoDoc.ActiveDoc.Groups.Add(allList);
+                    var rectGoo = new GH_Curve(rect); Guid frameId = new Guid();
+                    rectGoo.BakeGeometry(doc, new ObjectAttributes(), ref frameId);
+                    allIds.Add(frameId);
+                    allIds.Add(doc.Objects.AddText(textEntity));
+                    if (GetValue("GroupAll", false)) Rhino.RhinoDoc.ActiveDoc.Groups.Add(allIds);
                 }
         }
         private static string Format(Color c) => new System.Text.StringBuilder("A").Append(c.A.ToString()).Append("R").Append(c.R.ToString()).Append("G").Append(c.G.ToString()).Append("B").Append(c.B.ToString()).ToString();
         private Guid Baker(object g, ObjectAttributes attrib, Transform transform)
         {
-            var gId = new Guid();
-            string[] baketype = { "Point", "Line", "Rectangle", "Circle", "Curve", "Surface", "Box", "Brep", "Mesh", "" };
-            int gindex = 0; var doc = Rhino.RhinoDoc.ActiveDoc;
-            var T = g.GetType().ToString();
-            var rT = T.Split('_')[1];
-            while ((gindex < 9) && (rT != baketype[gindex])) gindex++;
-            if (gindex == 0) (g as GH_Point).BakeGeometry(doc, attrib, ref gId);
-            else if (gindex == 1) (g as GH_Line).BakeGeometry(doc, attrib, ref gId);
-            else if (gindex == 2) (g as GH_Rectangle).BakeGeometry(doc, attrib, ref gId);
-            else if (gindex == 3) (g as GH_Circle).BakeGeometry(doc, attrib, ref gId);
-            else if (gindex == 4) (g as GH_Curve).BakeGeometry(doc, attrib, ref gId);
-            else if (gindex == 5) (g as GH_Surface).BakeGeometry(doc, attrib, ref gId);
-            else if (gindex == 6) (g as GH_Box).BakeGeometry(doc, attrib, ref gId);
-            else if (gindex == 7) (g as GH_Brep).BakeGeometry(doc, attrib, ref gId);
-            else if (gindex == 8) (g as GH_Mesh).BakeGeometry(doc, attrib, ref gId);
+            var id = new Guid();
+            string[] typeNames = { "Point", "Line", "Rectangle", "Circle", "Curve", "Surface", "Box", "Brep", "Mesh", "" };
+            int typeIndex = 0; var doc = Rhino.RhinoDoc.ActiveDoc;
+            var typeName = g.GetType().ToString();
+            var shortName = typeName.Split('_')[1];
+            while ((typeIndex < 9) && (shortName != typeNames[typeIndex])) typeIndex++;
+            if (typeIndex == 0) (g as GH_Point).BakeGeometry(doc, attrib, ref id);
+            else if (typeIndex == 1) (g as GH_Line).BakeGeometry(doc, attrib, ref id);
+            else if (typeIndex == 2) (g as GH_Rectangle).BakeGeometry(doc, attrib, ref id);
+            else if (typeIndex == 3) (g as GH_Circle).BakeGeometry(doc, attrib, ref id);
+            else if (typeIndex == 4) (g as GH_Curve).BakeGeometry(doc, attrib, ref id);
+            else if (typeIndex == 5) (g as GH_Surface).BakeGeometry(doc, attrib, ref id);
+            else if (typeIndex == 6) (g as GH_Box).BakeGeometry(doc, attrib, ref id);
+            else if (typeIndex == 7) (g as GH_Brep).BakeGeometry(doc, attrib, ref id);
+            else if (typeIndex == 8) (g as GH_Mesh).BakeGeometry(doc, attrib, ref id);
 
-            doc.Objects.Transform(gId, transform, true);
-            return gId;
+            doc.Objects.Transform(id, transform, true);
+            return id;
         }
-        private List<string> stringize_list(List<GH_String> ll) { var kj = new List<string>(); foreach (var ml in ll) { string jk; ml.CastTo(out jk); kj.Add(jk); } return kj; }
+        private List<string> ToStrings(List<GH_String> strings) { var list = new List<string>(); foreach (var goo in strings) { string value; goo.CastTo(out value); list.Add(value); } return list; }
     }
 }
