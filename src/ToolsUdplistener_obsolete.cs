@@ -21,7 +21,7 @@ namespace Heteroptera
         private bool _alreadyListening;
         private GH_Document _currentdoc;
 
-        readonly Dictionary<string,int> bitdic=new Dictionary<string, int>() {{"Self-Engine off",-1},{"Slow",1000},{"Edge",100},{"Fast",20}};
+        readonly Dictionary<string,int> bitrates=new Dictionary<string, int>() {{"Self-Engine off",-1},{"Slow",1000},{"Edge",100},{"Fast",20}};
         readonly int[] ports = {50025, 50060, 50061};
         private int _lastbuffersize;
         private int _lastlisteningport;
@@ -71,26 +71,26 @@ namespace Heteroptera
         {
             base.AddedToDocument(document);
             portval = GetValue("port", 50025);
-            bitrateval = GetValue("bitrate", bitdic["Edge"]);
+            bitrateval = GetValue("bitrate", bitrates["Edge"]);
         }
 
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            var drop1 = Menu_AppendItem(menu, "BitRate").DropDown;
-            foreach (var mydict in bitdic)
-                Menu_AppendItem(drop1, mydict.Key, Menu_Clicked, true, bitrate == mydict.Value);
+            var bitrateMenu = Menu_AppendItem(menu, "BitRate").DropDown;
+            foreach (var entry in bitrates)
+                Menu_AppendItem(bitrateMenu, entry.Key, Menu_Clicked, true, bitrate == entry.Value);
             Menu_AppendSeparator(menu);
-            var drop = Menu_AppendItem(menu, "Port").DropDown;
+            var portMenu = Menu_AppendItem(menu, "Port").DropDown;
             Menu_AppendSeparator(menu);              
             foreach (var p in ports)
-                Menu_AppendItem(drop, p.ToString(), portsel, true, port == p);
-            Menu_AppendTextItem(drop, port.ToString(), Keydown, null, true);
+                Menu_AppendItem(portMenu, p.ToString(), PortClicked, true, port == p);
+            Menu_AppendTextItem(portMenu, port.ToString(), Keydown, null, true);
             
             
         }
 
-        private void portsel(object sender, EventArgs e)
+        private void PortClicked(object sender, EventArgs e)
         {
            
                 port = Convert.ToInt32(sender.ToString());
@@ -99,7 +99,7 @@ namespace Heteroptera
         }
         private void Menu_Clicked(object sender, EventArgs e)
         {
-            bitrate = bitdic[sender.ToString()];
+            bitrate = bitrates[sender.ToString()];
         }
 
         private void Keydown(GH_MenuTextBox sender, KeyEventArgs e)
@@ -151,13 +151,13 @@ namespace Heteroptera
                         var message = _theMessage.Split(';');
                         if (message[0].Length > 0)
                         {
-                            var gravity = new Vector3d(-Dob(message[0]), -Dob(message[1]), Dob(message[2]));
+                            var gravity = new Vector3d(-ParseDouble(message[0]), -ParseDouble(message[1]), ParseDouble(message[2]));
                             //camera plane
-                            var x = (Math.PI/2.0) - Dob(message[3]);
-                            var y = -Dob(message[4]);
+                            var x = (Math.PI/2.0) - ParseDouble(message[3]);
+                            var y = -ParseDouble(message[4]);
                             var camx = new Vector3d(Math.Cos(x)*Math.Cos(y),Math.Sin(x)*Math.Cos(y),Math.Sin(y));
                             var camy = new Vector3d(Math.Cos(x), Math.Sin(x), 0);
-                            var theta = Dob(message[5]);
+                            var theta = ParseDouble(message[5]);
                             var camyR=Vector3d.CrossProduct(camx,Vector3d.ZAxis);
                             camyR.Rotate(theta,camx);
                             var camPlane=new Plane(Point3d.Origin,camyR,camx);
@@ -165,7 +165,7 @@ namespace Heteroptera
                             da.SetData(1, camy);
                             da.SetData(2, camPlane);
                         
-                            var light = Dob(message[6]);
+                            var light = ParseDouble(message[6]);
 
                             light = Math.Pow(light, 0.3)/20.0;
                             da.SetData(3, light);
@@ -173,7 +173,7 @@ namespace Heteroptera
                             var pts = new List<Point3d>();
                             while (n < 35 && message[n] == "true")
                             {
-                                pts.Add(new Point3d(Dob(message[n + 1]), 1 - Dob(message[n + 2]), 0));
+                                pts.Add(new Point3d(ParseDouble(message[n + 1]), 1 - ParseDouble(message[n + 2]), 0));
                                 n += 3;
                             }
                             da.SetDataList(4, pts);
@@ -204,7 +204,7 @@ namespace Heteroptera
         }
 
 
-        private double Dob(string s)
+        private double ParseDouble(string s)
         {
             return Convert.ToDouble(s, CultureInfo.InvariantCulture);
         }
@@ -231,12 +231,12 @@ namespace Heteroptera
                 {
                     if (_udpSock != null)
                     {
-                        var ss = (Socket) iar.AsyncState;
+                        var socket = (Socket) iar.AsyncState;
 
-                        if (ss == _udpSock)
+                        if (socket == _udpSock)
                         {
-                            EndPoint noname = new IPEndPoint(IPAddress.Any, 0);
-                            var len = ss.EndReceiveFrom(iar, ref noname);
+                            EndPoint remote = new IPEndPoint(IPAddress.Any, 0);
+                            var len = socket.EndReceiveFrom(iar, ref remote);
 
                             var newBuffer = new byte[len];
                             Array.Copy(_buffer, newBuffer, len);
@@ -245,7 +245,7 @@ namespace Heteroptera
                             EndPoint ep = new IPEndPoint(IPAddress.Any, 0);
                             _udpSock.BeginReceiveFrom(_buffer, 0, _buffer.Length, SocketFlags.None, ref ep, DoReceiveFrom,
                                 _udpSock);
-                            UpdateSliders();
+                            ReadMessage();
                         }
                     }
                 }
@@ -305,7 +305,7 @@ namespace Heteroptera
             _currentdoc = null;
         }
 
-        private void UpdateSliders()
+        private void ReadMessage()
         {
             if (_buffer != null)
                 _theMessage = Encoding.ASCII.GetString(_buffer, 0, _lastbuffersize);
