@@ -17,7 +17,7 @@ namespace Heteroptera
     public class Ovulataion_OBSOLETE : GH_Component, ICounter
     {
         private Rectangle3d _histoframe;
-        private Vector3d _v;
+        private Vector3d _position;
         private RhinoDoc doc;
 
         public Ovulataion_OBSOLETE()
@@ -134,133 +134,133 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess Da)
         {
             //Setting Parameters
-            int reset = 0;
-            Rectangle3d rec = new Rectangle3d();
-            string s = "";
+            int control = 0;
+            Rectangle3d frame = new Rectangle3d();
+            string text = "";
 
             //Control mods
-            Da.GetData("Control", ref reset);
+            Da.GetData("Control", ref control);
 
             //Solution message, no group - group by layer - group by branch
-            string groupmode = GetValue("grouptest", true) ? "InGroup by " + (this.GetValue("GroupByLayer", false) ? "Layer" : "Branch") : "NoGroup";
-            string control = "\n Control: " + (reset == 1 ? "Reset" : (reset == 2 ? "Hold" : "Edge"));
-            Message = groupmode + control;
+            string groupMessage = GetValue("grouptest", true) ? "InGroup by " + (this.GetValue("GroupByLayer", false) ? "Layer" : "Branch") : "NoGroup";
+            string controlMessage = "\n Control: " + (control == 1 ? "Reset" : (control == 2 ? "Hold" : "Edge"));
+            Message = groupMessage + controlMessage;
 
             //Clean the counter !
-            if (reset == 1 || (m_attributes as AttCounterButt).Reset)
+            if (control == 1 || (m_attributes as AttCounterButt).Reset)
                 Count = 0;
 
             //the geometry to bake
-            GH_Structure<IGH_GeometricGoo> goo;
-            Da.GetDataTree(0, out goo);
+            GH_Structure<IGH_GeometricGoo> geometryTree;
+            Da.GetDataTree(0, out geometryTree);
 
             //new function layer for objs
-            GH_Structure<GH_String> bakeLayerName = new GH_Structure<GH_String>();
-            Da.GetDataTree(1, out bakeLayerName);
+            GH_Structure<GH_String> layerNamesTree = new GH_Structure<GH_String>();
+            Da.GetDataTree(1, out layerNamesTree);
 
-            if (bakeLayerName.DataCount < 1)
-                bakeLayerName.Append(new GH_String("Ovulation"));
+            if (layerNamesTree.DataCount < 1)
+                layerNamesTree.Append(new GH_String("Ovulation"));
 
             //displacement mode and baking new geometry
-            if (reset == 2 || (m_attributes as AttCounterButt).Activate)
+            if (control == 2 || (m_attributes as AttCounterButt).Activate)
             {
 
 
-                if (!Da.GetData(2, ref rec)) //iteration frame size
+                if (!Da.GetData(2, ref frame)) //iteration frame size
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Use a Rectangle as boundary");
                     return;
                 };
 
                 //compare inputs
-                int bc = bakeLayerName.Branches.Count;
-                int idx = -1;
+                int layerBranchCount = layerNamesTree.Branches.Count;
+                int branchIndex = -1;
 
                 Count++;
-                Da.GetData("Text", ref s);
+                Da.GetData("Text", ref text);
 
                 //calculate new location for the geometry(bounding box, trns vctor)
                 //Grid creation and position detection
-                int number = 8, position = 0;
-                position = Count % number;
-                double h = rec.Y.Length / 65;
+                int cellsPerRow = 8, column = 0;
+                column = Count % cellsPerRow;
+                double h = frame.Y.Length / 65;
 
-                Point3d new_frame = new Point3d(position * rec.X.Length, (Count - position) / number * rec.Y.Length, 0); //grid cell size
-                Point3d nxt_txt_center = new_frame + rec.Corner(0);
-                this._v = new Vector3d(new_frame);
+                Point3d new_frame = new Point3d(column * frame.X.Length, (Count - column) / cellsPerRow * frame.Y.Length, 0); //grid cell size
+                Point3d nxt_txt_center = new_frame + frame.Corner(0);
+                this._position = new Vector3d(new_frame);
 
 
                 //list of all baked geometries
-                int j = 0;
+                int itemIndex = 0;
 
-                List<List<Guid>> groupBra = new List<List<Guid>>();
-                Dictionary<int, List<Guid>> groupLay = new Dictionary<int, List<Guid>>();
-                Dictionary<int, string> Lname = new Dictionary<int, string>();
-                List<Guid> oldG = new List<Guid>();
-                foreach (var bra in goo.Branches)
+                List<List<Guid>> branchGroups = new List<List<Guid>>();
+                Dictionary<int, List<Guid>> layerGroups = new Dictionary<int, List<Guid>>();
+                Dictionary<int, string> namesByLayer = new Dictionary<int, string>();
+                List<Guid> allIds = new List<Guid>();
+                foreach (var branch in geometryTree.Branches)
                 {
                     List<Guid> idList = new List<Guid>();
-                    groupBra.Add(idList);
+                    branchGroups.Add(idList);
 
-                    idx++;
-                    j = 0;
+                    branchIndex++;
+                    itemIndex = 0;
 
-                    var curL = stringize_list((idx < bc) ? bakeLayerName.Branches[idx] : bakeLayerName.Branches.Last());
-                    int curL_count = curL.Count;
-                    string curL_last = curL.Last();
+                    var branchLayerNames = ToStrings((branchIndex < layerBranchCount) ? layerNamesTree.Branches[branchIndex] : layerNamesTree.Branches.Last());
+                    int layerNameCount = branchLayerNames.Count;
+                    string lastLayerName = branchLayerNames.Last();
 
                     //item
-                    var sample = new List<object>(bra);
+                    var sample = new List<object>(branch);
 
-                    foreach (var item_b in sample)
+                    foreach (var item in sample)
                     {
-                        string layername = (j < curL_count) ? curL[j] : curL_last;
+                        string layername = (itemIndex < layerNameCount) ? branchLayerNames[itemIndex] : lastLayerName;
 
                         //Relate baking and layer name
 
-                        ObjectAttributes baklay = new ObjectAttributes();
-                        int layidx = 0;
+                        ObjectAttributes attributes = new ObjectAttributes();
+                        int layerIndex = 0;
                         if (!string.IsNullOrEmpty(layername) && Layer.IsValidName(layername))
                         {
-                            layidx = Tools_QuickBake.GetLayerindex(layername, doc);
-                            baklay.LayerIndex = layidx;
+                            layerIndex = Tools_QuickBake.GetLayerindex(layername, doc);
+                            attributes.LayerIndex = layerIndex;
                         }
 
-                        Guid item_guid = Baker(item_b, baklay, Transform.Translation(_v));
-                        idList.Add(item_guid); //list of guid per branch
+                        Guid id = Baker(item, attributes, Transform.Translation(_position));
+                        idList.Add(id); //list of guid per branch
 
-                        if (!groupLay.ContainsKey(layidx))
+                        if (!layerGroups.ContainsKey(layerIndex))
                         {
-                            groupLay.Add(layidx, new List<Guid>());
-                            Lname[layidx] = layername;
+                            layerGroups.Add(layerIndex, new List<Guid>());
+                            namesByLayer[layerIndex] = layername;
                         }
-                        groupLay[layidx].Add(item_guid);
+                        layerGroups[layerIndex].Add(id);
 
-                        oldG.AddRange(idList);
-                        j++;
+                        allIds.AddRange(idList);
+                        itemIndex++;
                     }
                     if (GetValue("grouptest", true) && !this.GetValue("GroupByLayer", false))
-                        doc.Groups.Add(String.Format("Ovulate {0}-{1}", Count, idx), idList);
+                        doc.Groups.Add(String.Format("Ovulate {0}-{1}", Count, branchIndex), idList);
                 }
 
                 if (GetValue("grouptest", true) && this.GetValue("GroupByLayer", false))
-                    foreach (var gro in groupLay)
-                        doc.Groups.Add(String.Format("Ovulate {0}-{1}", Count, Lname[gro.Key]), gro.Value);
+                    foreach (var layerGroup in layerGroups)
+                        doc.Groups.Add(String.Format("Ovulate {0}-{1}", Count, namesByLayer[layerGroup.Key]), layerGroup.Value);
 
                 //Number count
                 double scale = h;
-                string num = s.Replace("_step", Count.ToString("000"));
+                string stepText = text.Replace("_step", Count.ToString("000"));
 
                 scale = Math.Abs(scale);
                 nxt_txt_center += new Vector3d(4 * scale, scale, 0);
 
                 //setting output data
                 Da.SetData(1, Count);
-                Da.SetData(0, this._v);
+                Da.SetData(0, this._position);
 
                 ///boundary box visualization
-                _histoframe = rec;
-                _histoframe.Transform(Transform.Translation(_v));
+                _histoframe = frame;
+                _histoframe.Transform(Transform.Translation(_position));
                 Da.SetData(2, _histoframe);
 
                 //Bake step 
@@ -272,18 +272,18 @@ namespace Heteroptera
                 TextEntity textEntity = new TextEntity
                 {
                     Plane = plane,
-                    PlainText = num,
+                    PlainText = stepText,
                     Justification = TextJustification.BottomLeft,
                     TextHeight = scale,
                 };
                 var frame_goo = new GH_Curve(frame_curv);
-                var gh_line_guid = new Guid();
-                frame_goo.BakeGeometry(doc, new ObjectAttributes(), ref gh_line_guid);
-                oldG.Add(gh_line_guid);
-                oldG.Add(doc.Objects.AddText(textEntity));
+                var frameId = new Guid();
+                frame_goo.BakeGeometry(doc, new ObjectAttributes(), ref frameId);
+                allIds.Add(frameId);
+                allIds.Add(doc.Objects.AddText(textEntity));
 
                 if (GetValue("GroupAll", false))
-                    RhinoDoc.ActiveDoc.Groups.Add(oldG);
+                    RhinoDoc.ActiveDoc.Groups.Add(allIds);
 
             }
         }
@@ -299,51 +299,51 @@ namespace Heteroptera
 
             Guid guid = new Guid();
 
-            string[] geom = new string[] { "Point", "Line", "Rectangle", "Circle", "Curve", "Surface", "Box", "Brep", "Mesh", ""};
-            int n = 0;
+            string[] typeNames = new string[] { "Point", "Line", "Rectangle", "Circle", "Curve", "Surface", "Box", "Brep", "Mesh", ""};
+            int typeIndex = 0;
             RhinoDoc doc = RhinoDoc.ActiveDoc;
 
-            string x = g.GetType().ToString();
-            string y = x.Split('_')[1];
-            while (n < 9 && y != geom[n])
-                n++;
+            string typeName = g.GetType().ToString();
+            string shortName = typeName.Split('_')[1];
+            while (typeIndex < 9 && shortName != typeNames[typeIndex])
+                typeIndex++;
 
-            if (n == 0)
+            if (typeIndex == 0)
                 (g as GH_Point).BakeGeometry(doc, attrib, ref guid);
 
-            else if (n == 1)
+            else if (typeIndex == 1)
                 (g as GH_Line).BakeGeometry(doc, attrib, ref guid);
 
-            else if (n == 2)
+            else if (typeIndex == 2)
                 (g as GH_Rectangle).BakeGeometry(doc, attrib, ref guid);
 
-            else if (n == 3)
+            else if (typeIndex == 3)
                 (g as GH_Circle).BakeGeometry(doc, attrib, ref guid);
 
-            else if (n == 4)
+            else if (typeIndex == 4)
                 (g as GH_Curve).BakeGeometry(doc, attrib, ref guid);
 
-            else if (n == 5)
+            else if (typeIndex == 5)
                 (g as GH_Surface).BakeGeometry(doc, attrib, ref guid);
 
-            else if (n == 6)
+            else if (typeIndex == 6)
                 (g as GH_Box).BakeGeometry(doc, attrib, ref guid);
 
-            else if (n == 7)
+            else if (typeIndex == 7)
                 (g as GH_Brep).BakeGeometry(doc, attrib, ref guid);
 
-            else if (n == 8)
+            else if (typeIndex == 8)
                 (g as GH_Mesh).BakeGeometry(doc, attrib, ref guid);
 
             doc.Objects.Transform(guid, transform, true);
             return guid;
         }
 
-        private List<string> stringize_list(List<GH_String> pk)
+        private List<string> ToStrings(List<GH_String> strings)
         {
             List<string> names = new List<string>();
 
-            foreach (IGH_Goo item in pk)
+            foreach (IGH_Goo item in strings)
             {
                 string value;
                 item.CastTo<string>(out value);
