@@ -236,7 +236,7 @@ namespace Heteroptera {
                         Rhino.RhinoDoc.ActiveDoc.Groups.Add($"Ovulate {Count}-{namesByLayer[kvp.Key]}", kvp.Value);
 
                 // bake text frame
-                var textout = text.Replace("_step", Count.ToString("000"));
+                var stepText = text.Replace("_step", Count.ToString("000"));
                 charheight = Math.Abs(charheight);
                 location += new Vector3d(4 * charheight, charheight, 0);
                 Da.SetData(1, Count);
@@ -251,7 +251,7 @@ namespace Heteroptera {
                 var crvframe = _histoframe.ToNurbsCurve();
                 var textentity = new Rhino.Geometry.TextEntity {
                     Plane = textplane,
-                    Text = textout,
+                    Text = stepText,
                     Justification = Rhino.Geometry.TextJustification.BottomLeft,
                     FontIndex = Rhino.RhinoDoc.ActiveDoc.Fonts.FindOrCreate("Arial", false, false),
                     TextHeight = charheight

@@ -110,7 +110,7 @@ namespace Heteroptera
                 if (!Da.GetData(2, ref frame)) AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Use a Rectangle as boundary");
                 else
                 {
-                    int layerbranchcount = layerNamesTree.Branches.Count;
+                    int layerBranchCount = layerNamesTree.Branches.Count;
                     int branchIndex = -1; Count++;
                     Da.GetData("Text", ref text);
 
@@ -133,13 +133,13 @@ namespace Heteroptera
                         var branchIds = new List<Guid>();
                         ids.Add(branchIds); branchIndex++; itemIndex = 0;
 
-                        var branchLayerNames = ToStrings((branchIndex < layerbranchcount) ? layerNamesTree.Branches[branchIndex] : layerNamesTree.Branches.Last());
-                        var lnCount = branchLayerNames.Count; var lastLayerName = branchLayerNames.Last();
+                        var branchLayerNames = ToStrings((branchIndex < layerBranchCount) ? layerNamesTree.Branches[branchIndex] : layerNamesTree.Branches.Last());
+                        var layerNameCount = branchLayerNames.Count; var lastLayerName = branchLayerNames.Last();
 
                         var curBranch = new List<object>(branch);
                         foreach (var geometry in curBranch)
                         {
-                            string layerName = (itemIndex < lnCount) ? branchLayerNames[itemIndex] : lastLayerName;
+                            string layerName = (itemIndex < layerNameCount) ? branchLayerNames[itemIndex] : lastLayerName;
                             ObjectAttributes attributes = new ObjectAttributes();
                             var layerIndex = 0;
                             if (!string.IsNullOrEmpty(layerName) && Layer.IsValidName(layerName))
