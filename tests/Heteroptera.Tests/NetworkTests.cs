@@ -165,7 +165,7 @@ namespace Heteroptera.Tests
         [Fact]
         public void PathFinderWalksAlongTheCurve()
         {
-            var s = new Script("p = SimpleNetwork", "p.P = {0,0,0}; {1,0,0}; {2,0,0}; {1,1,0}", "p.1 = 1; 3 | 0; 2 | 1 | 0",
+            var s = new Script("p = NetworkPathFinder", "p.P = {0,0,0}; {1,0,0}; {2,0,0}; {1,1,0}", "p.1 = 1; 3 | 0; 2 | 1 | 0",
                 "p.C = line {0,0,0} {2,0,0}", "solve");
             Assert.Equal(new[] { "{0} 0; 1; 2" }, s.Out("p", "I"));
             // the end is out of reach: the walk stops where no link is left and keeps what it walked

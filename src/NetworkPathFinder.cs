@@ -11,9 +11,9 @@ using Rhino.Geometry;
 
 namespace Heteroptera
 {
-    public class SimpleNetwork : GH_Component
+    public class NetworkPathFinder : GH_Component
     {
-        public SimpleNetwork()
+        public NetworkPathFinder()
             : base("Network Path Finder", "PathFinder",
                 "Find the closest path in network related to the given curved",
                 Resources.HeteroTitle, Resources.NetSub)
