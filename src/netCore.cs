@@ -251,9 +251,9 @@ namespace Heteroptera
 				_topo = new List<List<Int32>>();
 				for (Int32 i = 0; i < value.Count; i++)
 				{
-					List<Int32> newFluffy = value[i].ToList();
-					newFluffy.Sort();
-					_topo.Add(newFluffy);
+					List<Int32> sorted = value[i].ToList();
+					sorted.Sort();
+					_topo.Add(sorted);
 				}
 				if (_ct == null)
 					_ct = P2C(_topo);
@@ -296,48 +296,48 @@ namespace Heteroptera
 			return res;
 		}
 
-		internal HcSet AngleSort(List<Point3d> nodes, Plane PL, AngelSortType type)
+		internal HalfConSet AngleSort(List<Point3d> nodes, Plane PL, AngelSortType type)
 		{
-			SetPlaneHolder SPH;
+			SetPlaneHolder setPlane;
 			switch (type)
 			{
 				case AngelSortType.Flat:
-					SPH = SetFlatPlane;
+					setPlane = SetFlatPlane;
 					break;
 
 				case AngelSortType.Spherical:
-					SPH = SetSphericalPlane;
+					setPlane = SetSphericalPlane;
 					break;
 
 				case AngelSortType.Terrain:
-					SPH = SetTerrainPlane;
+					setPlane = SetTerrainPlane;
 					break;
 
 				default:
-					SPH = SetConcaveTerrainPlane;
+					setPlane = SetConcaveTerrainPlane;
 					break;
 			}
 
-			HcSet HS = GetHalfSet(HalfSrotType.Random, true);
-			var lk = nodes.GetEnumerator();
-			var vv = HS.PC;
-			foreach (List<HalfCon> ndn in vv)
+			HalfConSet HS = GetHalfSet(HalfSrotType.Random, true);
+			var nodeEnumerator = nodes.GetEnumerator();
+			var halvesByNode = HS.PC;
+			foreach (List<HalfCon> halves in halvesByNode)
 			{
-				lk.MoveNext();
-				Point3d p = lk.Current;
-				Plane bp = SPH(p, PL, ndn.Select(i => nodes[i.Head]).ToList());
-				foreach (HalfCon h in ndn)
+				nodeEnumerator.MoveNext();
+				Point3d p = nodeEnumerator.Current;
+				Plane plane = setPlane(p, PL, halves.Select(i => nodes[i.Head]).ToList());
+				foreach (HalfCon h in halves)
 				{
 					double a, b;
-					bp.ClosestParameter(nodes[h.Head], out a, out b);
+					plane.ClosestParameter(nodes[h.Head], out a, out b);
 					h.t = Math.Atan2(b, a);
 				}
-				ndn.Sort(new anglesort());
+				halves.Sort(new anglesort());
 			}
 
 			foreach (HalfCon h in HS)
 			{
-				List<HalfCon> lst = vv[h.Head];
+				List<HalfCon> lst = halvesByNode[h.Head];
 				int n = lst.IndexOf(h.Pair);
 				if (n == 0)
 					n = lst.Count - 1;
@@ -345,7 +345,7 @@ namespace Heteroptera
 					n--;
 				h.LeftSide = lst[n];
 			}
-			lk.Dispose();
+			nodeEnumerator.Dispose();
 			return HS;
 		}
 
@@ -403,22 +403,22 @@ namespace Heteroptera
 
 			c = c.Where(i => i.IsNormal).OrderBy(k => k.A).ThenBy(f => f.B).ToList();
 
-			foreach (TCon newton in c)
+			foreach (TCon con in c)
 			{
-				dic[newton.A].Add(newton.B);
-				dic[newton.B].Add(newton.A);
+				dic[con.A].Add(con.B);
+				dic[con.B].Add(con.A);
 			}
 
 			dic.Keys.ToList().ForEach(i => dic[i].Sort());
 
-			List<List<Int32>> ty = new List<List<Int32>>();
+			List<List<Int32>> topology = new List<List<Int32>>();
 			Int32 max = dic.Keys.Max() + 1;
 			for (int i = 0; i < max; i++)
 			{
-				ty.Add(dic.ContainsKey(i) ? dic[i] : new List<Int32>());
+				topology.Add(dic.ContainsKey(i) ? dic[i] : new List<Int32>());
 			}
 
-			return ty;
+			return topology;
 		}
 
 		/// <summary>
@@ -429,8 +429,7 @@ namespace Heteroptera
 		public static List<List<Int32>> C2P(IEnumerable<TCon> ct)
 		{
 			Int32 n = ct.Max(i => i.B) + 1;
-			var p = C2P(ct, n);
-			return p;
+			return C2P(ct, n);
 		}
 
 		/// <summary>
@@ -577,16 +576,16 @@ namespace Heteroptera
 			Int32 id = 0;
 			foreach (Curve crv in cu)
 			{
-				TCon ct = Finder(id, ref nodes, crv.PointAtStart, crv.PointAtEnd, tolerance);
-				if (cd.ContainsKey(ct))
+				TCon con = Finder(id, ref nodes, crv.PointAtStart, crv.PointAtEnd, tolerance);
+				if (cd.ContainsKey(con))
 					continue;
 				id++;
-				cd.Add(ct, crv);
+				cd.Add(con, crv);
 			}
 			Nodes3d = new Point3dList(nodes);
-			netCore ni = new netCore(cd.Keys.ToList());
-			ni.ToInterNet(nodes);
-			return ni;
+			netCore net = new netCore(cd.Keys.ToList());
+			net.ToInterNet(nodes);
+			return net;
 		}
 
 		/// <summary>
@@ -596,7 +595,7 @@ namespace Heteroptera
 		private List<List<Int32>> GetCC()
 		{
 			List<List<Int32>> res = new List<List<Int32>>();
-			HcSet hs = GetHalfSet(HalfSrotType.Basic, false);
+			GetHalfSet(HalfSrotType.Basic, false);
 			Ct.ForEach(i => res.Add(i.Half.Nexts.Concat(i.Half.Pair.Nexts).Select(a => a.Con).ToList()));
 			return res;
 		}
@@ -607,9 +606,9 @@ namespace Heteroptera
 		/// <param name="SortType">Select the algorithm to be used. User can use 'Random' in most situation.</param>
 		/// <param name="CullSingles">Cull the connections that not able to integrate into regions</param>
 		/// <returns>HalfConSet with all elements required</returns>
-		public HcSet GetHalfSet(HalfSrotType SortType, Boolean CullSingles)
+		public HalfConSet GetHalfSet(HalfSrotType SortType, Boolean CullSingles)
 		{
-			HcSet HS = new HcSet();
+			HalfConSet HS = new HalfConSet();
 			List<TCon> c = CullSingles ? GetNormalTcons() : Ct;
 			switch (SortType)
 			{
@@ -629,9 +628,9 @@ namespace Heteroptera
 			HS.PC = AdjacentHalf;
 			foreach (HalfCon hh in HS)
 			{
-				List<HalfCon> cobras = AdjacentHalf[hh.Head].ToList();
-				cobras.Remove(hh.Pair);
-				hh.UpdateNexts(cobras);
+				List<HalfCon> nexts = AdjacentHalf[hh.Head].ToList();
+				nexts.Remove(hh.Pair);
+				hh.UpdateNexts(nexts);
 			}
 			return HS;
 		}
@@ -642,24 +641,22 @@ namespace Heteroptera
 		/// <returns>A list of Tcons in random</returns>
 		private List<TCon> GetNormalTcons()
 		{
-			HcSet hs = Get_Shuffle_HalfSet();
+			HalfConSet hs = Get_Shuffle_HalfSet();
 			Queue<HalfCon> qu = new Queue<HalfCon>(hs.Where(i => i.Tc.Type == ConType.Utmost));
 			while (qu.Any())
 			{
-				HalfCon cul = qu.Dequeue();
+				HalfCon outer = qu.Dequeue();
 				try
 				{
-					HalfCon nn = cul.Nexts.Single(i => i.Tc.Type == ConType.Edge);
-					nn.Tc.Type = ConType.Lace;
-					qu.Enqueue(nn);
+					HalfCon next = outer.Nexts.Single(i => i.Tc.Type == ConType.Edge);
+					next.Tc.Type = ConType.Lace;
+					qu.Enqueue(next);
 				}
 				catch (Exception)
 				{
 				}
 			}
-			List<TCon> res;
-			res = _ct.Where(i => i.Type == ConType.Edge).ToList();
-			return res;
+			return _ct.Where(i => i.Type == ConType.Edge).ToList();
 		}
 
 		/// <summary>
@@ -701,22 +698,22 @@ namespace Heteroptera
 		public List<List<Int32>> Topology_CR(Boolean Sift)
 		{
 			var RC = new List<List<Int32>>();
-			foreach (TCon TT in Ct)
+			foreach (TCon con in Ct)
 			{
-				if (TT.Half == null)
+				if (con.Half == null)
 				{
 					if (Sift) RC.Add(new List<Int32> {-1, -1});
 					continue;
 				}
-				List<Int32> ttt = new List<Int32>();
-				Int32 t = TT.Half.Region?.ID ?? -1;
+				List<Int32> regions = new List<Int32>();
+				Int32 t = con.Half.Region?.ID ?? -1;
 				if (Sift || t != -1)
-					ttt.Add(t);
-				t = TT.Half.Pair.Region?.ID ?? -1;
+					regions.Add(t);
+				t = con.Half.Pair.Region?.ID ?? -1;
 				if (Sift || t != -1)
-					ttt.Add(t);
+					regions.Add(t);
 
-				RC.Add(ttt);
+				RC.Add(regions);
 			}
 			return RC;
 		}
@@ -751,15 +748,15 @@ namespace Heteroptera
 
 			for (Int32 i = 0; i < _topo.Count; i++)
 			{
-				List<Int32> point = _topo[i];
+				List<Int32> neighbors = _topo[i];
 				try
 				{
-					res.AppendRange(point.Select(x => InterNodes[x].Goo), InterNodes[i].ToPath());
+					res.AppendRange(neighbors.Select(x => InterNodes[x].Goo), InterNodes[i].ToPath());
 				}
 				catch (Exception e)
 				{
 					throw new Exception(string.Format("{0}\n\n{1}\n{2}\n", e.Message, InterNodes.Count, i) +
-					Report(point));
+					Report(neighbors));
 				}
 			}
 			
@@ -776,7 +773,7 @@ namespace Heteroptera
 		/// Create a random completed HalfCon network
 		/// </summary>
 		/// <returns>A randomly generated HalfCon network set</returns>
-		public HcSet Get_Shuffle_HalfSet() => GetHalfSet(HalfSrotType.Random, false);
+		public HalfConSet Get_Shuffle_HalfSet() => GetHalfSet(HalfSrotType.Random, false);
 
 		/// <summary>
 		/// Remove unwanted particles in a half set
@@ -804,9 +801,9 @@ namespace Heteroptera
 		public static List<Int32> Indexer<T, Q>(List<T> kk, Func<T, Q> f, out List<Q> zz)
 		{
 			zz = kk.Select(f).ToList();
-			var zd = zz.Distinct().ToList();
-			zd.Sort();
-			return zz.Select(i => zd.IndexOf(i)).ToList();
+			var distinct = zz.Distinct().ToList();
+			distinct.Sort();
+			return zz.Select(i => distinct.IndexOf(i)).ToList();
 		}
 
 		/// <summary>
@@ -820,10 +817,10 @@ namespace Heteroptera
 		public static List<Int32> Indexer<T, Q>(List<T> kk, Func<T, Q> f)
 		{
 			var k = kk.Select(f);
-			var zd = k.Distinct().ToList();
-			zd.Sort();
+			var distinct = k.Distinct().ToList();
+			distinct.Sort();
 
-			return k.Select(i => zd.IndexOf(i)).ToList();
+			return k.Select(i => distinct.IndexOf(i)).ToList();
 		}
 
 		/// <summary>
@@ -878,17 +875,17 @@ namespace Heteroptera
 		public static Int32 Maxindex(IEnumerable<double> k)
 		{
 			var vs = k.ToList();
-			var bres = vs.First();
-			var dif = 0;
+			var max = vs.First();
+			var maxIndex = 0;
 			for (int i = 0; i < vs.Count(); i++)
 			{
-				if (vs[i] > bres)
+				if (vs[i] > max)
 				{
-					bres = vs[i];
-					dif = i;
+					max = vs[i];
+					maxIndex = i;
 				}
 			}
-			return dif;
+			return maxIndex;
 		}
 
 		/// <summary>
@@ -898,9 +895,9 @@ namespace Heteroptera
 		/// <returns>Connection Topology</returns>
 		public static List<TCon> P2C(IEnumerable<IEnumerable<Int32>> p)
 		{
-			IEnumerable<Int32> iis = Enumerable.Range(0, p.Count());
-			var where = p.Zip(iis, (a, b) => new NumberedValue<IEnumerable<Int32>, int>(a, b)).ToDictionary(i => i.Number, i => i.Value);
-			return P2C(where);
+			IEnumerable<Int32> indices = Enumerable.Range(0, p.Count());
+			var byIndex = p.Zip(indices, (a, b) => new NumberedValue<IEnumerable<Int32>, int>(a, b)).ToDictionary(i => i.Number, i => i.Value);
+			return P2C(byIndex);
 		}
 
 		/// <summary>
@@ -916,13 +913,13 @@ namespace Heteroptera
 			Int32 n = 0;
 			foreach (Int32 i in vs)
 			{
-				List<Int32> lk = p[i].ToList();
-				lk.Sort();
-				foreach (Int32 va in lk)
+				List<Int32> neighbors = p[i].ToList();
+				neighbors.Sort();
+				foreach (Int32 neighbor in neighbors)
 				{
-					if (i >= va) continue;
+					if (i >= neighbor) continue;
 
-					TCon con = new TCon(n++, i, va) {Type = (p[i].Count() == 1 || p[va].Count() == 1) ? ConType.Utmost : ConType.Edge};
+					TCon con = new TCon(n++, i, neighbor) {Type = (p[i].Count() == 1 || p[neighbor].Count() == 1) ? ConType.Utmost : ConType.Edge};
 
 					nc.Add(con);
 				}
@@ -939,11 +936,11 @@ namespace Heteroptera
 		public static List<List<Int32>> P2P(GH_Structure<GH_Integer> a)
 		{
 			List<List<Int32>> cp = new List<List<Int32>>();
-			Int32 zu = a.Paths.Select(i => i.Indices.Last()).Max();
-			for (Int32 i = 0; i <= zu; i++)
+			Int32 maxIndex = a.Paths.Select(i => i.Indices.Last()).Max();
+			for (Int32 i = 0; i <= maxIndex; i++)
 				cp.Add(new List<Int32>());
-			foreach (GH_Path ins in a.Paths)
-				cp[ins.Indices.Last()].AddRange(a.EnsurePath(ins).Select(j => j.Value));
+			foreach (GH_Path path in a.Paths)
+				cp[path.Indices.Last()].AddRange(a.EnsurePath(path).Select(j => j.Value));
 			return cp;
 		}
 
@@ -977,8 +974,7 @@ namespace Heteroptera
 				}
 			}
 			Types = CR.Select(i => i.Count).ToList();
-			var RC = RegBank.Select(i => i.Chain.Select(h => h.Con).ToList()).ToList();
-			return RC;
+			return RegBank.Select(i => i.Chain.Select(h => h.Con).ToList()).ToList();
 		}
 
 		/// <summary>
@@ -992,7 +988,7 @@ namespace Heteroptera
 		public List<TRegion> RegionsSorted(Int32 max, Plane PL, List<Point3d> points, AngelSortType type)
 		{
 			RegBank = new List<TRegion>();
-			HcSet hs = AngleSort(points, PL, type);
+			HalfConSet hs = AngleSort(points, PL, type);
 			if (max < 3)
 				max = 12;
 			while (hs.Any())
@@ -1090,10 +1086,10 @@ namespace Heteroptera
 
 		private Int32[] Subarray(Int32[] m, Int32 start, Int32 length)
 		{
-			Int32[] tmp = new Int32[length];
+			Int32[] sub = new Int32[length];
 			for (Int32 i = 0; i < length; i++)
-				tmp[i] = m[start + i];
-			return tmp;
+				sub[i] = m[start + i];
+			return sub;
 		}
 
 		private Boolean Subseq(Int32[] m, Int32[] n)
@@ -1162,7 +1158,6 @@ namespace Heteroptera
 						string.Format("\nInput level Count: {0}\n", pp.Count) +
 						string.Format("BackNodes Count: {0}", _topo.Count));
 			var dec = GetDecimalTolerance;
-			var xx = new Point3dList(pp);
 			var Levels = Indexer(pp, i => Math.Round(i.Z, dec));
 			var Refs = Indexer(pp, i => new Point2d(Math.Round(i.X, dec), Math.Round(i.Y, dec)));
 			return ToInterNet(Levels, Refs);
@@ -1354,9 +1349,9 @@ namespace Heteroptera
 			DataTree<Q> chs = new DataTree<Q>();
 			for (int i = 0; i < enu.ToList().Count; i++)
 			{
-				List<IEnumerable<Q>> xx = enu.ToList()[i].ToList();
-				for (int j = 0; j < xx.Count; j++)
-					chs.AddRange(xx[j], new GH_Path(i, j));
+				List<IEnumerable<Q>> branches = enu.ToList()[i].ToList();
+				for (int j = 0; j < branches.Count; j++)
+					chs.AddRange(branches[j], new GH_Path(i, j));
 			}
 			return chs;
 		}
@@ -1400,8 +1395,8 @@ namespace Heteroptera
 		public static Dictionary<GH_Path, List<List<Int32>>> TreeSlicer(GH_Structure<GH_Integer> T)
 		{
 			Dictionary<GH_Path, List<List<Int32>>> net = new Dictionary<GH_Path, List<List<Int32>>>();
-			var zz = T.Paths.ToList().GroupBy(i => (i.CullElement()).ToString());
-			foreach (var grouping in zz)
+			var groups = T.Paths.ToList().GroupBy(i => (i.CullElement()).ToString());
+			foreach (var grouping in groups)
 			{
 				var pp = grouping.Select(i => T.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
 				GH_Path key = new GH_Path();
@@ -1455,14 +1450,14 @@ namespace Heteroptera
 			//Build matrix
 			for (int i = 0; i < partitions.Count; i++)
 			{
-				int ppn = partitions[i];
-				for (int j = 0; j < ppn; j++)
+				int count = partitions[i];
+				for (int j = 0; j < count; j++)
 				{
 					int flatIndex = InterNodes.Count;
-					InterNode cc = new InterNode(i, j)
+					InterNode node = new InterNode(i, j)
 					{GlobalID = flatIndex };
-					InterNodes.Add(cc);
-					Matrix[i].Add(cc);
+					InterNodes.Add(node);
+					Matrix[i].Add(node);
 				}
 			}
 			HyperCons = _ct.Select(GenerateHype).ToList();
@@ -1483,16 +1478,15 @@ namespace Heteroptera
 			List<List<HChain>> lst = new List<List<HChain>>();
 			for (Int32 element = 0; element <= depth; element++)
 				lst.Add(new List<HChain>());
-			Int32 cyc = 0;
 			Queue<HChain> qu = new Queue<HChain>(HS.PC[start].Select(i => new HChain(i)));
 			while (qu.Any())
 			{
-				HChain v = qu.Dequeue();
-				var count = v.Count;
-				lst[v.Count].Add(v);
+				HChain chain = qu.Dequeue();
+				var count = chain.Count;
+				lst[chain.Count].Add(chain);
 				if (count == depth)
 					continue;
-				v.Expansions.ForEach(h => qu.Enqueue(v + h));
+				chain.Expansions.ForEach(h => qu.Enqueue(chain + h));
 			}
 			return lst;
 		}
@@ -1514,15 +1508,15 @@ namespace Heteroptera
 
 			Int32 count = 0;
 			const Int32 Threshold = 20000;
-			HcSet HS = GetHalfSet(HalfSrotType.Random, true);
+			HalfConSet HS = GetHalfSet(HalfSrotType.Random, true);
 			HS.Sort(new Shuffle<HalfCon>());
-			List<Int32> lcp = new List<Int32>();
+			List<Int32> foundHashes = new List<Int32>();
 			for (int i = 3; i <= maxNumber; i++) /// 控制每一次生长的长度，从最短的三角开始
 			{
 				HS.RemoveAll(j => !j.Let);
 				HashSet<HalfCon> hot = new HashSet<HalfCon>(HS);
 				List<HalfCon>[] backup = new List<HalfCon>[i - 1];
-				lcp.Clear();
+				foundHashes.Clear();
 				while (true)
 				{
 					HalfCon start = null;
@@ -1549,22 +1543,22 @@ namespace Heteroptera
 					while(hc.Count > 0 && count++ < Threshold)
 					{
 						/// Run loop in @for @while @foreach.
-						List<HalfCon> cc = backup[hc.Pointer];
+						List<HalfCon> candidates = backup[hc.Pointer];
 						try
 						{
 							if (hc.Count < i - 1)
 							{
-								List<Int32> nods = hc.BackNodes.ToList();
-								cc.RemoveAll(j => nods.Contains(j.Head));
-								HalfCon ty = hc.PeekFrom(cc);
-								List<HalfCon> woq = hc.Nexts;
-								woq.Reverse();
-								backup[hc.Pointer] = woq;
+								List<Int32> backNodes = hc.BackNodes.ToList();
+								candidates.RemoveAll(j => backNodes.Contains(j.Head));
+								hc.PeekFrom(candidates);
+								List<HalfCon> nexts = hc.Nexts;
+								nexts.Reverse();
+								backup[hc.Pointer] = nexts;
 								continue;
 							}
-							Int32 gg = start.BackNode;
-							HalfCon Last = cc.First(j => j.Head == gg);
-							hc.Add(Last);
+							Int32 startNode = start.BackNode;
+							HalfCon closing = candidates.First(j => j.Head == startNode);
+							hc.Add(closing);
 						}
 						catch (Exception)
 						{
@@ -1572,27 +1566,25 @@ namespace Heteroptera
 							continue;
 						}
 						hot.ExceptWith(hc.ToArray());
-						if (lcp.Contains(hc.CHash))
+						if (foundHashes.Contains(hc.CHash))
 						{
 							hc--;
 							hc--;
 							continue;
 						}
-						lcp.Add(hc.CHash);
+						foundHashes.Add(hc.CHash);
 						try
 						{
-							TRegion tmp = new TRegion(hc.Get(), jump);
-							if (tmp.Spot)
+							TRegion region = new TRegion(hc.Get(), jump);
+							if (region.Spot)
 							{
 								footmark.ForEach(j => j.Tried = false);
 								footmark.Clear();
 								Frontier.Clear();
 							}
-							Int32[] fl = hc.BackNodes;
-							HashSet<Int32> el = new HashSet<Int32>(fl);
-							RegBank.Add(tmp);
-							var ol = hc.ToReadyList();
-							Frontier.UnionWith(ol);
+							RegBank.Add(region);
+							var ready = hc.ToReadyList();
+							Frontier.UnionWith(ready);
 							Frontier.RemoveWhere(j => j.Used || j.Tried);
 						}
 						catch
@@ -1603,10 +1595,10 @@ namespace Heteroptera
 						break;
 					}
 				}
-				var txt = RegBank.SelectMany(u => u.Chain).ToList();
+				var halves = RegBank.SelectMany(u => u.Chain).ToList();
 				Frontier.Clear();
-				var qx = txt.Select(i => i.Pair);
-				Frontier.UnionWith(qx.Where(i => !i.Used));
+				var pairs = halves.Select(i => i.Pair);
+				Frontier.UnionWith(pairs.Where(i => !i.Used));
 				footmark.ForEach(j => j.Tried = false);
 				footmark.Clear();
 			}
@@ -1727,8 +1719,7 @@ namespace Heteroptera
 			/// <returns>target TRegions</returns>
 			public List<TRegion> GetBySize(Int32 n)
 			{
-				List<TRegion> ab = _tregs.Where(i => i.Count == n).ToList();
-				return ab;
+				return _tregs.Where(i => i.Count == n).ToList();
 			}
 
 			/// <summary>
@@ -1917,9 +1908,9 @@ namespace Heteroptera
 			/// <returns>that HalfConNexts</returns>
 			public HalfCon Grow()
 			{
-				var z = Ahead.LeftSide;
-				Add(z);
-				return z;
+				var left = Ahead.LeftSide;
+				Add(left);
+				return left;
 			}
 
 			/// <summary>
@@ -2000,12 +1991,12 @@ namespace Heteroptera
 			/// <returns>Hash</returns>
 			public override Int32 GetHashCode()
 			{
-				var xw = SortedSquence();
+				var sorted = SortedSquence();
 
 				hash = 19;
-				for (Int32 i = 0; i < xw.Length; i++)
+				for (Int32 i = 0; i < sorted.Length; i++)
 				{
-					hash = hash * (31 ^ i) + xw[i] * i ^ xw.Sum();
+					hash = hash * (31 ^ i) + sorted[i] * i ^ sorted.Sum();
 				}
 				return hash;
 			}
@@ -2015,9 +2006,9 @@ namespace Heteroptera
 			/// </summary>
 			public Int32[] SortedSquence()
 			{
-				var il = _halfChain.Select(i => i.BackNode).ToList();
-				il.Sort();
-				return il.ToArray();
+				var nodes = _halfChain.Select(i => i.BackNode).ToList();
+				nodes.Sort();
+				return nodes.ToArray();
 			}
 
 			/// <summary>
@@ -2240,10 +2231,10 @@ namespace Heteroptera
 			{
 				_chain = _chain.Select(i => i.Pair).ToList();
 				_chain.Reverse();
-				foreach (HalfCon cob in _chain)
+				foreach (HalfCon half in _chain)
 				{
-					if (cob.Region == this) continue;
-					cob.SwapRegion();
+					if (half.Region == this) continue;
+					half.SwapRegion();
 				}
 			}
 
@@ -2257,8 +2248,7 @@ namespace Heteroptera
 				try
 				{
 					TRegion k = (TRegion) a;
-					var tg = k.TCSet;
-					return TCSet.SetEquals(tg);
+					return TCSet.SetEquals(k.TCSet);
 				}
 				catch (Exception)
 				{
@@ -2273,8 +2263,7 @@ namespace Heteroptera
 			/// <returns>As polyline</returns>
 			public Polyline ToPolyline(List<Point3d> p)
 			{
-				Polyline poly = new Polyline(Nodes.Select(i => p[i])) {p[Nodes[0]]};
-				return poly;
+				return new Polyline(Nodes.Select(i => p[i])) {p[Nodes[0]]};
 			}
 
 			/// <summary>
@@ -2293,11 +2282,11 @@ namespace Heteroptera
 		/// <summary>
 		/// A special initialized connection for spatial routing algorithm
 		/// </summary>
-		private class conor
+		private class RoutingCon
 		{
 			public Boolean Let;
 
-			public conor(Int32 n, TCon con, Boolean let)
+			public RoutingCon(Int32 n, TCon con, Boolean let)
 			{
 				Connection = con;
 				Let = let;
@@ -2422,10 +2411,10 @@ namespace Heteroptera
 			/// <returns>value objected to sorting</returns>
 			public Int32 CompareTo(object obj)
 			{
-				TCon ins = obj as TCon;
-				if ((object) ins == null) return 1;
-				if (A != ins.A) return A.CompareTo(ins.A);
-				return B.CompareTo(ins.B);
+				TCon other = obj as TCon;
+				if ((object) other == null) return 1;
+				if (A != other.A) return A.CompareTo(other.A);
+				return B.CompareTo(other.B);
 			}
 
 			/// <summary>
@@ -2435,8 +2424,7 @@ namespace Heteroptera
 			/// <returns>Bool value answering to self</returns>
 			public Boolean Equal(TCon other)
 			{
-				Boolean yes = A == other.A && B == other.B;
-				return yes;
+				return A == other.A && B == other.B;
 			}
 
 			/// <summary>
@@ -2544,8 +2532,7 @@ namespace Heteroptera
 			/// <returns>the sameness</returns>
 			public Boolean Semi(TCon t)
 			{
-				Boolean yes = (A == t.A && B == t.B) || A == t.B && B == t.A;
-				return yes;
+				return (A == t.A && B == t.B) || A == t.B && B == t.A;
 			}
 
 			/// <summary>
@@ -2776,21 +2763,21 @@ namespace Heteroptera
 			/// <summary>
 			/// Simple method to translate order GH_structure into L-format netCore
 			/// </summary>
-			/// <param name="dodo">GHstructure in CIT</param>
+			/// <param name="tree">GHstructure in CIT</param>
 			/// <returns>netCore</returns>
-			public static netCore Flatten(GH_Structure<HyperindexGoo> dodo) => new netCore(dodo);
+			public static netCore Flatten(GH_Structure<HyperindexGoo> tree) => new netCore(tree);
 
 			/// <summary>
 			/// Generate netcore from
 			/// </summary>
-			/// <param name="dodo">Hyper Connections</param>
+			/// <param name="hyperCons">Hyper Connections</param>
 			/// <returns>A network with no inter node infomation</returns>
-			public static netCore Flatten(List<HyperCon> dodo)
+			public static netCore Flatten(List<HyperCon> hyperCons)
 			{
-				List<InterNode> i = dodo.SelectMany(j => new[] {j.A, j.B}).Distinct().ToList();
-				i.Sort();
-				var tg = dodo.Select(j => new TCon(-1, i.IndexOf(j.A), i.IndexOf(j.B))).ToList();
-				return new netCore(tg) {InterNodes = i};
+				List<InterNode> nodes = hyperCons.SelectMany(j => new[] {j.A, j.B}).Distinct().ToList();
+				nodes.Sort();
+				var cons = hyperCons.Select(j => new TCon(-1, nodes.IndexOf(j.A), nodes.IndexOf(j.B))).ToList();
+				return new netCore(cons) {InterNodes = nodes};
 			}
 
 			/// <summary>
@@ -2801,8 +2788,8 @@ namespace Heteroptera
 			public static List<HyperCon> From_CIT(GH_Structure<HyperindexGoo> CIT)
 			{
 				List<HyperCon> a = new List<HyperCon>();
-				foreach (List<HyperindexGoo> total in CIT.Branches)
-					a.Add(new HyperCon(total[0].Value, total[1].Value, null));
+				foreach (List<HyperindexGoo> branch in CIT.Branches)
+					a.Add(new HyperCon(branch[0].Value, branch[1].Value, null));
 				return a;
 			}
 
@@ -2816,13 +2803,13 @@ namespace Heteroptera
 				List<HyperCon> a = new List<HyperCon>();
 				foreach (GH_Path path in PIT.Paths)
 				{
-					IList PI = PIT.get_Branch(path);
-					InterNode pistart = new InterNode(path);
-					foreach (HyperindexGoo hati in PI)
+					IList branch = PIT.get_Branch(path);
+					InterNode start = new InterNode(path);
+					foreach (HyperindexGoo goo in branch)
 					{
-						InterNode aa = new InterNode(hati);
-						if (pistart < aa)
-							a.Add(new HyperCon(pistart, aa, null));
+						InterNode node = new InterNode(goo);
+						if (start < node)
+							a.Add(new HyperCon(start, node, null));
 					}
 				}
 				return a;
@@ -2839,15 +2826,15 @@ namespace Heteroptera
 				//check every node in its path, if it's equal to the available one in the nodes, assign.
 				List<HyperCon> pool = new List<HyperCon>();
 				Dictionary<Int32, List<InterNode>> dic = internodes.GroupBy(i => i.Level).ToDictionary(i => i.Key, i => i.ToList());
-				foreach (GH_Path xfs in pit.Paths)
+				foreach (GH_Path path in pit.Paths)
 				{
-					Int32[] selones = xfs.Indices.Reverse().Take(2).ToArray(); //Take the pathname out
+					Int32[] levelIndex = path.Indices.Reverse().Take(2).ToArray(); //Take the pathname out
 					//Get the infomation from path
-					InterNode orig = dic[selones[1]][selones[0]];
+					InterNode orig = dic[levelIndex[1]][levelIndex[0]];
 					//and locate the referance back
-					List<InterNode> flatIndices = pit.EnsurePath(xfs).Select(u => u.Value).ToList();
-					List<InterNode> ease = flatIndices.Select(i => dic[i.Level][i.Index]).ToList();
-					pool.AddRange(ease.Where(b => b > orig).Select(b => new HyperCon(orig, b, null)));
+					List<InterNode> flatIndices = pit.EnsurePath(path).Select(u => u.Value).ToList();
+					List<InterNode> neighbors = flatIndices.Select(i => dic[i.Level][i.Index]).ToList();
+					pool.AddRange(neighbors.Where(b => b > orig).Select(b => new HyperCon(orig, b, null)));
 				}
 				return pool;
 			}
@@ -2862,10 +2849,10 @@ namespace Heteroptera
 					GH_Structure<HyperindexGoo> pit,
 					out List<InterNode> internodes)
 			{
-				var fg = pit.Paths.GroupBy(i => LevelFromPath(i))
+				var indicesByLevel = pit.Paths.GroupBy(i => LevelFromPath(i))
 					.ToDictionary(i => i.Key, i => i.Select(u => u.Indices.Last()).ToList());
 
-				internodes = fg.SelectMany(i => i.Value.Select(u => new InterNode(i.Key, u))).ToList();
+				internodes = indicesByLevel.SelectMany(i => i.Value.Select(u => new InterNode(i.Key, u))).ToList();
 
 				return RetriveHyperCons(pit, internodes);
 			}
@@ -2884,13 +2871,13 @@ namespace Heteroptera
 			/// <summary>
 			/// Refresh the CIT in a PIT format. meaning the boths are considered as a pair.
 			/// </summary>
-			/// <param name="dodo">Tcon List</param>
+			/// <param name="hyperCons">Tcon List</param>
 			/// <param name="prepend">The trailing path refer to the IC tcon addregx</param>
 			/// <returns>Merged Goo Array</returns>
-			public static GH_Structure<HyperindexGoo> Rotate(List<HyperCon> dodo, GH_Path prepend)
+			public static GH_Structure<HyperindexGoo> Rotate(List<HyperCon> hyperCons, GH_Path prepend)
 			{
 				GH_Structure<HyperindexGoo> PIT = new GH_Structure<HyperindexGoo>();
-				foreach (HyperCon hc in dodo)
+				foreach (HyperCon hc in hyperCons)
 				{
 					PIT.Append(new HyperindexGoo(hc.B), prepend.AppendElement(hc.A.Level).AppendElement(hc.A.Index)); //Append 'B' to Path 'A'>
 					PIT.Append(new HyperindexGoo(hc.A), prepend.AppendElement(hc.B.Level).AppendElement(hc.B.Index)); //Append 'A' to Path 'B'^
@@ -3153,8 +3140,7 @@ namespace Heteroptera
 			/// <param name="prepend">Prefix to Prepend</param>
 			public GH_Path ToPath(GH_Path prepend)
 			{
-				GH_Path bb = new GH_Path() { Indices = prepend.Indices.Concat(new int[] { Level, Index }).ToArray() } ;
-				return bb;
+				return new GH_Path() { Indices = prepend.Indices.Concat(new int[] { Level, Index }).ToArray() } ;
 			}
 
 			/// <summary>
@@ -3450,7 +3436,7 @@ namespace Heteroptera
 		/// respectively>                                       ^---^         v---------^
 		///												Pack                Split        Pack
 		/// </summary>
-		public class HcSet : List<HalfCon>
+		public class HalfConSet : List<HalfCon>
 		{
 			/// <summary>
 			/// Less local element, the above is the inner, after the pair generation, This one increased with the node increment.
@@ -3463,11 +3449,11 @@ namespace Heteroptera
 			/// <param name="t">The tcoon</param>
 			public HalfCon Add(TCon t)
 			{
-				HalfCon f = new HalfCon(t.A, t.Id, t.B, Count, t.Type) { Tc = t, IsMain = true };
-				base.Add(f);
-				t.Half = f;
-				base.Add(f.ConstructPair());
-				return f;
+				HalfCon half = new HalfCon(t.A, t.Id, t.B, Count, t.Type) { Tc = t, IsMain = true };
+				base.Add(half);
+				t.Half = half;
+				base.Add(half.ConstructPair());
+				return half;
 			}
 		}
 
