@@ -55,7 +55,7 @@ namespace Heteroptera
                             events.Add(@event.ParameterA);
                     }
 
-                Curve[] pieces = curves[i].Split(events); ;
+                Curve[] pieces = curves[i].Split(events);
                 preCurves.AddRange(pieces);
             }
 
@@ -149,21 +149,21 @@ namespace Heteroptera
                     //Start a region
                     int regionCounter = 1;
                     int regionIndex = curveTree.Paths.Count;
-                    int IAlefIndex = segmentIndex;
-                    curveTree.Add(directedSegments[IAlefIndex], new GH_Path(regionIndex));
-                    segmentRegions[IAlefIndex] = regionIndex;
+                    int currentIndex = segmentIndex;
+                    curveTree.Add(directedSegments[currentIndex], new GH_Path(regionIndex));
+                    segmentRegions[currentIndex] = regionIndex;
                     while (true)
                     {
-                        if (previousIndices[IAlefIndex] == -1)
+                        if (previousIndices[currentIndex] == -1)
                         {
                             regions.Add(regionIndex);
                             break;
                         }
-                        IAlefIndex = previousIndices[IAlefIndex];
-                        curveTree.Add(directedSegments[IAlefIndex], new GH_Path(regionIndex));
+                        currentIndex = previousIndices[currentIndex];
+                        curveTree.Add(directedSegments[currentIndex], new GH_Path(regionIndex));
                         regionCounter++;
-                        segmentRegions[IAlefIndex] = regionIndex;
-                        if (previousIndices[IAlefIndex] == segmentIndex) break;
+                        segmentRegions[currentIndex] = regionIndex;
+                        if (previousIndices[currentIndex] == segmentIndex) break;
                         stepCount++;
                         if (stepCount == preCurves.Count - 1) break;
                     }
@@ -181,15 +181,13 @@ namespace Heteroptera
                 }
             regions.Add(biggestIndex);
 
-            int counter = 0;
-            List<Curve> Pl_regions = new List<Curve>();
+            List<Curve> regionCurves = new List<Curve>();
             foreach (GH_Path path in curveTree.Paths)
                 if (!regions.Contains(path.Indices[0]))
                 {
-                    Pl_regions.Add(Curve.JoinCurves(curveTree.Branch(path))[0]);
-                    counter++;
+                    regionCurves.Add(Curve.JoinCurves(curveTree.Branch(path))[0]);
                 }
-            da.SetDataList(0, Pl_regions);
+            da.SetDataList(0, regionCurves);
         }
     }
 }

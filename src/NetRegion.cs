@@ -18,7 +18,7 @@ namespace Heteroptera
 
     public class NetworkRegion : GH_Component
     {
-        GH_Structure<GH_Integer> T;
+        GH_Structure<GH_Integer> topology;
         readonly string[] typetags = {"Planar", "Spherical", "Terrain", "Dyna-Terrain" };
         public NetworkRegion()
           : base("Region (Perceptive)", "NetRegion",
@@ -39,20 +39,20 @@ namespace Heteroptera
             pManager.AddPointParameter("Points", "P", "Topology nodes", GH_ParamAccess.list);
             pManager.AddPlaneParameter("Base (Optional)", "B", "Optional coordinate system or center, based on which the regions will be found. Set the auto-fit Plan or central center by omitting this parameter ", GH_ParamAccess.item);
             pManager[2].Optional = true;
-            var a = pManager.AddIntegerParameter("SizeFilter (Optional)", "N", "Optional maximum number of points that the regions can have. Omitting this parameter would find the regions with unlimited nodes.\nAlso it is possible to filter only the biggest region with these two number:\n   0: The most complex (with the most number of nodes)\n   1: The longest (Length og the polyline)\n   2: The largest (Area of the polyline)", GH_ParamAccess.item, 12);
-            var b = pManager.AddIntegerParameter("Method", "M", "Calculation method:\n 0:  Planar \n 1:  Spherical 2:  Terrain 3:  Dynamic Terrain", GH_ParamAccess.item, 0);
+            var sizeIndex = pManager.AddIntegerParameter("SizeFilter (Optional)", "N", "Optional maximum number of points that the regions can have. Omitting this parameter would find the regions with unlimited nodes.\nAlso it is possible to filter only the biggest region with these two number:\n   0: The most complex (with the most number of nodes)\n   1: The longest (Length og the polyline)\n   2: The largest (Area of the polyline)", GH_ParamAccess.item, 12);
+            var methodIndex = pManager.AddIntegerParameter("Method", "M", "Calculation method:\n 0:  Planar \n 1:  Spherical 2:  Terrain 3:  Dynamic Terrain", GH_ParamAccess.item, 0);
 
-            var param = pManager[a] as Param_Integer;
-            param.AddNamedValue("The Most Complex", 0);
-            param.AddNamedValue("The Longest", 1);
-            param.AddNamedValue("The Largest", 2);
-            param.AddNamedValue("Only Triangles", 3);
-            param.AddNamedValue("Edge 8", 12);
-            var paramb = pManager[b] as Param_Integer;
-            paramb.AddNamedValue("Planar", 0);
-            paramb.AddNamedValue("Spherical", 1);
-            paramb.AddNamedValue("Terrain", 2);
-            paramb.AddNamedValue("Dynamic Terrain", 3);
+            var sizeParam = pManager[sizeIndex] as Param_Integer;
+            sizeParam.AddNamedValue("The Most Complex", 0);
+            sizeParam.AddNamedValue("The Longest", 1);
+            sizeParam.AddNamedValue("The Largest", 2);
+            sizeParam.AddNamedValue("Only Triangles", 3);
+            sizeParam.AddNamedValue("Edge 8", 12);
+            var methodParam = pManager[methodIndex] as Param_Integer;
+            methodParam.AddNamedValue("Planar", 0);
+            methodParam.AddNamedValue("Spherical", 1);
+            methodParam.AddNamedValue("Terrain", 2);
+            methodParam.AddNamedValue("Dynamic Terrain", 3);
 
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
@@ -65,54 +65,54 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            var cpts = new List<Point3d>();
-            var sizeefilter = -1;
-            var czero = Plane.WorldXY;
+            var points = new List<Point3d>();
+            var sizeFilter = -1;
+            var basePlane = Plane.WorldXY;
 
-            DA.GetDataList(1, cpts);
-            DA.GetData(3, ref sizeefilter);
-            if (!DA.GetData(2, ref czero))
+            DA.GetDataList(1, points);
+            DA.GetData(3, ref sizeFilter);
+            if (!DA.GetData(2, ref basePlane))
             {
-                Plane.FitPlaneToPoints(cpts, out czero);
-                czero.Origin = new Point3d(cpts.Average(i => i.X), cpts.Average(i => i.Y), cpts.Average(i => i.Z));
+                Plane.FitPlaneToPoints(points, out basePlane);
+                basePlane.Origin = new Point3d(points.Average(i => i.X), points.Average(i => i.Y), points.Average(i => i.Z));
             }
-            var metchod = 0; DA.GetData("Method", ref metchod);
-            if (metchod > 3 || metchod < 0)
-                metchod = 0;
-            Message = typetags[metchod];
-            DA.GetDataTree(0, out T);
-            var cd = new netCore(T);
+            var method = 0; DA.GetData("Method", ref method);
+            if (method > 3 || method < 0)
+                method = 0;
+            Message = typetags[method];
+            DA.GetDataTree(0, out topology);
+            var net = new netCore(topology);
 
-            var rr = cd.RegionsSorted(sizeefilter, czero, cpts, (netCore.AngelSortType)metchod);
-            var rpll = rr.Select(i => i.ToPolyline(cpts)).ToList();
-            if (sizeefilter >= 0 && sizeefilter < 3 && rr.Any())
+            var regions = net.RegionsSorted(sizeFilter, basePlane, points, (netCore.AngelSortType)method);
+            var polylines = regions.Select(i => i.ToPolyline(points)).ToList();
+            if (sizeFilter >= 0 && sizeFilter < 3 && regions.Any())
             {
                 int index = -1;
-                switch (sizeefilter)
+                switch (sizeFilter)
                 {
                     case 0:
-                        index = netCore.Maxindex(rr.Select(i => (i.Count) * 0.1));
+                        index = netCore.Maxindex(regions.Select(i => (i.Count) * 0.1));
                         Message += " -CX";
                         break;
                     case 1:
-                        index = netCore.Maxindex(rpll.Select(i => i.Length));
+                        index = netCore.Maxindex(polylines.Select(i => i.Length));
                         Message += " -Longest";
                         break;
                     case 2:
-                        index = netCore.Maxindex(rpll.Select(i => i.BoundingBox.Diagonal.Length));
+                        index = netCore.Maxindex(polylines.Select(i => i.BoundingBox.Diagonal.Length));
                         Message += " -Largest";
                         break;
                 }
-                rr[index].Dispose();
-                rpll.RemoveAt(index);
-                rr.RemoveAt(index);
-                for (var i = 0; i < rr.Count; i++) rr[i].ID = i;
+                regions[index].Dispose();
+                polylines.RemoveAt(index);
+                regions.RemoveAt(index);
+                for (var i = 0; i < regions.Count; i++) regions[i].ID = i;
             }
             
-            DA.SetDataList(0, rpll);
-            DA.SetDataTree(2, netCore.Treemaker(rr));
-            DA.SetData(1, (IGH_Goo)new RegionGoo(cd));
-            DA.SetDataList("Naked Lines", cd.NakedTcons.Select(i => i.ToLine(cpts)));
+            DA.SetDataList(0, polylines);
+            DA.SetDataTree(2, netCore.Treemaker(regions));
+            DA.SetData(1, new RegionGoo(net));
+            DA.SetDataList("Naked Lines", net.NakedTcons.Select(i => i.ToLine(points)));
         }
         protected override void BeforeSolveInstance()
         {

@@ -13,7 +13,7 @@ namespace Heteroptera
 {
     public class NetworkToporegion : GH_Component
     {
-        IEnumerator<netCore> sett;
+        IEnumerator<netCore> nets;
         public NetworkToporegion()
           : base("Region (Topologic)", "TopoRegion",
               "Create Regions from network topology",
@@ -43,28 +43,28 @@ namespace Heteroptera
 
         protected override void BeforeSolveInstance()
         {
-            var tr = (GH_Structure<GH_Integer>)Params.Input[0].VolatileData;
-            sett = netCore.TreeSlicerToNet(tr).GetEnumerator();
+            var tree = (GH_Structure<GH_Integer>)Params.Input[0].VolatileData;
+            nets = netCore.TreeSlicerToNet(tree).GetEnumerator();
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             DA.DisableGapLogic();
 
-            if (!sett.MoveNext())
+            if (!nets.MoveNext())
                 return;
 
-            var cd = sett.Current;
+            var net = nets.Current;
             var n = 0;
             DA.GetData(1, ref n);
 
-            var gh_p = cd._Path;
-            var rr = cd.RegionTopolic(n);
-            DA.SetDataTree(0, netCore.Treemaker(rr.Select(i => i.Nodes.ToList()), gh_p));
+            var path = net._Path;
+            var regions = net.RegionTopolic(n);
+            DA.SetDataTree(0, netCore.Treemaker(regions.Select(i => i.Nodes.ToList()), path));
 
-            DA.SetData(1, (IGH_Goo)new RegionGoo(cd), DA.Iteration);
+            DA.SetData(1, new RegionGoo(net), DA.Iteration);
             DA.IncrementIteration();
-            DA.SetDataList(2, cd.NakedTcons.Select(i => i.Id));
+            DA.SetDataList(2, net.NakedTcons.Select(i => i.Id));
             
         }
     }

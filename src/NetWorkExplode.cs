@@ -72,11 +72,11 @@ namespace Heteroptera
             var ptIn = DA.GetDataList(2, pointSet);
             var crvIn = DA.GetDataList(3, curves);
             DA.GetDataTree(0, out pT);
-            var i0 = !pT.IsEmpty;
+            var hasPointTopology = !pT.IsEmpty;
             DA.GetDataTree(1, out cT);
-            var i1 = !cT.IsEmpty;
+            var hasConTopology = !cT.IsEmpty;
             pointSet = pointSet.Distinct().ToList();
-            var pack = i0 ? new netCore(pT) : i1 ? new netCore(netCore.Tree2ConPack(cT)) : crvIn ? new netCore(curves.Select(i => new netCore.TCon(-1, netCore.Finder(ref pointSet, i.PointAtStart, tol), netCore.Finder(ref pointSet, i.PointAtEnd, tol))).ToList()) : new netCore();
+            var pack = hasPointTopology ? new netCore(pT) : hasConTopology ? new netCore(netCore.Tree2ConPack(cT)) : crvIn ? new netCore(curves.Select(i => new netCore.TCon(-1, netCore.Finder(ref pointSet, i.PointAtStart, tol), netCore.Finder(ref pointSet, i.PointAtEnd, tol))).ToList()) : new netCore();
              
             DA.SetDataTree(0, pack.Tree_PP());
             DA.SetDataTree(1, pack.Tree_CP());

@@ -69,11 +69,11 @@ namespace Heteroptera
             DA.SetDataTree(1, pack.Tree_CP());
 
             DA.SetDataTree(3, netCore.Treemaker(pack.RegBank));
-            List<int>[] nexRR;
-            List<int> nexCR;
-            DA.SetDataTree(4, netCore.Treemaker(pack.Topology_RC(out nexRR, out nexCR)));
-            DA.SetDataList(2, nexCR);
-            DA.SetDataTree(5, netCore.Treemaker(nexRR));
+            List<int>[] conRegions;
+            List<int> edgeTypes;
+            DA.SetDataTree(4, netCore.Treemaker(pack.Topology_RC(out conRegions, out edgeTypes)));
+            DA.SetDataList(2, edgeTypes);
+            DA.SetDataTree(5, netCore.Treemaker(conRegions));
             DA.SetDataTree(6, pack.Tree_CC());
             DA.SetDataTree(7, netCore.TreemakerUnSign(pack.Topology_RR(siftOn), new GH_Path()));
         }

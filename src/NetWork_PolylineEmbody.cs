@@ -49,42 +49,41 @@ namespace Heteroptera
             //for lazyMan(who does not draw topo. with closed path)
             gtree.Simplify(GH_SimplificationMode.CullDuplicates); 
 
-            var rr = new DataTree<Curve>();
-            var path = gtree.Paths.GroupBy(i => i.CullElement().ToString());
+            var curves = new DataTree<Curve>();
+            var pathGroups = gtree.Paths.GroupBy(i => i.CullElement().ToString());
 
-            var kk = new List<pair>();
-            if (path.Count() == 1)
+            var groups = new List<CurveGroup>();
+            if (pathGroups.Count() == 1)
             {
                 gpts.Simplify(GH_SimplificationMode.CullDuplicates);
 
-                var xtree = path.First().Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
-                var ptn = xtree[0].Count;
+                var indexLists = pathGroups.First().Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
+                var ptn = indexLists[0].Count;
                 if (ptn < 2) return;
                 var cm = ptn == 2 ? (Curver) Line : Poly;
-                kk.AddRange(gpts.Paths.Select(b => new pair(gpts.EnsurePath(b).Select(u => u.Value),
-                    xtree, b, cm)));
+                groups.AddRange(gpts.Paths.Select(b => new CurveGroup(gpts.EnsurePath(b).Select(u => u.Value),
+                    indexLists, b, cm)));
             }
             else
             {
-                if (ptree.Count > 0)for (var i = 0; i < path.Count(); i++) ptree.Add(ptree.Last());
-                var pntr = ptree.GetEnumerator();
+                if (ptree.Count > 0)for (var i = 0; i < pathGroups.Count(); i++) ptree.Add(ptree.Last());
+                var pointEnumerator = ptree.GetEnumerator();
 
-                foreach (var a in path)
+                foreach (var a in pathGroups)
                 {
-                    pntr.MoveNext();
-                    var ind = a.Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList());
-                    var ptn = ind.First().Count;
+                    pointEnumerator.MoveNext();
+                    var indexLists = a.Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList());
+                    var ptn = indexLists.First().Count;
                     if (ptn < 2) continue;
                     var cm = ptn == 2 ? (Curver) Line : Poly;
-                    var pth = new GH_Path();
-                    pth.FromString(a.Key);
-                    var i1 = new pair(pntr.Current, ind, pth, cm);
-                    kk.Add(i1);
+                    var groupPath = new GH_Path();
+                    groupPath.FromString(a.Key);
+                    groups.Add(new CurveGroup(pointEnumerator.Current, indexLists, groupPath, cm));
                 }
-                pntr.Dispose();
+                pointEnumerator.Dispose();
             }
-            kk.ForEach(i =>rr.AddRange(i.toCurve(), i.Path));
-            DA.SetDataTree(0, rr);
+            groups.ForEach(i =>curves.AddRange(i.toCurve(), i.Path));
+            DA.SetDataTree(0, curves);
         }
 
         protected override System.Drawing.Bitmap Icon
@@ -100,14 +99,14 @@ namespace Heteroptera
         {
             get { return new System.Guid("bbe60ab6-bbe4-40ec-80b0-1bc45a7455bc"); }
         }
-        private class pair
+        private class CurveGroup
         {
             private List<Point3d> P;
             private List<List<int>> N;
             private Curver cm;
             public GH_Path Path;
 
-            public pair(IEnumerable<Point3d> p, IEnumerable<List<int>> n, GH_Path path,Curver cm)
+            public CurveGroup(IEnumerable<Point3d> p, IEnumerable<List<int>> n, GH_Path path,Curver cm)
             {
                 this.cm = cm;
                 P = p.ToList();

@@ -63,10 +63,10 @@ namespace Heteroptera
             List<netCore.InterNode> nodes = new List<netCore.InterNode>();
             List<List<netCore.InterNode>> branchtable = points.Branches
                 .Select(i => new List<netCore.InterNode>()).ToList();
-            var indexes = points.Branches.Select(i => i.Count).ToArray();
-            for (int i = 0; i < indexes.Length; i++)
+            var counts = points.Branches.Select(i => i.Count).ToArray();
+            for (int i = 0; i < counts.Length; i++)
             {
-                for (int j = 0; j < indexes[i]; j++)
+                for (int j = 0; j < counts[i]; j++)
                 {
                     netCore.InterNode node = new netCore.InterNode(i, j) { GlobalID = nodes.Count };
                     nodes.Add(node);
@@ -74,11 +74,11 @@ namespace Heteroptera
                 }
             }
 
-            var pb = points.Branches.Count;
+            var branchCount = points.Branches.Count;
             List<Conset> conLines = new List<Conset>();
-            for (int i = 0; i < pb - 1; i++)
+            for (int i = 0; i < branchCount - 1; i++)
             {
-                for (int j = i + 1; j < pb; j++)
+                for (int j = i + 1; j < branchCount; j++)
                 {
                     for (int k = 0; k < points.Branches[i].Count; k++)
                     {
@@ -126,11 +126,11 @@ namespace Heteroptera
 
             public int CompareTo(object obj)
             {
-                Conset e;
+                Conset other;
                 if (obj is Conset)
                 {
-                    e = (Conset)obj;
-                    return Topology.CompareTo(e.Topology);
+                    other = (Conset)obj;
+                    return Topology.CompareTo(other.Topology);
                 }
                 return 1;
             }

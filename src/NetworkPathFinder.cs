@@ -54,53 +54,52 @@ namespace Heteroptera
             List<List<int>> adjs = branches.Branches.Select(i => i.Select(j => j.Value).ToList()).ToList();
 
             Point3dList pointList = new Point3dList(points);
-            int ndthis = pointList.ClosestIndex(c.PointAtStart);
-            int ndend = pointList.ClosestIndex(c.PointAtEnd);
+            int startIndex = pointList.ClosestIndex(c.PointAtStart);
+            int endIndex = pointList.ClosestIndex(c.PointAtEnd);
 
-            int indexnow = ndthis;
+            int current = startIndex;
             double last = 0;
-            List<int> IDlist = new List<int>();
-            int cnt = 0;
+            List<int> ids = new List<int>();
+            int steps = 0;
             do
             {
-                if (adjs[indexnow].Count == 0) break;
-                cnt++;
-                IDlist.Add(indexnow);
-                int cthis = indexnow;
-                var neighbour = adjs[cthis];
-                indexnow = neighbour.OrderBy(
+                if (adjs[current].Count == 0) break;
+                steps++;
+                ids.Add(current);
+                int previous = current;
+                var neighbour = adjs[previous];
+                current = neighbour.OrderBy(
                     item => Dist(points[item],c,last)).Last();
-                adjs[cthis].Remove(indexnow);
+                adjs[previous].Remove(current);
 
-                c.ClosestPoint(points[indexnow],out last);
-            } while (indexnow!=ndend&&cnt<300);
-            IDlist.Add(indexnow);
+                c.ClosestPoint(points[current],out last);
+            } while (current!=endIndex&&steps<300);
+            ids.Add(current);
            
-            IDlist = Checkroute(IDlist);
-            da.SetDataList(1,IDlist);
-            da.SetData(0,new Polyline(IDlist.Select(o => points[o])).ToNurbsCurve());
+            ids = Checkroute(ids);
+            da.SetDataList(1,ids);
+            da.SetData(0,new Polyline(ids.Select(o => points[o])).ToNurbsCurve());
         }
 
         private List<int> Checkroute(List<int> x)
         {
-            var chk = new bool[x.Count];
+            var skip = new bool[x.Count];
             {
-                int a = x.Count;
-                for (int i = 0; i < a - 2; i++)
+                int count = x.Count;
+                for (int i = 0; i < count - 2; i++)
                 {
-                    int compare = x.Skip(i + 1).ToList().FindIndex((int p) => x[i].Equals(p));
-                    if (compare > -1)
+                    int repeat = x.Skip(i + 1).ToList().FindIndex((int p) => x[i].Equals(p));
+                    if (repeat > -1)
                     {
-                        ++compare;
-                        int v = (i + 1);
-                        int n = v + compare;
-                        for (int i2 = v; i2 < n; i2++) chk[i2] = true;
-                        i = (n) - 1;
+                        ++repeat;
+                        int from = (i + 1);
+                        int to = from + repeat;
+                        for (int k = from; k < to; k++) skip[k] = true;
+                        i = (to) - 1;
                     }
                 }
             }
-            List<int> result = x.Where((item, indexn) => !chk[indexn]).ToList();
-            return result;
+            return x.Where((item, indexn) => !skip[indexn]).ToList();
         }
 
         private double Dist(Point3d p,Curve c,double last)

@@ -21,10 +21,10 @@ namespace Heteroptera
 {
     public class NetworkPointNumber : GH_Component
     {
-        private Random _ran;
-        private List<List<int>> _intlist;
-        private List<Color> _colist,_forcolo;
-        private  List<List<Point3d>> _plist;
+        private Random _random;
+        private List<List<int>> _numbers;
+        private List<Color> _colours,_textColours;
+        private  List<List<Point3d>> _points;
         private  int _seed;
 
         public NetworkPointNumber()
@@ -58,37 +58,37 @@ namespace Heteroptera
 
         protected override void BeforeSolveInstance()
         {
-            _intlist = new List<List<int>>();
-            _colist = new List<Color>();
-            _forcolo = new List<Color>();
-            _plist = new List<List<Point3d>>();
-            _ran = new Random(_seed);
+            _numbers = new List<List<int>>();
+            _colours = new List<Color>();
+            _textColours = new List<Color>();
+            _points = new List<List<Point3d>>();
+            _random = new Random(_seed);
         }
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var pointlist = new List<Point3d>();
-            da.GetDataList(0, pointlist);
-            _plist.Add(pointlist.ToList());
-            var l = Enumerable.Range(0, pointlist.Count).ToList();
-            _intlist.Add(l.ToList());
-            var u = da.Iteration > 0 ? Color.FromArgb(Rand, Rand, Rand) : Color.Black;
-            _colist.Add(u);
-            _forcolo.Add(u.GetBrightness() > .5 ? Color.Black : Color.White);
-            da.SetDataList(0,l);
+            var points = new List<Point3d>();
+            da.GetDataList(0, points);
+            _points.Add(points.ToList());
+            var numbers = Enumerable.Range(0, points.Count).ToList();
+            _numbers.Add(numbers.ToList());
+            var colour = da.Iteration > 0 ? Color.FromArgb(Rand, Rand, Rand) : Color.Black;
+            _colours.Add(colour);
+            _textColours.Add(colour.GetBrightness() > .5 ? Color.Black : Color.White);
+            da.SetDataList(0,numbers);
         }
 
-        int Rand { get { return _ran.Next(255); } }
+        int Rand { get { return _random.Next(255); } }
 
         public override void DrawViewportWires(IGH_PreviewArgs args)
         {
-            var cs = OnPingDocument().PreviewColourSelected;
+            var selectedColour = OnPingDocument().PreviewColourSelected;
             var s = Attributes.Selected;
-            for (int i = 0; i < _intlist.Count; i++)
-                for (int j = 0; j < _intlist[i].Count; j++)
+            for (int i = 0; i < _numbers.Count; i++)
+                for (int j = 0; j < _numbers[i].Count; j++)
                 {
-                    args.Display.DrawDot(_plist[i][j], _intlist[i][j].ToString(),
-                      s ? cs : _colist[i], _forcolo[i]);
+                    args.Display.DrawDot(_points[i][j], _numbers[i][j].ToString(),
+                      s ? selectedColour : _colours[i], _textColours[i]);
 
                 }
             
@@ -97,19 +97,19 @@ namespace Heteroptera
         public override void BakeGeometry(RhinoDoc doc, List<Guid> objIds)
         {
             var layerindex = Tools_Quickbake.layerindex("Point_Numbers");
-            for (int i = 0; i < _intlist.Count; i++)
+            for (int i = 0; i < _numbers.Count; i++)
             {
-                var textcolo = _colist[i];
+                var colour = _colours[i];
                 var att = new ObjectAttributes()
                 {
                     ColorSource = ObjectColorSource.ColorFromObject,
-                    ObjectColor = textcolo,
+                    ObjectColor = colour,
                     PlotColorSource = ObjectPlotColorSource.PlotColorFromObject,
                     LayerIndex = layerindex
 
                 };
-                for (int j = 0; j < _intlist[i].Count; j++)
-                    objIds.Add(RhinoDoc.ActiveDoc.Objects.AddTextDot(_intlist[i][j].ToString(), _plist[i][j], att));
+                for (int j = 0; j < _numbers[i].Count; j++)
+                    objIds.Add(RhinoDoc.ActiveDoc.Objects.AddTextDot(_numbers[i][j].ToString(), _points[i][j], att));
             }
         }
 

@@ -14,11 +14,11 @@ namespace Heteroptera
 {
     public class NetworkPointNumber_OBSOLETE : GH_Component
     {
-        private List<Color> _colist;
-        private List<Color> _forcolo;
-        private List<List<int>> _intlist;
-        private List<List<Point3d>> _plist;
-        private Random _ran;
+        private List<Color> _colours;
+        private List<Color> _textColours;
+        private List<List<int>> _numbers;
+        private List<List<Point3d>> _points;
+        private Random _random;
         private int _seed;
 
         public NetworkPointNumber_OBSOLETE()
@@ -30,7 +30,7 @@ namespace Heteroptera
 
         public override GH_Exposure Exposure => GH_Exposure.hidden;
 
-        private int Rand => _ran.Next(255);
+        private int Rand => _random.Next(255);
 
         public override BoundingBox ClippingBox => BoundingBox.Empty;
 
@@ -57,11 +57,11 @@ namespace Heteroptera
 
         protected override void BeforeSolveInstance()
         {
-            _intlist = new List<List<int>>();
-            _colist = new List<Color>();
-            _forcolo = new List<Color>();
-            _plist = new List<List<Point3d>>();
-            _ran = new Random(_seed);
+            _numbers = new List<List<int>>();
+            _colours = new List<Color>();
+            _textColours = new List<Color>();
+            _points = new List<List<Point3d>>();
+            _random = new Random(_seed);
         }
         protected override void SolveInstance(IGH_DataAccess da)
         {
@@ -69,18 +69,18 @@ namespace Heteroptera
 
             da.GetDataList(0, points);
 
-            _plist.Add(points.ToList());
+            _points.Add(points.ToList());
 
             var eachList = Enumerable.Range(0, points.Count).ToList();
 
-            _intlist.Add(eachList.ToList());
+            _numbers.Add(eachList.ToList());
 
             var c = da.Iteration > 0
                 ? Color.FromArgb(Rand, Rand, Rand)
                 : Color.Black;
 
-            _colist.Add(c);
-            _forcolo.Add(c.GetBrightness() > 0.5 ? Color.Black : Color.White);
+            _colours.Add(c);
+            _textColours.Add(c.GetBrightness() > 0.5 ? Color.Black : Color.White);
 
             da.SetDataList(0, eachList);
 
@@ -94,11 +94,11 @@ namespace Heteroptera
             var s = Attributes.Selected;
             args.Display.DepthMode = Rhino.Display.DepthMode.AlwaysInFront;
 
-            for (var j = 0; j < _intlist.Count; j++)
+            for (var j = 0; j < _numbers.Count; j++)
             {
-                for (var i = 0; i < _intlist[j].Count; i++)
-                    args.Display.DrawDot(_plist[j][i], _intlist[j][i].ToString(),
-                        s ? a : _colist[j], _forcolo[j]);
+                for (var i = 0; i < _numbers[j].Count; i++)
+                    args.Display.DrawDot(_points[j][i], _numbers[j][i].ToString(),
+                        s ? a : _colours[j], _textColours[j]);
             }
             args.Display.DepthMode = Rhino.Display.DepthMode.Neutral;
         }
@@ -109,9 +109,9 @@ namespace Heteroptera
             var layname = "Point_Numbers";
             var id = doc.Layers.FindName(layname)?.Index ?? doc.Layers.Add(layname, Color.CornflowerBlue);
 
-            for (var j = 0; j < _intlist.Count; j++)
+            for (var j = 0; j < _numbers.Count; j++)
             {
-                var c = _colist[j];
+                var c = _colours[j];
                 var oa = new ObjectAttributes
                 {
                     ColorSource = ObjectColorSource.ColorFromObject,
@@ -120,9 +120,9 @@ namespace Heteroptera
                     LayerIndex = id
                 };
 
-                for (var i = 0; i < _intlist[j].Count; i++)
-                    objIds.Add(RhinoDoc.ActiveDoc.Objects.AddTextDot(_intlist[j][i].ToString(),
-                        _plist[j][i], oa));
+                for (var i = 0; i < _numbers[j].Count; i++)
+                    objIds.Add(RhinoDoc.ActiveDoc.Objects.AddTextDot(_numbers[j][i].ToString(),
+                        _points[j][i], oa));
             }
         }
 

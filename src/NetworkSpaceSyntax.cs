@@ -35,20 +35,20 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_Structure<GH_Integer> T;
-            DA.GetDataTree(0, out T);
-            var cd = new netCore(T);
-            var Maxdeth = 1;
-            var N = 0;
-            DA.GetData(1, ref N);
-            DA.GetData(2, ref Maxdeth);
-            var r = cd.GetSpaceSyntax(N, Maxdeth);
-            var resn = r.Select(i => i.Select(a => a.Cons));
-            var resc = r.Select(i => i.Select(a => a.Nodes.ToList()));
-            var trc = netCore.Treemaker<int>(resc);
-            var trn = netCore.Treemaker<int>(resn);
-            DA.SetDataTree(0, trc);
-            DA.SetDataTree(1, trn);
+            GH_Structure<GH_Integer> topology;
+            DA.GetDataTree(0, out topology);
+            var net = new netCore(topology);
+            var maxDepth = 1;
+            var source = 0;
+            DA.GetData(1, ref source);
+            DA.GetData(2, ref maxDepth);
+            var chains = net.GetSpaceSyntax(source, maxDepth);
+            var cons = chains.Select(i => i.Select(a => a.Cons));
+            var nodes = chains.Select(i => i.Select(a => a.Nodes.ToList()));
+            var nodeTree = netCore.Treemaker<int>(nodes);
+            var conTree = netCore.Treemaker<int>(cons);
+            DA.SetDataTree(0, nodeTree);
+            DA.SetDataTree(1, conTree);
          
         }
 

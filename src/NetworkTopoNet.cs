@@ -73,22 +73,22 @@ namespace Heteroptera
 
             for (var i = 0; i < lines.Count; i++)
             {
-                var o = tpoints[i];
-                var sort = o.Keys.ToList();
-                sort.Sort((a, b) => o[a].CompareTo(o[b]));
-                for (var j = 0; j < sort.Count - 1; j++)
+                var parameters = tpoints[i];
+                var sorted = parameters.Keys.ToList();
+                sorted.Sort((a, b) => parameters[a].CompareTo(parameters[b]));
+                for (var j = 0; j < sorted.Count - 1; j++)
                 {
-                    var con = new netCore.TCon(-1, sort[j], sort[j + 1]);
+                    var con = new netCore.TCon(-1, sorted[j], sorted[j + 1]);
                     if (!connections.Contains(con)) connections.Add(con);
                 }
             }
 
-            var I = da.ParameterTargetPath(0);
-            var OP = new netCore(connections, points.Count);
-            da.SetDataTree(0, OP.Tree_PP(I));
-            da.SetDataTree(1, OP.Tree_CP(I));
+            var path = da.ParameterTargetPath(0);
+            var net = new netCore(connections, points.Count);
+            da.SetDataTree(0, net.Tree_PP(path));
+            da.SetDataTree(1, net.Tree_CP(path));
             da.SetDataList(2, points);
-            da.SetDataList(3, OP.GetLines(points));
+            da.SetDataList(3, net.GetLines(points));
         }
     }
 }

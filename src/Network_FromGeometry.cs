@@ -34,7 +34,7 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_GeometricGooWrapper getG = null;
+            GH_GeometricGooWrapper geometry = null;
             var _PP = new List<int[]>();
             var _PC = new List<int[]>();
             var _PR = new List<int[]>();
@@ -44,23 +44,23 @@ namespace Heteroptera
             var _RP = new List<int[]>();
             List<int[]> _RC = new List<int[]>(), _RR = new List<int[]>();
 
-            DA.GetData(0, ref getG);
-            switch (getG.TypeName)
+            DA.GetData(0, ref geometry);
+            switch (geometry.TypeName)
             {
                 case "{Mesh}":
-                    var cM = getG.InternalGoo as GH_Mesh;
-                    var M = cM.Value;
-                    var vs = M.Vertices;
-                    var vcs = M.TopologyEdges;
-                    var vvs = M.TopologyVertices;
-                    var fs = M.Faces;
+                    var meshGoo = geometry.InternalGoo as GH_Mesh;
+                    var mesh = meshGoo.Value;
+                    var vs = mesh.Vertices;
+                    var topologyEdges = mesh.TopologyEdges;
+                    var topologyVertices = mesh.TopologyVertices;
+                    var fs = mesh.Faces;
                     for (var i = 0; i < vs.Count; i++)
                     {
                         _PP.Add(vs.GetConnectedVertices(i));
                         _PR.Add(vs.GetVertexFaces(i));
 
-                        var k = vvs.TopologyVertexIndex(i);
-                        _PC.Add(vvs.ConnectedEdges(k));
+                        var k = topologyVertices.TopologyVertexIndex(i);
+                        _PC.Add(topologyVertices.ConnectedEdges(k));
                     }
                     for (var i = 0; i < fs.Count; i++)
                     {
@@ -68,64 +68,64 @@ namespace Heteroptera
                         var t = new List<int> { f.A, f.B, f.C };
                         if (f.IsQuad) t.Add(f.D);
                         _RP.Add(t.ToArray());
-                        _RC.Add(vcs.GetEdgesForFace(i));
+                        _RC.Add(topologyEdges.GetEdgesForFace(i));
                         _RR.Add(fs.AdjacentFaces(i));
                     }
-                    for (var i = 0; i < vcs.Count; i++)
+                    for (var i = 0; i < topologyEdges.Count; i++)
                     {
-                        var j = vcs.GetTopologyVertices(i);
+                        var j = topologyEdges.GetTopologyVertices(i);
                         _CP.Add(new int[] { j.I, j.J });
-                        _CR.Add(vcs.GetConnectedFaces(i));
+                        _CR.Add(topologyEdges.GetConnectedFaces(i));
 
-                        var T1 = vvs.ConnectedEdges(j.I).ToList();
-                        var T2 = vvs.ConnectedEdges(j.J).ToList();
-                        T1.Remove(i);
-                        T2.Remove(i);
-                        _CC.Add(T1.Concat(T2).ToArray());
+                        var startEdges = topologyVertices.ConnectedEdges(j.I).ToList();
+                        var endEdges = topologyVertices.ConnectedEdges(j.J).ToList();
+                        startEdges.Remove(i);
+                        endEdges.Remove(i);
+                        _CC.Add(startEdges.Concat(endEdges).ToArray());
 
                     }
                     break;
                 case "{Brep}":
-                    var cB = getG.InternalGoo as GH_Brep;
-                    var B = cB.Value;
-                    var bps = B.Vertices;
+                    var brepGoo = geometry.InternalGoo as GH_Brep;
+                    var brep = brepGoo.Value;
+                    var bps = brep.Vertices;
                     var v = bps.Select(i => i.Location).ToList();
-                    var edges = B.Edges;
+                    var edges = brep.Edges;
 
                     _PC.AddRange(bps.Select(vertex => vertex.EdgeIndices()));
 
                     var s = new List<netCore.TCon>();
                     foreach (var ee in edges)
                     {
-                        var tcootheru = new netCore.TCon(ee.EdgeIndex, ee.StartVertex.VertexIndex, ee.EndVertex.VertexIndex);
-                        s.Add(tcootheru);
-                        _CP.Add(tcootheru.ToArray());
+                        var con = new netCore.TCon(ee.EdgeIndex, ee.StartVertex.VertexIndex, ee.EndVertex.VertexIndex);
+                        s.Add(con);
+                        _CP.Add(con.ToArray());
                         _CR.Add(ee.AdjacentFaces());
-                        var TTT = tcootheru.ToArray().SelectMany(p => _PC[p]).ToList();
-                        TTT.RemoveAll(i => i == ee.EdgeIndex);
-                        _CC.Add(TTT.ToArray());
+                        var adjacentEdges = con.ToArray().SelectMany(p => _PC[p]).ToList();
+                        adjacentEdges.RemoveAll(i => i == ee.EdgeIndex);
+                        _CC.Add(adjacentEdges.ToArray());
                     }
                     netCore.C2P(s, v.Count).ForEach(i => _PP.Add(i.ToArray()));
                     _PR = bps.Select(vertex => _PC[vertex.VertexIndex].SelectMany(i => _CR[i]).Distinct().ToArray()).ToList();
-                    foreach (var f in B.Faces)
+                    foreach (var f in brep.Faces)
                     {
                         var tt = f.AdjacentEdges();
                         _RC.Add(tt);
-                        var o = tt.Select(i => edges[i]).SelectMany(i => new[] { i.StartVertex.VertexIndex, i.EndVertex.VertexIndex }).Distinct().ToList();
-                        o.Sort();
-                        _RP.Add(o.ToArray());
+                        var faceVertices = tt.Select(i => edges[i]).SelectMany(i => new[] { i.StartVertex.VertexIndex, i.EndVertex.VertexIndex }).Distinct().ToList();
+                        faceVertices.Sort();
+                        _RP.Add(faceVertices.ToArray());
                         _RR.Add(f.AdjacentFaces());
                     }
                     break;
                 default:
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input Mesh or Brep, you just used " + namer(getG.TypeName));
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input Mesh or Brep, you just used " + namer(geometry.TypeName));
                     return;
             }
 
-            var fin = new[] { _PP, _PC, _PR, _CP, _CC, _CR, _RP, _RC, _RR };
+            var tables = new[] { _PP, _PC, _PR, _CP, _CC, _CR, _RP, _RC, _RR };
             var path = new GH_Path(DA.Iteration);
             for (var i = 0; i <= 8; i++)
-                DA.SetDataTree(i, netCore.Treemaker(fin[i], path));
+                DA.SetDataTree(i, netCore.Treemaker(tables[i], path));
         }
 
         protected override Bitmap Icon => Properties.Resources.n_fromgeo;
