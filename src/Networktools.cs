@@ -80,8 +80,8 @@ namespace Heteroptera
                 foreach (var p in unsorted[n])
                 {
                     plane.ClosestParameter(nodes[p], out double s, out double t);
-                    var radius = Math.Atan2(t, s);
-                    angles.Add(p, radius);
+                    var angle = Math.Atan2(t, s);
+                    angles.Add(p, angle);
                 }
                 var sorted = unsorted[n].OrderBy(item => angles[item]).ToList();
                 dic.Add(n, sorted);
@@ -101,20 +101,20 @@ namespace Heteroptera
 
             //for note mark that isn't holded be others.
             var remains = unsorted.Keys.ToList();
-            var itree = new Dictionary<int, List<int>>();
-            var itor = remains[0];
+            var result = new Dictionary<int, List<int>>();
+            var current = remains[0];
             var last_index = -1;
             //passElse
             var chosenPath = new HashSet<int>();
 
             do
             {
-                var origin = nodes[itor];
-                var _v = unsorted[itor].Select(i => nodes[i]).ToList();
-                _v.Add(nodes[itor]);
+                var origin = nodes[current];
+                var neighbors = unsorted[current].Select(i => nodes[i]).ToList();
+                neighbors.Add(nodes[current]);
 
                 Plane.FitPlaneToPoints(
-                        _v.Select(i =>
+                        neighbors.Select(i =>
                         {
                             var u = i - origin;
                             u.Unitize();
@@ -124,15 +124,15 @@ namespace Heteroptera
                 plane.Origin = origin;
 
                 var angles = new Dictionary<int, double>();
-                foreach (var p in unsorted[itor])
+                foreach (var p in unsorted[current])
                 {
                     plane.ClosestParameter(nodes[p], out double s, out double t);
-                    var radius = Math.Atan2(t, s);
+                    var angle = Math.Atan2(t, s);
 
-                    angles.Add(p, radius);
+                    angles.Add(p, angle);
                 }
                
-                var sorted = unsorted[itor].OrderBy(item => angles[item]).ToList();
+                var sorted = unsorted[current].OrderBy(item => angles[item]).ToList();
 
                 if (last_index > -1)
                 {
@@ -143,28 +143,28 @@ namespace Heteroptera
                     }
                 }
 
-                normals.Add(itor, normal);
-                itree.Add(itor, sorted);
-                chosenPath.UnionWith(unsorted[itor]);
-                remains.Remove(itor);
+                normals.Add(current, normal);
+                result.Add(current, sorted);
+                chosenPath.UnionWith(unsorted[current]);
+                remains.Remove(current);
                 //the point comes from unmarked area
                 var roller = chosenPath.Intersect(remains).ToList();
                 if (roller.Count > 0)
                 {
-                    itor = roller[0];
-                    last_index = unsorted[itor].Find(i => !remains.Contains(i));
+                    current = roller[0];
+                    last_index = unsorted[current].Find(i => !remains.Contains(i));
                 }
                 else
                 {
                     if (remains.Count > 0)
                     {
-                        itor = remains[0];
+                        current = remains[0];
                         last_index = -1;
                     }
                 }
             } while (remains.Count > 0);
 
-            return itree;
+            return result;
         }
 
         /// <summary>
@@ -179,62 +179,62 @@ namespace Heteroptera
 
             //for note mark that isn't holded be others.
             var remains = unsorted.Keys.ToList();
-            var itree = new Dictionary<int, List<int>>();
-            var itor = remains[0];
+            var result = new Dictionary<int, List<int>>();
+            var current = remains[0];
             //passElse
             var chosenPath = new HashSet<int>();
 
             do
             {
-                var origin = nodes[itor];
-                var _v = unsorted[itor].Select(i => nodes[i]).ToList();
-                _v.Add(nodes[itor]);
+                var origin = nodes[current];
+                var neighbors = unsorted[current].Select(i => nodes[i]).ToList();
+                neighbors.Add(nodes[current]);
 
                 Plane.FitPlaneToPoints(
-                        _v.Select(i =>
+                        neighbors.Select(i =>
                         {
                             var u = i - origin;
                             u.Unitize();
                             return origin + u;
                         }).ToList(), out Plane plane);
                 var normal = plane.Normal;
-                plane.Origin = nodes[itor];
+                plane.Origin = nodes[current];
                 if (Vector3d.VectorAngle(normal, v) > PI_over_2)
                 {
                     plane.Flip();
                 }
 
                 var angles = new Dictionary<int, double>();
-                foreach (var p in unsorted[itor])
+                foreach (var p in unsorted[current])
                 {
                     plane.ClosestParameter(nodes[p], out double s, out double t);
-                    var radius = Math.Atan2(t, s);
-                    angles.Add(p, radius);
+                    var angle = Math.Atan2(t, s);
+                    angles.Add(p, angle);
                 }
 
-                var sorted = unsorted[itor].OrderBy(item => angles[item]).ToList();
+                var sorted = unsorted[current].OrderBy(item => angles[item]).ToList();
 
-                normals.Add(itor, normal);
-                itree.Add(itor, sorted);
-                chosenPath.UnionWith(unsorted[itor]);
-                remains.Remove(itor);
+                normals.Add(current, normal);
+                result.Add(current, sorted);
+                chosenPath.UnionWith(unsorted[current]);
+                remains.Remove(current);
                 //the point comes from unmarked area
                 var roller = chosenPath.Intersect(remains).ToList();
                 if (roller.Count > 0)
                 {
-                    itor = roller[0];
+                    current = roller[0];
                 }
                 else
                 {
-                    if (remains.Count > 0) itor = remains[0];
+                    if (remains.Count > 0) current = remains[0];
                 }
             } while (remains.Count > 0);
-            return itree;
+            return result;
         }
 
         public static List<List<int>> Region(Dictionary<int, List<int>> sortedlist)
         {
-            var rrr = new List<List<int>>();
+            var regions = new List<List<int>>();
 
             var sortedDictionary = new Dictionary<int, Dictionary<int, bool>>();
             var counter = 0;
@@ -263,14 +263,14 @@ namespace Heteroptera
                     do
                     {
                         temppath.Add(whereweare);
-                        int nihil = sortedDictionary[next].Keys.ToList().IndexOf(whereweare) + 1;
+                        int turnIndex = sortedDictionary[next].Keys.ToList().IndexOf(whereweare) + 1;
                         whereweare = next;
-                        if (nihil == sortedDictionary[next].Count) { nihil = 0; }
-                        int nexter = sortedDictionary[whereweare].Keys.ElementAt(nihil);
+                        if (turnIndex == sortedDictionary[next].Count) { turnIndex = 0; }
+                        int candidate = sortedDictionary[whereweare].Keys.ElementAt(turnIndex);
 
-                        if (sortedDictionary[whereweare][nexter] && counter++ < 20)
+                        if (sortedDictionary[whereweare][candidate] && counter++ < 20)
                         {
-                            next = nexter;
+                            next = candidate;
                             cache.Add(new Tuple<int, int>(whereweare, next));
                         }
                         else { isClosed = false; }
@@ -279,7 +279,7 @@ namespace Heteroptera
 
                     if (isClosed && temppath.Count > 2)
                     {
-                        rrr.Add(temppath);
+                        regions.Add(temppath);
 
                     foreach (var h in cache)
                     {
@@ -289,14 +289,14 @@ namespace Heteroptera
                     else { sortedDictionary[currentpoint][cache[0].Item2] = false; }
             }
             }
-            return rrr;
+            return regions;
         }
 
         /// <param name="number">![range]: 0-inf, the order of topology</param>
         /// <param name="tp">the topo list</param>
         public static Dictionary<int, List<List<int>>> Toporegion(int number, List<List<int>> tp)
         {
-            var rrr = new Dictionary<int, List<List<int>>> { };
+            var regions = new Dictionary<int, List<List<int>>> { };
             var pathnet = new List<int[]> { };
 
             var topo = tp.Select(i => i.ToList()).ToList();
@@ -311,15 +311,15 @@ namespace Heteroptera
                 j++;
             }
 
-            var counter = new List<List<TCon>>();
+            var grown = new List<List<TCon>>();
 
             for (int n = 0; n <= number; n++)
             {
-                rrr.Add(n, new List<List<int>>());
+                regions.Add(n, new List<List<int>>());
 
                 foreach (var path in consider)
                 {
-                    var likehalt = path[0].A;
+                    var start = path[0].A;
                     var pointer = path.Last().B;
 
                     foreach (var point in tp[pointer])
@@ -329,89 +329,89 @@ namespace Heteroptera
                         if (rolls.Exists(q => q.Equal(link)) && point != path.Last().A)
                         {
                             tempTCon.Add(link);
-                            if (point == likehalt)
+                            if (point == start)
                             {
-                                rrr[n].Add(tempTCon.Select(x => x.A).ToList());
+                                regions[n].Add(tempTCon.Select(x => x.A).ToList());
 
                                 foreach (var m in path) { rolls.Remove(m); }
                             }
-                            counter.Add(tempTCon);
+                            grown.Add(tempTCon);
                         }
                     }
                 }
-                consider = counter;
-                counter = new List<List<TCon>>();
+                consider = grown;
+                grown = new List<List<TCon>>();
             }
 
-            return rrr;
+            return regions;
         }
 
         public static int Maxindex(List<double> val)
         {
-            var r = val[0];
-            var m = 0;
+            var max = val[0];
+            var maxIndex = 0;
             for (int i = 0; i < val.Count; i++)
             {
-                if (val[i] > r)
+                if (val[i] > max)
                 {
-                    r = val[i];
-                    m = i;
+                    max = val[i];
+                    maxIndex = i;
                 }
             }
-            return m;
+            return maxIndex;
         }
 
-        public static int Exer(ref List<Point3d> P, Point3d ip, double tol)
+        public static int IndexOfPoint(ref List<Point3d> P, Point3d ip, double tol)
         {
-            var k = P.FindIndex(p => ip.EpsilonEquals(p, tol));
-            if (k == -1)
+            var index = P.FindIndex(p => ip.EpsilonEquals(p, tol));
+            if (index == -1)
             {
                 P.Add(ip);
-                k = P.Count - 1;
+                index = P.Count - 1;
             }
-            return k;
+            return index;
         }
 
         #region 基本数据转换
         public static List<TCon> P2C(List<List<int>> p)
         {
-            var rr = new List<TCon> { };
+            var cons = new List<TCon> { };
             var counter = 0;
-            foreach (var ppp in p)
+            foreach (var neighbors in p)
             {
-                foreach (int proj in ppp)
+                foreach (int proj in neighbors)
                 {
-                    if (counter < proj) rr.Add(new TCon(counter, proj));
+                    if (counter < proj) cons.Add(new TCon(counter, proj));
                 }
                 counter++;
             }
-            return rr;
+            return cons;
         }
 
         public static List<int[]> P2C(Dictionary<int, List<int>> p)
         {
-            var rr = new List<int[]>();
-            foreach (var vp in p.Keys)
+            var pairs = new List<int[]>();
+            foreach (var node in p.Keys)
             {
-                foreach (var proj in p[vp])
+                foreach (var proj in p[node])
                 {
-                    if (vp < proj) rr.Add(new int[] { vp, proj });
+                    if (node < proj) pairs.Add(new int[] { node, proj });
                 }
             }
-            return rr;
+            return pairs;
         }
 
         public static List<List<int>> C2P(ref List<TCon> c)
         {
-            var l = c.Max(i => i.B) + 1;
+            var count = c.Max(i => i.B) + 1;
 
-            return C2P(ref c, l);
+            return C2P(ref c, count);
         }
 
         public static List<List<int>> C2P(List<TCon> c, int n)
         {
-            var h = c.ToList();
-            return C2P(ref h, n);
+            var copy = c.ToList();
+            return C2P(ref copy, n);
         }
 
         /// <summary>
@@ -440,16 +440,16 @@ namespace Heteroptera
                 dic[i].Sort();
             });
 
-            var mpt = new List<List<int>> { };
+            var topology = new List<List<int>> { };
 
             //make up by find maximum count of point
             var count = dic.Keys.Max() + 1;
             for (int i = 0; i < count; i++)
             {
-                mpt.Add(dic.ContainsKey(i) ? dic[i] : new List<int>());
+                topology.Add(dic.ContainsKey(i) ? dic[i] : new List<int>());
             }
 
-            return mpt;
+            return topology;
         }
         #endregion
         
@@ -496,15 +496,15 @@ namespace Heteroptera
         /// </summary>
         public static List<List<int>> Distinct(List<List<int>> x)
         {
-            var xx = new List<List<int>>() { };
+            var distinct = new List<List<int>>() { };
             for (int i = 0; i < x.Count; i++)
             {
                 if (!x.Skip(i + 1).Any(k => k.SequenceEqual(x[i])))  //Any == Exists
                 {
-                    xx.Add(x[i]);
+                    distinct.Add(x[i]);
                 }
             }
-            return xx;
+            return distinct;
         }
 
 
@@ -513,15 +513,15 @@ namespace Heteroptera
         /// </summary>
         public static List<int[]> Distinct(List<int[]> x)
         {
-            var xx = new List<int[]>() { };
+            var distinct = new List<int[]>() { };
             for (int i = 0; i < x.Count; i++)
             {
                 if (!x.Skip(i + 1).Any(k => k.SequenceEqual(x[i])))  //Any == Exists
                 {
-                    xx.Add(x[i]);
+                    distinct.Add(x[i]);
                 }
             }
-            return xx;
+            return distinct;
         }
 
         /// <summary>
@@ -633,18 +633,18 @@ namespace Heteroptera
         /// </summary>
         public static List<List<int>> P2P(GH_Structure<GH_Integer> a)
         {
-            var tt = new List<List<int>> { };
+            var topology = new List<List<int>> { };
             int count = a.Paths.Select(i => i.Indices.Last()).Max();
             for (int i = 0; i <= count; i++)
             {
-                tt.Add(new List<int>());
+                topology.Add(new List<int>());
             }
 
             foreach (var path in a.Paths)
             {
-                tt[path.Indices.Last()].AddRange(a.EnsurePath(path).Select(j => j.Value));
+                topology[path.Indices.Last()].AddRange(a.EnsurePath(path).Select(j => j.Value));
             }
-            return tt;
+            return topology;
         }
 
         /// <summary>
@@ -684,11 +684,11 @@ namespace Heteroptera
         {
             if (n.Length <= m.Length)
             {
-                var X = m.Length - n.Length;
-                for (int i = 0; i <= X; i++)
+                var max = m.Length - n.Length;
+                for (int i = 0; i <= max; i++)
                 {
-                    var q = this.Subarray(m, i, n.Length);
-                    if (n.SequenceEqual(q)) 
+                    var sub = this.Subarray(m, i, n.Length);
+                    if (n.SequenceEqual(sub)) 
                         return true;
                 }
             }
@@ -697,12 +697,12 @@ namespace Heteroptera
 
         private int[] Subarray(int[] m, int start, int length)
         {
-            var h = new int[length];
+            var sub = new int[length];
             for (int i = 0; i < length; i++)
             {
-                h[i] = m[start + i];
+                sub[i] = m[start + i];
             }
-            return h;
+            return sub;
         }
         #endregion
 
