@@ -46,12 +46,12 @@ namespace Heteroptera
 		public GH_Path Path
 		{
 			get { return m_path; }
-			set { m_path = (GH_Path)value; }
+			set { m_path = value; }
 		}
 		public IList Data
 		{
 			get { return m_data; }
-			set { m_data = (IList)value; }
+			set { m_data = value; }
 		}
 
 		public Boolean IsEmpty
@@ -108,12 +108,12 @@ namespace Heteroptera
 		public GraphicBranch Parent
 		{
 			get { return m_parent; }
-			set { m_parent = (GraphicBranch)value; }
+			set { m_parent = value; }
 		}
 		public List<GraphicBranch> Twigs
 		{
 			get { return m_twigs; }
-			set { m_twigs = (List<GraphicBranch>)value; }
+			set { m_twigs = value; }
 		}
 
 		public Boolean IsRoot

@@ -14,9 +14,9 @@ namespace Heteroptera
         private readonly float dia = 5;
         private readonly Pen pen = new Pen(GH_GraphicsUtil.ColourARGB(30, 30, 30), 1.3f);
         private Pen penr = new Pen(Color.Black, 3) { LineJoin = LineJoin.Round };
-        private List<PointF> ps = new List<PointF>();
+        private List<PointF> placedNodes = new List<PointF>();
 
-        private readonly PointF[] pset =
+        private readonly PointF[] nodes =
         {
             new PointF(53, 14),
             new PointF(53, 47),
@@ -30,7 +30,7 @@ namespace Heteroptera
             new PointF(79, 85)
         };
 
-        private readonly int[] tn =
+        private readonly int[] edges =
         {
             0, 1, 1, 2, 2,
             3, 2, 4, 3, 4,
@@ -43,17 +43,17 @@ namespace Heteroptera
         protected override void Layout()
         {
             Pivot = (PointF)GH_Convert.ToPoint(Pivot);
-            var x = ((double) Pivot.X);
-            var y = ((double) Pivot.Y);
+            var x = Pivot.X;
+            var y = Pivot.Y;
             var w = 125;
             int h = 100;
-            m_innerBounds = new RectangleF((float) x, (float) y, (float) w, (float) h);
+            m_innerBounds = new RectangleF(x, y, w, h);
             LayoutInputParams(Owner, m_innerBounds);
             LayoutOutputParams(Owner, m_innerBounds);
             Bounds = LayoutBounds(Owner, m_innerBounds);
-            var op = new SizeF(m_innerBounds.X, m_innerBounds.Y);
-            ps = new List<PointF>();
-            foreach (var i in pset) ps.Add(PointF.Add(i, op));
+            var offset = new SizeF(m_innerBounds.X, m_innerBounds.Y);
+            placedNodes = new List<PointF>();
+            foreach (var i in nodes) placedNodes.Add(PointF.Add(i, offset));
         }
 
         private RectangleF box(PointF p) { return new RectangleF(p.X - dia/2, p.Y - dia/2, dia, dia); }
@@ -66,13 +66,13 @@ namespace Heteroptera
             graphics.FillRectangle(Brushes.WhiteSmoke, bbox);
             if (GH_Canvas.ZoomFadeLow > 0)
             {
-                for (int i = 0; i < tn.Length; i+=2) graphics.DrawLine(pen, ps[tn[i]], ps[tn[i + 1]]);
-                for (int i = 0; i < ps.Count; i++)
+                for (int i = 0; i < edges.Length; i+=2) graphics.DrawLine(pen, placedNodes[edges[i]], placedNodes[edges[i + 1]]);
+                for (int i = 0; i < placedNodes.Count; i++)
                 {
-                    var p = ps[i];
-                    var domain = box(p);
-                    graphics.FillEllipse(Brushes.White, domain);
-                    graphics.DrawEllipse(pen, domain);
+                    var p = placedNodes[i];
+                    var dot = box(p);
+                    graphics.FillEllipse(Brushes.White, dot);
+                    graphics.DrawEllipse(pen, dot);
                 }
                 GH_GraphicsUtil.ShadowRectangle(graphics, bbox, 7, 40);
             }

@@ -39,10 +39,10 @@ namespace Heteroptera
                 {
                     ++n;
                     Address.Add(n, u);
-                    foreach (var unused in t)
+                    foreach (var neighbor in t)
                     {
                         ++u;
-                        _connections.Add(new TCon(n,unused));
+                        _connections.Add(new TCon(n,neighbor));
                     }
                 }
             }
@@ -62,11 +62,11 @@ namespace Heteroptera
 
         public List<int> Nextindex(int n)
         {
-            var tmp = _connections[n];
+            var con = _connections[n];
 
-            var p1Tp = _pt[tmp.B];
-            var i = p1Tp.IndexOf(tmp.A);
-            var list = Enumerable.Range(Address[tmp.B], p1Tp.Count).ToList();
+            var neighbors = _pt[con.B];
+            var i = neighbors.IndexOf(con.A);
+            var list = Enumerable.Range(Address[con.B], neighbors.Count).ToList();
             list.RemoveAt(i);
             return list;
         }
