@@ -48,9 +48,9 @@ namespace Heteroptera
 
         public override bool CastFrom(object source)
         {
-            var vals = source as netCore;
-            if (vals == null) return base.CastFrom(source);
-            Value = vals;
+            var net = source as netCore;
+            if (net == null) return base.CastFrom(source);
+            Value = net;
             return true;
         }
 

@@ -51,10 +51,10 @@ namespace Heteroptera
 
         
 
-        public TCon(int a, int b,bool  sl )
+        public TCon(int a, int b,bool  sameLevel )
         {
             
-            this.SameLevel = sl;
+            this.SameLevel = sameLevel;
             IsNormal = !(a == b);
             A = a > b ? b : a;
             B = a > b ? a : b;

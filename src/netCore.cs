@@ -794,16 +794,16 @@ namespace Heteroptera
 		/// </summary>
 		/// <typeparam name="T">Type</typeparam>
 		/// <typeparam name="Q">Object</typeparam>
-		/// <param name="kk">List to generate</param>
+		/// <param name="items">List to generate</param>
 		/// <param name="f">a dealing function</param>
-		/// <param name="zz">generated list</param>
+		/// <param name="keys">generated list</param>
 		/// <returns>indexed list</returns>
-		public static List<Int32> Indexer<T, Q>(List<T> kk, Func<T, Q> f, out List<Q> zz)
+		public static List<Int32> Indexer<T, Q>(List<T> items, Func<T, Q> f, out List<Q> keys)
 		{
-			zz = kk.Select(f).ToList();
-			var distinct = zz.Distinct().ToList();
+			keys = items.Select(f).ToList();
+			var distinct = keys.Distinct().ToList();
 			distinct.Sort();
-			return zz.Select(i => distinct.IndexOf(i)).ToList();
+			return keys.Select(i => distinct.IndexOf(i)).ToList();
 		}
 
 		/// <summary>
@@ -811,16 +811,16 @@ namespace Heteroptera
 		/// </summary>
 		/// <typeparam name="T">Type</typeparam>
 		/// <typeparam name="Q">Object</typeparam>
-		/// <param name="kk">List to generate</param>
+		/// <param name="items">List to generate</param>
 		/// <param name="f">a dealing function</param>
 		/// <returns>indexed list</returns>
-		public static List<Int32> Indexer<T, Q>(List<T> kk, Func<T, Q> f)
+		public static List<Int32> Indexer<T, Q>(List<T> items, Func<T, Q> f)
 		{
-			var k = kk.Select(f);
-			var distinct = k.Distinct().ToList();
+			var keys = items.Select(f);
+			var distinct = keys.Distinct().ToList();
 			distinct.Sort();
 
-			return k.Select(i => distinct.IndexOf(i)).ToList();
+			return keys.Select(i => distinct.IndexOf(i)).ToList();
 		}
 
 		/// <summary>
@@ -861,10 +861,10 @@ namespace Heteroptera
 		/// <returns>From parament to found value</returns>
 		public static Dictionary<Int32, List<Int32>> List2Dic(List<List<Int32>> x)
 		{
-			Dictionary<Int32, List<Int32>> kk = new Dictionary<Int32, List<Int32>>();
+			Dictionary<Int32, List<Int32>> dic = new Dictionary<Int32, List<Int32>>();
 			for (Int32 i = 0; i < x.Count; i++)
-				kk.Add(i, x[i].ToList());
-			return kk;
+				dic.Add(i, x[i].ToList());
+			return dic;
 		}
 
 		/// <summary>
@@ -966,11 +966,11 @@ namespace Heteroptera
 			CR = new List<Int32>[Ct.Count];
 			for (Int32 i = 0; i < CR.Length; i++)
 				CR[i] = new List<Int32>();
-			foreach (TRegion TR in RegBank)
+			foreach (TRegion region in RegBank)
 			{
-				foreach (HalfCon HH in TR.Chain)
+				foreach (HalfCon half in region.Chain)
 				{
-					CR[HH.Con].Add(TR.ID);
+					CR[half.Con].Add(region.ID);
 				}
 			}
 			Types = CR.Select(i => i.Count).ToList();
@@ -1022,12 +1022,12 @@ namespace Heteroptera
 		public List<List<Int32>> Topology_RR(Boolean Sift)
 		{
 			var RC = new List<List<Int32>>();
-			foreach (TRegion tb in RegBank)
+			foreach (TRegion region in RegBank)
 			{
-				var tt = tb.Chain.Select(i => i.Pair.Region?.ID ?? -1).ToList();
+				var neighbors = region.Chain.Select(i => i.Pair.Region?.ID ?? -1).ToList();
 				if (!Sift)
-					tt.RemoveAll(i => i == -1);
-				RC.Add(tt);
+					neighbors.RemoveAll(i => i == -1);
+				RC.Add(neighbors);
 			}
 			return RC;
 		}
@@ -3290,7 +3290,7 @@ namespace Heteroptera
 			/// <summary>
 			/// A length two string shows the statues of this con(it's a string variant of stuped bool)
 			/// </summary>
-			public String Status => bul(Used) + bul(Pair.Used).ToString();
+			public String Status => StatusMark(Used) + StatusMark(Pair.Used).ToString();
 
 			/// <summary>
 			/// This half's mother connection
@@ -3331,7 +3331,7 @@ namespace Heteroptera
 			}
 
 			//convert the bool to a char for string output
-			private Char bul(Boolean w)
+			private Char StatusMark(Boolean w)
 			{
 				return w ? '●' : '○';
 			}
