@@ -66,8 +66,8 @@ namespace Heteroptera
             List<Curve> directedSegments = new List<Curve>();
             List<int> nextIndices = new List<int>();
             List<int> previousIndices = new List<int>();
-            List<int> sIndexs = new List<int>();
-            List<int> eIndexs = new List<int>();
+            List<int> twinIndices = new List<int>();
+            List<int> startPointIndices = new List<int>();
             List<int> regions = new List<int>();
             List<int> segmentRegions = new List<int>();
             List<Plane> innerPlanes = new List<Plane>();
@@ -82,7 +82,7 @@ namespace Heteroptera
                 {
                     directedSegments.Add(preCurve);
                     nextIndices.Add(nextIndices.Count);
-                    sIndexs.Add(nextIndices.Count - i);
+                    twinIndices.Add(nextIndices.Count - i);
                     previousIndices.Add(-1);
                     segmentRegions.Add(-1);
                     isBranch.Add(false);
@@ -96,16 +96,16 @@ namespace Heteroptera
                         }
                     if (oldIndex > -1)
                     {
-                        eIndexs.Add(oldIndex);
+                        startPointIndices.Add(oldIndex);
                         iPointTree.Add(nextIndices.Last(), new GH_Path(oldIndex));
                     }
                     else
                     {
-                        eIndexs.Add(intersectionPoints.Count);
+                        startPointIndices.Add(intersectionPoints.Count);
                         iPointTree.Add(nextIndices.Last(), new GH_Path(intersectionPoints.Count));
                         intersectionPoints.Add(preCurve.PointAtStart);
                     }
-                    Plane plane = new Plane(intersectionPoints[eIndexs.Last()], basePlane.ZAxis);
+                    Plane plane = new Plane(intersectionPoints[startPointIndices.Last()], basePlane.ZAxis);
                     plane.Rotate(Vector3d.VectorAngle(plane.XAxis, preCurve.TangentAtStart, plane), plane.ZAxis);
                     innerPlanes.Add(plane);
                     preCurve.Reverse();
@@ -117,16 +117,16 @@ namespace Heteroptera
                 if (iPointTree.Branch(path).Count == 1)
                 {
                     isBranch[iPointTree.Branch(path)[0]] = true;
-                    isBranch[sIndexs[iPointTree.Branch(path)[0]]] = true;
+                    isBranch[twinIndices[iPointTree.Branch(path)[0]]] = true;
                 }
 
             foreach (var segmentIndex in nextIndices)
             {
-                Plane pivotPlane = innerPlanes[sIndexs[segmentIndex]];
+                Plane pivotPlane = innerPlanes[twinIndices[segmentIndex]];
                 int nextSegmentIndex = -1;
                 double angle = 2*Math.PI;
-                foreach (var neibSegmentIndex in iPointTree.Branch(eIndexs[sIndexs[segmentIndex]]))
-                    if (neibSegmentIndex != sIndexs[segmentIndex] && !isBranch[segmentIndex] && !isBranch[neibSegmentIndex])
+                foreach (var neibSegmentIndex in iPointTree.Branch(startPointIndices[twinIndices[segmentIndex]]))
+                    if (neibSegmentIndex != twinIndices[segmentIndex] && !isBranch[segmentIndex] && !isBranch[neibSegmentIndex])
                     {
                         double newangle = Vector3d.VectorAngle(pivotPlane.XAxis, innerPlanes[neibSegmentIndex].XAxis, pivotPlane);
                         if (newangle < angle)

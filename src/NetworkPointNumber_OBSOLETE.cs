@@ -90,7 +90,7 @@ namespace Heteroptera
         {
             if (Locked) return;
 
-            var a = OnPingDocument().PreviewColourSelected;
+            var selectedColour = OnPingDocument().PreviewColourSelected;
             var s = Attributes.Selected;
             args.Display.DepthMode = Rhino.Display.DepthMode.AlwaysInFront;
 
@@ -98,7 +98,7 @@ namespace Heteroptera
             {
                 for (var i = 0; i < _numbers[j].Count; i++)
                     args.Display.DrawDot(_points[j][i], _numbers[j][i].ToString(),
-                        s ? a : _colours[j], _textColours[j]);
+                        s ? selectedColour : _colours[j], _textColours[j]);
             }
             args.Display.DepthMode = Rhino.Display.DepthMode.Neutral;
         }
