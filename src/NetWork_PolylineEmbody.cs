@@ -33,8 +33,7 @@ namespace Heteroptera
         private Curve Poly(List<Point3d> p)
         {
             p.Add(p[0]);
-            var pl = new Polyline(p);
-            return pl.ToNurbsCurve();
+            return new Polyline(p).ToNurbsCurve();
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -58,11 +57,11 @@ namespace Heteroptera
                 gpts.Simplify(GH_SimplificationMode.CullDuplicates);
 
                 var indexLists = pathGroups.First().Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
-                var ptn = indexLists[0].Count;
-                if (ptn < 2) return;
-                var cm = ptn == 2 ? (Curver) Line : Poly;
+                var nodeCount = indexLists[0].Count;
+                if (nodeCount < 2) return;
+                var makeCurve = nodeCount == 2 ? (Curver) Line : Poly;
                 groups.AddRange(gpts.Paths.Select(b => new CurveGroup(gpts.EnsurePath(b).Select(u => u.Value),
-                    indexLists, b, cm)));
+                    indexLists, b, makeCurve)));
             }
             else
             {
@@ -73,12 +72,12 @@ namespace Heteroptera
                 {
                     pointEnumerator.MoveNext();
                     var indexLists = a.Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList());
-                    var ptn = indexLists.First().Count;
-                    if (ptn < 2) continue;
-                    var cm = ptn == 2 ? (Curver) Line : Poly;
+                    var nodeCount = indexLists.First().Count;
+                    if (nodeCount < 2) continue;
+                    var makeCurve = nodeCount == 2 ? (Curver) Line : Poly;
                     var groupPath = new GH_Path();
                     groupPath.FromString(a.Key);
-                    groups.Add(new CurveGroup(pointEnumerator.Current, indexLists, groupPath, cm));
+                    groups.Add(new CurveGroup(pointEnumerator.Current, indexLists, groupPath, makeCurve));
                 }
                 pointEnumerator.Dispose();
             }
@@ -103,12 +102,12 @@ namespace Heteroptera
         {
             private List<Point3d> P;
             private List<List<int>> N;
-            private Curver cm;
+            private Curver makeCurve;
             public GH_Path Path;
 
-            public CurveGroup(IEnumerable<Point3d> p, IEnumerable<List<int>> n, GH_Path path,Curver cm)
+            public CurveGroup(IEnumerable<Point3d> p, IEnumerable<List<int>> n, GH_Path path,Curver makeCurve)
             {
-                this.cm = cm;
+                this.makeCurve = makeCurve;
                 P = p.ToList();
                 N = n.ToList();
                 Path = path;
@@ -116,7 +115,7 @@ namespace Heteroptera
 
             public List<Curve> toCurve()
             {
-                return N.Select(u => cm(u.Select(i => P[i]).ToList())).ToList();
+                return N.Select(u => makeCurve(u.Select(i => P[i]).ToList())).ToList();
             }
 
         }
