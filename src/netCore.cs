@@ -645,10 +645,10 @@ namespace Heteroptera
 			Queue<HalfCon> qu = new Queue<HalfCon>(hs.Where(i => i.Tc.Type == ConType.Utmost));
 			while (qu.Any())
 			{
-				HalfCon outer = qu.Dequeue();
+				HalfCon current = qu.Dequeue();
 				try
 				{
-					HalfCon next = outer.Nexts.Single(i => i.Tc.Type == ConType.Edge);
+					HalfCon next = current.Nexts.Single(i => i.Tc.Type == ConType.Edge);
 					next.Tc.Type = ConType.Lace;
 					qu.Enqueue(next);
 				}
