@@ -33,8 +33,7 @@ namespace Heteroptera
         private Curve Poly(List<Point3d> p)
         {
             p.Add(p[0]);
-            var pl = new Polyline(p);
-            return pl.ToNurbsCurve();
+            return new Polyline(p).ToNurbsCurve();
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -49,42 +48,41 @@ namespace Heteroptera
             //for lazyMan(who does not draw topo. with closed path)
             gtree.Simplify(GH_SimplificationMode.CullDuplicates); 
 
-            var rr = new DataTree<Curve>();
-            var path = gtree.Paths.GroupBy(i => i.CullElement().ToString());
+            var curves = new DataTree<Curve>();
+            var pathGroups = gtree.Paths.GroupBy(i => i.CullElement().ToString());
 
-            var kk = new List<pair>();
-            if (path.Count() == 1)
+            var groups = new List<CurveGroup>();
+            if (pathGroups.Count() == 1)
             {
                 gpts.Simplify(GH_SimplificationMode.CullDuplicates);
 
-                var xtree = path.First().Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
-                var ptn = xtree[0].Count;
-                if (ptn < 2) return;
-                var cm = ptn == 2 ? (Curver) Line : Poly;
-                kk.AddRange(gpts.Paths.Select(b => new pair(gpts.EnsurePath(b).Select(u => u.Value),
-                    xtree, b, cm)));
+                var indexLists = pathGroups.First().Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
+                var nodeCount = indexLists[0].Count;
+                if (nodeCount < 2) return;
+                var makeCurve = nodeCount == 2 ? (Curver) Line : Poly;
+                groups.AddRange(gpts.Paths.Select(b => new CurveGroup(gpts.EnsurePath(b).Select(u => u.Value),
+                    indexLists, b, makeCurve)));
             }
             else
             {
-                if (ptree.Count > 0)for (var i = 0; i < path.Count(); i++) ptree.Add(ptree.Last());
-                var pntr = ptree.GetEnumerator();
+                if (ptree.Count > 0)for (var i = 0; i < pathGroups.Count(); i++) ptree.Add(ptree.Last());
+                var pointEnumerator = ptree.GetEnumerator();
 
-                foreach (var a in path)
+                foreach (var a in pathGroups)
                 {
-                    pntr.MoveNext();
-                    var ind = a.Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList());
-                    var ptn = ind.First().Count;
-                    if (ptn < 2) continue;
-                    var cm = ptn == 2 ? (Curver) Line : Poly;
-                    var pth = new GH_Path();
-                    pth.FromString(a.Key);
-                    var i1 = new pair(pntr.Current, ind, pth, cm);
-                    kk.Add(i1);
+                    pointEnumerator.MoveNext();
+                    var indexLists = a.Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList());
+                    var nodeCount = indexLists.First().Count;
+                    if (nodeCount < 2) continue;
+                    var makeCurve = nodeCount == 2 ? (Curver) Line : Poly;
+                    var groupPath = new GH_Path();
+                    groupPath.FromString(a.Key);
+                    groups.Add(new CurveGroup(pointEnumerator.Current, indexLists, groupPath, makeCurve));
                 }
-                pntr.Dispose();
+                pointEnumerator.Dispose();
             }
-            kk.ForEach(i =>rr.AddRange(i.toCurve(), i.Path));
-            DA.SetDataTree(0, rr);
+            groups.ForEach(i =>curves.AddRange(i.toCurve(), i.Path));
+            DA.SetDataTree(0, curves);
         }
 
         protected override System.Drawing.Bitmap Icon
@@ -100,16 +98,16 @@ namespace Heteroptera
         {
             get { return new System.Guid("bbe60ab6-bbe4-40ec-80b0-1bc45a7455bc"); }
         }
-        private class pair
+        private class CurveGroup
         {
             private List<Point3d> P;
             private List<List<int>> N;
-            private Curver cm;
+            private Curver makeCurve;
             public GH_Path Path;
 
-            public pair(IEnumerable<Point3d> p, IEnumerable<List<int>> n, GH_Path path,Curver cm)
+            public CurveGroup(IEnumerable<Point3d> p, IEnumerable<List<int>> n, GH_Path path,Curver makeCurve)
             {
-                this.cm = cm;
+                this.makeCurve = makeCurve;
                 P = p.ToList();
                 N = n.ToList();
                 Path = path;
@@ -117,7 +115,7 @@ namespace Heteroptera
 
             public List<Curve> toCurve()
             {
-                return N.Select(u => cm(u.Select(i => P[i]).ToList())).ToList();
+                return N.Select(u => makeCurve(u.Select(i => P[i]).ToList())).ToList();
             }
 
         }
