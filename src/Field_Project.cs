@@ -8,7 +8,7 @@ namespace Heteroptera
     {
         public T Datum;
         public GH_Field BaseField;
-        protected Func<Point3d, Vector3d> CherryForce;
+        protected Func<Point3d, Vector3d> ForceAt;
 
 
         public bool IsAbsolute = false;
@@ -23,7 +23,7 @@ namespace Heteroptera
         }
         public override Vector3d Force(Point3d location)
         {
-            return CherryForce(location);
+            return ForceAt(location);
         }
         public override BoundingBox BoundingBox => BoundingBox.Empty;
 

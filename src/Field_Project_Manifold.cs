@@ -9,7 +9,7 @@ namespace Heteroptera
         protected Field_Project_Manifold(bool absolute)
         {
             IsAbsolute = absolute;
-            CherryForce = absolute ? new Func<Point3d, Vector3d>(ABSForce)
+            ForceAt = absolute ? new Func<Point3d, Vector3d>(ABSForce)
                 : new Func<Point3d, Vector3d>(SlightForce);
         }
 
@@ -77,15 +77,14 @@ namespace Heteroptera
         public Field_Project_MetaVector(bool isAbsolute)
         {
             IsAbsolute = isAbsolute;
-            CherryForce = isAbsolute
-                ? new Func<Point3d, Vector3d>(i => XForce(i).CherryVec)
-                : new Func<Point3d, Vector3d>(i => XForce(i).PsychoVec);
+            ForceAt = isAbsolute
+                ? new Func<Point3d, Vector3d>(i => MatchAt(i).ProjectedVector)
+                : new Func<Point3d, Vector3d>(i => MatchAt(i).ScaledVector);
         }
-        protected MetaVector.Vex XForce(Point3d p)
+        protected MetaVector.ElementMatch MatchAt(Point3d p)
         {
             var bg = BaseField.TensorAt(p);
-            var newbg = Datum.ClosestTo(bg);
-            return newbg;
+            return Datum.ClosestTo(bg);
         }
 
         public override IGH_FieldElement Duplicate() => Cloner(new Field_Project_MetaVector(IsAbsolute));
@@ -97,16 +96,16 @@ namespace Heteroptera
         public Field_Project_Field(bool isAbsolute)
         {
             IsAbsolute = isAbsolute;
-            CherryForce = isAbsolute
-                ? new Func<Point3d, Vector3d>(i => XForce(i).CherryVec)
-                : new Func<Point3d, Vector3d>(i => XForce(i).PsychoVec);
+            ForceAt = isAbsolute
+                ? new Func<Point3d, Vector3d>(i => MatchAt(i).ProjectedVector)
+                : new Func<Point3d, Vector3d>(i => MatchAt(i).ScaledVector);
         }
 
-        protected MetaVector.Vex XForce(Point3d p)
+        protected MetaVector.ElementMatch MatchAt(Point3d p)
         {
             var bg = BaseField.TensorAt(p);
             var prj = Datum.TensorAt(p);
-            return new MetaVector.Vex(prj, 0, bg);
+            return new MetaVector.ElementMatch(prj, 0, bg);
         }
 
         public override IGH_FieldElement Duplicate() => Cloner(new Field_Project_Field(IsAbsolute));

@@ -64,8 +64,6 @@ namespace Heteroptera
                 return true;
             }
 
-            var type = Resources.gn_MetaV;
-
             return false;
         }
 

@@ -28,10 +28,10 @@ namespace Heteroptera
         }
 
 
-        public Vex ClosestTo(Vector3d vector) => SortBy(vector)[0];
+        public ElementMatch ClosestTo(Vector3d vector) => SortBy(vector)[0];
 
-        public List<Vex> SortBy(Vector3d v) =>
-        Elements.Select((i, c) => new Vex(i,c,v)).OrderByDescending(i=>i.Product).ToList();
+        public List<ElementMatch> SortBy(Vector3d v) =>
+        Elements.Select((i, c) => new ElementMatch(i,c,v)).OrderByDescending(i=>i.Product).ToList();
 
         public Vector3d Sum() => Elements.Aggregate(Vector3d.Add);
 
@@ -57,18 +57,17 @@ namespace Heteroptera
 
             public override int GetHashCode(Vector3d v)
             {
-                var x = (int) (103 * v.X) * 23 + (int) (v.Y * 23) ^ (int) (v.Y * 283.0);
-                return x;
+                return (int) (103 * v.X) * 23 + (int) (v.Y * 23) ^ (int) (v.Y * 283.0);
             }
         }
-        public class Vex
+        public class ElementMatch
         {
             public double Size;
             public Vector3d UnitVector;
             public double Product;
             public double InputSize;
             public int Index;
-            public Vex(Vector3d vec, int index, Vector3d other)
+            public ElementMatch(Vector3d vec, int index, Vector3d other)
             {
                 Index = index;
                 Size = vec.Length;
@@ -76,8 +75,8 @@ namespace Heteroptera
                 UnitVector = vec / Size;
                 Product = (UnitVector * other) / other.Length;
             }
-            public Vector3d CherryVec => UnitVector * (Product * InputSize);
-            public Vector3d PsychoVec => UnitVector * (Size * InputSize);
+            public Vector3d ProjectedVector => UnitVector * (Product * InputSize);
+            public Vector3d ScaledVector => UnitVector * (Size * InputSize);
         }
 
     }

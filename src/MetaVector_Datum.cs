@@ -35,12 +35,12 @@ namespace Heteroptera
             List<Rhino.Geometry.Vector3d> In = new List<Rhino.Geometry.Vector3d>();
             DA.GetDataList(1, In);
 
-            List<MetaVector.Vex> _Result = In.Select(i => M.ClosestTo(i)).ToList();
-            DA.SetDataList("Index", _Result.Select(i => i.Index));
-            DA.SetDataList("Selected", _Result.Select(i => i.UnitVector * i.Size));
-            DA.SetDataList("Absolute", _Result.Select(i => i.UnitVector * i.InputSize));
-            DA.SetDataList("Project", _Result.Select(i => i.UnitVector * (i.InputSize * i.Product)));
-            DA.SetDataList("Product", _Result.Select(i => i.UnitVector * (i.InputSize * i.Product * i.Size)));
+            List<MetaVector.ElementMatch> matches = In.Select(i => M.ClosestTo(i)).ToList();
+            DA.SetDataList("Index", matches.Select(i => i.Index));
+            DA.SetDataList("Selected", matches.Select(i => i.UnitVector * i.Size));
+            DA.SetDataList("Absolute", matches.Select(i => i.UnitVector * i.InputSize));
+            DA.SetDataList("Project", matches.Select(i => i.UnitVector * (i.InputSize * i.Product)));
+            DA.SetDataList("Product", matches.Select(i => i.UnitVector * (i.InputSize * i.Product * i.Size)));
         }
         protected override System.Drawing.Bitmap Icon => Resources.g_MetavectorChoose;
         public override Guid ComponentGuid => new Guid("c9f04c67-2fbf-4b8f-822e-9db6f561cd33");
