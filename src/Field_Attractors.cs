@@ -10,12 +10,12 @@ namespace Heteroptera
 {
     internal class Field_Curvature : GH_FieldElement
     {
-        public Curve BaseCauve;
+        public Curve BaseCurve;
         public double Distance;
         public double Charge;
-        public Field_Curvature(Curve baseCauve, double distance, double charge)
+        public Field_Curvature(Curve baseCurve, double distance, double charge)
         {
-            BaseCauve = baseCauve;
+            BaseCurve = baseCurve;
             Distance = distance;
             Charge = charge;
         }
@@ -23,7 +23,7 @@ namespace Heteroptera
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            byte[] input = GH_Convert.CommonObjectToByteArray(BaseCauve);
+            byte[] input = GH_Convert.CommonObjectToByteArray(BaseCurve);
             if (input != null)
                 writer.SetByteArray("Curve", input);
             writer.SetDouble("Distance", Distance);
@@ -35,7 +35,7 @@ namespace Heteroptera
         {
             if (reader.ItemExists("Curve"))
             {
-                BaseCauve = GH_Convert.ByteArrayToCommonObject<Curve>(reader.GetByteArray("Curve"));
+                BaseCurve = GH_Convert.ByteArrayToCommonObject<Curve>(reader.GetByteArray("Curve"));
             }
             Distance = reader.GetDouble("Distance");
             Charge = reader.GetDouble("Charge");
@@ -46,7 +46,7 @@ namespace Heteroptera
 
         public override IGH_FieldElement Duplicate()
         {
-            return new Field_Curvature(BaseCauve.DuplicateCurve(), Distance, Charge)
+            return new Field_Curvature(BaseCurve.DuplicateCurve(), Distance, Charge)
             {
                 IsLimited = IsLimited,
                 Limits = Limits,
@@ -57,13 +57,13 @@ namespace Heteroptera
         {
             if (Charge == 0) return Vector3d.Zero;
             double t;
-            BaseCauve.ClosestPoint(location, out t);
-            Vector3d p = -BaseCauve.CurvatureAt(t);
+            BaseCurve.ClosestPoint(location, out t);
+            Vector3d p = -BaseCurve.CurvatureAt(t);
 
             if (p.IsTiny(1e-64))
                 return Vector3d.Zero;
 
-            Point3d c = BaseCauve.PointAt(t);
+            Point3d c = BaseCurve.PointAt(t);
             Vector3d move = c - location;
 
             return p * Charge * VectorX.Gaussian(move.Length, Distance);
@@ -112,7 +112,7 @@ namespace Heteroptera
         public override IGH_FieldElement Duplicate()
         {
 
-            Field_Drag n_var = new Field_Drag()
+            return new Field_Drag()
             {
                 IsLimited = IsLimited,
                 Limits = Limits,
@@ -120,9 +120,6 @@ namespace Heteroptera
                 Vector = Vector,
                 Radius = Radius
             };
-
-
-            return n_var;
         }
 
         public override Guid ElementGuid
@@ -201,9 +198,7 @@ namespace Heteroptera
             }
 
             nearPlane.Origin = Location;
-            double s2 = 3.0 / s;
             double d2 = 8.0 / s;
-            double d3 = 15.0 / s;
 
 
 
@@ -234,16 +229,16 @@ namespace Heteroptera
 
     internal class Field_Along : GH_FieldElement
     {
-        public Curve BaseCauve;
+        public Curve BaseCurve;
         public double Distance;
         public double Charge;
         public double CurvatureIntensity;
         public double RotationAngle;
 
 
-        public Field_Along(Curve baseCauve, double distance, double roughCharge, double curvatureIntensity, double rotationAngle)
+        public Field_Along(Curve baseCurve, double distance, double roughCharge, double curvatureIntensity, double rotationAngle)
         {
-            BaseCauve = baseCauve;
+            BaseCurve = baseCurve;
             Distance = distance;
             double mul = curvatureIntensity < 0 ? 4.5 : 1.4;
             Charge = Math.Exp(curvatureIntensity * mul) * roughCharge;
@@ -254,7 +249,7 @@ namespace Heteroptera
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            byte[] input = GH_Convert.CommonObjectToByteArray(BaseCauve);
+            byte[] input = GH_Convert.CommonObjectToByteArray(BaseCurve);
             if (input != null)
                 writer.SetByteArray("Curve", input);
             writer.SetDouble("Distance", Distance);
@@ -268,7 +263,7 @@ namespace Heteroptera
         {
             if (reader.ItemExists("Curve"))
             {
-                BaseCauve = GH_Convert.ByteArrayToCommonObject<Curve>(reader.GetByteArray("Curve"));
+                BaseCurve = GH_Convert.ByteArrayToCommonObject<Curve>(reader.GetByteArray("Curve"));
             }
             Distance = reader.GetDouble("Distance");
             Charge = reader.GetDouble("Charge");
@@ -286,7 +281,7 @@ namespace Heteroptera
         {
             return new Field_Along()
             {
-                BaseCauve = BaseCauve,
+                BaseCurve = BaseCurve,
                 Charge = Charge,
                 CurvatureIntensity = CurvatureIntensity,
                 RotationAngle = RotationAngle,
@@ -301,16 +296,16 @@ namespace Heteroptera
 
             if (Charge == 0) return Vector3d.Zero;
             double t;
-            BaseCauve.ClosestPoint(location, out t);
+            BaseCurve.ClosestPoint(location, out t);
 
-            Vector3d unitTangent = BaseCauve.TangentAt(t);
-            Point3d c = BaseCauve.PointAt(t);
+            Vector3d unitTangent = BaseCurve.TangentAt(t);
+            Point3d c = BaseCurve.PointAt(t);
             Vector3d move = location - c;
             double dist = move.Length;
 
 
 
-            double k = BaseCauve.CurvatureAt(t).Length;
+            double k = BaseCurve.CurvatureAt(t).Length;
             if (CurvatureIntensity != 0) unitTangent *= k > 0 ? Math.Pow(k, CurvatureIntensity) : 0;
 
 
@@ -343,15 +338,15 @@ namespace Heteroptera
 
     internal class Field_Curve : GH_FieldElement
     {
-        public Curve BaseCauve;
+        public Curve BaseCurve;
         public double Distance;
         public double Charge;
         public double RotationAngle;
 
 
-        public Field_Curve(Curve baseCauve, double distance, double charge, double rotationAngle)
+        public Field_Curve(Curve baseCurve, double distance, double charge, double rotationAngle)
         {
-            BaseCauve = baseCauve;
+            BaseCurve = baseCurve;
             Distance = distance;
             Charge = charge;
             RotationAngle = rotationAngle;
@@ -360,7 +355,7 @@ namespace Heteroptera
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            byte[] input = GH_Convert.CommonObjectToByteArray(BaseCauve);
+            byte[] input = GH_Convert.CommonObjectToByteArray(BaseCurve);
             if (input != null)
                 writer.SetByteArray("Curve", input);
             writer.SetDouble("Distance", Distance);
@@ -373,7 +368,7 @@ namespace Heteroptera
         {
             if (reader.ItemExists("Curve"))
             {
-                BaseCauve = GH_Convert.ByteArrayToCommonObject<Curve>(reader.GetByteArray("Curve"));
+                BaseCurve = GH_Convert.ByteArrayToCommonObject<Curve>(reader.GetByteArray("Curve"));
             }
             Distance = reader.GetDouble("Distance");
             Charge = reader.GetDouble("Charge");
@@ -384,7 +379,7 @@ namespace Heteroptera
 
         public override IGH_FieldElement Duplicate()
         {
-            return new Field_Curve(BaseCauve.DuplicateCurve(), Distance, Charge, RotationAngle)
+            return new Field_Curve(BaseCurve.DuplicateCurve(), Distance, Charge, RotationAngle)
             {
                 IsLimited = IsLimited,
                 Limits = Limits
@@ -395,8 +390,8 @@ namespace Heteroptera
         {
             if (Charge == 0) return Vector3d.Zero;
             double t;
-            BaseCauve.ClosestPoint(location, out t);
-            Point3d c = BaseCauve.PointAt(t);
+            BaseCurve.ClosestPoint(location, out t);
+            Point3d c = BaseCurve.PointAt(t);
             Vector3d move = location - c;
             double dist = move.Length;
             move.Unitize();
@@ -406,7 +401,7 @@ namespace Heteroptera
 
             if (RotationAngle != 0)
             {
-                move.Rotate(RotationAngle, BaseCauve.TangentAt(t));
+                move.Rotate(RotationAngle, BaseCurve.TangentAt(t));
             }
             return move * Charge;
         }
@@ -429,13 +424,13 @@ namespace Heteroptera
     internal class Field_Gaussian : GH_FieldElement
     {
         private Point3d m_location;
-        Double _mDistance;
+        Double m_distance;
         private Double m_charge;
 
 
         public Field_Gaussian()
         {
-            _mDistance = 2;
+            m_distance = 2;
             m_charge = 1;
         }
 
@@ -465,8 +460,8 @@ namespace Heteroptera
 
         public Double Distance
         {
-            get { return _mDistance; }
-            set { _mDistance = value; }
+            get { return m_distance; }
+            set { m_distance = value; }
         }
 
 
@@ -494,7 +489,7 @@ namespace Heteroptera
             Vector3d direction = m_location - location;
             if (direction.IsTiny(1e-64)) return Vector3d.Zero;
 
-            return new VectorX(direction).GaussianProject(_mDistance) * m_charge;
+            return new VectorX(direction).GaussianProject(m_distance) * m_charge;
 
 
         }
@@ -519,7 +514,7 @@ namespace Heteroptera
             Distance = 2;
             Location = new Point3d(reader.GetDouble("X"), reader.GetDouble("Y"), reader.GetDouble("Z"));
             reader.TryGetDouble("Charge", ref m_charge);
-            reader.TryGetDouble("Distance", ref _mDistance);
+            reader.TryGetDouble("Distance", ref m_distance);
             return base.Read(reader);
         }
 
@@ -554,7 +549,7 @@ namespace Heteroptera
             {
                 args.Pipeline.DrawCircle(new Circle(nearPlane, d1), args.Color, 2);
                 args.Pipeline.DrawCircle(new Circle(nearPlane, d2), args.Color, 2);
-                args.Pipeline.DrawCircle(new Circle(nearPlane, _mDistance), args.Color, 1);
+                args.Pipeline.DrawCircle(new Circle(nearPlane, m_distance), args.Color, 1);
                 if (Charge == 0)
                 {
                     Point3d pt0 = nearPlane.PointAt(d2, d2, 0);
@@ -620,7 +615,7 @@ namespace Heteroptera
         public override IGH_FieldElement Duplicate()
         {
 
-            Field_Radio n_var = new Field_Radio()
+            return new Field_Radio()
             {
                 IsLimited = IsLimited,
                 Limits = Limits,
@@ -630,7 +625,6 @@ namespace Heteroptera
                 Span = Span,
                 Charge = Charge
             };
-            return n_var;
         }
 
         public override Guid ElementGuid
@@ -713,9 +707,7 @@ namespace Heteroptera
             }
 
             nearPlane.Origin = Location;
-            double s2 = 3.0 / s;
             double d2 = 8.0 / s;
-            double d3 = 15.0 / s;
 
 
 

@@ -123,8 +123,8 @@ namespace Heteroptera
 
             SurfaceCurvature sc = BaseSurface.CurvatureAt(u, v);
 
-            var afo = Booster(sc) * Proximity(sc.Point.DistanceTo(location));
-            return afo * Charge;
+            var force = Booster(sc) * Proximity(sc.Point.DistanceTo(location));
+            return force * Charge;
         }
 
         public override bool Write(GH_IWriter writer)

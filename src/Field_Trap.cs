@@ -221,11 +221,11 @@ namespace Heteroptera
             xax.X = reader.GetDouble("XX");
             xax.Y = reader.GetDouble("Phi");
             xax.Z = reader.GetDouble("XZ");
-            var por = Vector3d.Zero;
-            por.X = reader.GetDouble("YX");
-            por.Y = reader.GetDouble("YY");
-            por.Z = reader.GetDouble("YZ");
-            Constrain = new Plane(cp, xax, por);
+            var yax = Vector3d.Zero;
+            yax.X = reader.GetDouble("YX");
+            yax.Y = reader.GetDouble("YY");
+            yax.Z = reader.GetDouble("YZ");
+            Constrain = new Plane(cp, xax, yax);
             return base.Read(reader);
         }
         #endregion
@@ -262,9 +262,9 @@ namespace Heteroptera
         #region Serializations
         public override bool Write(GH_IWriter writer)
         {
-            var tempcar = GH_Convert.CommonObjectToByteArray(Constrain);
-            if (tempcar != null)
-                writer.SetByteArray("Constrain", tempcar);
+            var bytes = GH_Convert.CommonObjectToByteArray(Constrain);
+            if (bytes != null)
+                writer.SetByteArray("Constrain", bytes);
             return base.Write(writer);
         }
 
@@ -322,9 +322,9 @@ namespace Heteroptera
         #region Serializations
         public override bool Write(GH_IWriter writer)
         {
-            var tempcar = GH_Convert.CommonObjectToByteArray(Constrain);
-            if (tempcar != null)
-                writer.SetByteArray("Constrain", tempcar);
+            var bytes = GH_Convert.CommonObjectToByteArray(Constrain);
+            if (bytes != null)
+                writer.SetByteArray("Constrain", bytes);
             return base.Write(writer);
         }
 
@@ -379,9 +379,9 @@ namespace Heteroptera
         #region Serializations
         public override bool Write(GH_IWriter writer)
         {
-            var tempcar = GH_Convert.CommonObjectToByteArray(Constrain);
-            if (tempcar != null)
-                writer.SetByteArray("Constrain", tempcar);
+            var bytes = GH_Convert.CommonObjectToByteArray(Constrain);
+            if (bytes != null)
+                writer.SetByteArray("Constrain", bytes);
             return base.Write(writer);
         }
 
