@@ -54,21 +54,21 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_Field gh = null;
-            DA.GetData<GH_Field>(0, ref gh);
+            GH_Field field = null;
+            DA.GetData<GH_Field>(0, ref field);
             List<Point3d> pts = new List<Point3d>();
 
             DA.GetDataList(1, pts);
 
-            List<Line> lines = pts.Select(i => new Line(i, i + gh.TensorAt(i))).ToList();
+            List<Line> lines = pts.Select(i => new Line(i, i + field.TensorAt(i))).ToList();
             List<Vector3d> vecs = lines.Select(i => i.Direction).ToList();
-            List<Color> cs = vecs.Select(i => new VectorX(i).TensColor()).ToList();
+            List<Color> tensorColors = vecs.Select(i => new VectorX(i).TensColor()).ToList();
 
             arrows.AddRange(lines);
-            colors.AddRange(cs);
+            colors.AddRange(tensorColors);
             DA.SetDataList(0, vecs);
             DA.SetDataList(1, vecs.Select(i => i.Length));
-            DA.SetDataList(2, cs);
+            DA.SetDataList(2, tensorColors);
 
 
         }

@@ -34,14 +34,14 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Normalized Vectors", Lingoba,
+            Menu_AppendItem(menu, "Normalized Vectors", NormalizedEvent,
               enabled: true, // always enable this option
               @checked: !GetValue(Properties.Resources.IsNormal, false)
               ).ToolTipText =
               " displays vectors proportionally with applying a weight , otherwise the normalized vector would be displayed";
             Menu_AppendSeparator(menu);
         }
-        public void Lingoba(Object sender, EventArgs e)
+        public void NormalizedEvent(Object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             SetValue(Properties.Resources.IsNormal, !this.GetValue(Properties.Resources.IsNormal, false));
@@ -57,15 +57,15 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            Point3d B = new Point3d();
-            List<Point3d> L = new List<Point3d>();
+            Point3d node = new Point3d();
+            List<Point3d> attractors = new List<Point3d>();
 
-            DA.GetData(0, ref B);
-            DA.GetDataList(1, L);
+            DA.GetData(0, ref node);
+            DA.GetDataList(1, attractors);
 
-            centers.Add(B);
+            centers.Add(node);
 
-            List<Vector3d> Vecs = new List<Vector3d>(L.Select(i => i - B));
+            List<Vector3d> Vecs = new List<Vector3d>(attractors.Select(i => i - node));
 
             List<Vector3d> nVecs = new List<Vector3d>();
 
@@ -83,8 +83,8 @@ namespace Heteroptera
             mean = nVecs.Average(i => i.Length);
 
 
-            double km = (GetValue(Properties.Resources.IsNormal, false)) ? 1 : (mean);
-            lines.AddRange(nVecs.Select(i => new Line(B, B + i * km)));
+            double scale = (GetValue(Properties.Resources.IsNormal, false)) ? 1 : (mean);
+            lines.AddRange(nVecs.Select(i => new Line(node, node + i * scale)));
 
             Message = GetValue(Properties.Resources.IsNormal, false) ? "" : "Normalized";
             DA.SetDataList(0, nVecs);

@@ -40,22 +40,22 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             Point3d p = Point3d.Unset;
-            MetaVector v = null;
-            double r = 0, dist = 1, charge = 1;
+            MetaVector meta = null;
+            double attenuation = 0, span = 1, charge = 1;
             DA.GetData("Charge", ref charge);
-            DA.GetData(Properties.Resources.gn_MetaV, ref v);
+            DA.GetData(Properties.Resources.gn_MetaV, ref meta);
             DA.GetData("Point", ref p);
-            DA.GetData("Span", ref dist);
+            DA.GetData("Span", ref span);
 
-            if (!DA.GetData("Attenuation", ref r))
-            { r = v.Average().Length; }
-            if (!p.IsValid || !RhinoMath.IsValidDouble(r))
+            if (!DA.GetData("Attenuation", ref attenuation))
+            { attenuation = meta.Average().Length; }
+            if (!p.IsValid || !RhinoMath.IsValidDouble(attenuation))
             { return; }
             Grasshopper.Kernel.Types.GH_Field cf = new GH_Field();
 
-            foreach (Vector3d V in v.Elements)
+            foreach (Vector3d vector in meta.Elements)
             {
-                Field_Radio f = new Field_Radio(p, V, r, dist, charge);
+                Field_Radio f = new Field_Radio(p, vector, attenuation, span, charge);
                 cf.Elements.Add(f);
             }
             DA.SetData(0, cf);

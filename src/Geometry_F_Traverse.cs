@@ -16,11 +16,11 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             base.AppendAdditionalMenuItems(menu);
-            bool isc = GetValue("Curvy", true);
-            Menu_AppendItem(menu, "Polyline Curve", checkC, true, !isc);
-            Menu_AppendItem(menu, "Smooth Curve", checkC, true, isc);
+            bool isCurvy = GetValue("Curvy", true);
+            Menu_AppendItem(menu, "Polyline Curve", CurveTypeEvent, true, !isCurvy);
+            Menu_AppendItem(menu, "Smooth Curve", CurveTypeEvent, true, isCurvy);
         }
-        private void checkC(object sender, EventArgs e)
+        private void CurveTypeEvent(object sender, EventArgs e)
         {
             RecordUndoEvent("Curve/Polyline");
             SetValue("Curvy", sender.ToString().StartsWith("S"));
@@ -48,24 +48,24 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            int Iterator = 0;
+            int iterations = 0;
             double Charge = 0.5;
             Point3d startpoint = Point3d.Unset;
             GH_Field F = new GH_Field();
             DA.GetData("Charge", ref Charge);
-            DA.GetData("Iteration", ref Iterator);
-            if (Iterator <= 0 || Charge == 0) return;
+            DA.GetData("Iteration", ref iterations);
+            if (iterations <= 0 || Charge == 0) return;
             DA.GetData("Point", ref startpoint);
             DA.GetData("Field", ref F);
-            List<Point3d> poin = new List<Point3d> { startpoint };
-            for (int i = 0; i < Iterator; i++)
+            List<Point3d> points = new List<Point3d> { startpoint };
+            for (int i = 0; i < iterations; i++)
             {
                 startpoint += Charge * F.TensorAt(startpoint);
-                poin.Add(startpoint);
+                points.Add(startpoint);
             }
-            Polyline resar = new Polyline(poin);
-            resar.DeleteShortSegments(1e-3);
-            DA.SetData(0, IsCurvy ? Curve.CreateControlPointCurve(poin, 3) : resar.ToPolylineCurve());
+            Polyline polyline = new Polyline(points);
+            polyline.DeleteShortSegments(1e-3);
+            DA.SetData(0, IsCurvy ? Curve.CreateControlPointCurve(points, 3) : polyline.ToPolylineCurve());
         }
         protected override Bitmap Icon => global::Heteroptera.Properties.Resources.f_Traveler;
 

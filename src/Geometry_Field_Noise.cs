@@ -38,19 +38,19 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             var p = Point3d.Unset;
-            var r = 0.0;
-            var v = 1.0;
-            var s = 1.0;
-            DA.GetData("Charge", ref v);
-            DA.GetData("Distance", ref r);
-            DA.GetData("Scale", ref s);
-            if (s < 0.01) return;
+            var distance = 0.0;
+            var charge = 1.0;
+            var scale = 1.0;
+            DA.GetData("Charge", ref charge);
+            DA.GetData("Distance", ref distance);
+            DA.GetData("Scale", ref scale);
+            if (scale < 0.01) return;
 
             var field = new GH_Field();
-            var nf = r > 0 && DA.GetData("Point", ref p) && p.IsValid
-                ? new Field_Noise(Seed, s, r, p, v)
-                : new Field_Noise(Seed, s, v);
-            field.Elements.Add(nf);
+            var noise = distance > 0 && DA.GetData("Point", ref p) && p.IsValid
+                ? new Field_Noise(Seed, scale, distance, p, charge)
+                : new Field_Noise(Seed, scale, charge);
+            field.Elements.Add(noise);
             DA.SetData(0, field);
         }
 

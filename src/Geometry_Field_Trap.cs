@@ -35,31 +35,31 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             var field = new GH_Field();
-            var line = 0.0;
-            var cha = 0.0;
-            var ran = 0.0;
-            DA.GetData("Range", ref ran);
-            DA.GetData("Charge", ref cha);
-            DA.GetData("Distance", ref line);
-            if (ran >= 0 && !cha.Equals(0) && line > ran)
+            var distance = 0.0;
+            var charge = 0.0;
+            var range = 0.0;
+            DA.GetData("Range", ref range);
+            DA.GetData("Charge", ref charge);
+            DA.GetData("Distance", ref distance);
+            if (range >= 0 && !charge.Equals(0) && distance > range)
             {
                 IGH_Goo buffer = null;
                 DA.GetData(0, ref buffer);
                 switch (buffer.TypeName)
                 {
                     case "Point":
-                        field.Elements.Add(new Field_Trap_Point(ran)
+                        field.Elements.Add(new Field_Trap_Point(range)
                         {
-                            Distance = line,
-                            Charge = cha,
+                            Distance = distance,
+                            Charge = charge,
                             Constrain = (buffer as GH_Point).Value
                         });
                         break;
                     case "Plane":
-                        field.Elements.Add(new Field_Trap_Plan(ran)
+                        field.Elements.Add(new Field_Trap_Plan(range)
                         {
-                            Distance = line,
-                            Charge = cha,
+                            Distance = distance,
+                            Charge = charge,
                             Constrain = (buffer as GH_Plane).Value
                         });
                         break;
@@ -70,26 +70,26 @@ namespace Heteroptera
                     case "Rectangle":
                         var crv = new GH_Curve();
                         crv.CastFrom(buffer);
-                        field.Elements.Add(new Field_Trap_Curve(ran)
+                        field.Elements.Add(new Field_Trap_Curve(range)
                         {
-                            Distance = line,
-                            Charge = cha,
+                            Distance = distance,
+                            Charge = charge,
                             Constrain = crv.Value
                         });
                         break;
                     case "Surface":
-                        field.Elements.Add(new Field_Trap_Surface(ran)
+                        field.Elements.Add(new Field_Trap_Surface(range)
                         {
-                            Distance = line,
-                            Charge = cha,
+                            Distance = distance,
+                            Charge = charge,
                             Constrain = (buffer as GH_Surface).Value.Faces[0].ToNurbsSurface()
                         });
                         break;
                     case "Mesh":
-                        field.Elements.Add(new Field_Trap_Mesh(ran)
+                        field.Elements.Add(new Field_Trap_Mesh(range)
                         {
-                            Distance = line,
-                            Charge = cha,
+                            Distance = distance,
+                            Charge = charge,
                             Constrain = (buffer as GH_Mesh).Value
                         });
                         break;

@@ -34,12 +34,12 @@ namespace Heteroptera
             DA.GetData(0, ref T);
             double P = 0;
             DA.GetData(1, ref D); D.Unitize();
-            double decVec = D * T;
-            double fac = decVec / T.Length;
-            bool useP = DA.GetData(2, ref P) && P > 0 && fac > 0;
-            if (useP) decVec *= System.Math.Pow(fac, P +1) / fac;
-            Vector3d Result = decVec * D;
-            Vector3d PResult = decVec > 0 ? Result : Vector3d.Zero;
+            double projectedLength = D * T;
+            double ratio = projectedLength / T.Length;
+            bool useP = DA.GetData(2, ref P) && P > 0 && ratio > 0;
+            if (useP) projectedLength *= System.Math.Pow(ratio, P +1) / ratio;
+            Vector3d Result = projectedLength * D;
+            Vector3d PResult = projectedLength > 0 ? Result : Vector3d.Zero;
             DA.SetData(0, Result);
             DA.SetData(1, PResult);
         }

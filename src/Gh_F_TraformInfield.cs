@@ -45,7 +45,7 @@ namespace Heteroptera
         {
             Menu_AppendItem(menu, "Zombie", ZombieEvent, true, (bool)GetValue("Zombie", false))
       .ToolTipText = "Activating this item privents the live preview of the geometry";
-            Menu_AppendItem(menu, "Surgery", SurgaryEvent, true, (bool)GetValue("Surgery", false))
+            Menu_AppendItem(menu, "Surgery", SurgeryEvent, true, (bool)GetValue("Surgery", false))
       .ToolTipText = "In case the input geometry is Curve, Surface or mesh, activating this item causes the modification on original geometry";
         }
         void ZombieEvent(object sender, EventArgs e)
@@ -54,7 +54,7 @@ namespace Heteroptera
             SetValue("Zombie", !(bool)GetValue("Zombie", false));
             ExpireSolution(true);
         } 
-        void SurgaryEvent(object sender, EventArgs e)
+        void SurgeryEvent(object sender, EventArgs e)
         {
             RecordUndoEvent("Surgery Activation");
             SetValue("Surgery", !(bool)GetValue("Surgery", false));
@@ -62,7 +62,7 @@ namespace Heteroptera
         }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            pManager.AddFieldParameter("Field", "F", "Field as transformer", GH_ParamAccess.item);var i = pManager.AddGeometryParameter("Geometry", "G", "Geometry to transform,Geometries could be:\n Point, Line, Curve, Mesh, TwistedBox, Surface", GH_ParamAccess.list);
+            pManager.AddFieldParameter("Field", "F", "Field as transformer", GH_ParamAccess.item);pManager.AddGeometryParameter("Geometry", "G", "Geometry to transform,Geometries could be:\n Point, Line, Curve, Mesh, TwistedBox, Surface", GH_ParamAccess.list);
             pManager.AddNumberParameter("Force", "F", "", GH_ParamAccess.item, 1);
             pManager.AddIntegerParameter("Iteration", "I", "Number of steps", GH_ParamAccess.item, 20);
             pManager.HideParameter(1);
@@ -130,14 +130,14 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             points.Clear();meshes.Clear(); twisteds.Clear();
-            lines.Clear();curves.Clear();;surfes.Clear();
-            List<IGH_Goo> gg = new List<IGH_Goo>();
-            DA.GetDataList(1, gg);
+            lines.Clear();curves.Clear();surfes.Clear();
+            List<IGH_Goo> geometries = new List<IGH_Goo>();
+            DA.GetDataList(1, geometries);
             DA.GetData("Iteration", ref steps);
             DA.GetData("Force", ref force);
             DA.GetData("Field", ref field);
-            var gi = from i in gg group i by i.TypeName;
-            foreach (var i in gi)
+            var groups = from i in geometries group i by i.TypeName;
+            foreach (var i in groups)
             {
                 switch (i.Key)
                 {
