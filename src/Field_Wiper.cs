@@ -14,12 +14,12 @@ namespace Heteroptera
             new Field_Wiper { BaseField = BaseField, WiperField = WiperField };
         public override Vector3d Force(Point3d location)
         {
-            var bs = BaseField.TensorAt(location);
-            var wp = WiperField.TensorAt(location).Length;
-            if (wp > 1) wp = 1;
-            if (wp < 0) wp = 0;
-            wp = 1 - wp;
-            return bs * wp;
+            var baseTensor = BaseField.TensorAt(location);
+            var wipe = WiperField.TensorAt(location).Length;
+            if (wipe > 1) wipe = 1;
+            if (wipe < 0) wipe = 0;
+            wipe = 1 - wipe;
+            return baseTensor * wipe;
         }
 
         public override Guid ElementGuid => new Guid("{50E38ECB-BCB4-4897-8EF5-8D3E70F6B1BB}");

@@ -43,13 +43,13 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             Curve c = null;
-            double cur = 0, dist = 1, charge = 1;
+            double curvature = 0, dist = 1, charge = 1;
             DA.GetData("Charge", ref charge);
             DA.GetData("Curve", ref c);
             double angle = 0;
             DA.GetData("Angle", ref angle);
             DA.GetData("Distance", ref dist);
-            DA.GetData("Curvature", ref cur);
+            DA.GetData("Curvature", ref curvature);
 
             if (c == null || !c.IsValid) { return; }
 
@@ -57,7 +57,7 @@ namespace Heteroptera
             Box b = Box.Unset;
             DA.GetData("Bounds", ref b);
 
-            Field_Along f = new Field_Along(c, dist, charge, cur, angle);
+            Field_Along f = new Field_Along(c, dist, charge, curvature, angle);
             if (b.IsValid)
             {
                 f.IsLimited = true;

@@ -26,17 +26,16 @@ namespace Heteroptera
         }
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<Rhino.Geometry.Vector3d> iVector = new List<Rhino.Geometry.Vector3d>();
-            DA.GetDataList(0, iVector);
-            bool iBool = false;
-            DA.GetData(1, ref iBool);
+            List<Rhino.Geometry.Vector3d> vectors = new List<Rhino.Geometry.Vector3d>();
+            DA.GetDataList(0, vectors);
+            bool isAxis = false;
+            DA.GetData(1, ref isAxis);
 
-            List<Rhino.Geometry.Vector3d> list = iBool
-                ? iVector.Concat(iVector.Select(i => -i)).ToList()
-                : iVector.ToList();
+            List<Rhino.Geometry.Vector3d> list = isAxis
+                ? vectors.Concat(vectors.Select(i => -i)).ToList()
+                : vectors.ToList();
 
-            MetaVector _meta = new MetaVector(list);
-            DA.SetData(0, _meta);
+            DA.SetData(0, new MetaVector(list));
         }
         protected override System.Drawing.Bitmap Icon => Resources.g_Metavector;
         public override Guid ComponentGuid => new Guid("3c74c84f-1cba-4d76-850e-0ee2ba83e5fb");

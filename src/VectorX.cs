@@ -19,10 +19,9 @@ namespace Heteroptera
 
         public Color TensColor()
         {
-            var nor = _vector;
-            var r = (nor.X + 1)*127;
-            var g = (nor.Y + 1)*127;
-            var b = (nor.Z + 1)*127;
+            var r = (_vector.X + 1)*127;
+            var g = (_vector.Y + 1)*127;
+            var b = (_vector.Z + 1)*127;
             var r1 = Math.Min(Math.Max((int) r, 0), 255);
             var g1 = Math.Min(Math.Max((int) g, 0), 255);
             var b1 = Math.Min(Math.Max((int) b, 0), 255);
@@ -99,8 +98,8 @@ namespace Heteroptera
             if (dt <= 0) return Vector3d.Zero;
             else
             {
-                var ra = dt/(force.Length);
-                dt *= Math.Pow(ra, power + 1)/ra;
+                var ratio = dt/(force.Length);
+                dt *= Math.Pow(ratio, power + 1)/ratio;
                 return dt*nor;
             }
         }
@@ -163,15 +162,15 @@ namespace Heteroptera
 
     class RadioVectorList: List<RadioVector>
     {
-        static readonly double dp = Math.PI*2.0;
+        static readonly double twoPi = Math.PI*2.0;
         static readonly double pi = Math.PI;
 
-        public RadioVectorList(IEnumerable<RadioVector> k):base(k)
+        public RadioVectorList(IEnumerable<RadioVector> vectors):base(vectors)
         {
             ReconstAngles();
         }
 
-        public RadioVectorList(IEnumerable<Vector3d> k) : base(k.Select(i => new RadioVector(i)))
+        public RadioVectorList(IEnumerable<Vector3d> vectors) : base(vectors.Select(i => new RadioVector(i)))
         {
             ReconstAngles();
         }
@@ -180,9 +179,9 @@ namespace Heteroptera
         {
             if (Math.Abs(b - a) < pi) return b;
             if (b > a)
-                while (Math.Abs(b - a) > pi) b -= dp;
+                while (Math.Abs(b - a) > pi) b -= twoPi;
             else
-                while (Math.Abs(b - a) > pi) b += dp;
+                while (Math.Abs(b - a) > pi) b += twoPi;
             return b;
         }
 
