@@ -80,9 +80,6 @@ namespace Heteroptera
             base.DrawViewportWires(args);
             if (Locked) return;
             if (arrows.Count == 0) return;
-            Color wireColor = Attributes.Selected
-                        ? args.WireColour_Selected
-                        : args.WireColour;
 
             arrows.Zip(colors, (a, c) => new { a, c }).ToList().ForEach(i =>
            args.Display.DrawLineArrow(i.a, i.c, 1, i.a.Length / 8));

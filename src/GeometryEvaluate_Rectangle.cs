@@ -36,18 +36,18 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess da)
         {
 
-            Rectangle3d R = new Rectangle3d();
+            Rectangle3d rectangle = new Rectangle3d();
 
             double u = 0, v = 0;
-            da.GetData(0, ref R);
+            da.GetData(0, ref rectangle);
             da.GetData(1, ref u);
             da.GetData(2, ref v);
 
 
-            Plane p = R.Plane;
+            Plane p = rectangle.Plane;
 
 
-            da.SetData(0, p.PointAt(R.X.ParameterAt(u), R.Y.ParameterAt(v)));
+            da.SetData(0, p.PointAt(rectangle.X.ParameterAt(u), rectangle.Y.ParameterAt(v)));
         }
     }
 }

@@ -51,16 +51,16 @@ namespace Heteroptera
             int iterations = 0;
             double Charge = 0.5;
             Point3d startpoint = Point3d.Unset;
-            GH_Field F = new GH_Field();
+            GH_Field field = new GH_Field();
             DA.GetData("Charge", ref Charge);
             DA.GetData("Iteration", ref iterations);
             if (iterations <= 0 || Charge == 0) return;
             DA.GetData("Point", ref startpoint);
-            DA.GetData("Field", ref F);
+            DA.GetData("Field", ref field);
             List<Point3d> points = new List<Point3d> { startpoint };
             for (int i = 0; i < iterations; i++)
             {
-                startpoint += Charge * F.TensorAt(startpoint);
+                startpoint += Charge * field.TensorAt(startpoint);
                 points.Add(startpoint);
             }
             Polyline polyline = new Polyline(points);

@@ -29,19 +29,19 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            Vector3d D = new Vector3d();
-            Vector3d T = new Vector3d();
-            DA.GetData(0, ref T);
-            double P = 0;
-            DA.GetData(1, ref D); D.Unitize();
-            double projectedLength = D * T;
-            double ratio = projectedLength / T.Length;
-            bool useP = DA.GetData(2, ref P) && P > 0 && ratio > 0;
-            if (useP) projectedLength *= System.Math.Pow(ratio, P +1) / ratio;
-            Vector3d Result = projectedLength * D;
-            Vector3d PResult = projectedLength > 0 ? Result : Vector3d.Zero;
-            DA.SetData(0, Result);
-            DA.SetData(1, PResult);
+            Vector3d direction = new Vector3d();
+            Vector3d vector = new Vector3d();
+            DA.GetData(0, ref vector);
+            double power = 0;
+            DA.GetData(1, ref direction); direction.Unitize();
+            double projectedLength = direction * vector;
+            double ratio = projectedLength / vector.Length;
+            bool usePower = DA.GetData(2, ref power) && power > 0 && ratio > 0;
+            if (usePower) projectedLength *= System.Math.Pow(ratio, power +1) / ratio;
+            Vector3d result = projectedLength * direction;
+            Vector3d positiveResult = projectedLength > 0 ? result : Vector3d.Zero;
+            DA.SetData(0, result);
+            DA.SetData(1, positiveResult);
         }
     }
 }

@@ -43,21 +43,21 @@ namespace Heteroptera
         } 
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
-            Menu_AppendItem(menu, "Zombie", ZombieEvent, true, (bool)GetValue("Zombie", false))
+            Menu_AppendItem(menu, "Zombie", ZombieEvent, true, GetValue("Zombie", false))
       .ToolTipText = "Activating this item privents the live preview of the geometry";
-            Menu_AppendItem(menu, "Surgery", SurgeryEvent, true, (bool)GetValue("Surgery", false))
+            Menu_AppendItem(menu, "Surgery", SurgeryEvent, true, GetValue("Surgery", false))
       .ToolTipText = "In case the input geometry is Curve, Surface or mesh, activating this item causes the modification on original geometry";
         }
         void ZombieEvent(object sender, EventArgs e)
         {
             RecordUndoEvent("Zombie Activation");
-            SetValue("Zombie", !(bool)GetValue("Zombie", false));
+            SetValue("Zombie", !GetValue("Zombie", false));
             ExpireSolution(true);
         } 
         void SurgeryEvent(object sender, EventArgs e)
         {
             RecordUndoEvent("Surgery Activation");
-            SetValue("Surgery", !(bool)GetValue("Surgery", false));
+            SetValue("Surgery", !GetValue("Surgery", false));
             ExpireSolution(true);
         }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -119,8 +119,8 @@ namespace Heteroptera
         }
         protected override void BeforeSolveInstance()
         {
-            Is_zombie = (bool)GetValue("Zombie", false);
-            Is_surgery = (bool)GetValue("Surgery", false);
+            Is_zombie = GetValue("Zombie", false);
+            Is_surgery = GetValue("Surgery", false);
         }
 
         /// <summary>

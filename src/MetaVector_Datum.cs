@@ -30,12 +30,12 @@ namespace Heteroptera
         }
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            MetaVector M = null;
-            DA.GetData(0, ref M);
-            List<Rhino.Geometry.Vector3d> In = new List<Rhino.Geometry.Vector3d>();
-            DA.GetDataList(1, In);
+            MetaVector meta = null;
+            DA.GetData(0, ref meta);
+            List<Rhino.Geometry.Vector3d> vectors = new List<Rhino.Geometry.Vector3d>();
+            DA.GetDataList(1, vectors);
 
-            List<MetaVector.ElementMatch> matches = In.Select(i => M.ClosestTo(i)).ToList();
+            List<MetaVector.ElementMatch> matches = vectors.Select(i => meta.ClosestTo(i)).ToList();
             DA.SetDataList("Index", matches.Select(i => i.Index));
             DA.SetDataList("Selected", matches.Select(i => i.UnitVector * i.Size));
             DA.SetDataList("Absolute", matches.Select(i => i.UnitVector * i.InputSize));
