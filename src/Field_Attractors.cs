@@ -58,15 +58,15 @@ namespace Heteroptera
             if (Charge == 0) return Vector3d.Zero;
             double t;
             BaseCurve.ClosestPoint(location, out t);
-            Vector3d p = -BaseCurve.CurvatureAt(t);
+            Vector3d curvature = -BaseCurve.CurvatureAt(t);
 
-            if (p.IsTiny(1e-64))
+            if (curvature.IsTiny(1e-64))
                 return Vector3d.Zero;
 
             Point3d c = BaseCurve.PointAt(t);
             Vector3d move = c - location;
 
-            return p * Charge * VectorX.Gaussian(move.Length, Distance);
+            return curvature * Charge * VectorX.Gaussian(move.Length, Distance);
         }
 
 

@@ -89,29 +89,29 @@ namespace Heteroptera
         Line handle(Line x) => new Line(handle(x.From), handle(x.To)); 
         void handle (NurbsCurve x)
         {
-            var i = x.Points;
-            for (int j = 0; j < i.Count; j++)
+            var controlPoints = x.Points;
+            for (int j = 0; j < controlPoints.Count; j++)
             {
-                i.SetPoint(j, handle(i[j].Location));
+                controlPoints.SetPoint(j, handle(controlPoints[j].Location));
             }
         }        
         void handle(NurbsSurface x)
         {
-            var i = x.Points;
-            for (int u = 0; u < i.CountU; u++)
+            var controlPoints = x.Points;
+            for (int u = 0; u < controlPoints.CountU; u++)
             {
-                for (int v = 0; v < i.CountV; v++)
+                for (int v = 0; v < controlPoints.CountV; v++)
                 {
-                    Point3d a;i.GetPoint(u, v, out a);
-                    i.SetPoint(u, v, handle(a));
+                    Point3d a;controlPoints.GetPoint(u, v, out a);
+                    controlPoints.SetPoint(u, v, handle(a));
                 }
             } 
         } 
         void handle (Mesh x)
         {
-            var i = x.Vertices;
-            for (int j = 0; j < i.Count; j++) 
-                i.SetVertex (j,handle(i[j])); 
+            var vertices = x.Vertices;
+            for (int j = 0; j < vertices.Count; j++) 
+                vertices.SetVertex (j,handle(vertices[j])); 
         }         
         void handle(Point3dList pp)
         {
