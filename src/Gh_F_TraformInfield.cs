@@ -43,26 +43,26 @@ namespace Heteroptera
         } 
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
-            Menu_AppendItem(menu, "Zombie", ZombieEvent, true, (bool)GetValue("Zombie", false))
+            Menu_AppendItem(menu, "Zombie", ZombieEvent, true, GetValue("Zombie", false))
       .ToolTipText = "Activating this item privents the live preview of the geometry";
-            Menu_AppendItem(menu, "Surgery", SurgaryEvent, true, (bool)GetValue("Surgery", false))
+            Menu_AppendItem(menu, "Surgery", SurgeryEvent, true, GetValue("Surgery", false))
       .ToolTipText = "In case the input geometry is Curve, Surface or mesh, activating this item causes the modification on original geometry";
         }
         void ZombieEvent(object sender, EventArgs e)
         {
             RecordUndoEvent("Zombie Activation");
-            SetValue("Zombie", !(bool)GetValue("Zombie", false));
+            SetValue("Zombie", !GetValue("Zombie", false));
             ExpireSolution(true);
         } 
-        void SurgaryEvent(object sender, EventArgs e)
+        void SurgeryEvent(object sender, EventArgs e)
         {
             RecordUndoEvent("Surgery Activation");
-            SetValue("Surgery", !(bool)GetValue("Surgery", false));
+            SetValue("Surgery", !GetValue("Surgery", false));
             ExpireSolution(true);
         }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            pManager.AddFieldParameter("Field", "F", "Field as transformer", GH_ParamAccess.item);var i = pManager.AddGeometryParameter("Geometry", "G", "Geometry to transform,Geometries could be:\n Point, Line, Curve, Mesh, TwistedBox, Surface", GH_ParamAccess.list);
+            pManager.AddFieldParameter("Field", "F", "Field as transformer", GH_ParamAccess.item);pManager.AddGeometryParameter("Geometry", "G", "Geometry to transform,Geometries could be:\n Point, Line, Curve, Mesh, TwistedBox, Surface", GH_ParamAccess.list);
             pManager.AddNumberParameter("Force", "F", "", GH_ParamAccess.item, 1);
             pManager.AddIntegerParameter("Iteration", "I", "Number of steps", GH_ParamAccess.item, 20);
             pManager.HideParameter(1);
@@ -89,29 +89,29 @@ namespace Heteroptera
         Line handle(Line x) => new Line(handle(x.From), handle(x.To)); 
         void handle (NurbsCurve x)
         {
-            var i = x.Points;
-            for (int j = 0; j < i.Count; j++)
+            var controlPoints = x.Points;
+            for (int j = 0; j < controlPoints.Count; j++)
             {
-                i.SetPoint(j, handle(i[j].Location));
+                controlPoints.SetPoint(j, handle(controlPoints[j].Location));
             }
         }        
         void handle(NurbsSurface x)
         {
-            var i = x.Points;
-            for (int u = 0; u < i.CountU; u++)
+            var controlPoints = x.Points;
+            for (int u = 0; u < controlPoints.CountU; u++)
             {
-                for (int v = 0; v < i.CountV; v++)
+                for (int v = 0; v < controlPoints.CountV; v++)
                 {
-                    Point3d a;i.GetPoint(u, v, out a);
-                    i.SetPoint(u, v, handle(a));
+                    Point3d a;controlPoints.GetPoint(u, v, out a);
+                    controlPoints.SetPoint(u, v, handle(a));
                 }
             } 
         } 
         void handle (Mesh x)
         {
-            var i = x.Vertices;
-            for (int j = 0; j < i.Count; j++) 
-                i.SetVertex (j,handle(i[j])); 
+            var vertices = x.Vertices;
+            for (int j = 0; j < vertices.Count; j++) 
+                vertices.SetVertex (j,handle(vertices[j])); 
         }         
         void handle(Point3dList pp)
         {
@@ -119,8 +119,8 @@ namespace Heteroptera
         }
         protected override void BeforeSolveInstance()
         {
-            Is_zombie = (bool)GetValue("Zombie", false);
-            Is_surgery = (bool)GetValue("Surgery", false);
+            Is_zombie = GetValue("Zombie", false);
+            Is_surgery = GetValue("Surgery", false);
         }
 
         /// <summary>
@@ -130,14 +130,14 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             points.Clear();meshes.Clear(); twisteds.Clear();
-            lines.Clear();curves.Clear();;surfes.Clear();
-            List<IGH_Goo> gg = new List<IGH_Goo>();
-            DA.GetDataList(1, gg);
+            lines.Clear();curves.Clear();surfes.Clear();
+            List<IGH_Goo> geometries = new List<IGH_Goo>();
+            DA.GetDataList(1, geometries);
             DA.GetData("Iteration", ref steps);
             DA.GetData("Force", ref force);
             DA.GetData("Field", ref field);
-            var gi = from i in gg group i by i.TypeName;
-            foreach (var i in gi)
+            var groups = from i in geometries group i by i.TypeName;
+            foreach (var i in groups)
             {
                 switch (i.Key)
                 {

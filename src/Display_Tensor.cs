@@ -54,21 +54,21 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_Field gh = null;
-            DA.GetData<GH_Field>(0, ref gh);
+            GH_Field field = null;
+            DA.GetData<GH_Field>(0, ref field);
             List<Point3d> pts = new List<Point3d>();
 
             DA.GetDataList(1, pts);
 
-            List<Line> lines = pts.Select(i => new Line(i, i + gh.TensorAt(i))).ToList();
+            List<Line> lines = pts.Select(i => new Line(i, i + field.TensorAt(i))).ToList();
             List<Vector3d> vecs = lines.Select(i => i.Direction).ToList();
-            List<Color> cs = vecs.Select(i => new VectorX(i).TensColor()).ToList();
+            List<Color> tensorColors = vecs.Select(i => new VectorX(i).TensColor()).ToList();
 
             arrows.AddRange(lines);
-            colors.AddRange(cs);
+            colors.AddRange(tensorColors);
             DA.SetDataList(0, vecs);
             DA.SetDataList(1, vecs.Select(i => i.Length));
-            DA.SetDataList(2, cs);
+            DA.SetDataList(2, tensorColors);
 
 
         }
@@ -80,9 +80,6 @@ namespace Heteroptera
             base.DrawViewportWires(args);
             if (Locked) return;
             if (arrows.Count == 0) return;
-            Color wireColor = Attributes.Selected
-                        ? args.WireColour_Selected
-                        : args.WireColour;
 
             arrows.Zip(colors, (a, c) => new { a, c }).ToList().ForEach(i =>
            args.Display.DrawLineArrow(i.a, i.c, 1, i.a.Length / 8));
