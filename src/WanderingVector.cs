@@ -140,6 +140,7 @@ namespace Heteroptera
                 _noiseVectors = new List<List<Vector3d>>();
 
                 _seeder = new System.Random();
+                _seeder = new System.Random();
 
                 _wanders = new List<Vector3d>();
 
