@@ -131,8 +131,8 @@ namespace Heteroptera
 
             const double peak = 0.3;
 
-            var sd = new System.Random(_seeder.Next());
-            var sdB = new System.Random(_seeder.Next() + 1);
+            var vectorRandom = new System.Random(_seeder.Next());
+            var lifeRandom = new System.Random(_seeder.Next() + 1);
 
             try { var count = _noiseVectors.Count; }
             catch
@@ -146,7 +146,7 @@ namespace Heteroptera
 
                 _lifes = new List<List<double>>();
 
-                sd = new System.Random();
+                vectorRandom = new System.Random();
             }
 
             var wanderCount = _wanders.Count;
@@ -155,11 +155,11 @@ namespace Heteroptera
             {
                 for (var i = wanderCount; i < n; i++)
                 {
-                    _wanders.Add(Pointer(sd.NextDouble() * _twoPi, sd.NextDouble() * _twoPi));
+                    _wanders.Add(Pointer(vectorRandom.NextDouble() * _twoPi, vectorRandom.NextDouble() * _twoPi));
                     _lifes.Add(  new List<double>());
                     _lifes[i].Add(0);
                     _noiseVectors.Add(new List<Vector3d>());
-                    _noiseVectors[i].Add(Pointer(sd.NextDouble() * _twoPi, sd.NextDouble() * _twoPi));
+                    _noiseVectors[i].Add(Pointer(vectorRandom.NextDouble() * _twoPi, vectorRandom.NextDouble() * _twoPi));
                 }
             }
             else if (wanderCount > n)
@@ -169,21 +169,21 @@ namespace Heteroptera
                 _noiseVectors.RemoveRange(n, wanderCount - n);
             }
 
-            sd = new System.Random(_seeder.Next());
+            vectorRandom = new System.Random(_seeder.Next());
 
             for (var j = 0; j < n; j++)
             {
                 if (j == 0 | _seeder.NextDouble() < likelihood)
                 {
-                    sdB.Next();
-                    sdB.Next();
-                    sd.Next();
+                    lifeRandom.Next();
+                    lifeRandom.Next();
+                    vectorRandom.Next();
                 }
                 var lifeCount = _lifes[j].Count;
 
                 if (lifeCount < 2 || _seeder.NextDouble() < likelihood)
                 {
-                    _noiseVectors[j].Add(Pointer(sd.NextDouble() * _twoPi, sd.NextDouble() * _twoPi));
+                    _noiseVectors[j].Add(Pointer(vectorRandom.NextDouble() * _twoPi, vectorRandom.NextDouble() * _twoPi));
                     _lifes[j].Add(0);
                     lifeCount++;
                 }
