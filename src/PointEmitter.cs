@@ -126,8 +126,7 @@ namespace Heteroptera
                 var circle = new Circle2(new Node2(arc.Center.X, arc.Center.Y), arc.Radius);
                 for (var i = 0; i < num; i++)
                 {
-                    var point = Pointer(Rand*Circangle, flat ? 0 : Math.Asin(Rand)*(Rand < 0.5 ? 1 : -1), radius.ParameterAt(TendencyParameter(circle, Rand, tendency < 0.5)), emitter);
-                    points.Add(point);
+                    points.Add(Pointer(Rand*Circangle, flat ? 0 : Math.Asin(Rand)*(Rand < 0.5 ? 1 : -1), radius.ParameterAt(TendencyParameter(circle, Rand, tendency < 0.5)), emitter));
                 }
             }
 

@@ -91,8 +91,7 @@ namespace Heteroptera
                 double side= _rnd.NextDouble()<0.5? 0 : Math.PI;
                 var phi = (GetValue("perp", false) ? Math.PI/2 : _rnd.NextDouble() * Math.PI) +side;
 
-                var point = Polar(phi,theta, r, frame);
-			    pts.Add(point);
+			    pts.Add(Polar(phi,theta, r, frame));
 			}
 			da.SetDataList(0, pts);
 		}
