@@ -82,15 +82,15 @@ namespace Heteroptera
             var measures = new List<double>();
 
 
-            foreach (var sp in points)
+            foreach (var point in points)
             {
-                var distances = attractorPoints.Select(p => p.DistanceTo(sp)).ToList();
+                var distances = attractorPoints.Select(p => p.DistanceTo(point)).ToList();
 
                 foreach (var curve in curves)
                 {
                     double t;
-                    curve.ClosestPoint(sp, out t);
-                    distances.Add(sp.DistanceTo(curve.PointAt(t)));
+                    curve.ClosestPoint(point, out t);
+                    distances.Add(point.DistanceTo(curve.PointAt(t)));
                 }
 
                 double product = 1;

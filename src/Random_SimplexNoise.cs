@@ -42,19 +42,19 @@ namespace Heteroptera
 
             if (scale < 0.001) return;
 
-            var x = new List<double>();
+            var coordinates = new List<double>();
 
             // ReSharper disable once ForCanBeConvertedToForeach
             for (var i = 0; i < 4; i++)
-                if (DA.GetData(i, ref coordinate)) x.Add(coordinate / scale);
+                if (DA.GetData(i, ref coordinate)) coordinates.Add(coordinate / scale);
 
             var value =
-                x.Count switch
+                coordinates.Count switch
                 {
-                    1 => _noise.Evaluate(x[0], 0),
-                    2 => _noise.Evaluate(x[0], x[1]),
-                    3 => _noise.Evaluate(x[0], x[1], x[2]),
-                    4 => _noise.Evaluate(x[0], x[1], x[2], x[3]),
+                    1 => _noise.Evaluate(coordinates[0], 0),
+                    2 => _noise.Evaluate(coordinates[0], coordinates[1]),
+                    3 => _noise.Evaluate(coordinates[0], coordinates[1], coordinates[2]),
+                    4 => _noise.Evaluate(coordinates[0], coordinates[1], coordinates[2], coordinates[3]),
                     _ => _noise.Evaluate(0, 0),
                 };
 
