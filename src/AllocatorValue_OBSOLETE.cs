@@ -58,9 +58,9 @@ namespace Heteroptera
             doms[n - 1].T1 = b;
             return doms.ToList();
         }
-        static int DomFind(List<Interval> doms, double c)
+        static int DomFind(List<Interval> doms, double value)
         {
-            return doms.FindIndex(i => i.IncludesParameter(c));
+            return doms.FindIndex(i => i.IncludesParameter(value));
         }
 
         protected override void SolveInstance(IGH_DataAccess da)

@@ -83,8 +83,8 @@ namespace Heteroptera
 
             if (mode == 0 )	{
 	            foreach (var data in  incoming ) 	{
-		            var chance = Math.Floor(_rnd.NextDouble() * n);
-		            path = new GH_Path((int)chance);
+		            var branch = Math.Floor(_rnd.NextDouble() * n);
+		            path = new GH_Path((int)branch);
 		            outgoing.EnsurePath(path);
 		            outgoing.Append(data, path);
 	            }

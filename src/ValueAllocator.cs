@@ -99,9 +99,9 @@ namespace Heteroptera
             intervals[n - 1].T1 = b;
             return intervals.ToList();
         }
-        static int DomFind(List<Interval> doms, double c)
+        static int DomFind(List<Interval> doms, double value)
         {
-            return doms.FindIndex(i => i.IncludesParameter(c));
+            return doms.FindIndex(i => i.IncludesParameter(value));
         }
 
         protected override void SolveInstance(IGH_DataAccess da)
