@@ -167,25 +167,25 @@ namespace Heteroptera
         protected override void SolveInstance(IGH_DataAccess da)
         {
             var source = new GH_Structure<GH_Point>();
-            var list = new List<IGH_Goo>();
-            da.GetDataList(1, list);
+            var attractors = new List<IGH_Goo>();
+            da.GetDataList(1, attractors);
             da.GetDataTree(0, out source);
             var normalization = GetValue("istree", true);
             Message = normalization ? "Tree" : "List";
 
-            var crvs = list.OfType<GH_Curve>().ToList().Select(s => s.Value).ToList();
-            var lines = list.OfType<GH_Line>().ToList().Select(s => s.Value).ToList();
-            var points = list.OfType<GH_Point>().ToList().Select(s => s.Value).ToList();
-            var meshes = list.OfType<GH_Mesh>().ToList().Select(s => s.Value).ToList();
-            var breps = list.OfType<GH_Brep>().ToList().Select(s => s.Value).ToList();
-            breps.AddRange(list.OfType<GH_Surface>().ToList().Select(s => s.Value));
+            var crvs = attractors.OfType<GH_Curve>().ToList().Select(s => s.Value).ToList();
+            var lines = attractors.OfType<GH_Line>().ToList().Select(s => s.Value).ToList();
+            var points = attractors.OfType<GH_Point>().ToList().Select(s => s.Value).ToList();
+            var meshes = attractors.OfType<GH_Mesh>().ToList().Select(s => s.Value).ToList();
+            var breps = attractors.OfType<GH_Brep>().ToList().Select(s => s.Value).ToList();
+            breps.AddRange(attractors.OfType<GH_Surface>().ToList().Select(s => s.Value));
 
             var dt = new DataTree<double>();
             foreach (var path in source.Paths)
             {
-                var nPoints = source.EnsurePath(path).Select(i => i.Value).ToList();
-                var vals = new List<double>();
-                foreach (var sp in nPoints) // cal all
+                var branchPoints = source.EnsurePath(path).Select(i => i.Value).ToList();
+                var values = new List<double>();
+                foreach (var sp in branchPoints) // cal all
                 {
                     var distances = points.Select(jj => jj.DistanceTo(sp)).ToList();
                     distances.AddRange(lines.Select(jj => jj.DistanceTo(sp, false)));
@@ -198,9 +198,9 @@ namespace Heteroptera
                         distances.Add(sp.DistanceTo(jj.PointAt(t)));
                     }
 
-                    vals.Add(jellum(distances));
+                    values.Add(jellum(distances));
                 }
-                dt.AddRange(vals, path);
+                dt.AddRange(values, path);
             }
 
             var allValues = dt.AllData();

@@ -74,19 +74,19 @@ namespace Heteroptera
         {
             var tree = new GH_Structure<GH_Point>();
 
-            var all = new List<IGH_Goo>();
+            var attractors = new List<IGH_Goo>();
 
-            da.GetDataList(0, all);
+            da.GetDataList(0, attractors);
 
             da.GetDataTree(1, out tree);
             var istree = GetValue("istree", true);
             Message = istree ? "Tree" : "List";
-            var mycurves = all.OfType<GH_Curve>().ToList().Select(s => s.Value).ToList();
-            var mylines = all.OfType<GH_Line>().ToList().Select(s => s.Value).ToList();
-            var mypoints = all.OfType<GH_Point>().ToList().Select(s => s.Value).ToList();
-            var mymesh = all.OfType<GH_Mesh>().ToList().Select(s => s.Value).ToList();
-            var mybrep = all.OfType<GH_Brep>().ToList().Select(s => s.Value).ToList();
-            mybrep.AddRange(all.OfType<GH_Surface>().Select(s => s.Value));
+            var mycurves = attractors.OfType<GH_Curve>().ToList().Select(s => s.Value).ToList();
+            var mylines = attractors.OfType<GH_Line>().ToList().Select(s => s.Value).ToList();
+            var mypoints = attractors.OfType<GH_Point>().ToList().Select(s => s.Value).ToList();
+            var mymesh = attractors.OfType<GH_Mesh>().ToList().Select(s => s.Value).ToList();
+            var mybrep = attractors.OfType<GH_Brep>().ToList().Select(s => s.Value).ToList();
+            mybrep.AddRange(attractors.OfType<GH_Surface>().Select(s => s.Value));
 
             var dt = new DataTree<double>();
             
