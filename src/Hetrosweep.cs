@@ -63,10 +63,10 @@ namespace Heteroptera
             else
             {
                 Vector3d tangent = Rail.TangentAtStart;
-                Vector3d crossr = Vector3d.CrossProduct(tangent, Vector3d.ZAxis);
-                Vector3d crosss = Vector3d.CrossProduct(crossr, tangent);
+                Vector3d side = Vector3d.CrossProduct(tangent, Vector3d.ZAxis);
+                Vector3d up = Vector3d.CrossProduct(side, tangent);
                 Point3d origin = Rail.PointAtStart;
-                frame = new Plane(origin, crossr, crosss);
+                frame = new Plane(origin, side, up);
             }
             string sectionType = "External";
             string sweepType = "Edge";
