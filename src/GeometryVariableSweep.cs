@@ -165,9 +165,9 @@ namespace Heteroptera
 
         private int Max(params int[] n)
         {
-            var r = 0;
-            n.ToList().ForEach(i => r = (r < i) ? i : r);
-            return r;
+            var max = 0;
+            n.ToList().ForEach(i => max = (max < i) ? i : max);
+            return max;
         }
 
         protected override Bitmap Icon

@@ -157,9 +157,9 @@ namespace Heteroptera
         }
         int Max(params int[] n)
         {
-            int r = 0;
-            n.ToList().ForEach(i => { r = r < i ? i : r; });
-            return r;
+            int max = 0;
+            n.ToList().ForEach(i => { max = max < i ? i : max; });
+            return max;
         }
     }
 }
