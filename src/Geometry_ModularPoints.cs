@@ -87,9 +87,9 @@ namespace Heteroptera
         {
         }
         //The private function that do the Modularing job.
-        private double Modularize(double a, double s)
+        private double Modularize(double value, double scope)
         {
-            return Math.Round(a / s) * s;
+            return Math.Round(value / scope) * scope;
         }
     }
 }
