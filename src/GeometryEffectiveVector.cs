@@ -34,14 +34,14 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Normalized Vectors", NormalizedEvent,
+            Menu_AppendItem(menu, "Normalized Vectors", Menu_NormalizedClicked,
               enabled: true, // always enable this option
               @checked: !GetValue(Properties.Resources.IsNormal, false)
               ).ToolTipText =
               " displays vectors proportionally with applying a weight , otherwise the normalized vector would be displayed";
             Menu_AppendSeparator(menu);
         }
-        public void NormalizedEvent(Object sender, EventArgs e)
+        public void Menu_NormalizedClicked(Object sender, EventArgs e)
         {
             RecordUndoEvent("Enabled Changed");
             SetValue(Properties.Resources.IsNormal, !this.GetValue(Properties.Resources.IsNormal, false));

@@ -17,10 +17,10 @@ namespace Heteroptera
         {
             base.AppendAdditionalMenuItems(menu);
             bool isCurvy = GetValue("Curvy", true);
-            Menu_AppendItem(menu, "Polyline Curve", CurveTypeEvent, true, !isCurvy);
-            Menu_AppendItem(menu, "Smooth Curve", CurveTypeEvent, true, isCurvy);
+            Menu_AppendItem(menu, "Polyline Curve", Menu_CurveTypeClicked, true, !isCurvy);
+            Menu_AppendItem(menu, "Smooth Curve", Menu_CurveTypeClicked, true, isCurvy);
         }
-        private void CurveTypeEvent(object sender, EventArgs e)
+        private void Menu_CurveTypeClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Curve/Polyline");
             SetValue("Curvy", sender.ToString().StartsWith("S"));
