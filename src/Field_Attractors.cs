@@ -23,9 +23,9 @@ namespace Heteroptera
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            byte[] input = GH_Convert.CommonObjectToByteArray(BaseCurve);
-            if (input != null)
-                writer.SetByteArray("Curve", input);
+            byte[] bytes = GH_Convert.CommonObjectToByteArray(BaseCurve);
+            if (bytes != null)
+                writer.SetByteArray("Curve", bytes);
             writer.SetDouble("Distance", Distance);
             writer.SetDouble("Charge", Charge);
             return base.Write(writer);
@@ -249,9 +249,9 @@ namespace Heteroptera
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            byte[] input = GH_Convert.CommonObjectToByteArray(BaseCurve);
-            if (input != null)
-                writer.SetByteArray("Curve", input);
+            byte[] bytes = GH_Convert.CommonObjectToByteArray(BaseCurve);
+            if (bytes != null)
+                writer.SetByteArray("Curve", bytes);
             writer.SetDouble("Distance", Distance);
             writer.SetDouble("Charge", Charge);
             writer.SetDouble("Intensity", CurvatureIntensity);
@@ -355,9 +355,9 @@ namespace Heteroptera
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            byte[] input = GH_Convert.CommonObjectToByteArray(BaseCurve);
-            if (input != null)
-                writer.SetByteArray("Curve", input);
+            byte[] bytes = GH_Convert.CommonObjectToByteArray(BaseCurve);
+            if (bytes != null)
+                writer.SetByteArray("Curve", bytes);
             writer.SetDouble("Distance", Distance);
             writer.SetDouble("Charge", Charge);
             writer.SetDouble("Angle", RotationAngle);

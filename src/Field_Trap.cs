@@ -213,19 +213,19 @@ namespace Heteroptera
 
         public override bool Read(GH_IReader reader)
         {
-            var cp = Point3d.Origin;
-            cp.X = reader.GetDouble("CX");
-            cp.Y = reader.GetDouble("CY");
-            cp.Z = reader.GetDouble("CZ");
-            var xax = Vector3d.Zero;
-            xax.X = reader.GetDouble("XX");
-            xax.Y = reader.GetDouble("Phi");
-            xax.Z = reader.GetDouble("XZ");
-            var yax = Vector3d.Zero;
-            yax.X = reader.GetDouble("YX");
-            yax.Y = reader.GetDouble("YY");
-            yax.Z = reader.GetDouble("YZ");
-            Constrain = new Plane(cp, xax, yax);
+            var origin = Point3d.Origin;
+            origin.X = reader.GetDouble("CX");
+            origin.Y = reader.GetDouble("CY");
+            origin.Z = reader.GetDouble("CZ");
+            var xAxis = Vector3d.Zero;
+            xAxis.X = reader.GetDouble("XX");
+            xAxis.Y = reader.GetDouble("Phi");
+            xAxis.Z = reader.GetDouble("XZ");
+            var yAxis = Vector3d.Zero;
+            yAxis.X = reader.GetDouble("YX");
+            yAxis.Y = reader.GetDouble("YY");
+            yAxis.Z = reader.GetDouble("YZ");
+            Constrain = new Plane(origin, xAxis, yAxis);
             return base.Read(reader);
         }
         #endregion
