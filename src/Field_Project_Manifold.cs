@@ -17,14 +17,14 @@ namespace Heteroptera
 
         protected Vector3d SlightForce(Point3d p)
         {
-            var bg = BaseField.TensorAt(p);
-            return Project(p + bg) - Project(p);
+            var baseTensor = BaseField.TensorAt(p);
+            return Project(p + baseTensor) - Project(p);
         }
 
         protected Vector3d ABSForce(Point3d p)
         {
-            var bg = BaseField.TensorAt(Project(p));
-            return Project(p + bg) - Project(p);
+            var baseTensor = BaseField.TensorAt(Project(p));
+            return Project(p + baseTensor) - Project(p);
         }
     }
 
@@ -83,8 +83,8 @@ namespace Heteroptera
         }
         protected MetaVector.ElementMatch MatchAt(Point3d p)
         {
-            var bg = BaseField.TensorAt(p);
-            return Datum.ClosestTo(bg);
+            var baseTensor = BaseField.TensorAt(p);
+            return Datum.ClosestTo(baseTensor);
         }
 
         public override IGH_FieldElement Duplicate() => Cloner(new Field_Project_MetaVector(IsAbsolute));
@@ -103,9 +103,9 @@ namespace Heteroptera
 
         protected MetaVector.ElementMatch MatchAt(Point3d p)
         {
-            var bg = BaseField.TensorAt(p);
-            var prj = Datum.TensorAt(p);
-            return new MetaVector.ElementMatch(prj, 0, bg);
+            var baseTensor = BaseField.TensorAt(p);
+            var datumTensor = Datum.TensorAt(p);
+            return new MetaVector.ElementMatch(datumTensor, 0, baseTensor);
         }
 
         public override IGH_FieldElement Duplicate() => Cloner(new Field_Project_Field(IsAbsolute));
