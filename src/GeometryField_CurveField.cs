@@ -55,15 +55,15 @@ namespace Heteroptera
             Box b = Box.Unset;
             DA.GetData("Bounds", ref b);
 
-            Field_Curve cb = new Field_Curve(c, dist, charge, angle);
+            Field_Curve f = new Field_Curve(c, dist, charge, angle);
             if (b.IsValid)
             {
-                cb.IsLimited = true;
-                cb.Limits = b;
+                f.IsLimited = true;
+                f.Limits = b;
             }
 
             GH_Field cf = new GH_Field();
-            cf.Elements.Add(cb);
+            cf.Elements.Add(f);
             DA.SetData(0, cf);
         }
 

@@ -40,16 +40,16 @@ namespace Heteroptera
         {
             Point3d p = Point3d.Unset;
             Vector3d v = Vector3d.Unset;
-            double r = 0;
+            double radius = 0;
 
             if (!DA.GetData(0, ref p) || !DA.GetData(1, ref v)) {return; }
-           if (!DA.GetData(2, ref r)){ r = v.Length; }
+           if (!DA.GetData(2, ref radius)){ radius = v.Length; }
 
             Box b = Box.Unset;
             DA.GetData(3, ref b);
 
-            if (!p.IsValid || !RhinoMath.IsValidDouble(r)) { return; }
-            Field_Drag f = new Field_Drag(p, v, r);
+            if (!p.IsValid || !RhinoMath.IsValidDouble(radius)) { return; }
+            Field_Drag f = new Field_Drag(p, v, radius);
 
             if (b.IsValid)
             {
