@@ -41,12 +41,12 @@ protected override Bitmap Icon
       public override void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu)
       {
          Menu_AppendSeparator(menu);
-         Menu_AppendItem(menu, "AutoDomain", normalize_check, true, GetValue("bobo", false)).ToolTipText  =
+         Menu_AppendItem(menu, "AutoDomain", Menu_AutoDomainClicked, true, GetValue("bobo", false)).ToolTipText  =
             "If selecting AutoDomain the input and output intervals " +
             "determine by domain of input number list otherwise it would be set 0-1";
       }
 
-      public void normalize_check(object sender, EventArgs e)
+      public void Menu_AutoDomainClicked(object sender, EventArgs e)
       {
          RecordUndoEvent("Enabled Changed");
          SetValue("bobo", !GetValue("bobo", false));

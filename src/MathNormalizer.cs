@@ -33,10 +33,10 @@ protected override Bitmap Icon
       public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
       {
          Menu_AppendSeparator(menu);
-         Menu_AppendItem(menu, "Tree Normalizer", ToggleTreeMode, true, GetValue("istree", true)).ToolTipText = "Normalize numbers within all values in the tree";
+         Menu_AppendItem(menu, "Tree Normalizer", Menu_TreeNormalizerClicked, true, GetValue("istree", true)).ToolTipText = "Normalize numbers within all values in the tree";
       }
 
-      public void ToggleTreeMode(object sender, EventArgs e)
+      public void Menu_TreeNormalizerClicked(object sender, EventArgs e)
       {
          RecordUndoEvent("Tree/List");
          SetValue("istree", !GetValue("istree", true));

@@ -43,10 +43,10 @@ namespace Heteroptera
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            ToolStripMenuItem toolStripMenuItem = Menu_AppendItem(menu, "Symmetrical", new EventHandler(this.ToggleBipolarity), true, this.GetValue("bipolarity", false));
+            ToolStripMenuItem toolStripMenuItem = Menu_AppendItem(menu, "Symmetrical", new EventHandler(this.Menu_SymmetricalClicked), true, this.GetValue("bipolarity", false));
             toolStripMenuItem.ToolTipText = "Symmetrical Decay";
         }
-        public void ToggleBipolarity(object sender, EventArgs e)
+        public void Menu_SymmetricalClicked(object sender, EventArgs e)
         {
             this.RecordUndoEvent("bipolarity");
             this.SetValue("bipolarity", !this.GetValue("bipolarity", false));
