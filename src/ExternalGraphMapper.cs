@@ -104,37 +104,37 @@ protected override Bitmap Icon
          }
        _frames.Add(boundary);
          da.GetDataList(2, numbers);
-         var listDomain = new Interval(numbers.Min(), numbers.Max());
-             if (!GetValue("bobo",false)) listDomain =new Interval(0, 1);
+         var defaultDomain = new Interval(numbers.Min(), numbers.Max());
+             if (!GetValue("bobo",false)) defaultDomain =new Interval(0, 1);
 
-         if (!da.GetData(3, ref inr)) inr = listDomain;
-         if (!da.GetData(4, ref outr)) outr = listDomain;
+         if (!da.GetData(3, ref inr)) inr = defaultDomain;
+         if (!da.GetData(4, ref outr)) outr = defaultDomain;
             
-         if (inr.IsSingleton) inr = listDomain;
-         if (outr.IsSingleton) outr = listDomain;
+         if (inr.IsSingleton) inr = defaultDomain;
+         if (outr.IsSingleton) outr = defaultDomain;
          var corner = boundary.Plane.Origin;
-         double mix = corner.X;
-         double max = boundary.X.Length+ mix;
-         double miy = corner.Y;
-         double may = boundary.Y.Length+ miy;
-         var xDomain = new Interval(mix,max);
-          var yDomain = new Interval(miy, may);
+         double minX = corner.X;
+         double maxX = boundary.X.Length+ minX;
+         double minY = corner.Y;
+         double maxY = boundary.Y.Length+ minY;
+         var xDomain = new Interval(minX,maxX);
+          var yDomain = new Interval(minY, maxY);
 
          var mapped = new List<double>();
          Message = GetValue("bobo", false)?"Autofit":"Normalize"; 
            var dashes = new List<Line>();
         
        Curvestack.Add(Topoly(curve, xDomain, yDomain));
-        foreach (var iv in numbers)
+        foreach (var number in numbers)
            {
 
-            var numbern = inr.NormalizedParameterAt(iv);
+            var normalizedX = inr.NormalizedParameterAt(number);
         
-          var  numbery=  NormalizedHeightAt(curve, numbern,xDomain,yDomain);
-              var top = new Point3d(xDomain.ParameterAt(numbern), yDomain.ParameterAt(numbery),0);
-            var  foot = new Point3d(top.X, miy, 0);
+          var  normalizedY=  NormalizedHeightAt(curve, normalizedX,xDomain,yDomain);
+              var top = new Point3d(xDomain.ParameterAt(normalizedX), yDomain.ParameterAt(normalizedY),0);
+            var  foot = new Point3d(top.X, minY, 0);
 
-            mapped.Add(outr.ParameterAt(numbery));
+            mapped.Add(outr.ParameterAt(normalizedY));
 
             dashes.Add(new Line(top, foot));
          }
