@@ -130,14 +130,14 @@ namespace Heteroptera
 
         protected override double Blend(IList<double> values)
         {
-            var ip = new Interpolator(values);
+            var interpolator = new Interpolator(values);
             switch (_method)
             {
-                case Method.Nearest: return ip.InterpolateNearestNeighbour(_t);
-                case Method.Linear: return ip.InterpolateLinear(_t);
-                case Method.Cosine: return ip.InterpolateCosine(_t);
-                case Method.Catmull: return ip.InterpolateCatmullRom(_t);
-                default: return ip.InterpolateCubic(_t);
+                case Method.Nearest: return interpolator.InterpolateNearestNeighbour(_t);
+                case Method.Linear: return interpolator.InterpolateLinear(_t);
+                case Method.Cosine: return interpolator.InterpolateCosine(_t);
+                case Method.Catmull: return interpolator.InterpolateCatmullRom(_t);
+                default: return interpolator.InterpolateCubic(_t);
             }
         }
 
@@ -146,8 +146,8 @@ namespace Heteroptera
         /// </summary>
         internal object Call(RadioVectorList items)
         {
-            var r = Blend(items, i => new[] { i.Radius, i.Phi, i.Theta }, (f, v) => new RadioVector(v[0], v[1], v[2]));
-            return (r as RadioVector)?.ToVector3d();
+            var blended = Blend(items, i => new[] { i.Radius, i.Phi, i.Theta }, (f, v) => new RadioVector(v[0], v[1], v[2]));
+            return (blended as RadioVector)?.ToVector3d();
         }
     }
 }
