@@ -122,7 +122,7 @@ namespace Heteroptera
 
 
             //Mapping
-            Plane plX = Plane.WorldYZ;
+            Plane cutPlane = Plane.WorldYZ;
             List<double> normalts = new List<double>();
             List<double> outputs = new List<double>();
 
@@ -141,8 +141,8 @@ namespace Heteroptera
             {
                 //Start the counter
                 cntr++;
-                plX.OriginX = normalt > 0 ? Math.Min(normalt, 1) : 0;
-                CurveIntersections results = Intersection.CurvePlane(arc, plX, 0.01);
+                cutPlane.OriginX = normalt > 0 ? Math.Min(normalt, 1) : 0;
+                CurveIntersections results = Intersection.CurvePlane(arc, cutPlane, 0.01);
 
                 //The y Value on the control arc
                 double yCrvVal = results[0].PointA.Y;
