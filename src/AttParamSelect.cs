@@ -40,7 +40,7 @@ namespace Heteroptera
 
         private readonly List<Node> nodes = new List<Node>();
 
-        private readonly float Radius = 10f;
+        private readonly float Diameter = 10f;
 
         public AttParamSelect(SelectionKmp owner) : base(owner) { }
 
@@ -65,7 +65,7 @@ namespace Heteroptera
                     var item = Owner.Items[index];
                     width = Math.Max(width, GH_FontServer.MeasureString(item.Name, GH_FontServer.Small).Width);
                     var loc = new PointF(left, itemTop + i*Delta);
-                    var circle = Square(loc, Radius);
+                    var circle = Square(loc, Diameter);
                     var mouseArea = circle;
                     mouseArea.Inflate(5f, 8f);
                     mouseArea.Width += width;
@@ -132,7 +132,7 @@ namespace Heteroptera
 
         private PointF TextLoc(PointF p)
         {
-            p.X += Radius/2 + 3;
+            p.X += Diameter/2 + 3;
             return p;
         }
 
