@@ -58,7 +58,7 @@ namespace Heteroptera
         {
             bool bake = false; var curves = new List<Curve>(); DA.GetDataList(0, curves);
             if (curves.Any(i => !i.IsClosed)) { curves = curves.Where(i => i.IsClosed).ToList(); AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Some Curves are not closed."); }
-            Att_Goo attributes = null; var att = (DA.GetData(4, ref attributes)) ? attributes.Value : null;
+            Att_Goo attributeGoo = null; var att = (DA.GetData(4, ref attributeGoo)) ? attributeGoo.Value : null;
             double scale = 1, rotation = 0; int pattern = 0;
             DA.GetData(1, ref pattern); DA.GetData(3, ref scale); DA.GetData(2, ref rotation);
             var hatches = Hatch.Create(curves, pattern, rotation, scale, doc.ModelAbsoluteTolerance).ToList();
@@ -66,30 +66,30 @@ namespace Heteroptera
             DA.GetData("Bake", ref bake);
             if (!bake && !((AttButt)m_attributes).Activate)
             {
-                colors.Add((attributes != null) && (att.ColorSource == ObjectColorSource.ColorFromObject) ? att.ObjectColor : System.Drawing.Color.SteelBlue);
+                colors.Add((attributeGoo != null) && (att.ColorSource == ObjectColorSource.ColorFromObject) ? att.ObjectColor : System.Drawing.Color.SteelBlue);
                 hatchesBank.Add(hatches);
             }
             else
-                DA.SetDataList(0, (attributes != null) ? hatches.Select(i => doc.Objects.AddHatch(i, att)) : hatches.Select(i => doc.Objects.AddHatch(i)));
+                DA.SetDataList(0, (attributeGoo != null) ? hatches.Select(i => doc.Objects.AddHatch(i, att)) : hatches.Select(i => doc.Objects.AddHatch(i)));
         }
 
         public override void DrawViewportMeshes(IGH_PreviewArgs args)
         {
-            var color = colors.GetEnumerator();
+            var colorEnumerator = colors.GetEnumerator();
             foreach (var hatches in hatchesBank)
             {
-                color.MoveNext();
-                var c = color.Current;
-                var material = new Rhino.Display.DisplayMaterial(c, 0.6);
+                colorEnumerator.MoveNext();
+                var color = colorEnumerator.Current;
+                var material = new Rhino.Display.DisplayMaterial(color, 0.6);
                 foreach (var h in hatches)
                 {
                     Curve[] curves; Line[] lines; Brep brep;
                     h.CreateDisplayGeometry(doc.HatchPatterns[h.PatternIndex], 1, out curves, out lines, out brep);
-                    if (lines.Length != 0) args.Display.DrawLines(lines, c);
+                    if (lines.Length != 0) args.Display.DrawLines(lines, color);
                     if (brep != null) args.Display.DrawBrepShaded(brep, material);
                 }
             }
-            color.Dispose();
+            colorEnumerator.Dispose();
         }
 
         public static int GetLayerindex(string layerName)
