@@ -39,12 +39,12 @@ namespace Heteroptera
         protected override void AppendAdditionalComponentMenuItems(System.Windows.Forms.ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Randomize Mode", rand, true, GetValue("rand", false)).ToolTipText =
+            Menu_AppendItem(menu, "Randomize Mode", Menu_RandomizeModeClicked, true, GetValue("rand", false)).ToolTipText =
                 "Randomizing mode by randomizing amount";
             Menu_AppendDigitScrollerItem(menu, 0, 10, 2, 1);
         }
 
-        private void rand(Object sender, System.EventArgs e)
+        private void Menu_RandomizeModeClicked(Object sender, System.EventArgs e)
         {
             RecordUndoEvent("Rand mode");
             SetValue("rand", !GetValue("rand", false));

@@ -66,11 +66,11 @@ namespace Heteroptera
 		{
 			var mode = -1;
 			Menu_AppendSeparator(menu);
-			Menu_AppendItem(menu, _items[++mode], ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Global Select items within branches";
-			Menu_AppendItem(menu, _items[++mode], ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Enable to pick one item per each branch";
-			Menu_AppendItem(menu, _items[++mode], ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Utmost item within the data-tree";
+			Menu_AppendItem(menu, _items[++mode], Menu_ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Global Select items within branches";
+			Menu_AppendItem(menu, _items[++mode], Menu_ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Enable to pick one item per each branch";
+			Menu_AppendItem(menu, _items[++mode], Menu_ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Utmost item within the data-tree";
 			Menu_AppendSeparator(menu);
-			Menu_AppendItem(menu, "Ignore picking order", OrderHandler, GetValue("MODE", 0) == 0, GetValue("order", false)).ToolTipText = "Sorted itemes based on input";
+			Menu_AppendItem(menu, "Ignore picking order", Menu_IgnoreOrderClicked, GetValue("MODE", 0) == 0, GetValue("order", false)).ToolTipText = "Sorted itemes based on input";
 			Menu_AppendSeparator(menu);
 			Menu_AppendItem(menu, "Preserve empty-branches", ChangePreserve, true, GetValue(EnsurePathKey, false));
 			Menu_AppendSeparator(menu);
@@ -87,13 +87,13 @@ namespace Heteroptera
 			CheckedBank.Clear(); ExpireSolution(true);
 		}
 
-		private void OrderHandler(object sender, EventArgs e) {
+		private void Menu_IgnoreOrderClicked(object sender, EventArgs e) {
 			RecordUndoEvent("Mode");
 			SetValue("order", !GetValue("order", false));
 			ExpireSolution(true);
 		}
 
-		private void ModeClicked(object sender, EventArgs e) {
+		private void Menu_ModeClicked(object sender, EventArgs e) {
 			RecordUndoEvent("Mode");
 			var i = _items.IndexOf(sender.ToString());
 			SetValue("MODE", i);

@@ -55,21 +55,21 @@ namespace Heteroptera
         {
             Menu_AppendSeparator(menu);
             var dotText = GetValue(Properties.Resources.Dot_Text, false);
-            var item = Menu_AppendItem(menu, Properties.Resources.Dot_Text, ToggleOption, Properties.Resources.DOTEXT, true, 
+            var item = Menu_AppendItem(menu, Properties.Resources.Dot_Text, Menu_OptionClicked, Properties.Resources.DOTEXT, true, 
                 dotText);
             item.ToolTipText =
                 @"Insert DotText";
             Menu_AppendSeparator(menu);
-    Menu_AppendItem(menu, Properties.Resources.On_Screen, ToggleOption, Properties.Resources.film, !dotText,
+    Menu_AppendItem(menu, Properties.Resources.On_Screen, Menu_OptionClicked, Properties.Resources.film, !dotText,
                 GetValue(Properties.Resources.On_Screen, false)).ToolTipText = "On-Screen displaying";
 
-          Menu_AppendItem(menu, Properties.Resources.Enable_Mask, ToggleOption, !dotText,
+          Menu_AppendItem(menu, Properties.Resources.Enable_Mask, Menu_OptionClicked, !dotText,
                 GetValue(Properties.Resources.Enable_Mask, false)).ToolTipText=
                         "Enables Text background Mask" ;
           
         }
 
-        private void ToggleOption(object sender, EventArgs e)
+        private void Menu_OptionClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Menu");
             var option = sender.ToString();

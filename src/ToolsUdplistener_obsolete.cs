@@ -84,13 +84,13 @@ namespace Heteroptera
             var portMenu = Menu_AppendItem(menu, "Port").DropDown;
             Menu_AppendSeparator(menu);              
             foreach (var p in ports)
-                Menu_AppendItem(portMenu, p.ToString(), PortClicked, true, port == p);
+                Menu_AppendItem(portMenu, p.ToString(), Menu_PortClicked, true, port == p);
             Menu_AppendTextItem(portMenu, port.ToString(), Keydown, null, true);
             
             
         }
 
-        private void PortClicked(object sender, EventArgs e)
+        private void Menu_PortClicked(object sender, EventArgs e)
         {
            
                 port = Convert.ToInt32(sender.ToString());

@@ -28,11 +28,11 @@ namespace Heteroptera
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Randomize Mode", rand, true, GetValue("rand", false)).ToolTipText = "Randomizing mode by randomizing amount";
+            Menu_AppendItem(menu, "Randomize Mode", Menu_RandomizeModeClicked, true, GetValue("rand", false)).ToolTipText = "Randomizing mode by randomizing amount";
             Menu_AppendDigitScrollerItem(menu, 0, 10, 2, 1);
         }
 
-        private void rand(object sender, EventArgs e)
+        private void Menu_RandomizeModeClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Rand mode");
             SetValue("rand", !GetValue("rand", false));
