@@ -50,7 +50,7 @@ namespace Heteroptera
             nodes.Clear();
             labels.Clear();
             if (_itemCount == 0) { Bounds = new RectangleF(Pivot.X, Pivot.Y - 25f, 120f, 30f); return; }
-            float top = 14f;
+            float columnOffset = 14f;
             int index = 0;
             var sizes = new List<float>();
             var height = _itemCount == 0 ? 30f : Math.Max(40f, Owner.Structure.Max(i => i.Count) * Delta) + 10f;
@@ -59,7 +59,7 @@ namespace Heteroptera
             {
                 int count = branch.Count;
                 float width = 0f;
-                float left = Pivot.X + top;
+                float left = Pivot.X + columnOffset;
                 for (int i = 0; i < count; i++)
                 {
                     var item = Owner.Items[index];
@@ -73,7 +73,7 @@ namespace Heteroptera
                 }
                 labels.Add(new Node(new PointF(left - 8f, itemTop - 20f), branch.Name, width));
                 sizes.Add(width + Delta);
-                top += width + Delta;
+                columnOffset += width + Delta;
             }
             _maxw = sizes.Max();
             var bounds = new RectangleF(Pivot.X, Pivot.Y - height/2 - 25f, sizes.Sum(), height + 50f);
@@ -93,9 +93,9 @@ namespace Heteroptera
                 case GH_CanvasChannel.Overlay:
                     break;
                 default:
-                    var loc = Owner.Structure.Count == 0 ? Bounds : new RectangleF(Bounds.X, Bounds.Y + 25f, Bounds.Width, Bounds.Height - 25f);
-                    var top = new RectangleF(Bounds.X, Bounds.Y, Bounds.Width, 25f);
-                    var capsule = GH_Capsule.CreateCapsule(loc, GH_Palette.Blue, 3, 2);
+                    var body = Owner.Structure.Count == 0 ? Bounds : new RectangleF(Bounds.X, Bounds.Y + 25f, Bounds.Width, Bounds.Height - 25f);
+                    var titleBar = new RectangleF(Bounds.X, Bounds.Y, Bounds.Width, 25f);
+                    var capsule = GH_Capsule.CreateCapsule(body, GH_Palette.Blue, 3, 2);
                     capsule.AddInputGrip(Owner.Attributes.InputGrip);
                     capsule.AddOutputGrip(Owner.Attributes.OutputGrip);
                     capsule.Render(graphics, GH_CapsuleRenderEngine.GetImpliedStyle(GH_Palette.Normal, Owner.Attributes.Selected, Owner.Locked, false));
@@ -105,7 +105,7 @@ namespace Heteroptera
                         capsule.Dispose();
                         return;
                     }
-                    capsule = GH_Capsule.CreateTextCapsule(top, top, GH_Palette.Normal, Owner.Title, GH_FontServer.Standard, 4, 3);
+                    capsule = GH_Capsule.CreateTextCapsule(titleBar, titleBar, GH_Palette.Normal, Owner.Title, GH_FontServer.Standard, 4, 3);
                     capsule.Render(graphics, Color.DimGray);
                     capsule.Dispose();
                     var lineStart = new SizeF(0f, 6f);
