@@ -238,14 +238,14 @@ namespace Heteroptera
             args.Display.DepthMode = DepthMode.Neutral;
         }
 
-        private Transform GetJustificationTransform(TextEntity text)
+        private Transform GetJustificationTransform(TextEntity textEntity)
         {
-            var bbox = text.GetBoundingBox(text.Plane);
+            var bbox = textEntity.GetBoundingBox(textEntity.Plane);
             var size = bbox.Diagonal;
-            var index = (int)text.Justification;
-            var vz = -((index >> 1) & 3) / 2.0;
-            var vy = 1.0 - ((index >> 17) & 3) / 2.0;
-            var filterVector = (Vector3d)(text.Plane.PointAt(size.X * vz, size.Y * vy));
+            var index = (int)textEntity.Justification;
+            var xFactor = -((index >> 1) & 3) / 2.0;
+            var yFactor = 1.0 - ((index >> 17) & 3) / 2.0;
+            var filterVector = (Vector3d)(textEntity.Plane.PointAt(size.X * xFactor, size.Y * yFactor));
             return Transform.Translation(filterVector);
         }
 
