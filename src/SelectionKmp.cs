@@ -35,7 +35,7 @@ namespace Heteroptera
 		const string EnsurePathKey = "EnsurePath";
 		public GH_Structure<GH_ObjectWrapper> data;
 		public int[] ListSizes;
-		private readonly List<string> _items = new List<string> {"Check-List", "List-Item", "Tree-Item"};
+		private readonly List<string> _modeNames = new List<string> {"Check-List", "List-Item", "Tree-Item"};
 		private Dictionary<int, List<int>> CheckedBank = new Dictionary<int, List<int>>();
 		public int Hot = -1;
 		public List<TreeItem> ItemsAddress = new List<TreeItem>();
@@ -66,9 +66,9 @@ namespace Heteroptera
 		{
 			var mode = -1;
 			Menu_AppendSeparator(menu);
-			Menu_AppendItem(menu, _items[++mode], Menu_ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Global Select items within branches";
-			Menu_AppendItem(menu, _items[++mode], Menu_ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Enable to pick one item per each branch";
-			Menu_AppendItem(menu, _items[++mode], Menu_ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Utmost item within the data-tree";
+			Menu_AppendItem(menu, _modeNames[++mode], Menu_ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Global Select items within branches";
+			Menu_AppendItem(menu, _modeNames[++mode], Menu_ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Enable to pick one item per each branch";
+			Menu_AppendItem(menu, _modeNames[++mode], Menu_ModeClicked, true, GetValue("MODE", 0) == mode).ToolTipText = "Utmost item within the data-tree";
 			Menu_AppendSeparator(menu);
 			Menu_AppendItem(menu, "Ignore picking order", Menu_IgnoreOrderClicked, GetValue("MODE", 0) == 0, GetValue("order", false)).ToolTipText = "Sorted itemes based on input";
 			Menu_AppendSeparator(menu);
@@ -95,7 +95,7 @@ namespace Heteroptera
 
 		private void Menu_ModeClicked(object sender, EventArgs e) {
 			RecordUndoEvent("Mode");
-			var i = _items.IndexOf(sender.ToString());
+			var i = _modeNames.IndexOf(sender.ToString());
 			SetValue("MODE", i);
 			switch (i) {
 				case 1:
@@ -161,7 +161,7 @@ namespace Heteroptera
 			// -~-~-~- Final -~-~-~-
 			Selectednodes = SelectedIndices();
 			foreach (var index in Selectednodes) Items[index].Selected = true;
-			Title = _items[GetValue("MODE", 0)];
+			Title = _modeNames[GetValue("MODE", 0)];
 			m_data = picked; //collect & deploy to volatile data
 		}
 
