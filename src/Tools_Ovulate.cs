@@ -177,10 +177,10 @@ namespace Heteroptera
 
                     var plane = Plane.WorldXY; plane.Translate((Vector3d)textPoint);
 
-                    var rect = _histoframe.ToNurbsCurve();
+                    var frameCurve = _histoframe.ToNurbsCurve();
                     var textEntity = new TextEntity { Plane = plane, PlainText = stepText, Justification = TextJustification.BottomLeft, TextHeight = scale };
 
-                    var rectGoo = new GH_Curve(rect); Guid frameId = new Guid();
+                    var rectGoo = new GH_Curve(frameCurve); Guid frameId = new Guid();
                     rectGoo.BakeGeometry(doc, new ObjectAttributes(), ref frameId);
                     allIds.Add(frameId);
                     allIds.Add(doc.Objects.AddText(textEntity));
