@@ -153,10 +153,10 @@ namespace Heteroptera
                         {
                             var gravity = new Vector3d(-ParseDouble(message[0]), -ParseDouble(message[1]), ParseDouble(message[2]));
                             //camera plane
-                            var x = (Math.PI/2.0) - ParseDouble(message[3]);
-                            var y = -ParseDouble(message[4]);
-                            var camx = new Vector3d(Math.Cos(x)*Math.Cos(y),Math.Sin(x)*Math.Cos(y),Math.Sin(y));
-                            var camy = new Vector3d(Math.Cos(x), Math.Sin(x), 0);
+                            var azimuth = (Math.PI/2.0) - ParseDouble(message[3]);
+                            var elevation = -ParseDouble(message[4]);
+                            var camx = new Vector3d(Math.Cos(azimuth)*Math.Cos(elevation),Math.Sin(azimuth)*Math.Cos(elevation),Math.Sin(elevation));
+                            var camy = new Vector3d(Math.Cos(azimuth), Math.Sin(azimuth), 0);
                             var theta = ParseDouble(message[5]);
                             var camyR=Vector3d.CrossProduct(camx,Vector3d.ZAxis);
                             camyR.Rotate(theta,camx);
