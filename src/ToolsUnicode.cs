@@ -45,8 +45,7 @@ namespace Heteroptera
             da.GetData(0, ref i);
             if (i >= 0)
             {
-                var Character = System.Char.ConvertFromUtf32(i);
-                da.SetData(0, Character);
+                da.SetData(0, System.Char.ConvertFromUtf32(i));
                 
                 
             }
