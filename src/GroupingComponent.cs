@@ -73,9 +73,9 @@ namespace Heteroptera
                 _history.ForEach(i => _doc.Objects.Select(i));
                 return;
             }
-            bool cActive = false;
-            da.GetData(2, ref cActive);
-            if (!cActive && !ButtonActivate) return;
+            bool constantActivation = false;
+            da.GetData(2, ref constantActivation);
+            if (!constantActivation && !ButtonActivate) return;
 
             var ids = new List<Guid>();
             var name = "";
