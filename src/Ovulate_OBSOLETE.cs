@@ -185,7 +185,7 @@ namespace Heteroptera
                 //Grid creation and position detection
                 int cellsPerRow = 8, column = 0;
                 column = Count % cellsPerRow;
-                double h = frame.Y.Length / 65;
+                double charHeight = frame.Y.Length / 65;
 
                 Point3d new_frame = new Point3d(column * frame.X.Length, (Count - column) / cellsPerRow * frame.Y.Length, 0); //grid cell size
                 Point3d nxt_txt_center = new_frame + frame.Corner(0);
@@ -250,7 +250,7 @@ namespace Heteroptera
                         doc.Groups.Add(String.Format("Ovulate {0}-{1}", Count, namesByLayer[layerGroup.Key]), layerGroup.Value);                    
 
                 //Number count
-                double scale = h;
+                double scale = charHeight;
                 string stepText = text.Replace("_step", Count.ToString("000"));
 
                 scale = Math.Abs(scale);
