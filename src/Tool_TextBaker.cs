@@ -55,21 +55,21 @@ namespace Heteroptera
         {
             Menu_AppendSeparator(menu);
             var dotText = GetValue(Properties.Resources.Dot_Text, false);
-            var item = Menu_AppendItem(menu, Properties.Resources.Dot_Text, ToggleOption, Properties.Resources.DOTEXT, true, 
+            var item = Menu_AppendItem(menu, Properties.Resources.Dot_Text, Menu_OptionClicked, Properties.Resources.DOTEXT, true, 
                 dotText);
             item.ToolTipText =
                 @"Insert DotText";
             Menu_AppendSeparator(menu);
-    Menu_AppendItem(menu, Properties.Resources.On_Screen, ToggleOption, Properties.Resources.film, !dotText,
+    Menu_AppendItem(menu, Properties.Resources.On_Screen, Menu_OptionClicked, Properties.Resources.film, !dotText,
                 GetValue(Properties.Resources.On_Screen, false)).ToolTipText = "On-Screen displaying";
 
-          Menu_AppendItem(menu, Properties.Resources.Enable_Mask, ToggleOption, !dotText,
+          Menu_AppendItem(menu, Properties.Resources.Enable_Mask, Menu_OptionClicked, !dotText,
                 GetValue(Properties.Resources.Enable_Mask, false)).ToolTipText=
                         "Enables Text background Mask" ;
           
         }
 
-        private void ToggleOption(object sender, EventArgs e)
+        private void Menu_OptionClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Menu");
             var option = sender.ToString();
@@ -238,14 +238,14 @@ namespace Heteroptera
             args.Display.DepthMode = DepthMode.Neutral;
         }
 
-        private Transform GetJustificationTransform(TextEntity text)
+        private Transform GetJustificationTransform(TextEntity textEntity)
         {
-            var bbox = text.GetBoundingBox(text.Plane);
+            var bbox = textEntity.GetBoundingBox(textEntity.Plane);
             var size = bbox.Diagonal;
-            var index = (int)text.Justification;
-            var vz = -((index >> 1) & 3) / 2.0;
-            var vy = 1.0 - ((index >> 17) & 3) / 2.0;
-            var filterVector = (Vector3d)(text.Plane.PointAt(size.X * vz, size.Y * vy));
+            var index = (int)textEntity.Justification;
+            var xFactor = -((index >> 1) & 3) / 2.0;
+            var yFactor = 1.0 - ((index >> 17) & 3) / 2.0;
+            var filterVector = (Vector3d)(textEntity.Plane.PointAt(size.X * xFactor, size.Y * yFactor));
             return Transform.Translation(filterVector);
         }
 
