@@ -45,7 +45,8 @@ namespace Heteroptera
             da.GetData(0, ref i);
             if (i >= 0)
             {
-                da.SetData(0, System.Char.ConvertFromUtf32(i));
+                var Character = System.Char.ConvertFromUtf32(i);
+                da.SetData(0, Character);
                 
                 
             }
