@@ -56,16 +56,16 @@ namespace Heteroptera
             Menu_AppendSeparator(menu);
             Menu_AppendItem(menu, "Live", Menu_Clicked, true, GetValue("live", false)).ToolTipText = "Auto-responsible to PIT change";
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Top", Menu_mod, true, GetValue("MODE", "Center") == "Top");
-            Menu_AppendItem(menu, "Center", Menu_mod, true, GetValue("MODE", "Center") == "Center");
-            Menu_AppendItem(menu, "Bottom", Menu_mod, true, GetValue("MODE", "Center") == "BT");
-            Menu_AppendItem(menu, "Stretch", Menu_mod, true, GetValue("MODE", "Center") == "Stretch");
+            Menu_AppendItem(menu, "Top", Menu_ModeClicked, true, GetValue("MODE", "Center") == "Top");
+            Menu_AppendItem(menu, "Center", Menu_ModeClicked, true, GetValue("MODE", "Center") == "Center");
+            Menu_AppendItem(menu, "Bottom", Menu_ModeClicked, true, GetValue("MODE", "Center") == "BT");
+            Menu_AppendItem(menu, "Stretch", Menu_ModeClicked, true, GetValue("MODE", "Center") == "Stretch");
             Menu_AppendSeparator(menu);
             Menu_AppendItem(menu, "Linear", Menu_Clicked, true, GetValue("linear", false)).ToolTipText = "Switches between linear or curvy style";
-            Menu_AppendItem(menu, "Arcobreanch", Menu_mod, true, GetValue("Arcobreanch", true)).ToolTipText = Resources.InterTopology_AppendAdditionalMenuItems_Draws_arc_for_connection_within_a_branch__intra_connections_;
-            Menu_AppendItem(menu, "Upside-Down", Menu_mod, true, GetValue("UD", false)).ToolTipText = "Makes points ordered up to down";
+            Menu_AppendItem(menu, "Arcobreanch", Menu_ModeClicked, true, GetValue("Arcobreanch", true)).ToolTipText = Resources.InterTopology_AppendAdditionalMenuItems_Draws_arc_for_connection_within_a_branch__intra_connections_;
+            Menu_AppendItem(menu, "Upside-Down", Menu_ModeClicked, true, GetValue("UD", false)).ToolTipText = "Makes points ordered up to down";
         }
-        private void Menu_mod(object sender, EventArgs e)
+        private void Menu_ModeClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Mode");
             switch (sender.ToString())

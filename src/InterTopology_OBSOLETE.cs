@@ -64,20 +64,20 @@ namespace Heteroptera
             var liveItem=  Menu_AppendItem(menu, "Live", Menu_Clicked, true, GetValue("live", false));
             liveItem.ToolTipText="Auto-responsible to PIT change";
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Top", Menu_mod, true, GetValue("mod", "Center") == "Top");
-            Menu_AppendItem(menu, "Center", Menu_mod, true, GetValue("mod", "Center") == "Center");
-            Menu_AppendItem(menu, "Bottom", Menu_mod, true, GetValue("mod", "Center") == "BT");
-            Menu_AppendItem(menu, "Stretch", Menu_mod, true, GetValue("mod", "Center") == "Stretch");
+            Menu_AppendItem(menu, "Top", Menu_ModeClicked, true, GetValue("mod", "Center") == "Top");
+            Menu_AppendItem(menu, "Center", Menu_ModeClicked, true, GetValue("mod", "Center") == "Center");
+            Menu_AppendItem(menu, "Bottom", Menu_ModeClicked, true, GetValue("mod", "Center") == "BT");
+            Menu_AppendItem(menu, "Stretch", Menu_ModeClicked, true, GetValue("mod", "Center") == "Stretch");
             Menu_AppendSeparator(menu);
             Menu_AppendItem(menu, "Linear", Menu_Clicked, true, GetValue("linear", false)).
                 ToolTipText = "Switches between linear or curvy style";
-            Menu_AppendItem(menu, "Arcobreanch", Menu_mod, true, GetValue("Arcobreanch", true)).
+            Menu_AppendItem(menu, "Arcobreanch", Menu_ModeClicked, true, GetValue("Arcobreanch", true)).
                 ToolTipText=Resources.InterTopology_AppendAdditionalMenuItems_Draws_arc_for_connection_within_a_branch__intra_connections_;
-            Menu_AppendItem(menu, "Upside-Down", Menu_mod, true, GetValue("UD", false)).
+            Menu_AppendItem(menu, "Upside-Down", Menu_ModeClicked, true, GetValue("UD", false)).
                 ToolTipText = "Makes points ordered up to down";
         }
 
-        private void Menu_mod(object sender, EventArgs e)
+        private void Menu_ModeClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Mode");
             switch (sender.ToString())

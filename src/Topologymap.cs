@@ -59,7 +59,7 @@ namespace Heteroptera
 
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
-            Menu_AppendItem(menu, "Enable Outputs", ToggleEnableOut, true, EnableOutputs);
+            Menu_AppendItem(menu, "Enable Outputs", Menu_EnableOutputsClicked, true, EnableOutputs);
             Menu_AppendItem(menu, "Bake only Items", BakeTexts);
         }
 
@@ -68,7 +68,7 @@ namespace Heteroptera
             TextBaker();
         }
 
-        void ToggleEnableOut(object sender, EventArgs e)
+        void Menu_EnableOutputsClicked(object sender, EventArgs e)
         {
             EnableOutputs = !EnableOutputs;
         }
