@@ -64,10 +64,10 @@ namespace Heteroptera {
             _offsets = new List<SizeF>();
 
             for (var i = 0; i < _nodeCount; i++) {
-                var a = (float)Math.Cos(i * angleStep);
-                var b = (float)-Math.Sin(i * angleStep);
-                _offsets.Add(new SizeF(a, b));
-                var node = PointF.Add(Pivot, new SizeF(a * radius, b * radius));
+                var x = (float)Math.Cos(i * angleStep);
+                var y = (float)-Math.Sin(i * angleStep);
+                _offsets.Add(new SizeF(x, y));
+                var node = PointF.Add(Pivot, new SizeF(x * radius, y * radius));
                 _nodes.Add(node);
                 _nodrects.Add(new RectangleF(node.X - 5, node.Y - 5, NodeSize, NodeSize));
             }
@@ -88,9 +88,9 @@ namespace Heteroptera {
             {
                 // Draw preview focus
                 if (Owner.Hidden) {
-                    var c = Bounds;
-                    c.Inflate(15, 15);
-                    canvas.Graphics.FillEllipse(new SolidBrush(Color.FromArgb(30, 0, 0, 0)), c);
+                    var bounds = Bounds;
+                    bounds.Inflate(15, 15);
+                    canvas.Graphics.FillEllipse(new SolidBrush(Color.FromArgb(30, 0, 0, 0)), bounds);
                 }
 
                 if (Owner.Locked)
@@ -98,14 +98,14 @@ namespace Heteroptera {
 
                 var k = 0;
 
-                foreach (var a in _comp.CanvasArcs) {
-                    var r = a.Rect;
-                    r.Offset(Pivot);
-                    graphics.DrawArc(Pens.DarkSlateGray, r, a.Start, a.Sweep);
+                foreach (var arc in _comp.CanvasArcs) {
+                    var arcRect = arc.Rect;
+                    arcRect.Offset(Pivot);
+                    graphics.DrawArc(Pens.DarkSlateGray, arcRect, arc.Start, arc.Sweep);
                 }
 
-                foreach (var p in _comp.Straights) {
-                    graphics.DrawLine(Pens.DarkSlateGray, _nodes[p.A], _nodes[p.B]);
+                foreach (var connection in _comp.Straights) {
+                    graphics.DrawLine(Pens.DarkSlateGray, _nodes[connection.A], _nodes[connection.B]);
                 }
 
 
@@ -113,13 +113,13 @@ namespace Heteroptera {
                     var rect = _nodrects[i];
                     graphics.FillEllipse(Brushes.Gainsboro, rect);
                     graphics.DrawEllipse(Pens.Black, rect);
-                    var off = _offsets[i];
+                    var offset = _offsets[i];
 
-                    off = new SizeF(off.Width * (NodeSize + textSize.Width) / 2 - textSize.Width / 2, off.Height * (NodeSize + textSize.Width) / 2 - textSize.Height / 2);
+                    offset = new SizeF(offset.Width * (NodeSize + textSize.Width) / 2 - textSize.Width / 2, offset.Height * (NodeSize + textSize.Width) / 2 - textSize.Height / 2);
 
-                    var p = PointF.Add(_nodes[i], off);
+                    var textPoint = PointF.Add(_nodes[i], offset);
 
-                    graphics.DrawString((k++).ToString("00"), GH_FontServer.ConsoleSmall, Brushes.DimGray, p);
+                    graphics.DrawString((k++).ToString("00"), GH_FontServer.ConsoleSmall, Brushes.DimGray, textPoint);
 
 
                 }
