@@ -108,36 +108,36 @@ namespace Heteroptera
             return base.Read(reader);
         }
 
-        private DataTree<int> Treemaker(GH_Structure<GH_Integer> s)
+        private DataTree<int> Treemaker(GH_Structure<GH_Integer> structure)
         {
             var tree = new DataTree<int>();
-            foreach (var path in s.Paths)
-                tree.AddRange(s.EnsurePath(path).Select(i => i.Value), path);
+            foreach (var path in structure.Paths)
+                tree.AddRange(structure.EnsurePath(path).Select(i => i.Value), path);
             return tree;
         }
 
-        private static List<Con> ConsFromTopology(GH_Structure<GH_Integer> s)
+        private static List<Con> ConsFromTopology(GH_Structure<GH_Integer> ptopo)
         {
             var cons = new List<Con>();
-            for (var i = 0; i < s.Branches.Count; i++)
+            for (var i = 0; i < ptopo.Branches.Count; i++)
             {
-                var higher = s.Branches[i].Select(j => j.Value).Where(j => j > i).ToList();
+                var higher = ptopo.Branches[i].Select(j => j.Value).Where(j => j > i).ToList();
                 higher.ForEach(j => cons.Add(new Con(i, j)));
             }
             return cons;
         }
 
-        private static DataTree<int> Pt(List<Con> cons, int n)
+        private static DataTree<int> Pt(List<Con> cons, int nodeCount)
         {
             var tree = new DataTree<int>();
-            foreach (var i in cons)
+            foreach (var con in cons)
             {
-                tree.Add(i.A, new GH_Path(i.B));
-                tree.Add(i.B, new GH_Path(i.A));
+                tree.Add(con.A, new GH_Path(con.B));
+                tree.Add(con.B, new GH_Path(con.A));
             }
-            foreach (var i in tree.Branches)
-                i.Sort();
-            for (var i = 0; i < n; ++i)
+            foreach (var branch in tree.Branches)
+                branch.Sort();
+            for (var i = 0; i < nodeCount; ++i)
                 tree.EnsurePath(i);
             return tree;
         }
@@ -145,11 +145,11 @@ namespace Heteroptera
         {
             var tree = new DataTree<int>();
             var index = 0;
-            foreach (var i in cons)
+            foreach (var con in cons)
             {
                 var path = new GH_Path(index++);
-                tree.Add(i.A, path);
-                tree.Add(i.B, path);
+                tree.Add(con.A, path);
+                tree.Add(con.B, path);
             }
             return tree;
         }
