@@ -155,9 +155,9 @@ namespace Heteroptera
             if (NodeCounts.GetHashCode() != StructureHash)
             {
                 Internodes.Clear();
-                for (int g = 0; g < NodeCounts.Count; g++)
-                    for (int j = 0; j < NodeCounts[g]; j++)
-                        Internodes.Add(new InterNode(g, j) { GlobalID = Internodes.Count });
+                for (int level = 0; level < NodeCounts.Count; level++)
+                    for (int j = 0; j < NodeCounts[level]; j++)
+                        Internodes.Add(new InterNode(level, j) { GlobalID = Internodes.Count });
 
                 Hcons.RemoveAll(Excess);
                 Hcons = Hcons.Select(i => new HyperCon(Retrieve(i.A), Retrieve(i.B), i.Tc)).ToList();
@@ -264,11 +264,11 @@ namespace Heteroptera
         }
         List<Point3d> gapper(Point3d p, int n, double g, int m)
         {
-            double h = g * (n - 1);
-            var s = p.Y - (h / 2) * m;
-            List<Point3d> l = new List<Point3d>();
-            for (int i = 0; i < n; i++) l.Add(new Point3d(p.X, s + g * i, 0));
-            return l;
+            double span = g * (n - 1);
+            var startY = p.Y - (span / 2) * m;
+            List<Point3d> points = new List<Point3d>();
+            for (int i = 0; i < n; i++) points.Add(new Point3d(p.X, startY + g * i, 0));
+            return points;
         }
         static Curve Bezier(Line l)
         {

@@ -111,8 +111,8 @@ namespace Heteroptera
             DA.SetDataList(3, ends);
             DA.SetDataList(4, endVectors);
 
-            var cit = new netCore(pit);
-            DA.SetDataTree(5, cit.GetCIT());
+            var core = new netCore(pit);
+            DA.SetDataTree(5, core.GetCIT());
         }
 
         private List<Point3d> Divide(Curve c, int n, out List<Vector3d> vectors)
