@@ -34,7 +34,7 @@ namespace Heteroptera
         public bool Linear;
         public netCore.HyperCon NewCon;
         public double Size;
-        public List<int[]> Straits;
+        public List<int[]> Straights;
 
         public InterTopology_OBSOLETE()
             : base("Inter Topology", "InterTopology", "Topology of connected nodes of different branches",
@@ -178,17 +178,17 @@ namespace Heteroptera
                                        GH_ParamAccess.list);
         }
 
-        public static DataTree<int> Pt(List<netCore.TCon> a, int n)
+        public static DataTree<int> Pt(List<netCore.TCon> connections, int nodeCount)
         {
-            var dt = new DataTree<int>();
-            foreach (var con in a)
+            var tree = new DataTree<int>();
+            foreach (var con in connections)
             {
-                dt.Add(con.A, new GH_Path(con.B));
-                dt.Add(con.B, new GH_Path(con.A));
+                tree.Add(con.A, new GH_Path(con.B));
+                tree.Add(con.B, new GH_Path(con.A));
             }
-            foreach (var b in dt.Branches) b.Sort();
-            for (var i = 0; i < n; i++) dt.EnsurePath(i);
-            return dt;
+            foreach (var branch in tree.Branches) branch.Sort();
+            for (var i = 0; i < nodeCount; i++) tree.EnsurePath(i);
+            return tree;
         }
 
 
@@ -206,18 +206,18 @@ namespace Heteroptera
                 Hcons=netCore.HyperCon.RetriveHyperCons(tree);
                 Reset = false;
             }
-            var ns = new List<int>();
+            var numbers = new List<int>();
             var pts = new GH_Structure<GH_Point>();
             DA.GetDataTree(1, out pts);
             var pointCounts = pts.Branches.Select(i => i.Count).ToList();
-            NodeCounts = DA.GetDataList(0, ns) && ns.Sum() > 0
-                                ? ns.ToList()
+            NodeCounts = DA.GetDataList(0, numbers) && numbers.Sum() > 0
+                                ? numbers.ToList()
                                 : pointCounts.Sum() > 0
                                       ? pointCounts
                                       : new List<int>();
-            var cnt = NodeCounts.Count;
+            var levelCount = NodeCounts.Count;
             _paths = pts.IsEmpty
-                         ? Enumerable.Range(0, cnt).Select(i => new GH_Path(i)).ToList()
+                         ? Enumerable.Range(0, levelCount).Select(i => new GH_Path(i)).ToList()
                          : pts.Paths.ToList();
             if (HasNewCon)
             {
@@ -233,12 +233,12 @@ namespace Heteroptera
                 _points.AddRange(pts.EnsurePath(path).Select(i => i.Value), path);
             }
             Hcons.RemoveAll(Excess);
-            if (_paths.Count < cnt)
+            if (_paths.Count < levelCount)
             {
                 var path = _paths.Last();
                 var i = path.Indices.Last();
                 path = path.CullElement();
-                while (_paths.Count < cnt) _paths.Add(path.AppendElement(++i));
+                while (_paths.Count < levelCount) _paths.Add(path.AppendElement(++i));
             }
             Hcons = Hcons
                     .OrderBy(i => i.A.Level).ThenBy(i => i.A.Index).ThenBy(i => i.B.Level)
@@ -254,64 +254,64 @@ namespace Heteroptera
             DA.SetDataTree(1, core.PIT);
             DA.SetDataTree(2, core.CIT);
             var rec = new Rectangle3d();
-            if (!DA.GetData(3, ref rec) || cnt == 0) return;
+            if (!DA.GetData(3, ref rec) || levelCount == 0) return;
             rec.RecenterPlane(Point3d.Origin);
-            double width = cnt < 3 ? rec.Width : (rec.Width / (cnt - 1)), hSteps;
+            double gapX = levelCount < 3 ? rec.Width : (rec.Width / (levelCount - 1)), hSteps;
             var points = new DataTree<Point3d>();
             hSteps = NodeCounts.Max() > 1 ? rec.Height / (NodeCounts.Max() - 1) : 0; //max node count
-            var mod = GetValue("mod", "Center");
-            var ud = GetValue("UD", false);
+            var mode = GetValue("mod", "Center");
+            var upsideDown = GetValue("UD", false);
 
-            for (var i = 0; i < cnt; i++)
+            for (var i = 0; i < levelCount; i++)
             {
-                var pl = new List<Point3d>();
-                var ct = NodeCounts[i];
-                var x = i * width + rec.X.T0;
-                double y = 0, yh;
-                switch (mod)
+                var column = new List<Point3d>();
+                var count = NodeCounts[i];
+                var x = i * gapX + rec.X.T0;
+                double y = 0, span;
+                switch (mode)
                 {
                     case "Stretch":
-                        if (ct == 1)
+                        if (count == 1)
                         {
-                            pl.Add(new Point3d(x, rec.Center.Y, 0));
+                            column.Add(new Point3d(x, rec.Center.Y, 0));
                             break;
                         }
-                        hSteps = rec.Height / (ct - 1);
+                        hSteps = rec.Height / (count - 1);
                         y = rec.Y.T0;
-                        for (int a = 0; a < ct; a++) pl.Add(new Point3d(x, y + a * hSteps, 0));
+                        for (int a = 0; a < count; a++) column.Add(new Point3d(x, y + a * hSteps, 0));
                         break;
                     case "Top":
-                        yh = (ct - 1) * hSteps;
-                        y = rec.Y.T1 - yh;
+                        span = (count - 1) * hSteps;
+                        y = rec.Y.T1 - span;
                         goto case "do";
                     case "Center":
-                        yh = (ct - 1) * hSteps;
-                        y = rec.Y.T0 + (rec.Height - yh) / 2;
+                        span = (count - 1) * hSteps;
+                        y = rec.Y.T0 + (rec.Height - span) / 2;
                         goto case "do";
                     case "BT":
                         y = rec.Y.T0;
                         goto case "do";
                     case "do":
-                        for (int a = 0; a < ct; a++) pl.Add(new Point3d(x, y + hSteps * a, 0));
+                        for (int a = 0; a < count; a++) column.Add(new Point3d(x, y + hSteps * a, 0));
                         break;
                     default:
                         break;
                 }
-                if (ud) pl.Reverse();
-                points.AddRange(pl.ToList(), new GH_Path(i));
+                if (upsideDown) column.Reverse();
+                points.AddRange(column.ToList(), new GH_Path(i));
             }
             DA.SetDataTree(4, points);
-            var arc = GetValue("Arcobreanch", true);
-            var lines = new List<Curve>();
-            foreach (var t in Hcons)
+            var arcWithin = GetValue("Arcobreanch", true);
+            var curves = new List<Curve>();
+            foreach (var con in Hcons)
             {
-                var a = new Line(points.Branches[t.A.Level][t.A.Index], points.Branches[t.B.Level][t.B.Index]);
-                if (t.Samelevel)
-                    lines.Add(arc ? Arcer(a).ToNurbsCurve() : a.ToNurbsCurve());
+                var line = new Line(points.Branches[con.A.Level][con.A.Index], points.Branches[con.B.Level][con.B.Index]);
+                if (con.Samelevel)
+                    curves.Add(arcWithin ? Arcer(line).ToNurbsCurve() : line.ToNurbsCurve());
                 else
-                    lines.Add(Linear ? a.ToNurbsCurve() : Bezier(a));
+                    curves.Add(Linear ? line.ToNurbsCurve() : Bezier(line));
             }
-            DA.SetDataList(5, lines);
+            DA.SetDataList(5, curves);
         }
 
         private Arc Arcer(Line line)
@@ -322,23 +322,23 @@ namespace Heteroptera
 
         private List<Point3d> gapper(Point3d p, int n, double g, int m)
         {
-            var total = g * (n - 1);
-            var lp = p.Y - total / 2 * m;
-            var pts = new List<Point3d>();
-            for (var i = 0; i < n; i++) pts.Add(new Point3d(p.X, lp + g * i, 0));
-            return pts;
+            var span = g * (n - 1);
+            var startY = p.Y - span / 2 * m;
+            var points = new List<Point3d>();
+            for (var i = 0; i < n; i++) points.Add(new Point3d(p.X, startY + g * i, 0));
+            return points;
         }
 
         private static Curve Bezier(Line l)
         {
-            var set = new List<Point3d> { l.From, l.To };
-            set.Sort();
-            var dif = Vector3d.XAxis * (set[1].X - set[0].X) / 2;
+            var ends = new List<Point3d> { l.From, l.To };
+            ends.Sort();
+            var dif = Vector3d.XAxis * (ends[1].X - ends[0].X) / 2;
 
-            var a = set[0];
-            var d = set[1];
-            set = new List<Point3d> { a, a + dif, d - dif, d };
-            return NurbsCurve.Create(false, 3, set);
+            var start = ends[0];
+            var end = ends[1];
+            ends = new List<Point3d> { start, start + dif, end - dif, end };
+            return NurbsCurve.Create(false, 3, ends);
         }
 
         private Line Liner(netCore.HyperCon c)
@@ -398,9 +398,9 @@ namespace Heteroptera
             return a.Level < _points.Branches.Count && a.Index < _points.Branches[a.Level].Count;
         }
 
-        private netCore.TCon Coner(netCore.HyperCon x)
+        private netCore.TCon Coner(netCore.HyperCon con)
         {
-            return new netCore.TCon(-1, x.A.OveralIndex(NodeCounts), x.B.OveralIndex(NodeCounts));
+            return new netCore.TCon(-1, con.A.OveralIndex(NodeCounts), con.B.OveralIndex(NodeCounts));
         }
 
         #endregion
