@@ -56,16 +56,16 @@ namespace Heteroptera
             Menu_AppendSeparator(menu);
             Menu_AppendItem(menu, "Live", Menu_Clicked, true, GetValue("live", false)).ToolTipText = "Auto-responsible to PIT change";
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Top", Menu_mod, true, GetValue("MODE", "Center") == "Top");
-            Menu_AppendItem(menu, "Center", Menu_mod, true, GetValue("MODE", "Center") == "Center");
-            Menu_AppendItem(menu, "Bottom", Menu_mod, true, GetValue("MODE", "Center") == "BT");
-            Menu_AppendItem(menu, "Stretch", Menu_mod, true, GetValue("MODE", "Center") == "Stretch");
+            Menu_AppendItem(menu, "Top", Menu_ModeClicked, true, GetValue("MODE", "Center") == "Top");
+            Menu_AppendItem(menu, "Center", Menu_ModeClicked, true, GetValue("MODE", "Center") == "Center");
+            Menu_AppendItem(menu, "Bottom", Menu_ModeClicked, true, GetValue("MODE", "Center") == "BT");
+            Menu_AppendItem(menu, "Stretch", Menu_ModeClicked, true, GetValue("MODE", "Center") == "Stretch");
             Menu_AppendSeparator(menu);
             Menu_AppendItem(menu, "Linear", Menu_Clicked, true, GetValue("linear", false)).ToolTipText = "Switches between linear or curvy style";
-            Menu_AppendItem(menu, "Arcobreanch", Menu_mod, true, GetValue("Arcobreanch", true)).ToolTipText = Resources.InterTopology_AppendAdditionalMenuItems_Draws_arc_for_connection_within_a_branch__intra_connections_;
-            Menu_AppendItem(menu, "Upside-Down", Menu_mod, true, GetValue("UD", false)).ToolTipText = "Makes points ordered up to down";
+            Menu_AppendItem(menu, "Arcobreanch", Menu_ModeClicked, true, GetValue("Arcobreanch", true)).ToolTipText = Resources.InterTopology_AppendAdditionalMenuItems_Draws_arc_for_connection_within_a_branch__intra_connections_;
+            Menu_AppendItem(menu, "Upside-Down", Menu_ModeClicked, true, GetValue("UD", false)).ToolTipText = "Makes points ordered up to down";
         }
-        private void Menu_mod(object sender, EventArgs e)
+        private void Menu_ModeClicked(object sender, EventArgs e)
         {
             RecordUndoEvent("Mode");
             switch (sender.ToString())
@@ -155,9 +155,9 @@ namespace Heteroptera
             if (NodeCounts.GetHashCode() != StructureHash)
             {
                 Internodes.Clear();
-                for (int g = 0; g < NodeCounts.Count; g++)
-                    for (int j = 0; j < NodeCounts[g]; j++)
-                        Internodes.Add(new InterNode(g, j) { GlobalID = Internodes.Count });
+                for (int level = 0; level < NodeCounts.Count; level++)
+                    for (int j = 0; j < NodeCounts[level]; j++)
+                        Internodes.Add(new InterNode(level, j) { GlobalID = Internodes.Count });
 
                 Hcons.RemoveAll(Excess);
                 Hcons = Hcons.Select(i => new HyperCon(Retrieve(i.A), Retrieve(i.B), i.Tc)).ToList();
@@ -264,11 +264,11 @@ namespace Heteroptera
         }
         List<Point3d> gapper(Point3d p, int n, double g, int m)
         {
-            double h = g * (n - 1);
-            var s = p.Y - (h / 2) * m;
-            List<Point3d> l = new List<Point3d>();
-            for (int i = 0; i < n; i++) l.Add(new Point3d(p.X, s + g * i, 0));
-            return l;
+            double span = g * (n - 1);
+            var startY = p.Y - (span / 2) * m;
+            List<Point3d> points = new List<Point3d>();
+            for (int i = 0; i < n; i++) points.Add(new Point3d(p.X, startY + g * i, 0));
+            return points;
         }
         static Curve Bezier(Line l)
         {
