@@ -624,7 +624,7 @@ namespace Heteroptera
             foreach (TCon con in c)
 				HS.Add(con);
 			
-			List<List<HalfCon>> AdjacentHalf = Topoogy_PHC(c);
+			List<List<HalfCon>> AdjacentHalf = Topology_PHC(c);
 			HS.PC = AdjacentHalf;
 			foreach (HalfCon hh in HS)
 			{
@@ -664,7 +664,7 @@ namespace Heteroptera
 		/// </summary>
 		/// <param name="ctt">Connection Topology as target</param>
 		/// <returns>Jagged List of Half connections</returns>
-		private List<List<HalfCon>> Topoogy_PHC(List<TCon> ctt)
+		private List<List<HalfCon>> Topology_PHC(List<TCon> ctt)
 		{
 			var pc = Topology.Select(i => new List<HalfCon>()).ToList();
 			foreach (var tCon in ctt)
@@ -679,7 +679,7 @@ namespace Heteroptera
 		/// Prepare connections linking to every node.
 		/// </summary>
 		/// <returns>Jagged List of Tcons</returns>
-		public List<List<TCon>> Topoogy_PC()
+		public List<List<TCon>> Topology_PC()
 		{
 			var pc = Topology.Select(i => new List<TCon>()).ToList();
 			foreach (TCon tCon in Ct)
