@@ -383,8 +383,8 @@ namespace Heteroptera
 		/// <returns>Topology as Indices</returns>
 		public static List<List<Int32>> C2P(IEnumerable<TCon> c, Int32 n)
 		{
-			var cc = c.ToList();
-			return C2P(ref cc, n);
+			var copy = c.ToList();
+			return C2P(ref copy, n);
 		}
 
 		/// <summary>
@@ -662,12 +662,12 @@ namespace Heteroptera
 		/// <summary>
 		/// Prepare Topology as HalfConnection
 		/// </summary>
-		/// <param name="ctt">Connection Topology as target</param>
+		/// <param name="cons">Connection Topology as target</param>
 		/// <returns>Jagged List of Half connections</returns>
-		private List<List<HalfCon>> Topology_PHC(List<TCon> ctt)
+		private List<List<HalfCon>> Topology_PHC(List<TCon> cons)
 		{
 			var pc = Topology.Select(i => new List<HalfCon>()).ToList();
-			foreach (var tCon in ctt)
+			foreach (var tCon in cons)
 			{
 				pc[tCon.A].Add(tCon.Half);
 				pc[tCon.B].Add(tCon.Half.Pair);
@@ -832,13 +832,13 @@ namespace Heteroptera
 		/// <returns>Index of the object</returns>
 		public static Int32 IndexOfPoint(ref List<Point3d> P, Point3d ip, double tol)
 		{
-			var a = P.FindIndex(p => ip.EpsilonEquals(p, tol));
-			if (a == -1)
+			var index = P.FindIndex(p => ip.EpsilonEquals(p, tol));
+			if (index == -1)
 			{
-				a = P.Count;
+				index = P.Count;
 				P.Add(ip);
 			}
-			return a;
+			return index;
 		}
 
 		/// <summary>
@@ -907,11 +907,11 @@ namespace Heteroptera
 		/// <returns>Connection Topology</returns>
 		public static List<TCon> P2C(Dictionary<Int32, IEnumerable<Int32>> p)
 		{
-			List<TCon> nc = new List<TCon>();
-			List<Int32> vs = p.Keys.ToList();
-			vs.Sort();
+			List<TCon> cons = new List<TCon>();
+			List<Int32> keys = p.Keys.ToList();
+			keys.Sort();
 			Int32 n = 0;
-			foreach (Int32 i in vs)
+			foreach (Int32 i in keys)
 			{
 				List<Int32> neighbors = p[i].ToList();
 				neighbors.Sort();
@@ -921,11 +921,11 @@ namespace Heteroptera
 
 					TCon con = new TCon(n++, i, neighbor) {Type = (p[i].Count() == 1 || p[neighbor].Count() == 1) ? ConType.Utmost : ConType.Edge};
 
-					nc.Add(con);
+					cons.Add(con);
 				}
 			}
-			nc.Sort();
-			return nc;
+			cons.Sort();
+			return cons;
 		}
 
 		/// <summary>
@@ -935,24 +935,24 @@ namespace Heteroptera
 		/// <returns>Topology of connections</returns>
 		public static List<List<Int32>> P2P(GH_Structure<GH_Integer> a)
 		{
-			List<List<Int32>> cp = new List<List<Int32>>();
+			List<List<Int32>> topology = new List<List<Int32>>();
 			Int32 maxIndex = a.Paths.Select(i => i.Indices.Last()).Max();
 			for (Int32 i = 0; i <= maxIndex; i++)
-				cp.Add(new List<Int32>());
+				topology.Add(new List<Int32>());
 			foreach (GH_Path path in a.Paths)
-				cp[path.Indices.Last()].AddRange(a.EnsurePath(path).Select(j => j.Value));
-			return cp;
+				topology[path.Indices.Last()].AddRange(a.EnsurePath(path).Select(j => j.Value));
+			return topology;
 		}
 
 		/// <summary>
 		/// Get path level by using the second last element in indices array
 		/// </summary>
-		/// <param name="i">Path to be queried</param>
+		/// <param name="path">Path to be queried</param>
 		/// <returns>Level in integer</returns>
-		private Int32 PathParent(GH_Path i)
+		private Int32 PathParent(GH_Path path)
 		{
-			var ii = i.Indices;
-			return ii[ii.Length - 2];
+			var indices = path.Indices;
+			return indices[indices.Length - 2];
 		}
 
 		/// <summary>
@@ -1099,8 +1099,8 @@ namespace Heteroptera
 				Int32 max = m.Length - n.Length;
 				for (Int32 i = 0; i <= max; i++)
 				{
-					Int32[] v = Subarray(m, i, n.Length);
-					if (n.SequenceEqual(v))
+					Int32[] sub = Subarray(m, i, n.Length);
+					if (n.SequenceEqual(sub))
 						return true;
 				}
 			}
@@ -1245,10 +1245,10 @@ namespace Heteroptera
 		/// <returns>DataTree</returns>
 		public DataTree<Int32> Treemaker(GH_Structure<GH_Integer> s)
 		{
-			DataTree<Int32> y = new DataTree<Int32>();
-			foreach (var x in s.Paths)
-				y.AddRange(s.EnsurePath(x).Select(i => i.Value), x);
-			return y;
+			DataTree<Int32> tree = new DataTree<Int32>();
+			foreach (var path in s.Paths)
+				tree.AddRange(s.EnsurePath(path).Select(i => i.Value), path);
+			return tree;
 		}
 
 		/// <summary>
@@ -1760,10 +1760,10 @@ namespace Heteroptera
 			/// <returns>string output</returns>
 			public override String ToString()
 			{
-				String ops = "";
+				String text = "";
 				for (Int32 i = 0; i < _tregs.Count; i++)
-					ops += string.Format("{0:00}: {1}\n", i, _tregs[i]);
-				return ops;
+					text += string.Format("{0:00}: {1}\n", i, _tregs[i]);
+				return text;
 			}
 		}
 
@@ -1830,9 +1830,9 @@ namespace Heteroptera
 
 			public static HChain operator +(HChain c, HalfCon h)
 			{
-				var t = new HChain(c);
-				t.Add(h);
-				return t;
+				var copy = new HChain(c);
+				copy.Add(h);
+				return copy;
 			}
 
 			/// <summary>
@@ -1920,10 +1920,10 @@ namespace Heteroptera
 			/// <returns>self</returns>
 			public static HChain operator --(HChain a)
 			{
-				var b = a._halfChain.Last();
-				a._halfChain.Remove(b);
+				var last = a._halfChain.Last();
+				a._halfChain.Remove(last);
 				a.hash = -1;
-				a.IndexChain.Remove(b.Index);
+				a.IndexChain.Remove(last.Index);
 				a.Ahead = (a.Count == 0) ? null : a._halfChain.Last();
 				a.Declining = true;
 				return a;
@@ -2050,16 +2050,16 @@ namespace Heteroptera
 				continent.Add(this); //If the network doesn't contain this continent, directly put it.
 				Boolean spot = false;
 				_chain = c.ToList();
-				foreach (var d in _chain)
+				foreach (var half in _chain)
 				{
-					if (d.Used && d.Region.Continent != continent)
+					if (half.Used && half.Region.Continent != continent)
 					{
-						TContinent xc = d.Region.Continent;
-						xc.InsideOut(); //Riverse all shapes if one of the half is used by another continent.
-						continent.Swallow(xc); //Kill the origin host and occupy all shapes.
+						TContinent otherContinent = half.Region.Continent;
+						otherContinent.InsideOut(); //Riverse all shapes if one of the half is used by another continent.
+						continent.Swallow(otherContinent); //Kill the origin host and occupy all shapes.
 						spot = true;
 					}
-					d.Region = this; //Establish control of one half node.
+					half.Region = this; //Establish control of one half node.
 				}
 				Spot = spot;
 			}
@@ -2730,10 +2730,10 @@ namespace Heteroptera
 			/// <returns>The comparing result</returns>
 			public Int32 CompareTo(object obj)
 			{
-				HyperCon tc = obj as HyperCon;
-				if (tc == null) return 1;
-				if (A != tc.A) return A.CompareTo(tc.A);
-				return B.CompareTo(tc.B);
+				HyperCon other = obj as HyperCon;
+				if (other == null) return 1;
+				if (A != other.A) return A.CompareTo(other.A);
+				return B.CompareTo(other.B);
 			}
 
 			/// <summary>
@@ -2787,10 +2787,10 @@ namespace Heteroptera
 			/// <returns>hyper connections</returns>
 			public static List<HyperCon> From_CIT(GH_Structure<HyperindexGoo> CIT)
 			{
-				List<HyperCon> a = new List<HyperCon>();
+				List<HyperCon> hyperCons = new List<HyperCon>();
 				foreach (List<HyperindexGoo> branch in CIT.Branches)
-					a.Add(new HyperCon(branch[0].Value, branch[1].Value, null));
-				return a;
+					hyperCons.Add(new HyperCon(branch[0].Value, branch[1].Value, null));
+				return hyperCons;
 			}
 
 			/// <summary>
@@ -2800,7 +2800,7 @@ namespace Heteroptera
 			/// <returns>hyper connections</returns>
 			public static List<HyperCon> From_PIT(GH_Structure<HyperindexGoo> PIT)
 			{
-				List<HyperCon> a = new List<HyperCon>();
+				List<HyperCon> hyperCons = new List<HyperCon>();
 				foreach (GH_Path path in PIT.Paths)
 				{
 					IList branch = PIT.get_Branch(path);
@@ -2809,10 +2809,10 @@ namespace Heteroptera
 					{
 						InterNode node = new InterNode(goo);
 						if (start < node)
-							a.Add(new HyperCon(start, node, null));
+							hyperCons.Add(new HyperCon(start, node, null));
 					}
 				}
-				return a;
+				return hyperCons;
 			}
 
 			/// <summary>
@@ -2864,8 +2864,8 @@ namespace Heteroptera
 			/// <returns>Level in integer</returns>
 			private static Int32 LevelFromPath(GH_Path p)
 			{
-				var ii = p.Indices;
-				return ii[ii.Length - 2];
+				var indices = p.Indices;
+				return indices[indices.Length - 2];
 			}
 
 			/// <summary>
@@ -2983,9 +2983,9 @@ namespace Heteroptera
 			/// <param name="path">path to be referenced</param>
 			public InterNode(GH_Path path)
 			{
-				var ll = path.Indices.Reverse().Take(2).ToArray();
-				Level = ll[1];
-				Index = ll[0];
+				var levelIndex = path.Indices.Reverse().Take(2).ToArray();
+				Level = levelIndex[1];
+				Index = levelIndex[0];
 				Path = path.CullElement();
 			}
 
@@ -3047,8 +3047,8 @@ namespace Heteroptera
 			/// <returns>Compared Value by logic</returns>
 			public Int32 CompareTo(object obj)
 			{
-				InterNode h = obj as InterNode;
-				if ((object) h != null) return (Level != h.Level) ? Level.CompareTo(h.Level) : Index.CompareTo(h.Index);
+				InterNode other = obj as InterNode;
+				if ((object) other != null) return (Level != other.Level) ? Level.CompareTo(other.Level) : Index.CompareTo(other.Index);
 				return 1;
 			}
 
@@ -3075,8 +3075,8 @@ namespace Heteroptera
 			public static InterNode FromString(String s)
 			{
 				const String pat = @"(?<level>\d+)[:;,\(\)|\^\*](?<index>\d+)$";
-				Match a = Regex.Match(s, pat);
-				return new InterNode(int.Parse(a.Groups["level"].Value), int.Parse(a.Groups["index"].Value));
+				Match match = Regex.Match(s, pat);
+				return new InterNode(int.Parse(match.Groups["level"].Value), int.Parse(match.Groups["index"].Value));
 			}
 
 			/// <summary>
@@ -3342,11 +3342,11 @@ namespace Heteroptera
 			/// <returns>The half's pair node</returns>
 			internal HalfCon ConstructPair()
 			{
-				var t = new HalfCon(Head, Con, BackNode, Index + 1, this.Type) { Tc = Tc };
+				var pair = new HalfCon(Head, Con, BackNode, Index + 1, this.Type) { Tc = Tc };
 				//For the bipartile mode, this specifies the connection's property.
-				t.SetPair(this);
-				_pair = t; //The half is the HalfCon's pair
-				return t;
+				pair.SetPair(this);
+				_pair = pair; //The half is the HalfCon's pair
+				return pair;
 			}
 
 			/// <summary>
@@ -3357,8 +3357,8 @@ namespace Heteroptera
 			public override Boolean Equals(object obj)
 			{
 				if (obj == null) return false;
-				var c = (HalfCon) obj;
-				return c == this;
+				var other = (HalfCon) obj;
+				return other == this;
 			}
 
 			/// <summary>
@@ -3400,9 +3400,9 @@ namespace Heteroptera
 
 			internal void SwapRegion()
 			{
-				TRegion a = _region;
+				TRegion region = _region;
 				Region = _pair._region; //In order to trigger the Used bool
-				_pair.Region = a; //see upper comment
+				_pair.Region = region; //see upper comment
 			}
 
 			/// <summary>
@@ -3417,11 +3417,11 @@ namespace Heteroptera
 			/// <summary>
 			/// Updator to modula its next reference
 			/// </summary>
-			/// <param name="od">Source</param>
-			public void UpdateNexts(IEnumerable<HalfCon> od)
+			/// <param name="nexts">Source</param>
+			public void UpdateNexts(IEnumerable<HalfCon> nexts)
 			{
 				_nexts.Clear();
-				_nexts.AddRange(od);
+				_nexts.AddRange(nexts);
 			}
 
 		}
