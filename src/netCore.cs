@@ -442,11 +442,11 @@ namespace Heteroptera
 		/// <summary>
 		/// Generate lines for graph connections
 		/// </summary>
-		/// <param name="pp">Joint Points</param>
-		/// <param name="tt">Pack of connection topology</param>
+		/// <param name="points">Joint Points</param>
+		/// <param name="cons">Pack of connection topology</param>
 		/// <returns>A list of lines each representing a connection</returns>
-		public static List<Line> ConnectionLines(List<Point3d> pp, IEnumerable<TCon> tt)
-					=> tt.Select(i => new Line(pp[i.A], pp[i.B])).ToList();
+		public static List<Line> ConnectionLines(List<Point3d> points, IEnumerable<TCon> cons)
+					=> cons.Select(i => new Line(points[i.A], points[i.B])).ToList();
 
 		/// <summary>
 		/// Judge if netCore contains connection
@@ -1292,13 +1292,13 @@ namespace Heteroptera
 		/// <returns>The path tree of tcons</returns>
 		public static GH_Structure<GH_Integer> Treemaker(List<TCon> connections, GH_Path prepath)
 		{
-			GH_Structure<GH_Integer> chs = new GH_Structure<GH_Integer>();
+			GH_Structure<GH_Integer> tree = new GH_Structure<GH_Integer>();
 			if (connections.Count > 0)
 			{
 				int pathindex = 0;
-				connections.ForEach(b => chs.AppendRange(new[] {new GH_Integer(b.A), new GH_Integer(b.B)}, prepath.AppendElement(pathindex++)));
+				connections.ForEach(b => tree.AppendRange(new[] {new GH_Integer(b.A), new GH_Integer(b.B)}, prepath.AppendElement(pathindex++)));
 			}
-			return chs;
+			return tree;
 		}
 
 		/// <summary>
@@ -1310,14 +1310,14 @@ namespace Heteroptera
 		/// <returns> The point tree of tcons</returns>
 		public static DataTree<Q> Treemaker<Q>(IEnumerable<IEnumerable<Q>> enu, GH_Path prepath)
 		{
-			List<IEnumerable<Q>> ems = enu.ToList();
-			DataTree<Q> chs = new DataTree<Q>();
-			if (ems.Count > 0)
+			List<IEnumerable<Q>> branches = enu.ToList();
+			DataTree<Q> tree = new DataTree<Q>();
+			if (branches.Count > 0)
 			{
 				int pathindex = 0;
-				ems.ForEach(b => chs.AddRange(b, prepath.AppendElement(pathindex++)));
+				branches.ForEach(b => tree.AddRange(b, prepath.AppendElement(pathindex++)));
 			}
-			return chs;
+			return tree;
 		}
 
 		/// <summary>
@@ -1328,14 +1328,14 @@ namespace Heteroptera
 		/// <returns> The point tree of tcons</returns>
 		public static DataTree<Q> Treemaker<Q>(IEnumerable<IEnumerable<Q>> enu)
 		{
-			List<IEnumerable<Q>> ems = enu.ToList();
-			DataTree<Q> chs = new DataTree<Q>();
-			if (ems.Count > 0)
+			List<IEnumerable<Q>> branches = enu.ToList();
+			DataTree<Q> tree = new DataTree<Q>();
+			if (branches.Count > 0)
 			{
 				int pathindex = 0;
-				ems.ForEach(b => chs.AddRange(b, new GH_Path(pathindex++)));
+				branches.ForEach(b => tree.AddRange(b, new GH_Path(pathindex++)));
 			}
-			return chs;
+			return tree;
 		}
 
 		/// <summary>
@@ -1346,14 +1346,14 @@ namespace Heteroptera
 		/// <returns> The point tree of tcons</returns>
 		public static DataTree<Q> Treemaker<Q>(IEnumerable<IEnumerable<IEnumerable<Q>>> enu)
 		{
-			DataTree<Q> chs = new DataTree<Q>();
+			DataTree<Q> tree = new DataTree<Q>();
 			for (int i = 0; i < enu.ToList().Count; i++)
 			{
 				List<IEnumerable<Q>> branches = enu.ToList()[i].ToList();
 				for (int j = 0; j < branches.Count; j++)
-					chs.AddRange(branches[j], new GH_Path(i, j));
+					tree.AddRange(branches[j], new GH_Path(i, j));
 			}
-			return chs;
+			return tree;
 		}
 
 		/// <summary>
@@ -1364,14 +1364,14 @@ namespace Heteroptera
 		/// <returns></returns>
 		public static GH_Structure<GH_Integer> TreemakerUnSign(IEnumerable<IEnumerable<Int32>> enu, GH_Path prepath)
 		{
-			List<IEnumerable<Int32>> ems = enu.ToList();
-			GH_Structure<GH_Integer> chs = new GH_Structure<GH_Integer>();
-			if (ems.Count > 0)
+			List<IEnumerable<Int32>> branches = enu.ToList();
+			GH_Structure<GH_Integer> tree = new GH_Structure<GH_Integer>();
+			if (branches.Count > 0)
 			{
 				Int32 pathindex = 0;
-				ems.ForEach(b => chs.AppendRange(b.Select(i => i < 0 ? null : new GH_Integer(i)), prepath.AppendElement(pathindex++)));
+				branches.ForEach(b => tree.AppendRange(b.Select(i => i < 0 ? null : new GH_Integer(i)), prepath.AppendElement(pathindex++)));
 			}
-			return chs;
+			return tree;
 		}
 
 		/// <summary>
@@ -1398,10 +1398,10 @@ namespace Heteroptera
 			var groups = T.Paths.ToList().GroupBy(i => (i.CullElement()).ToString());
 			foreach (var grouping in groups)
 			{
-				var pp = grouping.Select(i => T.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
+				var topology = grouping.Select(i => T.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
 				GH_Path key = new GH_Path();
 				key.FromString(grouping.Key);
-				net.Add(key, pp);
+				net.Add(key, topology);
 			}
 			return net;
 		}
