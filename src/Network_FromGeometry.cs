@@ -50,35 +50,35 @@ namespace Heteroptera
                 case "{Mesh}":
                     var meshGoo = geometry.InternalGoo as GH_Mesh;
                     var mesh = meshGoo.Value;
-                    var vs = mesh.Vertices;
+                    var vertices = mesh.Vertices;
                     var topologyEdges = mesh.TopologyEdges;
                     var topologyVertices = mesh.TopologyVertices;
-                    var fs = mesh.Faces;
-                    for (var i = 0; i < vs.Count; i++)
+                    var faces = mesh.Faces;
+                    for (var i = 0; i < vertices.Count; i++)
                     {
-                        _PP.Add(vs.GetConnectedVertices(i));
-                        _PR.Add(vs.GetVertexFaces(i));
+                        _PP.Add(vertices.GetConnectedVertices(i));
+                        _PR.Add(vertices.GetVertexFaces(i));
 
-                        var k = topologyVertices.TopologyVertexIndex(i);
-                        _PC.Add(topologyVertices.ConnectedEdges(k));
+                        var topologyVertex = topologyVertices.TopologyVertexIndex(i);
+                        _PC.Add(topologyVertices.ConnectedEdges(topologyVertex));
                     }
-                    for (var i = 0; i < fs.Count; i++)
+                    for (var i = 0; i < faces.Count; i++)
                     {
-                        var f = fs[i];
-                        var t = new List<int> { f.A, f.B, f.C };
-                        if (f.IsQuad) t.Add(f.D);
-                        _RP.Add(t.ToArray());
+                        var face = faces[i];
+                        var faceVertices = new List<int> { face.A, face.B, face.C };
+                        if (face.IsQuad) faceVertices.Add(face.D);
+                        _RP.Add(faceVertices.ToArray());
                         _RC.Add(topologyEdges.GetEdgesForFace(i));
-                        _RR.Add(fs.AdjacentFaces(i));
+                        _RR.Add(faces.AdjacentFaces(i));
                     }
                     for (var i = 0; i < topologyEdges.Count; i++)
                     {
-                        var j = topologyEdges.GetTopologyVertices(i);
-                        _CP.Add(new int[] { j.I, j.J });
+                        var ends = topologyEdges.GetTopologyVertices(i);
+                        _CP.Add(new int[] { ends.I, ends.J });
                         _CR.Add(topologyEdges.GetConnectedFaces(i));
 
-                        var startEdges = topologyVertices.ConnectedEdges(j.I).ToList();
-                        var endEdges = topologyVertices.ConnectedEdges(j.J).ToList();
+                        var startEdges = topologyVertices.ConnectedEdges(ends.I).ToList();
+                        var endEdges = topologyVertices.ConnectedEdges(ends.J).ToList();
                         startEdges.Remove(i);
                         endEdges.Remove(i);
                         _CC.Add(startEdges.Concat(endEdges).ToArray());
@@ -88,33 +88,33 @@ namespace Heteroptera
                 case "{Brep}":
                     var brepGoo = geometry.InternalGoo as GH_Brep;
                     var brep = brepGoo.Value;
-                    var bps = brep.Vertices;
-                    var v = bps.Select(i => i.Location).ToList();
+                    var brepVertices = brep.Vertices;
+                    var locations = brepVertices.Select(i => i.Location).ToList();
                     var edges = brep.Edges;
 
-                    _PC.AddRange(bps.Select(vertex => vertex.EdgeIndices()));
+                    _PC.AddRange(brepVertices.Select(vertex => vertex.EdgeIndices()));
 
-                    var s = new List<netCore.TCon>();
-                    foreach (var ee in edges)
+                    var cons = new List<netCore.TCon>();
+                    foreach (var edge in edges)
                     {
-                        var con = new netCore.TCon(ee.EdgeIndex, ee.StartVertex.VertexIndex, ee.EndVertex.VertexIndex);
-                        s.Add(con);
+                        var con = new netCore.TCon(edge.EdgeIndex, edge.StartVertex.VertexIndex, edge.EndVertex.VertexIndex);
+                        cons.Add(con);
                         _CP.Add(con.ToArray());
-                        _CR.Add(ee.AdjacentFaces());
+                        _CR.Add(edge.AdjacentFaces());
                         var adjacentEdges = con.ToArray().SelectMany(p => _PC[p]).ToList();
-                        adjacentEdges.RemoveAll(i => i == ee.EdgeIndex);
+                        adjacentEdges.RemoveAll(i => i == edge.EdgeIndex);
                         _CC.Add(adjacentEdges.ToArray());
                     }
-                    netCore.C2P(s, v.Count).ForEach(i => _PP.Add(i.ToArray()));
-                    _PR = bps.Select(vertex => _PC[vertex.VertexIndex].SelectMany(i => _CR[i]).Distinct().ToArray()).ToList();
-                    foreach (var f in brep.Faces)
+                    netCore.C2P(cons, locations.Count).ForEach(i => _PP.Add(i.ToArray()));
+                    _PR = brepVertices.Select(vertex => _PC[vertex.VertexIndex].SelectMany(i => _CR[i]).Distinct().ToArray()).ToList();
+                    foreach (var face in brep.Faces)
                     {
-                        var tt = f.AdjacentEdges();
-                        _RC.Add(tt);
-                        var faceVertices = tt.Select(i => edges[i]).SelectMany(i => new[] { i.StartVertex.VertexIndex, i.EndVertex.VertexIndex }).Distinct().ToList();
+                        var faceEdges = face.AdjacentEdges();
+                        _RC.Add(faceEdges);
+                        var faceVertices = faceEdges.Select(i => edges[i]).SelectMany(i => new[] { i.StartVertex.VertexIndex, i.EndVertex.VertexIndex }).Distinct().ToList();
                         faceVertices.Sort();
                         _RP.Add(faceVertices.ToArray());
-                        _RR.Add(f.AdjacentFaces());
+                        _RR.Add(face.AdjacentFaces());
                     }
                     break;
                 default:
