@@ -67,16 +67,16 @@ namespace Heteroptera
         {
             var tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             var pointSet = new List<Point3d>();
-            GH_Structure<GH_Integer> pT, cT;
+            GH_Structure<GH_Integer> pointTree, conTree;
             var curves = new List<Curve>();
             var ptIn = DA.GetDataList(2, pointSet);
             var crvIn = DA.GetDataList(3, curves);
-            DA.GetDataTree(0, out pT);
-            var hasPointTopology = !pT.IsEmpty;
-            DA.GetDataTree(1, out cT);
-            var hasConTopology = !cT.IsEmpty;
+            DA.GetDataTree(0, out pointTree);
+            var hasPointTopology = !pointTree.IsEmpty;
+            DA.GetDataTree(1, out conTree);
+            var hasConTopology = !conTree.IsEmpty;
             pointSet = pointSet.Distinct().ToList();
-            var pack = hasPointTopology ? new netCore(pT) : hasConTopology ? new netCore(netCore.Tree2ConPack(cT)) : crvIn ? new netCore(curves.Select(i => new netCore.TCon(-1, netCore.Finder(ref pointSet, i.PointAtStart, tol), netCore.Finder(ref pointSet, i.PointAtEnd, tol))).ToList()) : new netCore();
+            var pack = hasPointTopology ? new netCore(pointTree) : hasConTopology ? new netCore(netCore.Tree2ConPack(conTree)) : crvIn ? new netCore(curves.Select(i => new netCore.TCon(-1, netCore.Finder(ref pointSet, i.PointAtStart, tol), netCore.Finder(ref pointSet, i.PointAtEnd, tol))).ToList()) : new netCore();
              
             DA.SetDataTree(0, pack.Tree_PP());
             DA.SetDataTree(1, pack.Tree_CP());

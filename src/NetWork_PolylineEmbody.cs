@@ -38,45 +38,45 @@ namespace Heteroptera
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            var gtree = new GH_Structure<GH_Integer>();
-            var gpts = new GH_Structure<GH_Point>();
-            DA.GetDataTree(0, out gtree);
-            DA.GetDataTree(1, out gpts);
+            var indexTree = new GH_Structure<GH_Integer>();
+            var pointTree = new GH_Structure<GH_Point>();
+            DA.GetDataTree(0, out indexTree);
+            DA.GetDataTree(1, out pointTree);
 
-            var ptree = gpts.Paths.Select(i => gpts.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
+            var pointLists = pointTree.Paths.Select(i => pointTree.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
 
             //for lazyMan(who does not draw topo. with closed path)
-            gtree.Simplify(GH_SimplificationMode.CullDuplicates); 
+            indexTree.Simplify(GH_SimplificationMode.CullDuplicates); 
 
             var curves = new DataTree<Curve>();
-            var pathGroups = gtree.Paths.GroupBy(i => i.CullElement().ToString());
+            var pathGroups = indexTree.Paths.GroupBy(i => i.CullElement().ToString());
 
             var groups = new List<CurveGroup>();
             if (pathGroups.Count() == 1)
             {
-                gpts.Simplify(GH_SimplificationMode.CullDuplicates);
+                pointTree.Simplify(GH_SimplificationMode.CullDuplicates);
 
-                var indexLists = pathGroups.First().Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
+                var indexLists = pathGroups.First().Select(i => indexTree.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
                 var nodeCount = indexLists[0].Count;
                 if (nodeCount < 2) return;
                 var makeCurve = nodeCount == 2 ? (Curver) Line : Poly;
-                groups.AddRange(gpts.Paths.Select(b => new CurveGroup(gpts.EnsurePath(b).Select(u => u.Value),
+                groups.AddRange(pointTree.Paths.Select(b => new CurveGroup(pointTree.EnsurePath(b).Select(u => u.Value),
                     indexLists, b, makeCurve)));
             }
             else
             {
-                if (ptree.Count > 0)for (var i = 0; i < pathGroups.Count(); i++) ptree.Add(ptree.Last());
-                var pointEnumerator = ptree.GetEnumerator();
+                if (pointLists.Count > 0)for (var i = 0; i < pathGroups.Count(); i++) pointLists.Add(pointLists.Last());
+                var pointEnumerator = pointLists.GetEnumerator();
 
-                foreach (var a in pathGroups)
+                foreach (var pathGroup in pathGroups)
                 {
                     pointEnumerator.MoveNext();
-                    var indexLists = a.Select(i => gtree.EnsurePath(i).Select(u => u.Value).ToList());
+                    var indexLists = pathGroup.Select(i => indexTree.EnsurePath(i).Select(u => u.Value).ToList());
                     var nodeCount = indexLists.First().Count;
                     if (nodeCount < 2) continue;
                     var makeCurve = nodeCount == 2 ? (Curver) Line : Poly;
                     var groupPath = new GH_Path();
-                    groupPath.FromString(a.Key);
+                    groupPath.FromString(pathGroup.Key);
                     groups.Add(new CurveGroup(pointEnumerator.Current, indexLists, groupPath, makeCurve));
                 }
                 pointEnumerator.Dispose();
@@ -100,22 +100,22 @@ namespace Heteroptera
         }
         private class CurveGroup
         {
-            private List<Point3d> P;
-            private List<List<int>> N;
+            private List<Point3d> Points;
+            private List<List<int>> IndexLists;
             private Curver makeCurve;
             public GH_Path Path;
 
-            public CurveGroup(IEnumerable<Point3d> p, IEnumerable<List<int>> n, GH_Path path,Curver makeCurve)
+            public CurveGroup(IEnumerable<Point3d> points, IEnumerable<List<int>> indexLists, GH_Path path,Curver makeCurve)
             {
                 this.makeCurve = makeCurve;
-                P = p.ToList();
-                N = n.ToList();
+                Points = points.ToList();
+                IndexLists = indexLists.ToList();
                 Path = path;
             }
 
             public List<Curve> toCurve()
             {
-                return N.Select(u => makeCurve(u.Select(i => P[i]).ToList())).ToList();
+                return IndexLists.Select(u => makeCurve(u.Select(i => Points[i]).ToList())).ToList();
             }
 
         }
