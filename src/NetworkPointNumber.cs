@@ -83,12 +83,12 @@ namespace Heteroptera
         public override void DrawViewportWires(IGH_PreviewArgs args)
         {
             var selectedColour = OnPingDocument().PreviewColourSelected;
-            var s = Attributes.Selected;
+            var selected = Attributes.Selected;
             for (int i = 0; i < _numbers.Count; i++)
                 for (int j = 0; j < _numbers[i].Count; j++)
                 {
                     args.Display.DrawDot(_points[i][j], _numbers[i][j].ToString(),
-                      s ? selectedColour : _colours[i], _textColours[i]);
+                      selected ? selectedColour : _colours[i], _textColours[i]);
 
                 }
             

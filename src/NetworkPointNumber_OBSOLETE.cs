@@ -50,8 +50,8 @@ namespace Heteroptera
 
         public override bool Read(GH_IReader reader)
         {
-            var loc = Attributes.Pivot;
-            _seed = (int)(loc.Y * 1000 + loc.X);
+            var point = Attributes.Pivot;
+            _seed = (int)(point.Y * 1000 + point.X);
             return base.Read(reader);
         }
 
@@ -71,18 +71,18 @@ namespace Heteroptera
 
             _points.Add(points.ToList());
 
-            var eachList = Enumerable.Range(0, points.Count).ToList();
+            var numbers = Enumerable.Range(0, points.Count).ToList();
 
-            _numbers.Add(eachList.ToList());
+            _numbers.Add(numbers.ToList());
 
-            var c = da.Iteration > 0
+            var colour = da.Iteration > 0
                 ? Color.FromArgb(Rand, Rand, Rand)
                 : Color.Black;
 
-            _colours.Add(c);
-            _textColours.Add(c.GetBrightness() > 0.5 ? Color.Black : Color.White);
+            _colours.Add(colour);
+            _textColours.Add(colour.GetBrightness() > 0.5 ? Color.Black : Color.White);
 
-            da.SetDataList(0, eachList);
+            da.SetDataList(0, numbers);
 
         }
 
@@ -91,14 +91,14 @@ namespace Heteroptera
             if (Locked) return;
 
             var selectedColour = OnPingDocument().PreviewColourSelected;
-            var s = Attributes.Selected;
+            var selected = Attributes.Selected;
             args.Display.DepthMode = Rhino.Display.DepthMode.AlwaysInFront;
 
             for (var j = 0; j < _numbers.Count; j++)
             {
                 for (var i = 0; i < _numbers[j].Count; i++)
                     args.Display.DrawDot(_points[j][i], _numbers[j][i].ToString(),
-                        s ? selectedColour : _colours[j], _textColours[j]);
+                        selected ? selectedColour : _colours[j], _textColours[j]);
             }
             args.Display.DepthMode = Rhino.Display.DepthMode.Neutral;
         }
@@ -111,18 +111,18 @@ namespace Heteroptera
 
             for (var j = 0; j < _numbers.Count; j++)
             {
-                var c = _colours[j];
-                var oa = new ObjectAttributes
+                var colour = _colours[j];
+                var att = new ObjectAttributes
                 {
                     ColorSource = ObjectColorSource.ColorFromObject,
-                    ObjectColor = c,
+                    ObjectColor = colour,
                     PlotColorSource = ObjectPlotColorSource.PlotColorFromObject,
                     LayerIndex = id
                 };
 
                 for (var i = 0; i < _numbers[j].Count; i++)
                     objIds.Add(RhinoDoc.ActiveDoc.Objects.AddTextDot(_numbers[j][i].ToString(),
-                        _points[j][i], oa));
+                        _points[j][i], att));
             }
         }
 
