@@ -23,10 +23,10 @@ namespace Heteroptera
             unchecked { return (Level*397) ^ Index; }
         }
 
-        public Interindex(int a, int b)
+        public Interindex(int level, int index)
         {
-            Level = a;
-            Index = b;
+            Level = level;
+            Index = index;
             ConnectCount = 0;
         }
 

@@ -41,17 +41,17 @@ namespace Heteroptera
             var docTol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             if (!da.GetData(1, ref tol) || tol == 0.0) tol = docTol;
             var connections = new List<netCore.TCon>();
-            var tpoints = new Dictionary<int, double>[lines.Count];
+            var lineParameters = new Dictionary<int, double>[lines.Count];
             var points = new List<Point3d>();
 
             for (var i = 0; i < lines.Count; i++)
             {
                 var from = netCore.IndexOfPoint(ref points, lines[i].From, tol);
                 var to = netCore.IndexOfPoint(ref points, lines[i].To, tol);
-                tpoints[i] = new Dictionary<int, double>();
+                lineParameters[i] = new Dictionary<int, double>();
                 if (from == to) continue;
-                tpoints[i].Add(from, 0.0); //Index of the Point, Param on that line
-                tpoints[i].Add(to, 1.0);
+                lineParameters[i].Add(from, 0.0); //Index of the Point, Param on that line
+                lineParameters[i].Add(to, 1.0);
             }
 
             for (var i = 0; i < lines.Count - 1; i++)
@@ -61,9 +61,9 @@ namespace Heteroptera
                         double tA, tB;
                         if (Intersection.LineLine(lines[i], lines[j], out tA, out tB, tol, true))
                         {
-                            var pindex = netCore.IndexOfPoint(ref points, lines[i].PointAt(tA), tol);
-                            if (!tpoints[i].ContainsKey(pindex)) tpoints[i].Add(pindex, tA);
-                            if (!tpoints[j].ContainsKey(pindex)) tpoints[j].Add(pindex, tB);
+                            var pointIndex = netCore.IndexOfPoint(ref points, lines[i].PointAt(tA), tol);
+                            if (!lineParameters[i].ContainsKey(pointIndex)) lineParameters[i].Add(pointIndex, tA);
+                            if (!lineParameters[j].ContainsKey(pointIndex)) lineParameters[j].Add(pointIndex, tB);
                         }
                     }
                     catch (Exception ee)
@@ -73,7 +73,7 @@ namespace Heteroptera
 
             for (var i = 0; i < lines.Count; i++)
             {
-                var parameters = tpoints[i];
+                var parameters = lineParameters[i];
                 var sorted = parameters.Keys.ToList();
                 sorted.Sort((a, b) => parameters[a].CompareTo(parameters[b]));
                 for (var j = 0; j < sorted.Count - 1; j++)

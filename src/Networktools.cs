@@ -54,9 +54,9 @@ namespace Heteroptera
 
         public static List<List<int>> Tree2Pack(GH_Structure<GH_Integer> T)
         {
-            var p = new List<List<int>>();
-            T.Branches.ToList().ForEach(i => p.Add(i.Select(j => j.Value).ToList()));
-            return p;
+            var pack = new List<List<int>>();
+            T.Branches.ToList().ForEach(i => pack.Add(i.Select(j => j.Value).ToList()));
+            return pack;
         }
 
         public static List<List<int>> Tree2Pack(GH_Structure<GH_Integer> T, List<GH_Path> paths)
@@ -614,14 +614,14 @@ namespace Heteroptera
 
         #region 前处理几何
 
-        public static List<Line> Liner(List<Point3d> pp, List<TCon> tt)
+        public static List<Line> Liner(List<Point3d> points, List<TCon> cons)
         {
-            return tt.Select(i => new Line(pp[i.A], pp[i.B])).ToList();
+            return cons.Select(i => new Line(points[i.A], points[i.B])).ToList();
         }
         
-        public static Line Liner(List<Point3d> pp, int[] tt)
+        public static Line Liner(List<Point3d> points, int[] con)
         {
-            return new Line(pp[tt[0]], pp[tt[1]]);
+            return new Line(points[con[0]], points[con[1]]);
         }
         
         #endregion
@@ -652,29 +652,29 @@ namespace Heteroptera
         /// </summary>
         public static GH_Structure<GH_Integer> Treemaker(List<TCon> connections, GH_Path prepath)
         {
-            var r = new GH_Structure<GH_Integer>();
+            var tree = new GH_Structure<GH_Integer>();
             int pathindex = 0;
-            connections.ForEach(b => r.AppendRange(new GH_Integer[] { new GH_Integer(b.A), new GH_Integer(b.B) }, prepath.AppendElement(pathindex++)));
-            return r;
+            connections.ForEach(b => tree.AppendRange(new GH_Integer[] { new GH_Integer(b.A), new GH_Integer(b.B) }, prepath.AppendElement(pathindex++)));
+            return tree;
         }
 
         /// <summary>
         /// Tree maker from Lists of int
         /// </summary>
-        public static GH_Structure<GH_Integer> Treemaker(List<List<int>> ll, GH_Path prepath)
+        public static GH_Structure<GH_Integer> Treemaker(List<List<int>> lists, GH_Path prepath)
         {
-            var r = new GH_Structure<GH_Integer>();
+            var tree = new GH_Structure<GH_Integer>();
             int pathindex = 0;
-            ll.ForEach(b => r.AppendRange(b.Select(i => new GH_Integer(i)), prepath.AppendElement(pathindex++)));
-            return r;
+            lists.ForEach(b => tree.AppendRange(b.Select(i => new GH_Integer(i)), prepath.AppendElement(pathindex++)));
+            return tree;
         }
 
         public static GH_Structure<GH_Integer> Treemaker(List<int[]> connections, GH_Path prepath)
         {
-            var r = new GH_Structure<GH_Integer>();
+            var tree = new GH_Structure<GH_Integer>();
             int pathindex = 0;
-            connections.ForEach(conn => r.AppendRange(conn.Select(i => new GH_Integer(i)).ToList(), prepath.AppendElement(pathindex++)));
-            return r;
+            connections.ForEach(conn => tree.AppendRange(conn.Select(i => new GH_Integer(i)).ToList(), prepath.AppendElement(pathindex++)));
+            return tree;
         }
 
         #endregion

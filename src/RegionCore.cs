@@ -5,9 +5,9 @@ namespace Heteroptera
 {
     public sealed class RegionGoo : GH_Goo<netCore>
     {
-        public RegionGoo(netCore v)
+        public RegionGoo(netCore net)
         {
-            Value = v;
+            Value = net;
         }
 
         public RegionGoo()
