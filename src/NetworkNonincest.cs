@@ -54,11 +54,11 @@ namespace Heteroptera
         {
             GH_Structure<GH_Point> points = new GH_Structure<GH_Point>();
             Interval distance = new Interval();
-            int n = 0;
+            int maxJunctions = 0;
 
             da.GetDataTree(0, out points);
             da.GetData(1, ref distance);
-            da.GetData(2, ref n);
+            da.GetData(2, ref maxJunctions);
 
             List<netCore.InterNode> nodes = new List<netCore.InterNode>();
             List<List<netCore.InterNode>> branchtable = points.Branches
@@ -95,7 +95,7 @@ namespace Heteroptera
             conLines.RemoveAll(i =>
             {
                 var con = i.Topology;
-                if (con.A.Cap >= n || con.B.Cap >= n) return true;
+                if (con.A.Cap >= maxJunctions || con.B.Cap >= maxJunctions) return true;
                 else
                 {
                     con.A.Cap++;

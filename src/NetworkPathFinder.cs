@@ -50,12 +50,12 @@ namespace Heteroptera
             da.GetDataTree(1,out branches);
             da.GetData(2, ref curve);
 
-            Curve c = curve.DuplicateCurve();
-            List<List<int>> adjs = branches.Branches.Select(i => i.Select(j => j.Value).ToList()).ToList();
+            Curve guide = curve.DuplicateCurve();
+            List<List<int>> adjacency = branches.Branches.Select(i => i.Select(j => j.Value).ToList()).ToList();
 
             Point3dList pointList = new Point3dList(points);
-            int startIndex = pointList.ClosestIndex(c.PointAtStart);
-            int endIndex = pointList.ClosestIndex(c.PointAtEnd);
+            int startIndex = pointList.ClosestIndex(guide.PointAtStart);
+            int endIndex = pointList.ClosestIndex(guide.PointAtEnd);
 
             int current = startIndex;
             double last = 0;
@@ -63,16 +63,16 @@ namespace Heteroptera
             int steps = 0;
             do
             {
-                if (adjs[current].Count == 0) break;
+                if (adjacency[current].Count == 0) break;
                 steps++;
                 ids.Add(current);
                 int previous = current;
-                var neighbour = adjs[previous];
+                var neighbour = adjacency[previous];
                 current = neighbour.OrderBy(
-                    item => Dist(points[item],c,last)).Last();
-                adjs[previous].Remove(current);
+                    item => Dist(points[item],guide,last)).Last();
+                adjacency[previous].Remove(current);
 
-                c.ClosestPoint(points[current],out last);
+                guide.ClosestPoint(points[current],out last);
             } while (current!=endIndex&&steps<300);
             ids.Add(current);
            
@@ -81,14 +81,14 @@ namespace Heteroptera
             da.SetData(0,new Polyline(ids.Select(o => points[o])).ToNurbsCurve());
         }
 
-        private List<int> Checkroute(List<int> x)
+        private List<int> Checkroute(List<int> route)
         {
-            var skip = new bool[x.Count];
+            var skip = new bool[route.Count];
             {
-                int count = x.Count;
+                int count = route.Count;
                 for (int i = 0; i < count - 2; i++)
                 {
-                    int repeat = x.Skip(i + 1).ToList().FindIndex((int p) => x[i].Equals(p));
+                    int repeat = route.Skip(i + 1).ToList().FindIndex((int p) => route[i].Equals(p));
                     if (repeat > -1)
                     {
                         ++repeat;
@@ -99,7 +99,7 @@ namespace Heteroptera
                     }
                 }
             }
-            return x.Where((item, indexn) => !skip[indexn]).ToList();
+            return route.Where((item, index) => !skip[index]).ToList();
         }
 
         private double Dist(Point3d p,Curve c,double last)
