@@ -697,12 +697,12 @@ namespace Heteroptera
 		/// <returns>A list of double list int</returns>
 		public List<List<Int32>> Topology_CR(Boolean Sift)
 		{
-			var RC = new List<List<Int32>>();
+			var CR = new List<List<Int32>>();
 			foreach (TCon con in Ct)
 			{
 				if (con.Half == null)
 				{
-					if (Sift) RC.Add(new List<Int32> {-1, -1});
+					if (Sift) CR.Add(new List<Int32> {-1, -1});
 					continue;
 				}
 				List<Int32> regions = new List<Int32>();
@@ -713,9 +713,9 @@ namespace Heteroptera
 				if (Sift || t != -1)
 					regions.Add(t);
 
-				RC.Add(regions);
+				CR.Add(regions);
 			}
-			return RC;
+			return CR;
 		}
 
 		/// <summary>
@@ -1021,15 +1021,15 @@ namespace Heteroptera
 		/// <returns>Topology of regions by regions</returns>
 		public List<List<Int32>> Topology_RR(Boolean Sift)
 		{
-			var RC = new List<List<Int32>>();
+			var RR = new List<List<Int32>>();
 			foreach (TRegion region in RegBank)
 			{
 				var neighbors = region.Chain.Select(i => i.Pair.Region?.ID ?? -1).ToList();
 				if (!Sift)
 					neighbors.RemoveAll(i => i == -1);
-				RC.Add(neighbors);
+				RR.Add(neighbors);
 			}
-			return RC;
+			return RR;
 		}
 
 		/// <summary>
@@ -1936,10 +1936,10 @@ namespace Heteroptera
 			/// <returns>the first element in the form of HalfCon</returns>
 			public HalfCon PeekFrom(List<HalfCon> k)
 			{
-				HalfCon a = k[0];
-				Add(a);
+				HalfCon first = k[0];
+				Add(first);
 				k.RemoveAt(0);
-				return a;
+				return first;
 			}
 
 			internal HalfCon PeekNext() => PeekFrom(Nexts);
@@ -2247,8 +2247,8 @@ namespace Heteroptera
 				if (a == null) return false;
 				try
 				{
-					TRegion k = (TRegion) a;
-					return TCSet.SetEquals(k.TCSet);
+					TRegion other = (TRegion) a;
+					return TCSet.SetEquals(other.TCSet);
 				}
 				catch (Exception)
 				{
