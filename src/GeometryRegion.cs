@@ -64,8 +64,8 @@ namespace Heteroptera
 
             List<Point3d> intersectionPoints = new List<Point3d>();
             List<Curve> directedSegments = new List<Curve>();
-            List<int> nextIndices = new List<int>();
-            List<int> previousIndices = new List<int>();
+            List<int> segmentIndices = new List<int>();
+            List<int> successorIndices = new List<int>();
             List<int> twinIndices = new List<int>();
             List<int> startPointIndices = new List<int>();
             List<int> regions = new List<int>();
@@ -81,9 +81,9 @@ namespace Heteroptera
                 for (int i = 0; i <= 2; i += 2)
                 {
                     directedSegments.Add(preCurve);
-                    nextIndices.Add(nextIndices.Count);
-                    twinIndices.Add(nextIndices.Count - i);
-                    previousIndices.Add(-1);
+                    segmentIndices.Add(segmentIndices.Count);
+                    twinIndices.Add(segmentIndices.Count - i);
+                    successorIndices.Add(-1);
                     segmentRegions.Add(-1);
                     isBranch.Add(false);
 
@@ -97,12 +97,12 @@ namespace Heteroptera
                     if (oldIndex > -1)
                     {
                         startPointIndices.Add(oldIndex);
-                        iPointTree.Add(nextIndices.Last(), new GH_Path(oldIndex));
+                        iPointTree.Add(segmentIndices.Last(), new GH_Path(oldIndex));
                     }
                     else
                     {
                         startPointIndices.Add(intersectionPoints.Count);
-                        iPointTree.Add(nextIndices.Last(), new GH_Path(intersectionPoints.Count));
+                        iPointTree.Add(segmentIndices.Last(), new GH_Path(intersectionPoints.Count));
                         intersectionPoints.Add(preCurve.PointAtStart);
                     }
                     Plane plane = new Plane(intersectionPoints[startPointIndices.Last()], basePlane.ZAxis);
@@ -120,7 +120,7 @@ namespace Heteroptera
                     isBranch[twinIndices[iPointTree.Branch(path)[0]]] = true;
                 }
 
-            foreach (var segmentIndex in nextIndices)
+            foreach (var segmentIndex in segmentIndices)
             {
                 Plane pivotPlane = innerPlanes[twinIndices[segmentIndex]];
                 int nextSegmentIndex = -1;
@@ -135,13 +135,13 @@ namespace Heteroptera
                             angle = newangle;
                         }
                     }
-                previousIndices[segmentIndex] = nextSegmentIndex;
+                successorIndices[segmentIndex] = nextSegmentIndex;
             }
 
 
             //Unite PolyLines
             List<int> regionLenghts = new List<int>();
-            foreach (var segmentIndex in nextIndices)
+            foreach (var segmentIndex in segmentIndices)
             {
                 int stepCount = 0;
                 if (segmentRegions[segmentIndex] == -1)
@@ -154,16 +154,16 @@ namespace Heteroptera
                     segmentRegions[currentIndex] = regionIndex;
                     while (true)
                     {
-                        if (previousIndices[currentIndex] == -1)
+                        if (successorIndices[currentIndex] == -1)
                         {
                             regions.Add(regionIndex);
                             break;
                         }
-                        currentIndex = previousIndices[currentIndex];
+                        currentIndex = successorIndices[currentIndex];
                         curveTree.Add(directedSegments[currentIndex], new GH_Path(regionIndex));
                         regionCounter++;
                         segmentRegions[currentIndex] = regionIndex;
-                        if (previousIndices[currentIndex] == segmentIndex) break;
+                        if (successorIndices[currentIndex] == segmentIndex) break;
                         stepCount++;
                         if (stepCount == preCurves.Count - 1) break;
                     }
