@@ -34,15 +34,15 @@ namespace Heteroptera
                 _connections = new List<TCon>();
                 Address = new Dictionary<int, int>();
                 _pt = value;
-                int u = 0, n = -1;
-                foreach (var t in _pt)
+                int address = 0, node = -1;
+                foreach (var neighbors in _pt)
                 {
-                    ++n;
-                    Address.Add(n, u);
-                    foreach (var neighbor in t)
+                    ++node;
+                    Address.Add(node, address);
+                    foreach (var neighbor in neighbors)
                     {
-                        ++u;
-                        _connections.Add(new TCon(n,neighbor));
+                        ++address;
+                        _connections.Add(new TCon(node,neighbor));
                     }
                 }
             }
@@ -73,14 +73,14 @@ namespace Heteroptera
 
         public List<List<int>> Topology()
         {
-            var u = new List<List<int>>();
+            var topology = new List<List<int>>();
             var n = 0;
             while (n < _connections.Count)
             {
-                u.Add(Nextindex(n));
+                topology.Add(Nextindex(n));
                 ++n;
             }
-            return u;
+            return topology;
         }
 
         public Dictionary<int, List<int[]>> Regions(int n)
