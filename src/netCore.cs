@@ -337,13 +337,13 @@ namespace Heteroptera
 
 			foreach (HalfCon h in HS)
 			{
-				List<HalfCon> lst = halvesByNode[h.Head];
-				int n = lst.IndexOf(h.Pair);
+				List<HalfCon> headHalves = halvesByNode[h.Head];
+				int n = headHalves.IndexOf(h.Pair);
 				if (n == 0)
-					n = lst.Count - 1;
+					n = headHalves.Count - 1;
 				else
 					n--;
-				h.LeftSide = lst[n];
+				h.LeftSide = headHalves[n];
 			}
 			nodeEnumerator.Dispose();
 			return HS;
@@ -993,15 +993,15 @@ namespace Heteroptera
 				max = 12;
 			while (hs.Any())
 			{
-				HalfCon cur = hs.First();
+				HalfCon current = hs.First();
 				hs.RemoveAt(0);
-				HChain hc = new HChain(cur);
+				HChain hc = new HChain(current);
 				while (true)
 				{
 					if (hc.Count == max)
 						break;
-					cur = hc.Grow();
-					hs.Remove(cur);
+					current = hc.Grow();
+					hs.Remove(current);
 					if (!hc.Closed)
 						continue;
 
@@ -1475,20 +1475,20 @@ namespace Heteroptera
 		public List<List<HChain>> GetSpaceSyntax(Int32 start, Int32 depth)
 		{
 			var HS = GetHalfSet(HalfSrotType.Random, false);
-			List<List<HChain>> lst = new List<List<HChain>>();
+			List<List<HChain>> chainsByDepth = new List<List<HChain>>();
 			for (Int32 element = 0; element <= depth; element++)
-				lst.Add(new List<HChain>());
+				chainsByDepth.Add(new List<HChain>());
 			Queue<HChain> qu = new Queue<HChain>(HS.PC[start].Select(i => new HChain(i)));
 			while (qu.Any())
 			{
 				HChain chain = qu.Dequeue();
 				var count = chain.Count;
-				lst[chain.Count].Add(chain);
+				chainsByDepth[chain.Count].Add(chain);
 				if (count == depth)
 					continue;
 				chain.Expansions.ForEach(h => qu.Enqueue(chain + h));
 			}
-			return lst;
+			return chainsByDepth;
 		}
 
 		#endregion SPACE SYNTAX
