@@ -337,13 +337,13 @@ namespace Heteroptera
 
 			foreach (HalfCon h in HS)
 			{
-				List<HalfCon> lst = halvesByNode[h.Head];
-				int n = lst.IndexOf(h.Pair);
+				List<HalfCon> headHalves = halvesByNode[h.Head];
+				int n = headHalves.IndexOf(h.Pair);
 				if (n == 0)
-					n = lst.Count - 1;
+					n = headHalves.Count - 1;
 				else
 					n--;
-				h.LeftSide = lst[n];
+				h.LeftSide = headHalves[n];
 			}
 			nodeEnumerator.Dispose();
 			return HS;
@@ -383,8 +383,8 @@ namespace Heteroptera
 		/// <returns>Topology as Indices</returns>
 		public static List<List<Int32>> C2P(IEnumerable<TCon> c, Int32 n)
 		{
-			var cc = c.ToList();
-			return C2P(ref cc, n);
+			var copy = c.ToList();
+			return C2P(ref copy, n);
 		}
 
 		/// <summary>
@@ -442,11 +442,11 @@ namespace Heteroptera
 		/// <summary>
 		/// Generate lines for graph connections
 		/// </summary>
-		/// <param name="pp">Joint Points</param>
-		/// <param name="tt">Pack of connection topology</param>
+		/// <param name="points">Joint Points</param>
+		/// <param name="cons">Pack of connection topology</param>
 		/// <returns>A list of lines each representing a connection</returns>
-		public static List<Line> ConnectionLines(List<Point3d> pp, IEnumerable<TCon> tt)
-					=> tt.Select(i => new Line(pp[i.A], pp[i.B])).ToList();
+		public static List<Line> ConnectionLines(List<Point3d> points, IEnumerable<TCon> cons)
+					=> cons.Select(i => new Line(points[i.A], points[i.B])).ToList();
 
 		/// <summary>
 		/// Judge if netCore contains connection
@@ -624,7 +624,7 @@ namespace Heteroptera
             foreach (TCon con in c)
 				HS.Add(con);
 			
-			List<List<HalfCon>> AdjacentHalf = Topoogy_PHC(c);
+			List<List<HalfCon>> AdjacentHalf = Topology_PHC(c);
 			HS.PC = AdjacentHalf;
 			foreach (HalfCon hh in HS)
 			{
@@ -662,12 +662,12 @@ namespace Heteroptera
 		/// <summary>
 		/// Prepare Topology as HalfConnection
 		/// </summary>
-		/// <param name="ctt">Connection Topology as target</param>
+		/// <param name="cons">Connection Topology as target</param>
 		/// <returns>Jagged List of Half connections</returns>
-		private List<List<HalfCon>> Topoogy_PHC(List<TCon> ctt)
+		private List<List<HalfCon>> Topology_PHC(List<TCon> cons)
 		{
 			var pc = Topology.Select(i => new List<HalfCon>()).ToList();
-			foreach (var tCon in ctt)
+			foreach (var tCon in cons)
 			{
 				pc[tCon.A].Add(tCon.Half);
 				pc[tCon.B].Add(tCon.Half.Pair);
@@ -679,7 +679,7 @@ namespace Heteroptera
 		/// Prepare connections linking to every node.
 		/// </summary>
 		/// <returns>Jagged List of Tcons</returns>
-		public List<List<TCon>> Topoogy_PC()
+		public List<List<TCon>> Topology_PC()
 		{
 			var pc = Topology.Select(i => new List<TCon>()).ToList();
 			foreach (TCon tCon in Ct)
@@ -697,12 +697,12 @@ namespace Heteroptera
 		/// <returns>A list of double list int</returns>
 		public List<List<Int32>> Topology_CR(Boolean Sift)
 		{
-			var RC = new List<List<Int32>>();
+			var CR = new List<List<Int32>>();
 			foreach (TCon con in Ct)
 			{
 				if (con.Half == null)
 				{
-					if (Sift) RC.Add(new List<Int32> {-1, -1});
+					if (Sift) CR.Add(new List<Int32> {-1, -1});
 					continue;
 				}
 				List<Int32> regions = new List<Int32>();
@@ -713,9 +713,9 @@ namespace Heteroptera
 				if (Sift || t != -1)
 					regions.Add(t);
 
-				RC.Add(regions);
+				CR.Add(regions);
 			}
-			return RC;
+			return CR;
 		}
 
 		/// <summary>
@@ -832,13 +832,13 @@ namespace Heteroptera
 		/// <returns>Index of the object</returns>
 		public static Int32 IndexOfPoint(ref List<Point3d> P, Point3d ip, double tol)
 		{
-			var a = P.FindIndex(p => ip.EpsilonEquals(p, tol));
-			if (a == -1)
+			var index = P.FindIndex(p => ip.EpsilonEquals(p, tol));
+			if (index == -1)
 			{
-				a = P.Count;
+				index = P.Count;
 				P.Add(ip);
 			}
-			return a;
+			return index;
 		}
 
 		/// <summary>
@@ -907,11 +907,11 @@ namespace Heteroptera
 		/// <returns>Connection Topology</returns>
 		public static List<TCon> P2C(Dictionary<Int32, IEnumerable<Int32>> p)
 		{
-			List<TCon> nc = new List<TCon>();
-			List<Int32> vs = p.Keys.ToList();
-			vs.Sort();
+			List<TCon> cons = new List<TCon>();
+			List<Int32> keys = p.Keys.ToList();
+			keys.Sort();
 			Int32 n = 0;
-			foreach (Int32 i in vs)
+			foreach (Int32 i in keys)
 			{
 				List<Int32> neighbors = p[i].ToList();
 				neighbors.Sort();
@@ -921,11 +921,11 @@ namespace Heteroptera
 
 					TCon con = new TCon(n++, i, neighbor) {Type = (p[i].Count() == 1 || p[neighbor].Count() == 1) ? ConType.Utmost : ConType.Edge};
 
-					nc.Add(con);
+					cons.Add(con);
 				}
 			}
-			nc.Sort();
-			return nc;
+			cons.Sort();
+			return cons;
 		}
 
 		/// <summary>
@@ -935,24 +935,24 @@ namespace Heteroptera
 		/// <returns>Topology of connections</returns>
 		public static List<List<Int32>> P2P(GH_Structure<GH_Integer> a)
 		{
-			List<List<Int32>> cp = new List<List<Int32>>();
+			List<List<Int32>> topology = new List<List<Int32>>();
 			Int32 maxIndex = a.Paths.Select(i => i.Indices.Last()).Max();
 			for (Int32 i = 0; i <= maxIndex; i++)
-				cp.Add(new List<Int32>());
+				topology.Add(new List<Int32>());
 			foreach (GH_Path path in a.Paths)
-				cp[path.Indices.Last()].AddRange(a.EnsurePath(path).Select(j => j.Value));
-			return cp;
+				topology[path.Indices.Last()].AddRange(a.EnsurePath(path).Select(j => j.Value));
+			return topology;
 		}
 
 		/// <summary>
 		/// Get path level by using the second last element in indices array
 		/// </summary>
-		/// <param name="i">Path to be queried</param>
+		/// <param name="path">Path to be queried</param>
 		/// <returns>Level in integer</returns>
-		private Int32 PathParent(GH_Path i)
+		private Int32 PathParent(GH_Path path)
 		{
-			var ii = i.Indices;
-			return ii[ii.Length - 2];
+			var indices = path.Indices;
+			return indices[indices.Length - 2];
 		}
 
 		/// <summary>
@@ -993,15 +993,15 @@ namespace Heteroptera
 				max = 12;
 			while (hs.Any())
 			{
-				HalfCon cur = hs.First();
+				HalfCon current = hs.First();
 				hs.RemoveAt(0);
-				HChain hc = new HChain(cur);
+				HChain hc = new HChain(current);
 				while (true)
 				{
 					if (hc.Count == max)
 						break;
-					cur = hc.Grow();
-					hs.Remove(cur);
+					current = hc.Grow();
+					hs.Remove(current);
 					if (!hc.Closed)
 						continue;
 
@@ -1021,15 +1021,15 @@ namespace Heteroptera
 		/// <returns>Topology of regions by regions</returns>
 		public List<List<Int32>> Topology_RR(Boolean Sift)
 		{
-			var RC = new List<List<Int32>>();
+			var RR = new List<List<Int32>>();
 			foreach (TRegion region in RegBank)
 			{
 				var neighbors = region.Chain.Select(i => i.Pair.Region?.ID ?? -1).ToList();
 				if (!Sift)
 					neighbors.RemoveAll(i => i == -1);
-				RC.Add(neighbors);
+				RR.Add(neighbors);
 			}
-			return RC;
+			return RR;
 		}
 
 		/// <summary>
@@ -1099,8 +1099,8 @@ namespace Heteroptera
 				Int32 max = m.Length - n.Length;
 				for (Int32 i = 0; i <= max; i++)
 				{
-					Int32[] v = Subarray(m, i, n.Length);
-					if (n.SequenceEqual(v))
+					Int32[] sub = Subarray(m, i, n.Length);
+					if (n.SequenceEqual(sub))
 						return true;
 				}
 			}
@@ -1245,10 +1245,10 @@ namespace Heteroptera
 		/// <returns>DataTree</returns>
 		public DataTree<Int32> Treemaker(GH_Structure<GH_Integer> s)
 		{
-			DataTree<Int32> y = new DataTree<Int32>();
-			foreach (var x in s.Paths)
-				y.AddRange(s.EnsurePath(x).Select(i => i.Value), x);
-			return y;
+			DataTree<Int32> tree = new DataTree<Int32>();
+			foreach (var path in s.Paths)
+				tree.AddRange(s.EnsurePath(path).Select(i => i.Value), path);
+			return tree;
 		}
 
 		/// <summary>
@@ -1292,13 +1292,13 @@ namespace Heteroptera
 		/// <returns>The path tree of tcons</returns>
 		public static GH_Structure<GH_Integer> Treemaker(List<TCon> connections, GH_Path prepath)
 		{
-			GH_Structure<GH_Integer> chs = new GH_Structure<GH_Integer>();
+			GH_Structure<GH_Integer> tree = new GH_Structure<GH_Integer>();
 			if (connections.Count > 0)
 			{
 				int pathindex = 0;
-				connections.ForEach(b => chs.AppendRange(new[] {new GH_Integer(b.A), new GH_Integer(b.B)}, prepath.AppendElement(pathindex++)));
+				connections.ForEach(b => tree.AppendRange(new[] {new GH_Integer(b.A), new GH_Integer(b.B)}, prepath.AppendElement(pathindex++)));
 			}
-			return chs;
+			return tree;
 		}
 
 		/// <summary>
@@ -1310,14 +1310,14 @@ namespace Heteroptera
 		/// <returns> The point tree of tcons</returns>
 		public static DataTree<Q> Treemaker<Q>(IEnumerable<IEnumerable<Q>> enu, GH_Path prepath)
 		{
-			List<IEnumerable<Q>> ems = enu.ToList();
-			DataTree<Q> chs = new DataTree<Q>();
-			if (ems.Count > 0)
+			List<IEnumerable<Q>> branches = enu.ToList();
+			DataTree<Q> tree = new DataTree<Q>();
+			if (branches.Count > 0)
 			{
 				int pathindex = 0;
-				ems.ForEach(b => chs.AddRange(b, prepath.AppendElement(pathindex++)));
+				branches.ForEach(b => tree.AddRange(b, prepath.AppendElement(pathindex++)));
 			}
-			return chs;
+			return tree;
 		}
 
 		/// <summary>
@@ -1328,14 +1328,14 @@ namespace Heteroptera
 		/// <returns> The point tree of tcons</returns>
 		public static DataTree<Q> Treemaker<Q>(IEnumerable<IEnumerable<Q>> enu)
 		{
-			List<IEnumerable<Q>> ems = enu.ToList();
-			DataTree<Q> chs = new DataTree<Q>();
-			if (ems.Count > 0)
+			List<IEnumerable<Q>> branches = enu.ToList();
+			DataTree<Q> tree = new DataTree<Q>();
+			if (branches.Count > 0)
 			{
 				int pathindex = 0;
-				ems.ForEach(b => chs.AddRange(b, new GH_Path(pathindex++)));
+				branches.ForEach(b => tree.AddRange(b, new GH_Path(pathindex++)));
 			}
-			return chs;
+			return tree;
 		}
 
 		/// <summary>
@@ -1346,14 +1346,14 @@ namespace Heteroptera
 		/// <returns> The point tree of tcons</returns>
 		public static DataTree<Q> Treemaker<Q>(IEnumerable<IEnumerable<IEnumerable<Q>>> enu)
 		{
-			DataTree<Q> chs = new DataTree<Q>();
+			DataTree<Q> tree = new DataTree<Q>();
 			for (int i = 0; i < enu.ToList().Count; i++)
 			{
 				List<IEnumerable<Q>> branches = enu.ToList()[i].ToList();
 				for (int j = 0; j < branches.Count; j++)
-					chs.AddRange(branches[j], new GH_Path(i, j));
+					tree.AddRange(branches[j], new GH_Path(i, j));
 			}
-			return chs;
+			return tree;
 		}
 
 		/// <summary>
@@ -1364,14 +1364,14 @@ namespace Heteroptera
 		/// <returns></returns>
 		public static GH_Structure<GH_Integer> TreemakerUnSign(IEnumerable<IEnumerable<Int32>> enu, GH_Path prepath)
 		{
-			List<IEnumerable<Int32>> ems = enu.ToList();
-			GH_Structure<GH_Integer> chs = new GH_Structure<GH_Integer>();
-			if (ems.Count > 0)
+			List<IEnumerable<Int32>> branches = enu.ToList();
+			GH_Structure<GH_Integer> tree = new GH_Structure<GH_Integer>();
+			if (branches.Count > 0)
 			{
 				Int32 pathindex = 0;
-				ems.ForEach(b => chs.AppendRange(b.Select(i => i < 0 ? null : new GH_Integer(i)), prepath.AppendElement(pathindex++)));
+				branches.ForEach(b => tree.AppendRange(b.Select(i => i < 0 ? null : new GH_Integer(i)), prepath.AppendElement(pathindex++)));
 			}
-			return chs;
+			return tree;
 		}
 
 		/// <summary>
@@ -1398,10 +1398,10 @@ namespace Heteroptera
 			var groups = T.Paths.ToList().GroupBy(i => (i.CullElement()).ToString());
 			foreach (var grouping in groups)
 			{
-				var pp = grouping.Select(i => T.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
+				var topology = grouping.Select(i => T.EnsurePath(i).Select(u => u.Value).ToList()).ToList();
 				GH_Path key = new GH_Path();
 				key.FromString(grouping.Key);
-				net.Add(key, pp);
+				net.Add(key, topology);
 			}
 			return net;
 		}
@@ -1475,20 +1475,20 @@ namespace Heteroptera
 		public List<List<HChain>> GetSpaceSyntax(Int32 start, Int32 depth)
 		{
 			var HS = GetHalfSet(HalfSrotType.Random, false);
-			List<List<HChain>> lst = new List<List<HChain>>();
+			List<List<HChain>> chainsByDepth = new List<List<HChain>>();
 			for (Int32 element = 0; element <= depth; element++)
-				lst.Add(new List<HChain>());
+				chainsByDepth.Add(new List<HChain>());
 			Queue<HChain> qu = new Queue<HChain>(HS.PC[start].Select(i => new HChain(i)));
 			while (qu.Any())
 			{
 				HChain chain = qu.Dequeue();
 				var count = chain.Count;
-				lst[chain.Count].Add(chain);
+				chainsByDepth[chain.Count].Add(chain);
 				if (count == depth)
 					continue;
 				chain.Expansions.ForEach(h => qu.Enqueue(chain + h));
 			}
-			return lst;
+			return chainsByDepth;
 		}
 
 		#endregion SPACE SYNTAX
@@ -1760,10 +1760,10 @@ namespace Heteroptera
 			/// <returns>string output</returns>
 			public override String ToString()
 			{
-				String ops = "";
+				String text = "";
 				for (Int32 i = 0; i < _tregs.Count; i++)
-					ops += string.Format("{0:00}: {1}\n", i, _tregs[i]);
-				return ops;
+					text += string.Format("{0:00}: {1}\n", i, _tregs[i]);
+				return text;
 			}
 		}
 
@@ -1830,9 +1830,9 @@ namespace Heteroptera
 
 			public static HChain operator +(HChain c, HalfCon h)
 			{
-				var t = new HChain(c);
-				t.Add(h);
-				return t;
+				var copy = new HChain(c);
+				copy.Add(h);
+				return copy;
 			}
 
 			/// <summary>
@@ -1920,10 +1920,10 @@ namespace Heteroptera
 			/// <returns>self</returns>
 			public static HChain operator --(HChain a)
 			{
-				var b = a._halfChain.Last();
-				a._halfChain.Remove(b);
+				var last = a._halfChain.Last();
+				a._halfChain.Remove(last);
 				a.hash = -1;
-				a.IndexChain.Remove(b.Index);
+				a.IndexChain.Remove(last.Index);
 				a.Ahead = (a.Count == 0) ? null : a._halfChain.Last();
 				a.Declining = true;
 				return a;
@@ -1936,10 +1936,10 @@ namespace Heteroptera
 			/// <returns>the first element in the form of HalfCon</returns>
 			public HalfCon PeekFrom(List<HalfCon> k)
 			{
-				HalfCon a = k[0];
-				Add(a);
+				HalfCon first = k[0];
+				Add(first);
 				k.RemoveAt(0);
-				return a;
+				return first;
 			}
 
 			internal HalfCon PeekNext() => PeekFrom(Nexts);
@@ -2050,16 +2050,16 @@ namespace Heteroptera
 				continent.Add(this); //If the network doesn't contain this continent, directly put it.
 				Boolean spot = false;
 				_chain = c.ToList();
-				foreach (var d in _chain)
+				foreach (var half in _chain)
 				{
-					if (d.Used && d.Region.Continent != continent)
+					if (half.Used && half.Region.Continent != continent)
 					{
-						TContinent xc = d.Region.Continent;
-						xc.InsideOut(); //Riverse all shapes if one of the half is used by another continent.
-						continent.Swallow(xc); //Kill the origin host and occupy all shapes.
+						TContinent otherContinent = half.Region.Continent;
+						otherContinent.InsideOut(); //Riverse all shapes if one of the half is used by another continent.
+						continent.Swallow(otherContinent); //Kill the origin host and occupy all shapes.
 						spot = true;
 					}
-					d.Region = this; //Establish control of one half node.
+					half.Region = this; //Establish control of one half node.
 				}
 				Spot = spot;
 			}
@@ -2247,8 +2247,8 @@ namespace Heteroptera
 				if (a == null) return false;
 				try
 				{
-					TRegion k = (TRegion) a;
-					return TCSet.SetEquals(k.TCSet);
+					TRegion other = (TRegion) a;
+					return TCSet.SetEquals(other.TCSet);
 				}
 				catch (Exception)
 				{
@@ -2730,10 +2730,10 @@ namespace Heteroptera
 			/// <returns>The comparing result</returns>
 			public Int32 CompareTo(object obj)
 			{
-				HyperCon tc = obj as HyperCon;
-				if (tc == null) return 1;
-				if (A != tc.A) return A.CompareTo(tc.A);
-				return B.CompareTo(tc.B);
+				HyperCon other = obj as HyperCon;
+				if (other == null) return 1;
+				if (A != other.A) return A.CompareTo(other.A);
+				return B.CompareTo(other.B);
 			}
 
 			/// <summary>
@@ -2787,10 +2787,10 @@ namespace Heteroptera
 			/// <returns>hyper connections</returns>
 			public static List<HyperCon> From_CIT(GH_Structure<HyperindexGoo> CIT)
 			{
-				List<HyperCon> a = new List<HyperCon>();
+				List<HyperCon> hyperCons = new List<HyperCon>();
 				foreach (List<HyperindexGoo> branch in CIT.Branches)
-					a.Add(new HyperCon(branch[0].Value, branch[1].Value, null));
-				return a;
+					hyperCons.Add(new HyperCon(branch[0].Value, branch[1].Value, null));
+				return hyperCons;
 			}
 
 			/// <summary>
@@ -2800,7 +2800,7 @@ namespace Heteroptera
 			/// <returns>hyper connections</returns>
 			public static List<HyperCon> From_PIT(GH_Structure<HyperindexGoo> PIT)
 			{
-				List<HyperCon> a = new List<HyperCon>();
+				List<HyperCon> hyperCons = new List<HyperCon>();
 				foreach (GH_Path path in PIT.Paths)
 				{
 					IList branch = PIT.get_Branch(path);
@@ -2809,10 +2809,10 @@ namespace Heteroptera
 					{
 						InterNode node = new InterNode(goo);
 						if (start < node)
-							a.Add(new HyperCon(start, node, null));
+							hyperCons.Add(new HyperCon(start, node, null));
 					}
 				}
-				return a;
+				return hyperCons;
 			}
 
 			/// <summary>
@@ -2864,8 +2864,8 @@ namespace Heteroptera
 			/// <returns>Level in integer</returns>
 			private static Int32 LevelFromPath(GH_Path p)
 			{
-				var ii = p.Indices;
-				return ii[ii.Length - 2];
+				var indices = p.Indices;
+				return indices[indices.Length - 2];
 			}
 
 			/// <summary>
@@ -2983,9 +2983,9 @@ namespace Heteroptera
 			/// <param name="path">path to be referenced</param>
 			public InterNode(GH_Path path)
 			{
-				var ll = path.Indices.Reverse().Take(2).ToArray();
-				Level = ll[1];
-				Index = ll[0];
+				var levelIndex = path.Indices.Reverse().Take(2).ToArray();
+				Level = levelIndex[1];
+				Index = levelIndex[0];
 				Path = path.CullElement();
 			}
 
@@ -3047,8 +3047,8 @@ namespace Heteroptera
 			/// <returns>Compared Value by logic</returns>
 			public Int32 CompareTo(object obj)
 			{
-				InterNode h = obj as InterNode;
-				if ((object) h != null) return (Level != h.Level) ? Level.CompareTo(h.Level) : Index.CompareTo(h.Index);
+				InterNode other = obj as InterNode;
+				if ((object) other != null) return (Level != other.Level) ? Level.CompareTo(other.Level) : Index.CompareTo(other.Index);
 				return 1;
 			}
 
@@ -3075,8 +3075,8 @@ namespace Heteroptera
 			public static InterNode FromString(String s)
 			{
 				const String pat = @"(?<level>\d+)[:;,\(\)|\^\*](?<index>\d+)$";
-				Match a = Regex.Match(s, pat);
-				return new InterNode(int.Parse(a.Groups["level"].Value), int.Parse(a.Groups["index"].Value));
+				Match match = Regex.Match(s, pat);
+				return new InterNode(int.Parse(match.Groups["level"].Value), int.Parse(match.Groups["index"].Value));
 			}
 
 			/// <summary>
@@ -3342,11 +3342,11 @@ namespace Heteroptera
 			/// <returns>The half's pair node</returns>
 			internal HalfCon ConstructPair()
 			{
-				var t = new HalfCon(Head, Con, BackNode, Index + 1, this.Type) { Tc = Tc };
+				var pair = new HalfCon(Head, Con, BackNode, Index + 1, this.Type) { Tc = Tc };
 				//For the bipartile mode, this specifies the connection's property.
-				t.SetPair(this);
-				_pair = t; //The half is the HalfCon's pair
-				return t;
+				pair.SetPair(this);
+				_pair = pair; //The half is the HalfCon's pair
+				return pair;
 			}
 
 			/// <summary>
@@ -3357,8 +3357,8 @@ namespace Heteroptera
 			public override Boolean Equals(object obj)
 			{
 				if (obj == null) return false;
-				var c = (HalfCon) obj;
-				return c == this;
+				var other = (HalfCon) obj;
+				return other == this;
 			}
 
 			/// <summary>
@@ -3400,9 +3400,9 @@ namespace Heteroptera
 
 			internal void SwapRegion()
 			{
-				TRegion a = _region;
+				TRegion region = _region;
 				Region = _pair._region; //In order to trigger the Used bool
-				_pair.Region = a; //see upper comment
+				_pair.Region = region; //see upper comment
 			}
 
 			/// <summary>
@@ -3417,11 +3417,11 @@ namespace Heteroptera
 			/// <summary>
 			/// Updator to modula its next reference
 			/// </summary>
-			/// <param name="od">Source</param>
-			public void UpdateNexts(IEnumerable<HalfCon> od)
+			/// <param name="nexts">Source</param>
+			public void UpdateNexts(IEnumerable<HalfCon> nexts)
 			{
 				_nexts.Clear();
-				_nexts.AddRange(od);
+				_nexts.AddRange(nexts);
 			}
 
 		}
